@@ -1,0 +1,18 @@
+namespace HQ.ActionSys
+{
+    public interface IUserInterface
+    {
+        IUserInterface GetThreadUI(string inName);
+
+        void Close();
+        void ShowMessage(string inMessage);
+        void ClearMessage();
+        /// <summary>
+        /// inIndefinte marks a task with no known length, so percent updates may not apply.
+        /// </summary>
+        void StartTask(string inMessage, bool inIndefinte);
+        void UpdateTask(double inPercentComplete);
+        void UpdateTask(double inPercentComplete, string inMessage);
+        void StopTask();
+    }
+}
