@@ -1,9 +1,9 @@
-namespace VELRINIX;
+namespace HQ;
 
 using System.Data;
 using Devart.Data.MySql;
-using VELRINIX.ActionSys;
-using VELRINIX.Users;
+using HQ.ActionSys;
+using HQ.Users;
 
 /*! \page DynamicChecklist Dynamic Checklist
  * A checklist is a combination of simple tasks that have to be completed on a subject or other data item
@@ -342,7 +342,7 @@ public class DynamicChecklist
     /// The dynamic checklist by reference.
     /// </returns>
     ///
-    /// <seealso cref="M:VELRINIX.DynamicChecklist.CreateDynamicChecklist(ConnMgr,PrimaryKey,DataTable,DataTable)"/>
+    /// <seealso cref="M:HQ.DynamicChecklist.CreateDynamicChecklist(ConnMgr,PrimaryKey,DataTable,DataTable)"/>
     public static async Task<List<DynamicChecklist>> GetDynamicChecklistByReference(ConnMgr inConnMgr, PrimaryKey.EOwner inOwner, PrimaryKey inOwnerKey, 
                                                                                     PrimaryKey.EOwner inRefOwner, PrimaryKey inRefKey)
     {

@@ -1,7 +1,7 @@
-using VELRINIX.ActionSys;
-using VELRINIX.App;
-using VELRINIX.Data_Access;
-using VELRINIX.DocumentSup;
+using HQ.ActionSys;
+using HQ.App;
+using HQ.Data_Access;
+using HQ.DocumentSup;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,7 +17,7 @@ using System.Text;
 using System.Windows.Forms;
 
 
-namespace VELRINIX
+namespace HQ
 {
 	public class EditDocument : Form
 	{
@@ -2708,7 +2708,7 @@ namespace VELRINIX
 			}
 			progress?.StartProgressBar(0, images.Length);
 
-			string[] pages = await VELRINIX.DocumentSup.DocAnalyzer.AnalyzeImages(images, (p) => { progress?.UpdateProgressBar(p); });
+			string[] pages = await HQ.DocumentSup.DocAnalyzer.AnalyzeImages(images, (p) => { progress?.UpdateProgressBar(p); });
 
             // The owner key is rebuilt with its owner type. The secondary owner is passed only
             // when present.
@@ -2726,7 +2726,7 @@ namespace VELRINIX
 				return;
 			}
 
-			VELRINIX.DocumentSup.DocAnalysis dg = new(mConnMgr);
+			HQ.DocumentSup.DocAnalysis dg = new(mConnMgr);
 			StringBuilder txt = new StringBuilder();
 			foreach (var r in results) {
 				if (mDocIndex != null) {

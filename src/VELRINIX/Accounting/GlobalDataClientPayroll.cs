@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 
-namespace VELRINIX.Accounting
+namespace HQ.Accounting
 {
 	//***************************************************************************
 	// PREmployee
@@ -254,7 +254,7 @@ namespace VELRINIX.Accounting
                 lineItem.Setup(inConnMgr, LineItems);
         }
         //***************************************************************************
-        public PRLineItem CreateExamLineItem(ConnMgr inConnMgr, PrimaryKey inPayrollKey, PrimaryKey inTestSeriesKey, VELRINIX.App.Logger logger )
+        public PRLineItem CreateExamLineItem(ConnMgr inConnMgr, PrimaryKey inPayrollKey, PrimaryKey inTestSeriesKey, HQ.App.Logger logger )
         {
             logger.Debug($"Creating new line item for payroll {inPayrollKey.Index} and test series {inTestSeriesKey.Index}" );
 
@@ -363,7 +363,7 @@ namespace VELRINIX.Accounting
             LineItems.Remove(li);
         }
         //***************************************************************************
-        private void CreateExamLineItems(ConnMgr inConnMgr, PrimaryKey inPayrollKey, DateTime inPeriodStart, DateTime inPeriodEnd, VELRINIX.App.Logger logger )
+        private void CreateExamLineItems(ConnMgr inConnMgr, PrimaryKey inPayrollKey, DateTime inPeriodStart, DateTime inPeriodEnd, HQ.App.Logger logger )
         {
             if (ExaminerKeys == null || ExaminerKeys.Count == 0)
                 return;
@@ -415,7 +415,7 @@ namespace VELRINIX.Accounting
 
             Query query = new Query(inConnMgr, sSQL, "timeclock");
             query.AddInputParameter("@FK_Employees", this.EmployeeKey);
-            query.AddInputParameter("@Action", VELRINIX.CallCenter.TimeClock.EAction.eClockOut);
+            query.AddInputParameter("@Action", HQ.CallCenter.TimeClock.EAction.eClockOut);
             query.AddInputParameter("@StartDate", inPeriodStart);
             query.AddInputParameter("@EndDate", inPeriodEnd);
             DataTable dataTable = query.Run();

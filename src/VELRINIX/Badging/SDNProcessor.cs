@@ -4,7 +4,7 @@ using System.Text;
 using System.IO;
 using System.Data;
 
-namespace VELRINIX.Badging
+namespace HQ.Badging
 {
     class SDNProcessor
     {
@@ -22,7 +22,7 @@ namespace VELRINIX.Badging
         /// database change has been made yet. Errors thrown during processing are not caught here
         /// and reach the caller.
         /// </summary>
-        public bool CheckForSDNChanges(VELRINIX.App.Logger inLogger)
+        public bool CheckForSDNChanges(HQ.App.Logger inLogger)
         {
             // Fixed file names in the temp folder mean each run overwrites the previous download.
             string tempPath = Path.GetTempPath();
@@ -60,7 +60,7 @@ namespace VELRINIX.Badging
             // different runs.
             ProcessSDNFiles(sdnFile, addressFile, aliasFile);
 
-            VELRINIX.ActionSys.Event sdnUpdated = new ActionSys.Event(VELRINIX.ActionSys.ActionSys.EInternalReports.eUpdateSDNDatabase, null, PrimaryKey.EOwner.eUnknown);
+            HQ.ActionSys.Event sdnUpdated = new ActionSys.Event(HQ.ActionSys.ActionSys.EInternalReports.eUpdateSDNDatabase, null, PrimaryKey.EOwner.eUnknown);
             // Lengths are read after processing. FileInfo caches them from its first refresh, so
             // they show the sizes of the files that were downloaded.
             sdnUpdated.Comments = string.Format("SDN File: {0} bytes\r\nAliasFile: {1} bytes\r\nAddr File: {2} bytes", sdnFile.Length, aliasFile.Length, addressFile.Length);

@@ -4,13 +4,13 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 
-using VELRINIX;
-using VELRINIX.ActionSys;
-using VELRINIX.Util.General;
-using VELRINIX.Util.General.Application;
+using HQ;
+using HQ.ActionSys;
+using HQ.Util.General;
+using HQ.Util.General.Application;
 using Syncfusion.Windows.Forms;
 
-namespace VELRINIX.DevSupport {
+namespace HQ.DevSupport {
   //=========================================================================
   public class BugTracker : Form {
 
@@ -358,15 +358,15 @@ namespace VELRINIX.DevSupport {
       // ===
       switch (inStatus) {
         case Bugs.EStatus.eOpen:
-          VELRINIX.ActionSys.Event lEvent2 = new VELRINIX.ActionSys.Event(Bugs.EBugReportEvents.eBugOpened, lItem.Data.ReportKey);
+          HQ.ActionSys.Event lEvent2 = new HQ.ActionSys.Event(Bugs.EBugReportEvents.eBugOpened, lItem.Data.ReportKey);
           lEvent2.Save(mConnMgr);
           break;
         case Bugs.EStatus.eHolding:
-          VELRINIX.ActionSys.Event lEvent3 = new VELRINIX.ActionSys.Event(Bugs.EBugReportEvents.eBugHeld, lItem.Data.ReportKey);
+          HQ.ActionSys.Event lEvent3 = new HQ.ActionSys.Event(Bugs.EBugReportEvents.eBugHeld, lItem.Data.ReportKey);
           lEvent3.Save(mConnMgr);
           break;
         default:
-          VELRINIX.ActionSys.Event lEvent1 = new VELRINIX.ActionSys.Event(Bugs.EBugReportEvents.eBugUpdated, lItem.Data.ReportKey);
+          HQ.ActionSys.Event lEvent1 = new HQ.ActionSys.Event(Bugs.EBugReportEvents.eBugUpdated, lItem.Data.ReportKey);
           lEvent1.Save(mConnMgr);
           break;
       }
@@ -498,7 +498,7 @@ namespace VELRINIX.DevSupport {
       lQuery2.Close();
 
       // === 
-      VELRINIX.ActionSys.Event lEvent1 = new VELRINIX.ActionSys.Event(Bugs.EBugReportEvents.eBugAssigned, lItem.Data.ReportKey);
+      HQ.ActionSys.Event lEvent1 = new HQ.ActionSys.Event(Bugs.EBugReportEvents.eBugAssigned, lItem.Data.ReportKey);
       // The event records the assignee's key as a user-owned foreign key, so it can later be tied
       // to that user.
       lEvent1.SetForeignKey(lDialog.Selection, PrimaryKey.EOwner.eUser);
@@ -589,7 +589,7 @@ namespace VELRINIX.DevSupport {
       Bugs.AddNote(mConnMgr, lItem.Data, String.Format("Closed as {0}\r\n{1}", Bugs.ClosedCode(inClosedCode), lGetComment.Comment), false);
 
       // ===
-      VELRINIX.ActionSys.Event lEvent = new VELRINIX.ActionSys.Event(Bugs.EBugReportEvents.eBugClosed, lItem.Data.ReportKey);
+      HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event(Bugs.EBugReportEvents.eBugClosed, lItem.Data.ReportKey);
       lEvent.Save(mConnMgr);
 
       // === 
@@ -670,7 +670,7 @@ namespace VELRINIX.DevSupport {
       lQuery.Close();
 
       // === 
-      VELRINIX.ActionSys.Event lEvent1 = new VELRINIX.ActionSys.Event(Bugs.EBugReportEvents.eBugUnassigned, lItem.Data.ReportKey);
+      HQ.ActionSys.Event lEvent1 = new HQ.ActionSys.Event(Bugs.EBugReportEvents.eBugUnassigned, lItem.Data.ReportKey);
       // The previous assignee comes from the cached report. It must be read before LoadData
       // replaces the list items.
       lEvent1.SetForeignKey(lItem.Data.AssignedTo, PrimaryKey.EOwner.eUser);

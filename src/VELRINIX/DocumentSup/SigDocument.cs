@@ -8,7 +8,7 @@
 
 using Forge.DataAccessSup;
 
-using VELRINIX;
+using HQ;
 
 using Syncfusion.Windows.Forms;
 
@@ -21,7 +21,7 @@ using System.Text;
 
 #endregion Import Directives
 
-namespace VELRINIX.DocumentSup;
+namespace HQ.DocumentSup;
 
 /// <summary>
 /// Base for a signable form: a template plus, once saved, a signed copy. Subclasses supply drawing
@@ -446,7 +446,7 @@ public abstract class SigDocument
                     if (mEmployeeKey == null)
                          return null;
 
-                    PrimaryKey picKey = VELRINIX.Employee.GetLastPictureKey(mConnMgr, mEmployeeKey);
+                    PrimaryKey picKey = HQ.Employee.GetLastPictureKey(mConnMgr, mEmployeeKey);
 
                     string sql = "SELECT Photo FROM empphotos WHERE " + PrimaryKey.WhereClause;
                     Query query = new(mConnMgr, sql, "empphotos", false);

@@ -1,4 +1,4 @@
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
     partial class ChartRunner
     {

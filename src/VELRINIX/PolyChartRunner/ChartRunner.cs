@@ -1,10 +1,10 @@
-using VELRINIX.Polygraphs;
+using HQ.Polygraphs;
 using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
     public partial class ChartRunner : Form
     {
@@ -64,7 +64,7 @@ namespace VELRINIX.PolyChartRunner
             mConnMgr = inConnMgr;
             mTestItem = inTestItem;
             PolygraphDetail.LoadQuestions(mConnMgr, mTestItem, false);
-            mScoring = new VELRINIX.Polygraphs.Score_None();
+            mScoring = new HQ.Polygraphs.Score_None();
 
             LoadKeys();
 

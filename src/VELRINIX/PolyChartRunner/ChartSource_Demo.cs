@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-namespace VELRINIX.PolyChartRunner;
+namespace HQ.PolyChartRunner;
 
 class ChartSource_Demo : IChartSource
 {

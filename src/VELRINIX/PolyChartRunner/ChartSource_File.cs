@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
     /// <summary>
     /// This source is for files.

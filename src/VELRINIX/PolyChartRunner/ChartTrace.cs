@@ -1,6 +1,6 @@
 using System;
 
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
     public class ChartTrace
     {

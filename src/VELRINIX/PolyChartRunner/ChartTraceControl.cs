@@ -1,4 +1,4 @@
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
     public partial class ChartTraceControl : System.Windows.Forms.UserControl
     {

@@ -1,4 +1,4 @@
-using VELRINIX.PolyChartRunner;
+using HQ.PolyChartRunner;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -7,7 +7,7 @@ using System.Runtime.Versioning;
 using System.Windows.Forms;
 using static System.OperatingSystem;
 
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
     [SupportedOSPlatform("windows")]
     public class ChartView : UserControl

@@ -7,9 +7,9 @@ using System.Windows.Forms;
 using System.Threading.Tasks;
 using Forge.OpenAI.Models.Common;
 using Forge.OpenAI.Models.ChatCompletions;
-using VELRINIX.App;
+using HQ.App;
 
-namespace VELRINIX.Polygraphs
+namespace HQ.Polygraphs
 {
 	public class CompareExams : System.Windows.Forms.Form
 	{
@@ -110,7 +110,7 @@ namespace VELRINIX.Polygraphs
 				if (iq is PolygraphDetail.QuestionProxy)
 					continue;
 
-				if (iq.QuestionType > VELRINIX.Central.EQuestionType.ePoly)
+				if (iq.QuestionType > HQ.Central.EQuestionType.ePoly)
 					continue;
 
 				Debug.Assert (iq is PolygraphDetail.Question);
@@ -327,7 +327,7 @@ namespace VELRINIX.Polygraphs
 					Debug.Assert (iq is PolygraphDetail.Question);
 
 					// only include poly qs
-					if (iq.QuestionType <= VELRINIX.Central.EQuestionType.ePoly)
+					if (iq.QuestionType <= HQ.Central.EQuestionType.ePoly)
 						questions.Add (iq as PolygraphDetail.Question);
 				}
 
@@ -622,7 +622,7 @@ namespace VELRINIX.Polygraphs
 			{
 				// Only active questions of type ePoly or below are sent. Each one is sent with its
 				// default-language text, its answer, and any pretest or posttest notes.
-				if (!q.Inactive && q.QuestionType <= VELRINIX.Central.EQuestionType.ePoly)
+				if (!q.Inactive && q.QuestionType <= HQ.Central.EQuestionType.ePoly)
 				{
 					sb.AppendLine(q.FullQuestionText(mConnMgr, CLang.Default, lvi, true));
 

@@ -1,4 +1,4 @@
-namespace VELRINIX.Properties {
+namespace HQ.Properties {
     
     
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]

@@ -1,4 +1,4 @@
-namespace VELRINIX.SpecialDialogs {
+namespace HQ.SpecialDialogs {
     partial class CallList {
         /// <summary>
         /// Required designer variable.

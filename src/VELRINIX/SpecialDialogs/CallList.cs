@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 using Syncfusion.Windows.Forms.Tools;
 
-namespace VELRINIX.SpecialDialogs {
+namespace HQ.SpecialDialogs {
     // 
     // Form Name: CallList
     // 
@@ -120,7 +120,7 @@ namespace VELRINIX.SpecialDialogs {
                     // Indexing [0] assumes CreateTab added the named panel; a tab without one
                     // throws here.
                     var panel = (tabPage.Controls.Find(tabPage.Text, false)[0]) as Panel;
-                    VELRINIX.Panels.PhoneNumDialer dialer = null;
+                    HQ.Panels.PhoneNumDialer dialer = null;
                     PrimaryKey lastContactKey = null;
                     PrimaryKey lastEmployeeKey = null;
 
@@ -164,7 +164,7 @@ namespace VELRINIX.SpecialDialogs {
                                 // employee sequence still gets a fresh dialer each time.
                                 lastEmployeeKey = null;
 
-                                dialer = new VELRINIX.Panels.PhoneNumDialer(mConnMgr, title, name, PrimaryKey.EOwner.eContact, contactKey);
+                                dialer = new HQ.Panels.PhoneNumDialer(mConnMgr, title, name, PrimaryKey.EOwner.eContact, contactKey);
 
                                 PanelHelper.InsertNewControl(dialer, panel, false, true);
                                 }
@@ -186,7 +186,7 @@ namespace VELRINIX.SpecialDialogs {
                                 lastEmployeeKey = empKey;
                                 lastContactKey = null;
 
-                                dialer = new VELRINIX.Panels.PhoneNumDialer(mConnMgr, title, name, PrimaryKey.EOwner.eEmployee, empKey);
+                                dialer = new HQ.Panels.PhoneNumDialer(mConnMgr, title, name, PrimaryKey.EOwner.eEmployee, empKey);
 
 								PanelHelper.InsertNewControl(dialer, panel, false, true);
                                 }
@@ -237,7 +237,7 @@ namespace VELRINIX.SpecialDialogs {
                             lastEmployeeKey = null;
                             lastContactKey = null;
 
-                            dialer = new VELRINIX.Panels.PhoneNumDialer(mConnMgr, title, name, PrimaryKey.EOwner.ePhoneNum, pnKey);
+                            dialer = new HQ.Panels.PhoneNumDialer(mConnMgr, title, name, PrimaryKey.EOwner.ePhoneNum, pnKey);
 
                             PanelHelper.InsertNewControl(dialer, panel, false, true);
                             }
@@ -335,7 +335,7 @@ namespace VELRINIX.SpecialDialogs {
                 nonQuery.Close();
                 }
             catch (Exception inException) {
-                VELRINIX.App.Logger.gLogger.Error(inException, nameof(DoAddToCallList));
+                HQ.App.Logger.gLogger.Error(inException, nameof(DoAddToCallList));
                 throw;
                 }
             finally {

@@ -1,6 +1,6 @@
 using System;
 
-namespace VELRINIX.Users {
+namespace HQ.Users {
 
     public class User {
         public enum EUserEvents {

@@ -1,7 +1,7 @@
 using System.Text;
 using System.Data;
 
-namespace VELRINIX.Users
+namespace HQ.Users
 {
     /// <summary>
     /// Strongly typed accessor for the UsersLocalization resources; every property looks its string
