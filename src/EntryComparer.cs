@@ -1,4 +1,4 @@
-using HQ.Groups;
+using static HQ.Groups;
 using System;
 using System.Collections;
 using Form = System.Windows.Forms;

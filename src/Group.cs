@@ -16,7 +16,7 @@ namespace HQ
 	/// <summary>
 	/// This class manages a single group.
 	/// </summary>
-	public class Group
+	public partial class Group
 	{
 		protected ConnMgr mConnMgr;
 		public PrimaryKey mGroupKey = null;

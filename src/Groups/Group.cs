@@ -1,4 +1,4 @@
-namespace HQ.Groups
+namespace HQ
 {
     public partial class Group
     {

@@ -1,4 +1,4 @@
-namespace HQ.Groups {
+namespace HQ {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
