@@ -55,16 +55,7 @@ namespace HQ {
 		//=======================================================================================================
 
 		private delegate void CloseWindowDelegate();
-		private delegate void SetGeneralCallback(DataRow row);
-		private delegate void SetPhotoInfoDelegate();
-		private delegate void SetupAddressesDelegate(DataTable dt);
-		private delegate void SetupEmailAddressesDelegate(DataTable dt);
-		private delegate void SetupEquipmentDelegate(DataTable dt);
-		private delegate void SetupFringeDelegate(List<EmpFringe> inFringe);
 		private delegate void SetupHistoryDelegate(DataTable dt);
-		private delegate void SetupLicensesDelegate(DataTable dt);
-		private delegate void SetupPhoneNumbersDelegate(DataTable dt);
-		private delegate void SetupSkillsDelegate(DataTable dt);
 
 		/// <summary>
 		/// Shared by every instance because it is static.

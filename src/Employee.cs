@@ -8,23 +8,8 @@ using Common;
 namespace HQ {
 	public partial class Employee : IDisposable {
 		
-		public enum EDedStatus {
-			eActive,
-			eComplete,
-			eCancelled
-		}
-		public enum EDedPaymentType {
-			eBiWeekly,
-			eWeekly,
-			eMonthly
-		}
 		
 
-		public enum EEmpType {
-			eFullTime = 0,
-            ePartTime = 1,
-            eOnCall = 2,
-		}
 
 		public static string AAPType(EAAPType inType) {
 			switch(inType) {
@@ -68,41 +53,7 @@ namespace HQ {
 			return "unknown";
 		}
 
-		/// <summary>
-		/// Combine members with bitwise OR and test them with AND. New options must take an unused
-		/// single bit.
-		/// </summary>
-		public enum EScheduleOptions {
-			// options are bit values
-			eNone = 0x00000000,
-			eOnCallForStandby = 0x00000001
-		}
 
-		// a person can have multiple classifications.  For example, a managing director
-		// that is also a security inspector is both an employee and a contact.
-		public enum EClassification {
-			/// <summary>
-			/// As a query value this matches any classification. As a label it shows the generic
-			/// status names.
-			/// </summary>
-			eUnknown,		// used to query any type of employee
-			eApplicant,		// works with Status: Setup, Pending, Active (reviewing), Inactive (removed), Expired
-			eEmployee,		// works with Status: Setup, Pending, Active, Holding=onLeave, Inactive
-			eContractor,	// works with Status: Setup, Pending, Active, Holding=onLeave, Inactive
-			eContact,		// works with Status: Setup, Pending, Active, Holding=onLeave, Inactive
-			eBadgingPerson,
-            eAnonymous,
-			eSchedulingStandIn		// use to schedule webex, open positions
-		}
-
-		public enum EStatus {
-			eSetup,
-			ePending,
-            eActive,
-			eHolding,
-			eExpired,
-			eInactive
-		}
 
 		protected PrimaryKey mKey;
 		protected string mFirstName;
@@ -147,142 +98,6 @@ namespace HQ {
 		protected int mPermCount; // number of permanent shifts assigned
 		protected ArrayList mActualShifts = null;
 
-		/// <summary>
-		/// Members take numbers by position, so inserting or reordering shifts the values of all
-		/// later events. New events are appended at the end.
-		/// </summary>
-		public enum EEvents {
-			eOther,
-			eComment,
-			eNotification,
-            eAppReady,
-            eAppDeleted,
-            eAppReopened,
-			eAppSchool,
-			eInterview,
-            eHireRequest,
-            eAppHeld,
-            eAppExpired,
-            eAppDenied,
-            ePendingHired,
-            eHired,
-            eAssignedDivision,
-            eAssignedHomeDivision,
-            eLeaveScheduled,
-            eLeaveUpdated,
-            eLeaveStarted,
-            eLeavePayRequest,
-            eLeavePayRequestUpdate,
-            eLeaveEnded,
-            eLeaveCancelled,
-            ePendingTermination,
-            eTerminated,
-            eUnassignedDivision,
-            eTerminationCancelled,
-            eReceivedItem,
-            ePickedUpItem,
-            eCheckedOutEquipment,
-            eCheckedInEquipment,
-            eProblemReport,
-            eAuthorizationGranted,
-            eAuthorizationDenied,
-            eAuthorizationSuspended,
-            eAuthorizationRemoved,
-            eAuthorizationExpired,
-            eChangeRank,
-            eChangeTitle,
-            eChangeEmployeeType,
-            eChangePayrollType,
-            eDeductionAdded,
-            ePayrollReleased,
-            ePayrollReleaseErr,
-            eItemChanged,
-            eAddressChanged,
-            ePhoneNumberChanged,
-            eNameChanged,
-            eEmailChanged,
-            eCounselingStatement,
-			eCounselingAppointment,
-			eCSCreated,
-			eCSServed,
-			eCSClosed,
-			eCSHidden,
-			eCSReopened,
-			eCSUpdated,
-			eCSFileAdded,
-			eIncidentReport,
-			eIRFileAdded,
-			eDAREntryCritical,
-			eDAREntryWarning,
-			eDAREnryTimeMissed,
-			eDARCreated,
-			eDARClosed,
-			eLicenseExpiration,
-			eSkillExpiration,
-			eAvailabilityChanged,
-			eAccomodationRequest,
-			ePermanentAssignmentDel,
-			eActualShiftDel,
-			eExaminerLocationAdded,
-			eExaminerLocationChanged,
-			eExaminerLocationDeleted,
-			eEEOCReport,
-			eArrestRecordCheck,
-			eRandomTestSelection,
-			eClassPassed,
-			eClassFailed,
-			eClassDropped,
-			ePhoneCall,
-			eDocumentAdded,
-			eDocumentUpdated,
-			eArchivedGroupEntry,
-			eTestPassed,
-			eTestFailed,
-			eTestUnlocked,
-			eTestCBSVComplete,
-			eTestCancelled,
-			eTestOpened,
-			eSDNCheckFailed,
-			eSDNCheckPassed,
-			eGroupAddedTo,
-			eGroupRemovedFrom,
-			ePhotoUpdated,
-			eLMCheckRequest,
-			eLMEmployeeAdded,
-			eLMEmployeeRemoved,
-			ePSB50Prepared_Comm,
-			ePSB50Prepared_NonComm,
-			eBadgeIssued,
-			eBadgePreIssued,
-			eBadgeRenewed,
-			eBadgeReissued,
-			eBadgeOpened,
-			eBadgeDenied,
-			eBadgeSuspended,
-			eBadgeReactivated,
-			eBadgeCancelled,
-			eBadgeError,
-            eBadgeDestroyed,
-			eBadgeVoided,
-			eBadgeReturned,
-			eBadgeDeniedAfterPreIssue,
-			eBadgeCreated,
-			eAuthorizationExpiration,
-			eAuthorizationAutoSuspended,
-			ePolygraphOpenedTest,
-			ePolygraphCheckedIn,
-			ePolygraphCompleted,
-			ePolygraphCancelled,
-			ePolygraphVoided,
-			ePolygraphReviewed,
-			ePolygraphScheduled,
-			eRegisteredFirearm,
-			eUnRegisteredFirearm,
-            eUpdatedFirearm,
-            eChangedToContractor,
-            ePendingContractor,
-            eBadgePrinted
-		}
 
 		/// <summary>
 		/// The same EStatus reads differently per classification. For example, eHolding is "on

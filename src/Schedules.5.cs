@@ -33,17 +33,7 @@ namespace HQ
 
         private delegate void GeneralCallback_Key(PrimaryKey inKey);
 
-        private delegate void GetCurrentEmployeeDelegate(ref EmployeeListItem outItem);
-
-        private delegate void GetCurrentSiteDelegate(ref SiteListItem outItem);
-
         private delegate Employee GetSelectedEmployeeDelegate();
-
-        private delegate void PrepareToRunPostLoaderDelegate();
-
-        private delegate void SetCurrentSiteDelegate(SiteListItem inSite);
-
-        private delegate void ShowEmployeePhotoCallbackDelegate(bool inThumbnail, Employee inEmployee);
 
         private delegate void UpdateSiteCallback(SiteListItem inLVI);
 

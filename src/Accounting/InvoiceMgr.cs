@@ -50,7 +50,6 @@ namespace HQ.Accounting
         PdfLoadedDocument mPrint_PDF;
         PKListDialog mPreflightResDialog;
 
-        private System.ComponentModel.IContainer components;
         private ToolStripContainer toolStripContainer1;
         private ToolStrip ts_Charges;
         private ToolStripComboBox cb_Clients;

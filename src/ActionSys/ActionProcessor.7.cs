@@ -859,31 +859,6 @@ namespace HQ.ActionSys
             return result;
         }
 
-        struct SMyTestData
-        {
-            public string eac;
-            public string ptsc;
-            public string examinee;
-            public string requestor;
-            public string password;
-            public bool   hasMobile;
-            public bool   hasEyeDetect;
-            public bool   hasVerifEye;
-            public bool   isFollowupTnE;
-            public bool   hasSingleIssue;
-            public bool   hasMultiIssue;
-            public bool   hasScreening;
-            public bool   twoExams;
-            public bool   noShow;
-            public bool   hasVerifID;
-            public bool   didVerifID;
-            public bool   verifIDFailed;
-            public bool   hasIRIS;
-            public bool   hasIris;
-            public Employees.EScreeningScope scope;
-            public DateTime?      scheduleDate;
-        }
-
         /// <summary>
         /// Fills the examinee-notice placeholders, then drops the text into the server-stored HTML
         /// template. Examinee and requestor are HTML-encoded, while the caller's text is inserted

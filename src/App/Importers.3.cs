@@ -592,7 +592,6 @@ namespace HQ.App
          file.Close();
       }
 
-      private enum ECMSReadState { eReading, eLookingForNumber, eLookingForTotals1, eLookingForTotals2, eWriting };
       /// <summary>
       /// Converts a text payroll report into a CSV with one row per employee: ID, regular hours,
       /// regular pay, overtime hours, additional pay. Output goes to the input path with ".csv"

@@ -310,21 +310,6 @@ namespace HQ.App
         }
 
 
-        /// <summary>
-        /// Cache entry for IsAuthComm: an authorization key and whether it resolved to
-        /// commissioned.
-        /// </summary>
-        class SCacheValue
-        {
-            public long Key;
-            public bool Comm;   //True if commissioned
-        }
-
-
-        class SCaches
-        {
-            public List<SCacheValue> auths = new List<SCacheValue>();
-        }
 
         /// <summary>
         /// Builds "Insurance Data.csv" covering twelve months from 2012-11-01. Each shift is

@@ -209,7 +209,6 @@ namespace HQ.Sales
 			}
 		}
 
-		delegate void UpdateProposalDelegate(ProposalInfo pi, bool inNewItem, bool inRemoveItem);
 
 		/// <summary>
 		/// Can be called from any thread. Off the UI thread it posts itself with BeginInvoke and
@@ -796,7 +795,7 @@ namespace HQ.Sales
 			DataTable dt = null;
 			switch (mClientSource)
 			{
-				case EClientSource.eMyClients:
+				case EClientSource.eAssignedClients:
 					dt = LoadClients_Assigned();
 					break;
 				case EClientSource.eAllClients:
@@ -812,7 +811,6 @@ namespace HQ.Sales
 			LoadClients(dt);
 		}
 
-		delegate void LoadClientListDelegate(DataTable dt);
 
 		/// <summary>
 		/// Merges rows into mClients on the UI thread. Known keys are updated in place. Only truly
@@ -927,7 +925,6 @@ namespace HQ.Sales
 			}
 		}
 
-		delegate void ClearClientListDelegate();
 
 		/// <summary>
 		/// Also clears the contacts list, since it belongs to the selected client. It is posted to

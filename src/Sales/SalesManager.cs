@@ -11,21 +11,6 @@ namespace HQ.Sales
 {
     public partial class SalesManager : Form
     {
-        enum EClientSource
-        {
-            eMyHotList = 0,
-            eMyClients = 1,
-            eMyClientTypes = 2,
-            eMyTeamHotList = 3,
-            eMyTeamClients = 4,
-            eTypes = 5
-        }
-
-        enum EClientNoteSource
-        {
-            eMyClients = 0,
-            eMyTeamClients = 1
-        }
 
         private ConnMgr mConnMgr;
         private MainForm mMainForm;
@@ -33,33 +18,6 @@ namespace HQ.Sales
         private EClientSource mClientSource;
         private EClientNoteSource mClientNoteSource, mClientFringeSource;
 
-        private class ClientData
-        {
-            public readonly PrimaryKey ClientKey;
-            public PrimaryKey contactKey, userKey, teamKey;
-            public string clientName, contactName, contactPhone, locality, userAbb, usercolor;
-            public SalesSupport.EClientStatus clientStatus;
-            public DateTime? startdate, enddate;
-
-            public ClientData(PrimaryKey inPrimaryKey, PrimaryKey inContactKey, string inClientName, string inContactName,
-                string inContactPhone, PrimaryKey inUserKey, PrimaryKey inTeamKey, string inLocality, string inUserAbb,
-                string inUsercolor, SalesSupport.EClientStatus inClientStatus, DateTime? startdate = null, DateTime? enddate = null)
-            {
-                ClientKey = inPrimaryKey;
-                contactKey = inContactKey;
-                userKey = inUserKey;
-                teamKey = inTeamKey;
-                clientName = inClientName;
-                contactName = inContactName;
-                contactPhone = inContactPhone;
-                locality = inLocality;
-                userAbb = inUserAbb;
-                clientStatus = inClientStatus;
-                usercolor = inUsercolor;
-                this.startdate = startdate;
-                this.enddate = enddate;
-            }
-        }
         private List<ClientData> mClients;
         private VALMEMEXThread mClientsThread;
         private DateTime mClientsLastMod;
@@ -76,134 +34,18 @@ namespace HQ.Sales
 
         private NotesManager mClientNotesMgr;
 
-        private class TaskItem
-        {
-            public readonly long TaskItemKey;
-            public string Title;
-            public DateTime? DueDate;
-            public SalesSupport.ETaskStatus Status;
-            public string LastNote;
-
-            public TaskItem(DataRow inEntry, string inLastNote)
-            {
-                TaskItemKey = (long)inEntry["PK_Index"];
-                Title = (string)inEntry["Title"];
-                DueDate = null;
-                if (!Convert.IsDBNull(inEntry["DueDate"]))
-                    DueDate = (DateTime)inEntry["DueDate"];
-                Status = (SalesSupport.ETaskStatus)inEntry["Status"];
-                LastNote = inLastNote;
-            }
-
-            public void Update(DataRow inEntry, string inLastNote)
-            {
-                Title = (string)inEntry["Title"];
-                DueDate = null;
-                if (!Convert.IsDBNull(inEntry["DueDate"]))
-                    DueDate = (DateTime)inEntry["DueDate"];
-                Status = (SalesSupport.ETaskStatus)inEntry["Status"];
-                LastNote = inLastNote;
-            }
-        }
 
         private List<TaskItem> mTaskInfo;
         private NotesManager mHLTaskNotesMgr;
         private VALMEMEXThread mTaskThread;
         private DateTime mTaskLastMod;
 
-        private class HotListItem
-        {
-            public readonly long HotListItemKey;
-            public readonly PrimaryKey UserKey;
-            public string Title;
-            public PrimaryKey.EOwner Owner;
-            public PrimaryKey OwnerKey;
-            public SalesSupport.EHotListActionCode ActionCode;
-            public SalesSupport.EHotListItemClassification Classification;
-            public DateTime DateAdded;
-            public string LastNote;
-
-            public HotListItem(DataRow inRow, string inLastNote)
-            {
-                HotListItemKey = (long)inRow["PK_Index"];
-                UserKey = (PrimaryKey)inRow["FK_Users"];
-                Title = (string)inRow["Title"];
-                Owner = (PrimaryKey.EOwner)(int)inRow["Owner"];
-                ActionCode = (SalesSupport.EHotListActionCode)inRow["ActionCode"];
-                Classification = (SalesSupport.EHotListItemClassification)inRow["Classification"];
-                DateAdded = (DateTime)inRow["DateAdded"];
-                OwnerKey = (PrimaryKey)inRow["OwnerKey"];
-                LastNote = inLastNote;
-            }
-
-            public void Update(DataRow inRow, string inLastNote)
-            {
-                Title = (string)inRow["Title"];
-                Owner = (PrimaryKey.EOwner)(int)inRow["Owner"];
-                ActionCode = (SalesSupport.EHotListActionCode)inRow["ActionCode"];
-                Classification = (SalesSupport.EHotListItemClassification)inRow["Classification"];
-                DateAdded = (DateTime)inRow["DateAdded"];
-                OwnerKey = (PrimaryKey)inRow["OwnerKey"];
-                LastNote = inLastNote;
-            }
-        }
 
         private List<HotListItem> mHotListInfo;
         private NotesManager mHotListNotesMgr;
         private VALMEMEXThread mHLThread;
         private DateTime mHLLastMod;
 
-        private class ProposalInfo
-        {
-            public readonly PrimaryKey ProposalKey;
-            public readonly PrimaryKey UserKey, TeamKey;
-
-            public string Title;
-            public PrimaryKey ClientKey, ContactKey;
-            public string ClientName, ContactName;
-
-            public string SolNumber;
-            public DateTime StartDate, EndDate;
-            public DateTime? DueDate, ExpDate;
-
-            public string DisplayStatus;
-            public SalesSupport.EProposalStatus Status;
-
-            public ProposalInfo(DataRow inEntry, string inClientName, string inContactName)
-            {
-                ProposalKey = (PrimaryKey)inEntry["PK_Index"];
-                Title = (string)inEntry["Title"];
-                ClientKey = (PrimaryKey)inEntry["FK_Client"];
-                ContactKey = (PrimaryKey)inEntry["FK_Contact"];
-                UserKey = (PrimaryKey)inEntry["FK_Users"];
-                TeamKey = (PrimaryKey)inEntry["FK_SalesTeam"];
-                ClientName = inClientName;
-                ContactName = inContactName;
-                SolNumber = (string)inEntry["SolNumber"];
-                StartDate = (DateTime)inEntry["StartDate"];
-                EndDate = (DateTime)inEntry["EndDate"];
-                DueDate = SqlTime.FromSqlValue(inEntry["DueDate"]);
-                ExpDate = SqlTime.FromSqlValue(inEntry["ProbExp"]);
-                Status = (SalesSupport.EProposalStatus)(int)inEntry["Status"];
-                DisplayStatus = SalesSupport.StatusStr(Status);
-            }
-
-            public void Update(DataRow inEntry, string inClientName, string inContactName)
-            {
-                Title = (string)inEntry["Title"];
-                ClientKey = (PrimaryKey)inEntry["FK_Client"];
-                ContactKey = (PrimaryKey)inEntry["FK_Contact"];
-                ClientName = inClientName;
-                ContactName = inContactName;
-                SolNumber = (string)inEntry["SolNumber"];
-                StartDate = (DateTime)inEntry["StartDate"];
-                EndDate = (DateTime)inEntry["EndDate"];
-                DueDate = SqlTime.FromSqlValue(inEntry["DueDate"]);
-                ExpDate = SqlTime.FromSqlValue(inEntry["ProbExp"]);
-                Status = (SalesSupport.EProposalStatus)(int)inEntry["Status"];
-                DisplayStatus = SalesSupport.StatusStr(Status);
-            }
-        }
 
         private List<ProposalInfo> mProposalInfo;
         private NotesManager mHLProposalNotesMgr;
@@ -213,12 +55,6 @@ namespace HQ.Sales
         private RichTextBox mConverter;
 
         private VALMEMEXThread mSearchAggregator;
-        private enum ESearchAggregateOp
-        {
-            eAdd,
-            eRemove,
-            eClear
-        }
         private ESearchAggregateOp mSearchOp;
         private List<SearchCriteria> mSearchCriteria;
         private List<SearchSet> mCompleteSearchSets;
@@ -662,7 +498,6 @@ namespace HQ.Sales
             }
         }
 
-        private delegate void UpdateTaskDelegate(TaskItem pi, bool inNewItem);
 
         private void UpdateTask(TaskItem pi, bool inNewItem)
         {
@@ -851,7 +686,6 @@ namespace HQ.Sales
             }
         }
 
-        private delegate void UpdateHotListDelegate(HotListItem pi, bool inNewItem);
         private void UpdateHotList(HotListItem pi, bool inNewItem)
         {
             // Same thread hand-off as UpdateTask; the delegate re-enters this method on the UI
