@@ -12,7 +12,6 @@ using HQ.DevSupport;
 
 using Dolinay;
 
-using Documents;
 
 namespace HQ
 {

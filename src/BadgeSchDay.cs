@@ -7,7 +7,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using HQ.DevSupport;
-using Tests;
+using static HQ.Tests;
 
 namespace HQ
 {

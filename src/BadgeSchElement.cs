@@ -5,7 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
-using Tests;
+using static HQ.Tests;
 
 namespace HQ
 {

@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using System.Data;
 
 using HQ.Reports;
-using HQ.Forms;
-using HQ.Util.Unmanaged;
 
 namespace HQ
 {

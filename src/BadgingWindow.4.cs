@@ -8,9 +8,7 @@ using System.Linq;
 using HQ;
 using HQ.Badging;
 using HQ.Reports;
-using HQUtilities;
 
-using Drivers;
 
 
 namespace HQ

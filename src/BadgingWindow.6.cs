@@ -7,11 +7,6 @@ using System.Windows.Forms;
 using System.Text;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid;
-using HQ.Util.Unmanaged;
-using HQ.General;
-using WebAPIUtil;
-using Badges = HQ.General.Badges;
-using MWUtil;
 
 namespace HQ
 {

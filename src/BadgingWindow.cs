@@ -9,15 +9,10 @@ using Microsoft.Extensions.Localization;
 
 using NodaTime;
 
-using Badges;
+using static HQ.Badges;
 using HQ;
 using HQ.Badging;
 using HQ.DevSupport;
-using HQUtilities;
-using NORDADEXUtil;
-using RemoteOrRemoteDB;
-using ToolsPlus;
-using ParserLib;
 namespace HQ {
     /// <summary>
     ///   Badging Tab Window

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Data;
-using HQ.Util.Unmanaged;
 using HQ.Contracts;
-using HQ.Util.General;
 
 namespace HQ
 {

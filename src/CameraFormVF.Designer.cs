@@ -10,8 +10,6 @@ using VisioForge.Core.UI;
 using VisioForge.Core.UI.WinForms;
 using VisioForge.Core.VideoCapture;
 using VisioForge.Core.VideoCapture.Session;
-using Logger;
-using Utilities;
 
 namespace HQ {
     partial class CameraFormVF {

@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Threading.Tasks;
-using HQ.Util;
 using System.Windows.Forms;
 using VisioForge.Core.Types;
 using VisioForge.Core.Types.VideoCapture;
@@ -12,8 +11,6 @@ using VisioForge.Core.UI.WinForms;
 using VisioForge.Core.VideoCapture;
 using VisioForge.Core.VideoCapture.Session;
 using VisioForge.Core;
-using Logger;
-using Utilities;
 
 namespace HQ {
     public partial class CameraFormVF : Form, ICameraForm {

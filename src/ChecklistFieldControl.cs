@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using HQ.Util.Unmanaged;
 
 namespace HQ;
 

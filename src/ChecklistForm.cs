@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Threading.Tasks;
-using static HQ.Sales;
+using HQ.Sales;
 using static HQ.PrimaryKey;
 
 namespace HQ

@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
-using static HQ.Sales;
+using HQ.Sales;
 using static HQ.PrimaryKey;
 
 namespace HQ

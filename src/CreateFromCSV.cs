@@ -1,5 +1,4 @@
 using System.Data;
-using HQ.Util.Unmanaged;
 using Enum = System.Enum;
 
 namespace HQ;

@@ -4,7 +4,6 @@ using System.Data.Common;
 using System.Collections;
 using System.Collections.Generic;
 
-using HQ.Util.Unmanaged;
 
 namespace HQ
 {

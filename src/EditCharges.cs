@@ -5,7 +5,6 @@ using System.Data.Common;
 using System.IO;
 using System.Windows.Forms;
 using System.ComponentModel;
-using HQ.UI.Base;
 using HQ.App;
 
 namespace HQ

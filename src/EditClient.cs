@@ -11,8 +11,6 @@ using System.Windows.Forms;
 using HQ.ActionSys;
 using HQ.Data_Access;
 using HQ.Sales;
-using HQ.Util.General;
-using HQ.Util.General.NotePad;
 // ReSharper disable JoinDeclarationAndInitializer
 
 namespace HQ

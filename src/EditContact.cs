@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
-using HQ.Util.General.Collections;
 using HQ.SpecialDialogs;
 
 //

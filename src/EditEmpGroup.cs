@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Data;
 
-using WPP;
 
 namespace HQ {
 	public class EditEmpGroup : Form {

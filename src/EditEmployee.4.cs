@@ -6,14 +6,9 @@ using System.Data;
 using System.IO;
 using System.Security.Cryptography;
 using System.Windows.Forms;
-using HQ.Util.General;
 using System.Net.Mail;
 using System.Net;
-using HQ.Util.Unmanaged;
-using HQ.App.Forms;
 using HQ.App;
-using HQ.App.Unmanaged;
-using HQ.App.Combined;
 
 namespace HQ
 {

@@ -4,11 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 
 using HQ.EntryControl;
-using HQ.Secu;
-using HQ.Util.General;
-using HQ.Util.General.Application;
-using HQ.Util.General.NewDataSet;
-using HQ.Util.Unmanaged;
 
 namespace HQ {
 	//===========================================================================================================

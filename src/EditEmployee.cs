@@ -6,7 +6,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
-using HQ.Util.Unmanaged;
 using HQ.Data_Access;
 
 namespace HQ

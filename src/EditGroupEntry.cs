@@ -5,10 +5,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Threading.Tasks;
 
-using HQRecruiters;
-using Genie;
 
-using HQCommonWindows;
 
 namespace HQ {
 	/// <summary>

@@ -3,9 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Data;
 
-using HQ.Common;
-using HQ.Common.Logging;
-using HQ.Util.Unclassified;
 
 namespace HQ
 {

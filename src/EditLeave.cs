@@ -3,9 +3,6 @@ using System.Data;
 using System.Windows.Forms;
 
 using HQ.ActionSys;
-using HQ.Util.General;
-using HQ.Util.General.Application;
-using HQ.Util.Unmanaged;
 
 namespace HQ {
 	//===========================================================================================================

@@ -5,7 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using Tests;
+using static HQ.Tests;
 
 namespace HQ
 {

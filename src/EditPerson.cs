@@ -11,7 +11,7 @@ using System.Windows.Forms;
 using Forge.OpenAI;
 using Forge.OpenAI.Models.ChatCompletions;
 using HQ.School;
-using HQ.Tests;
+using static HQ.Tests;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

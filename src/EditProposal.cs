@@ -8,7 +8,7 @@ namespace HQ
     using System.Text;
     using System.Windows.Forms;
     using ActionSys;
-    using DatesSupport;
+    using static HQ.DatesSupport;
     using HQ.Data_Access;
     using HQ.Proposals;
     using HQ.Sales;

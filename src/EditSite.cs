@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Collections;
 using System.Windows.Forms;
 using System.ComponentModel;
-using ExtensionMethods;
 using HQ.Scheduling;
 
 

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
-using Tests;
+using static HQ.Tests;
 
 namespace HQ
 {

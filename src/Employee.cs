@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
-using Common;
 
 namespace HQ {
 	public partial class Employee : IDisposable {

@@ -11,7 +11,6 @@ using NodaTime;
 
 using HQ.ACL;
 using HQ.DocumentSup;
-using HQ.ELD;
 using HQ.EntryControl;
 using HQ.Sales;
 

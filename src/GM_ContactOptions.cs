@@ -4,7 +4,7 @@ using System.Data;
 using System.Security.Cryptography;
 using System.Windows.Forms;
 using HQ.Guardsman;
-using HQ.Tests;
+using static HQ.Tests;
 using HQ.ActionSys;
 
 namespace HQ

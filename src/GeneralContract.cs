@@ -1,4 +1,3 @@
-using CommonUI;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,13 +8,8 @@ using System.Windows.Forms;
 using HQ.ActionSys;
 using HQ.Contracts;
 using HQ.Data_Access;
-using HQ.Preferences;
 
-using HQCheck_InOut;
-using DateMan;
-using DatesSupport;
-using DateManFilters;
-using NZU;
+using static HQ.DatesSupport;
 
 namespace HQ
 {

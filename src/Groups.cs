@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
-using HQ.SharedControls;
 using HQ.Reports;
 using HQ.ActionSys;
 using System.Windows.Forms;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 
-using HQ.Util.Unmanaged;
 using HQ.App;
 using System.Net;
 

@@ -3,12 +3,7 @@ using System.CodeDom;
 using System.Collections.Generic;
 using System.Drawing;
 using HQ.DocumentSup;
-using HQ.Util.Unclassified;
-using static HQ.InternalConfig;
 using System.Windows.Forms;
-using static HQ.Util.General.CConfigManager;
-using static HQ.Util.Unclassified.CFormUtil;
-using static HQ.Util.Unclassified.CTranslate;
 using Syncfusion.Pdf.Graphics;
 
 namespace HQ;

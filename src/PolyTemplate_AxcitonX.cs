@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using HQ;
-using PolygraphDetail;
+using static HQ.PolygraphDetail;
 using System.IO;
 
 namespace HQ

@@ -1,6 +1,4 @@
 using HQ.Accounting;
-using HQ.Forms.Contacts;
-using HQ.ILocalization;
 using HQ.Polygraphs;
 using HQ.Reports;
 using System;

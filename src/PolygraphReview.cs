@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows.Forms;
 using HQ.ActionSys;
 using HQ.Polygraphs;
-using HQ.Polygraphs.ExamGeneration;
 
 namespace HQ
 {

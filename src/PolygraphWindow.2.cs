@@ -4,15 +4,12 @@ using System.Data;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
-using Badges;
-using Drawing;
-using HQ.Contractors;
-using HQ.DataProvider;
+using static HQ.Badges;
 using HQ.Polygraphs;
 using HQ.Sales;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Tools;
-using static HQ.Polygraphs.PolygraphDetail;
+using static HQ.PolygraphDetail;
 using static HQ.PrimaryKey;
 
 namespace HQ;

@@ -10,7 +10,6 @@ using static HQ.Badges;
 using HQ.Accounting;
 using HQ.ActionSys;
 using HQ.Polygraphs;
-using HQ.Windows;
 using static HQ.Tests;
 using PK = HQ.PrimaryKey;
 

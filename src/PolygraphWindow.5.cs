@@ -6,28 +6,12 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Net.Mail;
 using System.Threading.Tasks;
-using HQ.Employees;
-using HQ.General;
-using HQ.Grid;
-using Examiners;
-using AccessMaker;
-using CaseHistory;
-using EventTypes;
 using HQ.Accounting;
 using HQ.Polygraphs;
-using HQ.Polygraphs.UI;
-using LocationPrinters;
 using Rectangle = System.Drawing.Rectangle;
 using HQ.ActionSys;
-using HQ.Analysts;
-using HQ.Analysts.Terms;
-using Polygraph;
-using QueryX;
-using Calendar = HQ.Polygraphs.UI.Calendar;
-using HQ.UI;
 using System.Web;
 using System.Runtime.Versioning;
-using Employee = HQ.Employees.Employee;
 
 namespace HQ
 {

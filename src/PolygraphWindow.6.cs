@@ -4,7 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 using System.IO;
 
-using Talmeto.Badges;
 using HQ.ActionSys;
 using HQ.Accounting;
 using System.Threading;

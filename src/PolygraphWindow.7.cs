@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Threading.Tasks;
 
 using HQ.Data_Access;
-using HQ.Data_Access.Constants;
 using HQ.Sales;
 
 using HQ.Polygraphs;

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 
-using Badges;
 using HQ.Polygraphs;
 
 namespace HQ

@@ -3,16 +3,11 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.Common;
 using System.Text;
-using Badges;
+using static HQ.Badges;
 using HQ.DevSupport;
-using HQ.Employees;
-using HQ.Exam;
-using HQ.Invoicing;
 using HQ.Polygraphs;
 using HQ.Sales;
-using HQ.Training;
 using HQ.Users;
-using Mail;
 
 namespace HQ
 {

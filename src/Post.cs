@@ -3,8 +3,6 @@ using System.Collections;
 using System.Data;
 using System.Collections.Generic;
 using HQ.Scheduling;
-using HQ.Payroll;
-using HQ.FileRef;
 
 namespace HQ
 {

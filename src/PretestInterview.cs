@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Drawing;
 using Polygraphs = HQ.Polygraphs;
-using PolygraphDetail = HQ.Polygraphs.PolygraphDetail;
 using Syncfusion.Windows.Forms.Tools;
 
 namespace HQ

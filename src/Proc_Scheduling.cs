@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
-using HQ.ES;
 using HQ.Scheduling;
 using HQ.DevSupport;
 

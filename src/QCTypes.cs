@@ -4,8 +4,6 @@ using System.Data;
 using System.ComponentModel;
 using System.Windows.Forms;
 using HQ;
-using Customer;
-using Constants;
 
 namespace HQ
 {

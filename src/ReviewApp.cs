@@ -5,8 +5,6 @@ using System.Data;
 using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
-using HQ.UI;
-using HQ.Util.Unmanaged;
 
 namespace HQ
 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 
 using HQ;
-using HQ.Forms;
 
 using HQ.Polygraphs;
 

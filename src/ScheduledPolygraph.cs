@@ -1,7 +1,6 @@
 using HQ.Accounting;
 using HQ.Data_Access;
 using HQ.Polygraphs;
-using Mail;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -2,15 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using HQ.Util.Unmanaged;
 using System.Data;
 using System.Data.Common;
 using System.Web;
 using System.Threading;
 using HQ.CriteriaSys;
 using HQ.Scheduling;
-using HQ.Scheduling.Printing;
-using HQ.Scheduling.ScheduleReport;
 using Syncfusion.Pdf.Parsing;
 
 namespace HQ

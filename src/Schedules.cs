@@ -9,8 +9,6 @@ namespace HQ
     using System.Net.Mail;
     using System.Windows.Forms;
     using MsgReader.Outlook;
-    using HQ.Billing;
-    using HQ.Billing.UI;
     using HQ.Scheduling;
 
     /// <summary>

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using EditMasterSuite;
+using static HQ.EditMasterSuite;
 
 namespace HQ
 {

@@ -9,9 +9,6 @@ using Limilabs.Mail.Headers;
 using HQ.ActionSys;
 using HQ.App;
 using HQ.Sales;
-using HQ.UI.Client;
-using HQ.UI.Entities;
-using HQ.Messaging;
 using XMail = Limilabs.Mail;
 
 #nullable disable

@@ -3,18 +3,8 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Collections.Generic;
 
-using PKTextBoxCS;
-using PKCommon;
-using PKSQL;
-using PKDataLayer;
-using PKRichTextBoxCS;
-using PKRichTextBoxButtons;
-using PKSQLDataFilterCS;
 
 using HQ.App;
-using HQ.Data;
-using HQ.Data.SQLDataSourceCS;
-using HQ.Data.SQLDataItemsCS;
 using HQ.Scheduling;
 
 namespace HQ

@@ -1,6 +1,5 @@
 #nullable disable
 
-using HQ.UI.Utililities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using HQ.HTACBrowser;
 using static HQ.VehicleEntry;
 
 

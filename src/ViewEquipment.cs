@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using HQ.DevSupport;
 
 
-using HQ.UI;
 
 
 namespace HQ

@@ -1,8 +1,5 @@
 using HQ;
 using HQ.Accounting;
-using HQ.UI.Sorters;
-using HQ.UI.ListItems;
-using HQ.UI.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using HQ.DB;
 namespace HQ.Accounting
 {
     /// <summary>

@@ -2,11 +2,6 @@
 
 using HQ.App;
 using HQ.DevSupport;
-using HQ.UI.Reports;
-using HQ.Util.General;
-using HQ.Util.General.Reporting;
-using HQ.Util.Unclassified;
-using RWA.IDM;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

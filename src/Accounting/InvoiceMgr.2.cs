@@ -1,20 +1,7 @@
 #nullable enable
 
-using HQ.Accounting.Controllers;
-using HQ.AI;
-using HQ.Common;
-using HQ.Common.Forms;
-using HQ.Communications;
 using HQ.Data_Access;
 using HQ.DocumentSup;
-using HQ.Forms;
-using HQ.Payroll;
-using HQ.Phone;
-using HQ.Security;
-using HQ.Util.General;
-using HQ.Util.General.CSV;
-using HQ.Util.General.Upgrades;
-using HQ.Util.Security;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -6,14 +6,9 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Linq;
 using Syncfusion.Windows.Forms.Tools;
-using HQ.Util.Unit;
 using HQ.Sales;
-using HQ.Sales.Notes;
-using HQ.Sales.Checklist;
+using static HQ.Sales.Notes;
 using HQ.App;
-using HQ.Util.General;
-using HQ.Util.General.Observer;
-using HQ.Util.General.Researcher;
 using System.Data.Common;
 
 namespace HQ.Accounting

@@ -6,25 +6,13 @@ using System.Media;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
-using HQCommon;
 
-using HQCommonUtilities;
-using HQCommonUtilities.BaseForms;
 
-using HQCommonWin;
-using HQCommonWin.Misc;
 
-using HQControls.Scanning;
-using HQControls.UserControls;
-using HQLib;
-using HQLicenseLib;
 using HQ.Reports;
 
-using HQDataLib.Controls;
 
-using HQReportsLib;
 
-using static HQCommon.HQControls;
 
 namespace HQ.Accounting
     {

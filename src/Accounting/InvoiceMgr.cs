@@ -13,7 +13,6 @@ using HQ.App;
 using HQ.DevSupport;
 using HQ.DocumentSup;
 using HQ.Sales;
-using HQ.UserSup;
 
 namespace HQ.Accounting
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using HQ.DB;
 namespace HQ.Accounting
 {
     /// <summary>

@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 using System.Windows.Forms;
 
-using HQ.Util.General.Application;
 
 namespace HQ.Accounting {
 	public class UserTimeClock : Form {

@@ -5,7 +5,6 @@ using System.IO;
 
 
 using HQ.App;
-using HQ.App.UI;
 using static HQ.DevSupport.Bugs;
 
 using HQ.CriteriaSys;

@@ -4,14 +4,9 @@ using System.Linq;
 using System.Text;
 using System.Net.Mail;
 
-using Hyper;
-using Hyper.NetExtensions;
 
 using HQ.App;
-using HQ.Color;
 using HQ.ExaminerLocation;
-using HQ.Facility;
-using HQ.Sch;
 
 namespace HQ.ActionSys
 {

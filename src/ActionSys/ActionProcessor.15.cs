@@ -2,7 +2,6 @@ using HQ.App;
 using HQ.Users;
 using Ionic.Zip;
 using Ionic.Zlib;
-using Mail;
 using MsgReader;
 using Newtonsoft.Json;
 using Syncfusion.HtmlConverter;

@@ -9,7 +9,6 @@ using NodaTime;
 using NodaTime.Text;
 using HQ.App;
 using HQ.CriteriaSys;
-using HQ.Util.Unmanaged;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Tools;
 

@@ -1,6 +1,5 @@
 using HQ.App;
 using HQ.CriteriaSys;
-using HQ.Utils;
 using Ionic.Zlib;
 using Syncfusion.Windows.Forms.Tools.XPMenus;
 using System;

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Windows.Forms;
 using Ionic.Zip;
-using BRARANIX.CTL;
-using BRARANIX.Test;
 using HQ;
-using HQ.ForensicsSys;
 
 namespace HQ.ActionSys
 {

@@ -25,11 +25,9 @@ namespace HQ.ActionSys
     using Forge.OpenAI.Interfaces.ApiClients;
     using Microsoft.Extensions.Http;
     using HQ.DocumentSup;
-    using HQ.Tests;
+    using static HQ.Tests;
     using HQ.App;
-    using HQ.Security;
     using System.ComponentModel.DataAnnotations;
-    using HQ.Montage;
 
     public partial class ActionProcessor : IDisposable
     {

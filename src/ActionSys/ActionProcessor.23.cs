@@ -23,11 +23,7 @@ using Syncfusion.Pdf;
 using Syncfusion.Pdf.Parsing;
 
 using HQ.App;
-using HQ.DocumentSup.DocAnalyzer;
-using HQ.Foundation.Email.Client;
-using HQ.Foundation.Email.SMTP;
-using HQ.Foundation.Registration;
-using HQ.Tests.Questions;
+using static HQ.DocumentSup.DocAnalyzer;
 
 
 

@@ -4,8 +4,6 @@ using System.Data;
 
 using HQ.Data_Access;
 using HQ.Sales;
-using HQ.SelfTests;
-using HQ.Tests;
 
 namespace HQ.ActionSys
 {

@@ -7,7 +7,6 @@ using System.Data;
 using System.Net;
 using HQ.App;
 using HQ.Badging;
-using HQ.Comm;
 using HQ.School;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -5,9 +5,7 @@ using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Data;
 using HQ.ActionSys;
-using HQ.Util.General;
 
-using HQ.Valhalla.Util;
 
 using Syncfusion.Pdf.Parsing;
 

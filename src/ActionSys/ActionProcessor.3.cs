@@ -6,8 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using HQ.App;
-using HQ.Utils;
-using HQ.Licensing;
 using HQ.Accounting;
 using Bitmap = System.Drawing.Bitmap;
 using HQ.CriteriaSys;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using HQ.Data_Access;
 
-using Tests = HQ.ActionSys.Actions.Tests;
 using System.Threading.Tasks;
 
 namespace HQ.ActionSys

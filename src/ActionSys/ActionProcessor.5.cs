@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Threading.Tasks;
 using HQ.Data_Access;
-using HQ.Polygraphs.PolyScheduler;
-using static Tests;
+using static HQ.Polygraphs.PolyScheduler;
+using static HQ.Tests;
 using Ical.Net.CalendarComponents;
 using Ical.Net;
 

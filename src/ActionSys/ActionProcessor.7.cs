@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using HQ.CriteriaSys;
 using HQ.Reports;
 
-using PolygraphDetail = HQ.VSReports.PolygraphDetail;
 
 namespace HQ.ActionSys
 {

@@ -11,8 +11,6 @@ using Syncfusion.HtmlConverter;
 using Syncfusion.HtmlConverter.Properties;
 
 using HQ.App;
-using HQ.Util;
-using HQ.Util.Unmanaged;
 
 namespace HQ.ActionSys
 {

@@ -6,14 +6,9 @@ using System.Text;
 using System.Threading;
 
 using HQ.App;
-using Client = HQ.App.Client;
-using Billing = HQ.App.Billing;
-using Payroll = HQ.App.Payroll;
-using Security = HQ.App.Security;
 
 using System.Net.Sockets;
 
-using HQ.QRCode;
 
 namespace HQ.ActionSys
 {

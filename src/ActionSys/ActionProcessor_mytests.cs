@@ -1,7 +1,5 @@
 using HQ.App;
 using HQ.CriteriaSys;
-using HQ.Forms;
-using HQ.Util.Unit;
 using Syncfusion.Windows.Forms.Tools;
 using System;
 using System.Data;
@@ -9,9 +7,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using static HQ.Tests;
-using static HQ.pidtrWin4;
 using static HQ.SelfTests;
-using static HQ.TriggerActions;
 
 namespace HQ.ActionSys
 {

@@ -1,6 +1,6 @@
 using System;
 using HQ.Accounting;
-using HQ.Accounting.NewPayroll;
+using static HQ.Accounting.NewPayroll;
 
 namespace HQ.ActionSys
 {

@@ -1,8 +1,5 @@
 using System.Data.SqlClient;
 using HQ.App;
-using HQ.SQL;
-using HQ.Util;
-using HQ.Util.General;
 
 namespace HQ.ActionSys;
 

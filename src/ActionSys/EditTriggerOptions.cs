@@ -1,6 +1,3 @@
-using HQ.Util;
-using HQ.Util.General;
-using HQ.Util.General.FilePlus;
 
 namespace HQ.ActionSys;
 /// <summary>

@@ -1,5 +1,4 @@
 using HQ.CriteriaSys;
-using HQ.Util;
 
 namespace HQ.ActionSys;
 

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Collections.Generic;
 
-using HQ.App.Logger;
 
 namespace HQ.ActionSys
 {

@@ -1,4 +1,3 @@
-using HQ.Utils;
 using System.Data;
 
 namespace HQ.ActionSys

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 
-using HQ.Util.General;
-using HQ.Util.General.CustomException;
 using HQ.CriteriaSys;
-using HQ.DevSupport.Bugs;
+using static HQ.DevSupport.Bugs;
 using HQ.EntryControl;
 using HQ.Scheduling;
 using HQ.School;

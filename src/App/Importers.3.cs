@@ -13,7 +13,6 @@ using System.IO;
 using System.ComponentModel;
 using System.Security.Cryptography;
 using HtmlAgilityPack;
-using HQ.Util.Unmanaged;
 
 using NodaTime;
 

@@ -9,8 +9,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
 using Syncfusion.PdfViewer.Windows;
-using HQ.Acct;
-using HQ.Util.General;
 
 namespace HQ.App
 {

@@ -5,7 +5,6 @@ using TextFieldParser = Microsoft.VisualBasic.FileIO.TextFieldParser;
 using FieldType = Microsoft.VisualBasic.FileIO.FieldType;
 using DelimitedFieldParser = Microsoft.VisualBasic.FileIO.TextFieldParser;
 
-using HQ.Util.General;
 
 namespace HQ.App
 {

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Security.Cryptography;
 using System.Text;
 using System.Windows.Forms;
-using Badges;
+using static HQ.Badges;
 
 namespace HQ.Badging
 {

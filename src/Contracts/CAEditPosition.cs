@@ -1,4 +1,4 @@
-using HQ.Tests;
+using static HQ.Tests;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

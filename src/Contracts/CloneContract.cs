@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Threading;
 using Syncfusion.Windows.Forms.Grid;
 using HQ.App;
-using HQ.Data.Query;
-using HQ.OldDataset;
 
 namespace HQ.Contracts
 {

@@ -1,4 +1,3 @@
-using HQ.utilities;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -1,4 +1,3 @@
-using HQ.utilities;
 using System;
 using System.Collections;
 using System.Collections.Generic;

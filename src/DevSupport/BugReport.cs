@@ -4,7 +4,6 @@ namespace HQ.DevSupport
     using System.Data;
     using HQ.ActionSys;
     using HQ.App;
-    using HQ.DB;
 
     /// <summary>
     /// Holds the bug tracking enums, their display strings, and helpers that create reports and

@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.Windows.Forms;
 
-using HQ.Util.General;
-using HQ.Util.General.Diagnostics;
 
 
 namespace HQ.DevSupport

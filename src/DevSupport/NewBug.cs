@@ -4,7 +4,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using HQ.ActionSys;
-using HQ.UI.Util;
 
 namespace HQ.DevSupport {
     /// <summary>

@@ -5,7 +5,6 @@ namespace HQ.DevSupport
     using System.Data;
     using System.IO;
     using HQ.App;
-    using HQ.DB;
 
     /// <summary>
     /// Writes the rows of one table, or the rows tied to one key, to "&lt;table&gt;.csv" in a

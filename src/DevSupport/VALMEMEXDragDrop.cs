@@ -3,7 +3,6 @@ namespace HQ.DevSupport
     using System;
     using System.Drawing;
     using System.Windows.Forms;
-    using HQ.DB;
     
     /// <summary>
     /// Carries the owner type and key of a dragged item between controls. Its static helpers track

@@ -1,4 +1,3 @@
-using HQ.General.Controls;
 using System;
 using System.Collections.Generic;
 using System.Data;

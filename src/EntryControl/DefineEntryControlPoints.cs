@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using HQ.UI.Base;
 using HQ.ACL;
 using System.Data;
 using static HQ.EntryControl.EntryControlPoint;

@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using HQ.UI.Base;
 using System.Data;
 using static HQ.EntryControl.EntryControlPoint;
 

@@ -1,6 +1,3 @@
-using HQ.General;
-using HQ.HQControls;
-using HQ.Shared;
 
 namespace HQ.ExaminerLocation
 {

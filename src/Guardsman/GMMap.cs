@@ -7,9 +7,7 @@ using System.Drawing;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using HQ.Util.Unmanaged;
 using HQ.Scheduling;
-using HQ.ExceptionLogger;
 using HQ.DevSupport;
 
 namespace HQ.Guardsman

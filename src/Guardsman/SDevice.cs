@@ -1,5 +1,4 @@
 using System.Linq;
-using HQ_DB;
 
 namespace HQ.Guardsman
 {

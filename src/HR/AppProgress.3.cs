@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text.Json;
-using HQ.Util.Unclassified;
 using Newtonsoft.Json;
 using Syncfusion.Windows.Forms.Tools;
 using System.Data.SqlClient;

@@ -1,7 +1,5 @@
 using HQ.App;
-using HQ.Controls;
 using HQ.Scheduling;
-using HQ.UI;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System;

@@ -1,9 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Collections.Generic;
-using BusinessEntities;
 using System.Drawing;
-using HQ.Util.Unmanaged;
 
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;

@@ -6,9 +6,6 @@ using System.Windows.Forms;
 using System.Net.Mail;
 
 using HQ;
-using HQ.UI;
-using HQ.Util.Unmanaged;
-using HQ.ListHelper;
 
 using HQ.ActionSys;
 using HQ.Scheduling;

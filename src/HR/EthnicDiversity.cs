@@ -7,7 +7,6 @@ using System.IO;
 using System.Windows.Forms;
 using HQ.App;
 using HQ.Reports;
-using PKLib_Windows;
 
 namespace HQ.HR;
 

@@ -4,7 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 using HQ.DevSupport;
 using HQ.App;
-using Mail;
 using Syncfusion.HtmlConverter;
 
 namespace HQ.HR {

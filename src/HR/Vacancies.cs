@@ -2,10 +2,8 @@ using System;
 using System.Windows.Forms;
 
 using HQ;
-using HQ.UI;
 using HQ.Scheduling;
 using HQ.School;
-using HQ.Util.Unmanaged;
 
 namespace HQ.HR
 {

@@ -1,5 +1,4 @@
 using HQ.Properties;
-using HQ.Scheduler;
 using System;
 using System.Collections.Generic;
 using System.Data;

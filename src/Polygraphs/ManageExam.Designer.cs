@@ -1,5 +1,4 @@
 using HQ.App;
-using HQ.Controls;
 using HQ.Polygraphs;
 
 namespace HQ.Polygraphs {

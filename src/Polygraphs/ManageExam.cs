@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using System.Threading.Tasks;
 using HQ.Reports;
 using HQ.Polygraphs;
-using HQ.Badges;
+using static HQ.Badges;
 using HQ.Sales;
 
 namespace HQ.Polygraphs

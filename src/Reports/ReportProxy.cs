@@ -1,4 +1,3 @@
-using Database.Model.Objects.Agency;
 using HQ.App;
 using Newtonsoft.Json;
 using System;

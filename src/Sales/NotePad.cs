@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using HQ.Util.General;
-using HQ.Prices;
 
 namespace HQ.Sales
 {

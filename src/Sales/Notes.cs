@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading.Tasks;
 
-using Device.DB;
 
 namespace HQ.Sales
 {

@@ -5,14 +5,10 @@ using System.Windows.Forms;
 using System.Data;
 using System.Drawing;
 
-using HQ.Sales.PBX;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System.Net.NetworkInformation;
-using HQ.Sales.Search;
 using static HQ.Client;
-using static HQ.Client.ClientContacts;
-using HQ.Dates;
 
 namespace HQ.Sales
 {

@@ -15,7 +15,6 @@ using Syncfusion.Pdf.Parsing;
 using Ionic.Zip;
 
 using HQ;
-using HQ.Util.General.Log;
 
 namespace HQ.Sales
 {

@@ -6,7 +6,6 @@ namespace HQ.Sales
 	using System.Windows.Forms;
 	using System.Threading;
 
-	using GlobalTypes;
 
 
 	public partial class SalesManager : System.Windows.Forms.Form

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using HQ.Util.Unclassified;
 
 namespace HQ.Scheduling;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using HQ.UserControls;
 
 namespace HQ.Scheduling;
 

@@ -1,5 +1,4 @@
 using System.Data;
-using HQ.UserControls;
 
 namespace HQ.Scheduling;
 

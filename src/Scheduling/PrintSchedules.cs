@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
 using System.Threading;
-using HQ.Util.General;
-using HQ.Util.General.Reports;
 
 namespace HQ.Scheduling
 {

@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using HQ.util.unittest;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Printing;
@@ -7,7 +6,6 @@ using System.ComponentModel;
 using System;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf;
-using HQClassLibraryStandard;
 
 namespace HQ.School
 {

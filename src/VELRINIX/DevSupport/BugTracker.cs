@@ -6,8 +6,6 @@ using System.Windows.Forms;
 
 using HQ;
 using HQ.ActionSys;
-using HQ.Util.General;
-using HQ.Util.General.Application;
 using Syncfusion.Windows.Forms;
 
 namespace HQ.DevSupport {

@@ -6,7 +6,6 @@
 
 #region Import Directives
 
-using Forge.DataAccessSup;
 
 using HQ;
 
