@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Threading;
+using Timer = System.Threading.Timer;
 
 namespace HQ {
   /// <summary>

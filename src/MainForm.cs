@@ -1,6 +1,7 @@
 using System;
 
 using System.Windows.Forms;
+using Timer = System.Windows.Forms.Timer;
 using HQ.App;
 using HQ.Accounting;
 using HQ.Scheduling;

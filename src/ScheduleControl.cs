@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Data;
 
-using System.Windows;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Drawing2D;

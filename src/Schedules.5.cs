@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Collections;
 using System.IO;
-using System.Windows;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Data;
