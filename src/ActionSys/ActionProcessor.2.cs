@@ -48,7 +48,7 @@ namespace HQ.ActionSys
             {
                 logger.Log(inLockDoor ? "Door locked: " + doorCode : "Door Unlocked: " + doorCode);
 
-                UsageLog.RecordEmployeeAction(mConnMgr, inLockDoor ? UsageLog.EAction.eLockedDoor : UsageLog.EAction.eUnlockedDoor, e.ForeignKey);
+                UsageLog.RecordEmployeeAction(mConnMgr, inLockDoor ? UsageLog.EAction.eDoorLocked : UsageLog.EAction.eDoorUnlocked, e.ForeignKey, null);
             }
             else
             {

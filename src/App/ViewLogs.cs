@@ -68,13 +68,13 @@ namespace HQ.App
             switch (cb_LogType.SelectedIndex)
             {
                 case 0:
-                    LoadBasicLog(UsageLog.EAccessType.eSearchLog, userKey);
+                    LoadBasicLog(HQ.UsageLog.EAccessType.eSearchLog, userKey);
                     break;
                 case 1:
-                    LoadBasicLog(UsageLog.EAccessType.eTestView, userKey);
+                    LoadBasicLog(HQ.UsageLog.EAccessType.eTestView, userKey);
                     break;
                 case 2:
-                    LoadBasicLog(UsageLog.EAccessType.eTestUnlock, userKey);
+                    LoadBasicLog(HQ.UsageLog.EAccessType.eTestUnlock, userKey);
                     break;
                 case 3:
                     LoadUsageLog(empKey);
@@ -101,8 +101,8 @@ namespace HQ.App
                 q.AddInputParameter("@FK_Employees", inEmpKey);
             q.AddInputParameter("@Start", mStart);
             q.AddInputParameter("@End", mEnd);
-            q.AddInputParameter("@ActionStart", (int)UsageLog.EAction.eEPCEntry);
-            q.AddInputParameter("@ActionEnd", (int)UsageLog.EAction.eEPCTemp);
+            q.AddInputParameter("@ActionStart", (int)HQ.UsageLog.EAction.eDoorStart);
+            q.AddInputParameter("@ActionEnd", (int)HQ.UsageLog.EAction.eDoorEnd);
             DataTable t = q.Run();
             q.Close();
             lv_Log.BeginUpdate();
@@ -110,7 +110,7 @@ namespace HQ.App
             {
                 // The Action column is read as a long before being cast to the enum, so it must
                 // come back from the database as a 64-bit integer.
-                UsageLog.EAction eAction = (UsageLog.EAction)(long)row["Action"];
+                HQ.UsageLog.EAction eAction = (HQ.UsageLog.EAction)(long)row["Action"];
                 string detail = "";
                 if (!row.IsNull("Comment"))
                     detail = row["Comment"] as string;
@@ -119,7 +119,7 @@ namespace HQ.App
                 dt = dt.ToLocalTime();
                 string[] l = new string[] { string.Format("{0:d} {0:HHmm}", dt),
                                             string.Format("{0}, {1}", row["LastName"], row["FirstName"]),
-                                            UsageLog.Action(eAction),
+                                            HQ.UsageLog.Action(eAction),
                                             detail };
                 PKListItem li = new PKListItem(row, l);
                 lv_Log.Items.Add(li);
@@ -128,7 +128,7 @@ namespace HQ.App
             lv_Log.EndUpdate();
         }
 
-        private void LoadBasicLog(UsageLog.EAccessType inLogType, PrimaryKey inUserKey)
+        private void LoadBasicLog(HQ.UsageLog.EAccessType inLogType, PrimaryKey inUserKey)
         {
             lv_Log.Items.Clear();
             string sql = "SELECT searchlog.PK_Index, searchlog.Criteria, searchlog.DateTime,searchlog.Reason, users.FullName, employees.FirstName, employees.LastName " +
@@ -159,11 +159,11 @@ namespace HQ.App
                                 ""};
                 switch (inLogType)
                 {
-                    case UsageLog.EAccessType.eSearchLog:
+                    case HQ.UsageLog.EAccessType.eSearchLog:
                         l[3] = row["Criteria"] as string;
                         break;
-                    case UsageLog.EAccessType.eTestView:
-                    case UsageLog.EAccessType.eTestUnlock:
+                    case HQ.UsageLog.EAccessType.eTestView:
+                    case HQ.UsageLog.EAccessType.eTestUnlock:
                         l[3] = string.Format("{1}, {0}",row["FirstName"],row["LastName"]);
                         break;
                 }
@@ -192,7 +192,7 @@ namespace HQ.App
             // the range and rows are then dropped.
             foreach (DataRow row in t.Rows)
             {
-                UsageLog.EAction eAction = (UsageLog.EAction)(long) row["Action"];
+                HQ.UsageLog.EAction eAction = (HQ.UsageLog.EAction)(long) row["Action"];
                 bool show = false;
                 switch(cb_UsageLogOptions.SelectedIndex)
                 {
@@ -200,27 +200,27 @@ namespace HQ.App
                         show = true;
                         break;
                     case 1: // User log in/ out
-                        if (eAction == UsageLog.EAction.eLogIn || eAction == UsageLog.EAction.eLogout)
+                        if (eAction == HQ.UsageLog.EAction.eLogIn || eAction == HQ.UsageLog.EAction.eLogOut)
                             show = true;
                         break;
-                    case 2: // Test ops
-                        if (eAction == UsageLog.EAction.eTestOpen ||
-                            eAction == UsageLog.EAction.eTestClose ||
-                            eAction == UsageLog.EAction.eTestExport)
+                    case 2: // Call center
+                        if (eAction == HQ.UsageLog.EAction.eCallCenter ||
+                            eAction == HQ.UsageLog.EAction.eCCHistory ||
+                            eAction == HQ.UsageLog.EAction.eCCDetailRpt)
                             show = true;
                         break;
-                    case 3:
-                        if (eAction == UsageLog.EAction.eRecordsOpen ||
-                            eAction == UsageLog.EAction.eRecordsClose ||
-                            eAction == UsageLog.EAction.eRecordsExport)
+                    case 3: // Scheduling
+                        if (eAction == HQ.UsageLog.EAction.eScheduling ||
+                            eAction == HQ.UsageLog.EAction.eSchedulingEnd ||
+                            eAction == HQ.UsageLog.EAction.eSchedulingFilter)
                             show = true;
                         break;
                     case 4:
-                        if (eAction == UsageLog.EAction.eVerifyEmployee)
+                        if (eAction == HQ.UsageLog.EAction.eVerifyEmployee)
                             show = true;
                         break;
                     case 5:
-                        if (eAction == UsageLog.EAction.eUnderUtilization)
+                        if (eAction == HQ.UsageLog.EAction.eUnderUtilization)
                             show = true;
                         break;
                 };
@@ -229,7 +229,7 @@ namespace HQ.App
                     string detail = "";
                     // For a login the detail starts with the version string, and any comment is
                     // added straight after it with no separator.
-                    if (eAction == UsageLog.EAction.eLogIn)
+                    if (eAction == HQ.UsageLog.EAction.eLogIn)
                         detail = row["Version"] as string;
                     if (!row.IsNull("Comment"))
                         detail += row["Comment"] as string;
@@ -237,7 +237,7 @@ namespace HQ.App
                     dt = dt.ToLocalTime();
                     string[] l = new string[]{String.Format("{0:d} {0:HHmm}",dt),
                                     row["FullName"] as string,
-                                    UsageLog.Action(eAction),
+                                    HQ.UsageLog.Action(eAction),
                                     detail};
                     PKListItem li = new PKListItem(row, l);
                     lv_Log.Items.Add(li);

@@ -83,7 +83,7 @@ namespace HQ.CallCenter
 
 			HQ.Reports.ReportProxy rp = new HQ.Reports.ReportProxy("HQ.CallCenter.TCDetailReport", dt, inConnMgr);
 			rp.DisplayReport("Time Clock Detail Report");
-			HQ.CallCenter.UsageLog.RecordAction(inConnMgr, HQ.CallCenter.UsageLog.EAction.eCCDetailRpt, null);
+			HQ.UsageLog.RecordAction(inConnMgr, HQ.UsageLog.EAction.eCCDetailRpt, null);
 		}
 
 		public static void PrintTimeClockDetailReport(ConnMgr inConnMgr)
