@@ -755,7 +755,7 @@ namespace HQ
                         {
                             FileStream fileStream = new FileStream(inFilename, FileMode.Open, FileAccess.Read);
                             asData = new byte[fileStream.Length];
-                            fileStream.ReadExactly(asData, 0, (int)fileStream.Length);
+                            fileStream.Read(asData, 0, (int)fileStream.Length);
                             fileStream.Close();
                             break;
                         }
@@ -795,7 +795,7 @@ namespace HQ
                     // As the file may have been copied in place, we need to read it into a memory
                     // stream before we can use it and close the stream immediately
                     byte[] data = new byte[fileStream.Length];
-                    fileStream.ReadExactly(data, 0, (int)fileStream.Length);
+                    fileStream.Read(data, 0, (int)fileStream.Length);
                     fileStream.Close();
 
                     // This stream is kept in mImageStream for as long as the preview shows the

@@ -861,7 +861,7 @@ namespace HQ
                     string lConcernTrim = lConcern.Trim();
                     bool lConcernChecked = false;
 
-                    if (lConcernTrim.StartsWith('+'))
+                    if (lConcernTrim.StartsWith("+"))
                     {
                         lConcernChecked = true;
                         lConcernTrim = lConcernTrim.Substring(1).Trim();

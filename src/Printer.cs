@@ -20,7 +20,7 @@ namespace HQ
 		/// </summary>
 		static private bool IsWindows()
 		{
-			return OperatingSystem.IsWindows();
+			return Environment.OSVersion.Platform == PlatformID.Win32NT;
 		}
 
     /// <summary>

@@ -277,7 +277,7 @@ namespace HQ
       // skipped, and a repeated key throws from Add.
       foreach (var field in docInfo.Split(';'))
       {
-        var fieldData = field.Split(":");
+        var fieldData = field.Split(':');
         if (fieldData.Length == 2)
           DocInfo.Add(fieldData[0].Trim(), fieldData[1].Trim());
       }
@@ -557,7 +557,7 @@ namespace HQ
         // A multi-word title such as "HR Manager" first matches as a whole and then word by word,
         // so a contact titled "Manager" still matches; the first matching contact in query order
         // wins.
-        var titles = title.Split(" ");
+        var titles = title.Split(' ');
         var t      = Contacts.Find(c => 
           {
             if (c.title.Contains(title, StringComparison.OrdinalIgnoreCase))

@@ -385,8 +385,8 @@ namespace HQ
     protected override string CorrectLineBreaks(string inText)
     {
       // Syncfusion does not properly handle html breaks, so convert them into something it will.
-      inText = inText.Replace("<br/>", "\n", StringComparison.OrdinalIgnoreCase);
-      inText = inText.Replace("<br />", "\n", StringComparison.OrdinalIgnoreCase);
+      inText = System.Text.RegularExpressions.Regex.Replace(inText, "<br/>", "\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+      inText = System.Text.RegularExpressions.Regex.Replace(inText, "<br />", "\n", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
       return inText;
     }
 

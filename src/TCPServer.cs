@@ -258,7 +258,7 @@ namespace HQ
         public void Write(Stream inStream)
         {
             byte[] buffer = new byte[inStream.Length];
-            inStream.ReadExactly(buffer, 0, (int)inStream.Length);
+            inStream.Read(buffer, 0, (int)inStream.Length);
             this.Write(buffer);
         }
         public void Write(byte[] inBuffer)

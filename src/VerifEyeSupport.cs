@@ -147,7 +147,7 @@ namespace HQ
             if (!jc.Headers.Contains("Content-Type"))
                 jc.Headers.Add("Content-Type", ContentType);
             else
-                jc.Headers.ContentType = new MediaTypeHeaderValue(ContentType, "utf-8");
+                jc.Headers.ContentType = new MediaTypeHeaderValue(ContentType) { CharSet = "utf-8" };
             return jc;
         }
 

@@ -50,7 +50,7 @@ public abstract class Logger
 
     protected static bool IsWindows()
     {
-        return OperatingSystem.IsWindows();
+        return Environment.OSVersion.Platform == PlatformID.Win32NT;
     }
 
     public virtual void StartSection()

@@ -1801,7 +1801,7 @@ namespace HQ.Contracts
                     // keeps its own original start date instead of the clamped one.
                     if (endDate < StartDate)
                     {
-                        statusCode = Enum.Parse<Site.EStatus>("eInactive");
+                        statusCode = (Site.EStatus)Enum.Parse(typeof(Site.EStatus), "eInactive");
                         startDate = (DateTime)r["StartDate_"];
                     }
                     nq.AddInputParameter("@EndDate", endDate);

@@ -252,7 +252,7 @@ namespace HQ.Patron
                     bool ai = false;    // always include
                     bool al = false;    // always last
                     // check flags
-                    if (num.StartsWith('*'))
+                    if (num.StartsWith("*"))
                     {
                         num = num[1..];
                         ai = true;
@@ -336,7 +336,7 @@ namespace HQ.Patron
             // Check Name for Flags
             foreach (PatronPerson p in mPeople)
             {
-                if (p.AltName.StartsWith('*'))
+                if (p.AltName.StartsWith("*"))
                 {
                     p.AltName = p.AltName[1..];
                     p.AlwaysInclude = true;
@@ -346,7 +346,7 @@ namespace HQ.Patron
                     p.AltName = p.AltName[1..];
                     p.AlwaysLast = true;
                 }
-                if (p.AltName.StartsWith('-'))
+                if (p.AltName.StartsWith("-"))
                 {
                     p.AltName = p.AltName[1..];
                     p.Stopped = true;
@@ -816,10 +816,10 @@ namespace HQ.Patron
                         // A leading '!' in the purpose forces single-shot even when the box is
                         // unchecked. '*' and '!' prefixes are then stripped from the text that is
                         // sent.
-                        bool ss = mi.SingleShot.Checked || purpose.StartsWith('!');
-                        while (purpose.StartsWith('*'))
+                        bool ss = mi.SingleShot.Checked || purpose.StartsWith("!");
+                        while (purpose.StartsWith("*"))
                             purpose = purpose[1..];
-                        while (purpose.StartsWith('!'))
+                        while (purpose.StartsWith("!"))
                             purpose = purpose[1..];
 
                         // Translations
@@ -1145,7 +1145,7 @@ namespace HQ.Patron
                         mi.ShowInMenu.Checked = Query.ExtractBool(dr, "ShowInMenu");
                         mi.MenuText.Text = mi.DefMenuText = dr["MenuText"] as string;
                         // A leading '!' in the stored purpose also ticks the single-shot box.
-                        mi.SingleShot.Checked = mi.Purpose.Text.StartsWith('!') ||
+                        mi.SingleShot.Checked = mi.Purpose.Text.StartsWith("!") ||
                                                 Query.ExtractBool(dr, "SingleShot");
 
                         if (dr.IsNull("Audio") == false)

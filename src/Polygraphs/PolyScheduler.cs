@@ -374,7 +374,7 @@ namespace HQ.Polygraphs
 
 		private TimeSpan Multiply(TimeSpan ts, double m)
 		{
-			return ts * m;
+			return TimeSpan.FromTicks((long)Math.Round(ts.Ticks * m));
 		}
 
 		private void CreateSlotsForExaminer(DateTime inDate, STimingData time, SchExaminer e, ref TimeSpan? ioSchWindow)

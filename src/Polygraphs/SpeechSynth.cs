@@ -177,7 +177,7 @@ namespace HQ.Polygraphs
             {
                 if (cb_Lang1.InvokeRequired)
                 {
-                    return cb_Lang1.Invoke<TextLang?>(new Func<TextLang?>(() => 
+                    return (TextLang?)cb_Lang1.Invoke(new Func<TextLang?>(() => 
                     { 
                         return cb_Lang1.SelectedItem as TextLang; 
                     }));

@@ -302,8 +302,8 @@ namespace HQ.RalleVia
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(bytes));
 
                 HttpRequestMessage msgReq = new HttpRequestMessage(HttpMethod.Post, baseUrl);
-                msgReq.Content = new StringContent(dataJson.ToString(), MediaTypeHeaderValue.Parse("application/vnd.api+json"));
-                HttpResponseMessage response = client.Send(msgReq);
+                msgReq.Content = new StringContent(dataJson.ToString()) { Headers = { ContentType = MediaTypeHeaderValue.Parse("application/vnd.api+json") } };
+                HttpResponseMessage response = client.SendAsync(msgReq).GetAwaiter().GetResult();
 
                 client.Dispose();
                 HttpStatusCode response_code = response.StatusCode;

@@ -42,7 +42,7 @@ namespace HQ.Reports
 					// Resolve server address from string (hostname or IP).
 					// Note: Never *ever* call .AddressList[0] anywhere, because this will fail if the
 					// return byte length is not correct, e.g. IPv6.
-					var hostAddresses = Dns.GetHostAddresses(addr, AddressFamily.InterNetwork);
+					var hostAddresses = Dns.GetHostAddresses(addr).Where(a => a.AddressFamily == AddressFamily.InterNetwork).ToArray();
 					if (hostAddresses.Length > 0)
 					{
 						// Takes the first IPv4 result; on failure or no result the loopback

@@ -33,7 +33,7 @@ namespace HQ.PolyChartRunner
             Color = inColor;
             // System.Drawing drawing is Windows-only, so no Pen is made elsewhere. Pen stays null
             // there, and Color still holds the chosen value.
-            if ( !OperatingSystem.IsWindows())
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                 return;
             Pen = new System.Drawing.Pen(Color);
         }
@@ -47,7 +47,7 @@ namespace HQ.PolyChartRunner
         {
             // This matches SetColor: off Windows there is no Pen to draw with, so nothing is
             // drawn.
-            if ( ! OperatingSystem.IsWindows())
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                 return;
 
             var clipBound = e.ClipBounds;

@@ -5,11 +5,9 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
-using static System.OperatingSystem;
 
 namespace HQ.PolyChartRunner
 {
-    [SupportedOSPlatform("windows")]
     public class ChartView : UserControl
     {
         private Color[] mDefColors = [Color.Red, Color.Blue, Color.Green, Color.Orange, Color.Purple, Color.Brown, Color.Black];
@@ -105,7 +103,7 @@ namespace HQ.PolyChartRunner
 
         private void ChartView_Paint(object? sender, PaintEventArgs e)
         {
-            if (!IsWindows())
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
                 return;
             }
