@@ -130,7 +130,7 @@ namespace Syncfusion.Windows.Forms.PdfViewer
             set { mPages.AutoScrollPosition = new Point(value, VerticalScrollOffset); }
         }
 
-        public void Load(PdfLoadedDocument inDocument)
+        public new void Load(PdfLoadedDocument inDocument)
         {
             Show(() =>
             {
@@ -142,7 +142,7 @@ namespace Syncfusion.Windows.Forms.PdfViewer
             });
         }
 
-        public void Load(Stream inStream)
+        public new void Load(Stream inStream)
         {
             Show(() =>
             {
