@@ -291,7 +291,7 @@ namespace Syncfusion.Windows.Forms.Tools
     public class ToolStripCheckBox : ToolStripControlHost
     {
         public ToolStripCheckBox()
-            : base(new CheckBox { BackColor = Color.Transparent, AutoSize = true })
+            : base(new CheckBox { AutoSize = true })
         {
         }
 
