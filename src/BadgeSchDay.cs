@@ -415,7 +415,7 @@ namespace HQ
 				lInsCmd.AddInputParameter("@Status", lRow["Status"]);
 				lInsCmd.AddInputParameter("@BadgeCount", lRow["BadgeCount"]);
 				lInsCmd.AddInputParameter("@FK_Divisions", lRow["FK_Divisions"]);
-				PrimaryKey	lKey = lInsCmd.Run(null);
+				PrimaryKey	lKey = lInsCmd.Run((PrimaryKey)null);
 				lSchQuery.Close();
 
 				// The fetched row is reused for the copy, with the new times and the key of the

@@ -517,11 +517,11 @@ namespace HQ
                             // for any amount overrides
                             string sqlstr = "SELECT SchOptions, Fee_Override, " + colname + ", Fee_LateClientCancel, sch_polygraph.DateTime FROM testseries INNER JOIN poly_auths ON testseries.FK_PolyAuths=poly_auths.PK_Index LEFT JOIN sch_polygraph ON testseries.PK_Index=sch_polygraph.FK_TestSeries WHERE " + PrimaryKey.WhereClauseForTable("testseries");
 
-                            Query query = new Query(inConnMgr, sqlstr, "testseries");
-                            inReference.AddWhereParms(query);
+                            Query tsQuery = new Query(inConnMgr, sqlstr, "testseries");
+                            inReference.AddWhereParms(tsQuery);
 
-                            DataTable dt = query.Run();
-                            query.Close();
+                            DataTable dt = tsQuery.Run();
+                            tsQuery.Close();
 
                             // The row must exist and have the chosen fee column set. Otherwise the
                             // amount stays null.
@@ -606,11 +606,11 @@ namespace HQ
                             // for any amount overrides
                             string sqlstr = "SELECT SchOptions, Fee_Override, " + colname + ", Fee_LateClientCancel, sch_polygraph.DateTime FROM sch_polygraph INNER JOIN poly_auths ON sch_polygraph.FK_PolyAuths=poly_auths.PK_Index WHERE " + PrimaryKey.WhereClauseForTable("sch_polygraph");
 
-                            Query query = new Query(inConnMgr, sqlstr, "sch_polygraph");
-                            inReference.AddWhereParms(query);
+                            Query schQuery = new Query(inConnMgr, sqlstr, "sch_polygraph");
+                            inReference.AddWhereParms(schQuery);
 
-                            DataTable dt = query.Run();
-                            query.Close();
+                            DataTable dt = schQuery.Run();
+                            schQuery.Close();
 
                             // Same fee rules as the test-series case, read from the schedule row
                             // directly.

@@ -580,7 +580,7 @@ namespace HQ
             public ALListItem(PrimaryKey inEmployeeKey, PrimaryKey inBadgeKey, DateTime? inIssueDate, DateTime? inPickupDate, DateTime? inNotification, string inBadgeNum, string inLastName,
                 string inFirstName, string inClient, Badges.EStatus inStatus, string inStatusStr, EStatusDetail inStatusDetail,
                 string inBadgeType, string inAltClient, string inComments, int inSides)
-                : base(null, new string[] {"", inIssueDate == null ? "" : ((DateTime)inIssueDate).ToShortDateString(),
+                : base((PrimaryKey)null, new string[] {"", inIssueDate == null ? "" : ((DateTime)inIssueDate).ToShortDateString(),
                     inLastName, inFirstName, inBadgeNum, inClient, inStatusStr, inBadgeType, inAltClient, inComments})
             {
                 mEmployeeKey = inEmployeeKey;

@@ -457,7 +457,7 @@ namespace HQ {
             }
 
             // update the database and item color
-            const string cSQL = "UPDATE badge_activelist SET FK_Divisions=@FK_Divisions WHERE "+PrimaryKey.WhereClause;
+            string cSQL = "UPDATE badge_activelist SET FK_Divisions=@FK_Divisions WHERE "+PrimaryKey.WhereClause;
             // One command object is reused; Reset clears the parameters of the last row before
             // each run.
             NonQuery lNonQuery = new NonQuery(mConnMgr,cSQL);
@@ -480,7 +480,7 @@ namespace HQ {
         /// <param name="e">not used</param>
         private void noDivisionToolStripMenuItem_Click(object sender,EventArgs e) {
             // update the database and item color
-            const string cSQL = "UPDATE badge_activelist SET FK_Divisions=@FK_Divisions WHERE "+PrimaryKey.WhereClause;
+            string cSQL = "UPDATE badge_activelist SET FK_Divisions=@FK_Divisions WHERE "+PrimaryKey.WhereClause;
             NonQuery lNonQuery = new NonQuery(mConnMgr,cSQL);
             foreach (ALListItem lALItem in lv_ActiveList.SelectedItems) {
                 lNonQuery.Reset(cSQL);

@@ -679,7 +679,7 @@ namespace HQ
 
 				// The new checkout key links the owner events recorded below back to this checkout
 				// row.
-				PrimaryKey checkOutKey = nq.Run(null);
+				PrimaryKey checkOutKey = nq.Run((PrimaryKey)null);
 
                 if (snLvi == null)
                 {

@@ -546,7 +546,7 @@ namespace HQ
         else if (data.mTargetType == PrimaryKey.EOwner.eUnknown)
         {
           // Delete
-          const string sql = "DELETE FROM checklist_autocomplete WHERE " + PrimaryKey.WhereClause;
+          string sql = "DELETE FROM checklist_autocomplete WHERE " + PrimaryKey.WhereClause;
           nq.Reset(sql);
           data.mKey.AddWhereParms(nq);
           nq.Run();
@@ -554,7 +554,7 @@ namespace HQ
         else if (data.mDirty)
         {
           // Update
-          const string sql = "UPDATE checklist_autocomplete SET FK_ChecklistTemplate=@FK_ChecklistTemplate, Target=@Target, DetailType=@DetailType,DetailKey=@DetailKey, EventCode=@EventCode, NewStatus=@NewStatus WHERE " + PrimaryKey.WhereClause;
+          string sql = "UPDATE checklist_autocomplete SET FK_ChecklistTemplate=@FK_ChecklistTemplate, Target=@Target, DetailType=@DetailType,DetailKey=@DetailKey, EventCode=@EventCode, NewStatus=@NewStatus WHERE " + PrimaryKey.WhereClause;
           nq.Reset(sql);
           data.mKey.AddWhereParms(nq);
           nq.AddInputParameter("@FK_ChecklistTemplate", mCLTemplateKey);

@@ -1033,8 +1033,8 @@ namespace HQ
             }
             else
             {
-                mNewDivisionKey = sd.SelectedDivisions[0];
-                l_LimitToDivision.Text = sd.SelectedDivisionNames[0];
+                mNewDivisionKey = (PrimaryKey)sd.SelectedDivisions[0];
+                l_LimitToDivision.Text = (string)sd.SelectedDivisionNames[0];
             }
             SetDirty();
         }

@@ -110,7 +110,7 @@ namespace HQ
 
         private bool AssignToPerson()
         {
-            var lForm = new PickEmployee(mConnMgr, true, null);
+            var lForm = new PickEmployee(mConnMgr, true, (PrimaryKey)null);
             // Only people with the badging-person classification can be picked.
             lForm.ForceClassification(Employee.EClassification.eBadgingPerson);
             if (lForm.ShowDialog(this) == DialogResult.Cancel)

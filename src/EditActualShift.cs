@@ -296,7 +296,7 @@ namespace HQ
 						str += actual.Employee.LastName;
 
 					string[] strs = { SchedulingLocalization.s_TemporaryAssignment, str };
-					PKListItem<PrimaryKey> lvi = new PKListItem<PrimaryKey>(null, strs);
+					PKListItem<PrimaryKey> lvi = new PKListItem<PrimaryKey>((PrimaryKey)null, strs);
 					lvi.Data = actual.Key;
 					lv_Assignments.Items.Add(lvi);
 				}

@@ -2320,53 +2320,53 @@ namespace HQ
         /// </summary>
         public void Update(GeneralContract inContractWindow)
         {
-            foreach (PKListItem lvi in lv_Contracts.Items)
+            foreach (PKListItem existing in lv_Contracts.Items)
             {
-                if (lvi.Key == inContractWindow.ContractKey)
+                if (existing.Key == inContractWindow.ContractKey)
                 {
                     // Start years before 1900 are shown blank, treated the same as no date.
                     if (!inContractWindow.ContractStart.HasValue
                             ||(inContractWindow.ContractStart.Value.Year < 1900))
                     {
-                        lvi.SubItems[0].Text = "";
+                        existing.SubItems[0].Text = "";
                     }
                     else
                     {
-                        lvi.SubItems[0].Text =
+                        existing.SubItems[0].Text =
                             inContractWindow.ContractStart.Value.ToShortDateString();
                     }
 
                     if (!inContractWindow.ContractEnd.HasValue)
                     {
-                        lvi.SubItems[1].Text = "";
+                        existing.SubItems[1].Text = "";
                     }
                     else
                     {
-                        lvi.SubItems[1].Text =
+                        existing.SubItems[1].Text =
                             inContractWindow.ContractEnd.Value.ToShortDateString();
                     }
 
-                    lvi.SubItems[2].Text = inContractWindow.ContractName;
-                    lvi.SubItems[3].Text =
+                    existing.SubItems[2].Text = inContractWindow.ContractName;
+                    existing.SubItems[3].Text =
                             Contract.Status(inContractWindow.ContractStatus);
-                    lvi.SubItems[4].Text = inContractWindow.BillingNum;
-                    lvi.SubItems[5].Text =
+                    existing.SubItems[4].Text = inContractWindow.BillingNum;
+                    existing.SubItems[5].Text =
                             Contract.ContractType(inContractWindow.ContractType);
-                    lvi.SubItems[6].Text = inContractWindow.DivisionName;
+                    existing.SubItems[6].Text = inContractWindow.DivisionName;
 
                     switch (inContractWindow.ContractStatus)
                     {
                         case Contract.EStatus.ePending:
-                            lvi.ForeColor = Color.Green;
+                            existing.ForeColor = Color.Green;
                             break;
                         case Contract.EStatus.eCompleted:
-                            lvi.ForeColor = Color.Gray;
+                            existing.ForeColor = Color.Gray;
                             break;
                         case Contract.EStatus.eTerminated:
-                            lvi.ForeColor = Color.Gray;
+                            existing.ForeColor = Color.Gray;
                             break;
                         default:
-                            lvi.ForeColor = Color.Black;
+                            existing.ForeColor = Color.Black;
                             break;
                     }
                     // Only the first row with this key is updated.

@@ -24,7 +24,7 @@ namespace HQ
             public LVI_Billing Billing { get; set; }
 
             public LVI_Personnel(Proposal.CPersonnel inPersonnel)
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 this.Personnel = inPersonnel;
                 this.UpdateItems();
@@ -48,7 +48,7 @@ namespace HQ
             public LVI_Billing Billing { get; set; }
 
             public LVI_Equipment(Proposal.CEquipment inEquipment)
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 this.Equipment = inEquipment;
                 this.UpdateItems();
@@ -85,7 +85,7 @@ namespace HQ
             /// prefix and a pink background.
             /// </summary>
             public LVI_Billing()
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 this.mUnified = true;
                 this.mTitle = "* " + ProposalsLocalization.s_UnifiedBillingRate;
@@ -112,7 +112,7 @@ namespace HQ
             /// The title is Type, or "Type - Comments" when there are comments.
             /// </summary>
             public LVI_Billing(Proposal.CPersonnel inPersonnel)
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 this.mPersonnel = inPersonnel;
                 if (this.mPersonnel.Comments == null || this.mPersonnel.Comments.Length == 0)
@@ -123,7 +123,7 @@ namespace HQ
             }
 
             public LVI_Billing(Proposal.CEquipment inEquipment)
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 this.mEquipment = inEquipment;
                 if (this.mEquipment.Comments == null || this.mEquipment.Comments.Length == 0)

@@ -176,7 +176,7 @@ namespace HQ
 				nq.AddInputParameter("@Fail", row2["Fail"]);
 				// The new aggregate's key is kept so its member rows attach to the copy, while the
 				// members are still looked up by the source row's PK_Index.
-				PrimaryKey agKey = nq.Run(null);
+				PrimaryKey agKey = nq.Run((PrimaryKey)null);
 				// And fix up the aggmem table:
 				string aggSQL = "SELECT * FROM testexports_aggmem WHERE FK_TestExportsAgg=@FK_TestExportsAgg";
 				q.Reset(aggSQL);

@@ -274,7 +274,7 @@ namespace HQ
       qry.Close();
 
       // Add the list of divisions.
-      PKListItem selectDiv = new PKListItem(null, "<same as contract>");
+      PKListItem selectDiv = new PKListItem((PrimaryKey)null, "<same as contract>");
       cb_Division.Items.Add(selectDiv);
       foreach( DataRow row in table.Rows )
       {

@@ -292,7 +292,7 @@ namespace HQ
             public Proposal.CVariable Variable { get; set; }
 
             public LVI_Variable(Proposal.CVariable inVar)
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 Variable = inVar;
                 UpdateItems();

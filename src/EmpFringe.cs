@@ -547,7 +547,7 @@ namespace HQ
                     // For a document only the key is stored in the value row. The file name shown
                     // to the user is looked up separately and stays empty if no single document
                     // row matches.
-                    const string kSQL = "SELECT FileName FROM documents WHERE " + PrimaryKey.WhereClause;
+                    string kSQL = "SELECT FileName FROM documents WHERE " + PrimaryKey.WhereClause;
                     Query lQuery = new Query(inConnMgr, kSQL, "documents");
                     mValue_Ref.AddWhereParms(lQuery);
                     DataTable lTable = lQuery.Run(); lQuery.Close();
@@ -651,7 +651,7 @@ namespace HQ
             if (HasValue == false)
             {
                 // We need to delete the fringe ..
-                const string kSQL = "DELETE FROM empfringes WHERE " + PrimaryKey.WhereClause;
+                string kSQL = "DELETE FROM empfringes WHERE " + PrimaryKey.WhereClause;
                 NonQuery lQuery = new NonQuery(inConnMgr, kSQL);
                 mFringeKey.AddWhereParms(lQuery);
                 lQuery.Run(); lQuery.Close();

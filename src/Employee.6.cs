@@ -145,7 +145,7 @@ namespace HQ
             d.AddColumn("Division");
             // The employee's own division goes first with a null key, so picking it leaves the
             // selection null and keeps the values already read from the base row.
-            PKListItem basedIndex = new PKListItem(null, inRow["DivName"] as String); // alternate key will be mapped to null fk
+            PKListItem basedIndex = new PKListItem((PrimaryKey)null, inRow["DivName"] as String); // alternate key will be mapped to null fk
             d.AddRow(basedIndex, true);
 
             // The dialog only appears if the base division or at least one active alternate

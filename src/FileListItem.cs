@@ -48,7 +48,7 @@ public class FileListItem: PKListItem
     /// <param name="inTempFiles">A collection of temp files that we need to delete when done with them</param>
     /// 
     /// </summary>
-    public FileListItem(FileInfo inInfo, string inDescr, TempFileCollection inTempFiles) :base(null, 
+    public FileListItem(FileInfo inInfo, string inDescr, TempFileCollection inTempFiles) :base((PrimaryKey)null, 
         new string[] {inInfo.LastWriteTimeUtc.ToShortDateString(),
                       inDescr, inInfo.Name }   )
         {

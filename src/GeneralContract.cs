@@ -393,7 +393,7 @@ namespace HQ
 
             // The first entry carries a null key, which DoSave writes to FK_Divisions and which
             // DivisionName shows as an empty string.
-            PKListItem pkListSelection = new PKListItem(null, "<same as client>");
+            PKListItem pkListSelection = new PKListItem((PrimaryKey)null, "<same as client>");
             cb_Division.Items.Add(pkListSelection);
 
             foreach (DataRow row in tbl.Rows)

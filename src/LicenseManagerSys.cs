@@ -255,7 +255,7 @@ namespace HQ
 			iQuery.AddInputParameter("@DateAdded", DateTime.Now);
 			iQuery.AddInputParameter("@USCitizen", info.USCitizen);
 			// The key of the new row comes from Run.
-			info.LMKey = iQuery.Run(null);
+			info.LMKey = iQuery.Run((PrimaryKey)null);
 			iQuery.Close();
 
 			var hEvent = new ActionSys.Event(Employee.EEvents.eLMEmployeeAdded, inEmployeeKey);

@@ -386,7 +386,7 @@ namespace HQ
 		{
 			// The picker is limited to the badging-person classification, so only those records
 			// can be turned back into applicants here.
-			PickEmployee diaPick = new PickEmployee(mConnMgr, true, null);
+			PickEmployee diaPick = new PickEmployee(mConnMgr, true, (PrimaryKey)null);
 			diaPick.ForceClassification(Employee.EClassification.eBadgingPerson);
 			if (diaPick.ShowDialog(this) == DialogResult.Cancel)
 				return;

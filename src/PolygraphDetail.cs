@@ -35,7 +35,7 @@ namespace HQ
             }
 
             public Answer(Answer inAnswer)
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 mDescr = inAnswer.mDescr;
                 mDefault = inAnswer.mDefault;

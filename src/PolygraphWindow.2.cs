@@ -306,7 +306,7 @@ public partial class PolygraphWindow : Form
         if (fullRebuild)
         {
             cb_Filter.Items.Clear();
-            cb_Filter.Items.Add(new PKListItem<EOwner>(null, PolygraphsLocalization.s_NoFilter));
+            cb_Filter.Items.Add(new PKListItem<EOwner>((PrimaryKey)null, PolygraphsLocalization.s_NoFilter));
         }
 
         foreach (LocStats lstats in lv_Locations.Items)

@@ -157,11 +157,11 @@ namespace HQ
                 // and its key owns the documents. Otherwise the booking owns them.
                 if (sch_key == null)
                 {
-                    docs = new Documents(mConnMgr, PrimaryKey.EOwner.eEmployee, emp_key, null, PrimaryKey.EOwner.eTestSeries, test.Key);
+                    docs = new Documents(mConnMgr, PrimaryKey.EOwner.eEmployee, emp_key, (string)null, PrimaryKey.EOwner.eTestSeries, test.Key);
                 }
                 else
                 {
-                    docs = new Documents(mConnMgr, PrimaryKey.EOwner.eEmployee, emp_key, null, PrimaryKey.EOwner.eSchPolygraph, sch_key);
+                    docs = new Documents(mConnMgr, PrimaryKey.EOwner.eEmployee, emp_key, (string)null, PrimaryKey.EOwner.eSchPolygraph, sch_key);
                 }
 
                 docs.SetDefReceiveable = true;
@@ -169,7 +169,7 @@ namespace HQ
             }
             else if ( sch_key != null )
             {
-                Documents docs = new Documents(mConnMgr, PrimaryKey.EOwner.eSchPolygraph, sch_key, null, PrimaryKey.EOwner.eSchPolygraph, sch_key);
+                Documents docs = new Documents(mConnMgr, PrimaryKey.EOwner.eSchPolygraph, sch_key, (string)null, PrimaryKey.EOwner.eSchPolygraph, sch_key);
                 docs.Show(this);
             }
 
@@ -293,7 +293,7 @@ namespace HQ
 
                 test.Status |= Tests.ELockStatus.eVoided;
 
-		        const string query = "UPDATE testseries SET Locked=@Locked, ReviewComplete=@ReviewComplete, FK_Payments=@FK_Payments WHERE " + PrimaryKey.WhereClause;
+		        string query = "UPDATE testseries SET Locked=@Locked, ReviewComplete=@ReviewComplete, FK_Payments=@FK_Payments WHERE " + PrimaryKey.WhereClause;
                 NonQuery  modify = new NonQuery(mConnMgr, query);
 
 		        test.Key.AddWhereParms(modify);
@@ -336,7 +336,7 @@ namespace HQ
 		        PaymentInfo.ChangeToPrepayment(mConnMgr, poly.PaymentKey);
 		        poly.PaymentKey = null;
 
-		        const string query = "UPDATE sch_polygraph SET Status=@Status,Station=@Station, FK_Payments=@FK_Payments WHERE " + PrimaryKey.WhereClause;
+		        string query = "UPDATE sch_polygraph SET Status=@Status,Station=@Station, FK_Payments=@FK_Payments WHERE " + PrimaryKey.WhereClause;
                 NonQuery  modify = new NonQuery(mConnMgr, query);
 
 		        poly.Key.AddWhereParms(modify);
@@ -382,7 +382,7 @@ namespace HQ
 
 	        Tests.Log(mConnMgr, Tests.ETestLogging.eLogout, test.Key);
 
-	        const string query = "UPDATE testseries SET Locked=@Locked WHERE " + PrimaryKey.WhereClause;
+	        string query = "UPDATE testseries SET Locked=@Locked WHERE " + PrimaryKey.WhereClause;
             NonQuery  modify = new NonQuery(mConnMgr, query);
 
 	        test.Key.AddWhereParms(modify);
@@ -419,7 +419,7 @@ namespace HQ
 
 	        test.UpdateItems( mALFlags, mConnMgr );
 
-	        const string query = "UPDATE testseries SET Locked=@Locked, FK_Examiner=@FK_Examiner, CheckInTime=@CheckInTime WHERE " + PrimaryKey.WhereClause;
+	        string query = "UPDATE testseries SET Locked=@Locked, FK_Examiner=@FK_Examiner, CheckInTime=@CheckInTime WHERE " + PrimaryKey.WhereClause;
             NonQuery  modify = new NonQuery(mConnMgr, query);
 
 	        test.Key.AddWhereParms(modify);

@@ -324,7 +324,7 @@ namespace HQ
 				q.AddInputParameter( "@Exp", (PrimaryKey)null );
 			
 			// The new received row's key becomes the owner of the event below.
-			PrimaryKey key = q.Run( null );
+			PrimaryKey key = q.Run( (PrimaryKey)null );
 			q.Close();
 
 			string summary = "Received " + lvi.Descr;

@@ -983,7 +983,7 @@ namespace HQ {
 			if (mPoly?.TestSeriesKey == null) {
 				return false;
 			}
-			const string SQL = "SELECT ReviewComplete FROM testseries WHERE " + PrimaryKey.WhereClause;
+			string SQL = "SELECT ReviewComplete FROM testseries WHERE " + PrimaryKey.WhereClause;
 			var q = new Query(mConnMgr, SQL, "testseries", false);
 			mPoly.TestSeriesKey.AddWhereParms(q);
 			var data = q.Run();

@@ -69,7 +69,7 @@ namespace HQ
 		///<summary>
 		///This constructor does not set the Key property.
 		///</summary>
-		public ScheduledPolygraph(): base(null)
+		public ScheduledPolygraph(): base((PrimaryKey)null)
 		{
 			mDisplayFormat = EDisplayFormat.eScheduleWindow;
 		}
@@ -81,7 +81,7 @@ namespace HQ
 		/// the query does not fill stay null until set.
 		/// </summary>
 		public ScheduledPolygraph(ConnMgr inConnMgr, DateTime inDate, PrimaryKey inTestTypeKey, PrimaryKey inClientKey, PrimaryKey inPolyAuthKey, PrimaryKey inEmployeeKey)
-						: base(null)
+						: base((PrimaryKey)null)
 		{
 			mEmployeeKey = inEmployeeKey;
 			mDateTime = inDate;

@@ -96,7 +96,7 @@ namespace HQ
                 return;
             }
 
-            PickEmployee pick = new(mConnMgr, true, null);
+            PickEmployee pick = new(mConnMgr, true, (PrimaryKey)null);
             // The picker is limited to applicants only.
             pick.ForceClassification(Employee.EClassification.eApplicant);
 

@@ -148,9 +148,9 @@ namespace HQ
 			// ALFlags is read as a 64-bit value and narrowed to 32 bits, so any bits above 31 are
 			// dropped.
 			Flags = (uint)(Int64)inRow["ALFlags"];
-			// FlagError is set as an out parameter here and later forces the error icon regardless
+			// FlagError is set through a ref parameter here and later forces the error icon regardless
 			// of status or due date.
-			FlagText = Badges.ALFlags.ComputeFlagText(Flags, mALFlags, out FlagError);
+			FlagText = Badges.ALFlags.ComputeFlagText(Flags, mALFlags, ref FlagError);
 			Lang = CLang.GetLanguage((CLang.ELang)((int)inRow["Lang"]));
 
 			//	Authorization information
@@ -219,7 +219,7 @@ namespace HQ
 		public void UpdateFlags(uint inNewFlags)
 		{
 			Flags = inNewFlags;
-			FlagText = Badges.ALFlags.ComputeFlagText(Flags, mALFlags, out FlagError);
+			FlagText = Badges.ALFlags.ComputeFlagText(Flags, mALFlags, ref FlagError);
 			UpdateItems();
 
 			string sql = "UPDATE tracker_tests SET ALFlags=@ALFlags WHERE " + PrimaryKey.WhereClause;

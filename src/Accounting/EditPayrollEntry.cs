@@ -402,7 +402,7 @@ namespace HQ.Accounting
             cmd.AddInputParameter("@RefOwner", PrimaryKey.EOwner.eUnknown);
             cmd.AddInputParameter("@RefKey", (PrimaryKey)null);
             // The insert returns the new row's key, which is used to reload the full item.
-            PrimaryKey insKey = cmd.Run(null);
+            PrimaryKey insKey = cmd.Run((PrimaryKey)null);
             cmd.Close();
 
             NewItem = PRLineItem.Create(mConnMgr, insKey);

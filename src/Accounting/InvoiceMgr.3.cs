@@ -325,7 +325,7 @@ namespace HQ.Accounting
 			// reference, then the reference alone, then the charge.
 			Documents docsform = null;
 			if (charge.EmployeeKey != null)
-				docsform = new Documents(mConnMgr, PrimaryKey.EOwner.eEmployee, charge.EmployeeKey, null, charge.ReferenceOwner, charge.ReferenceKey);
+				docsform = new Documents(mConnMgr, PrimaryKey.EOwner.eEmployee, charge.EmployeeKey, (string)null, charge.ReferenceOwner, charge.ReferenceKey);
 			else if (charge.ReferenceKey != null)
 				docsform = new Documents(mConnMgr, charge.ReferenceOwner, charge.ReferenceKey, null);
 			else

@@ -145,7 +145,7 @@ namespace HQ.Accounting {
 			nq.AddInputParameter("@action", (int)eAction);
 			// Clock-out rows point at their clock-in row; clock-in rows store null.
 			nq.AddInputParameter("@ClockInLink", eAction == HQ.CallCenter.TimeClock.EAction.eClockOut ? mClockInLink : null);
-			PrimaryKey pk = nq.Run(null);
+			PrimaryKey pk = nq.Run((PrimaryKey)null);
 			nq.Close();
 			// A new clock-in becomes the link for the next clock-out, and a clock-out clears it so
 			// it is never paired twice.

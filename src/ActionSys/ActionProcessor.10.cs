@@ -899,7 +899,7 @@ WHERE FK_Classes=@ClassKey";
 							grpQuery.AddInputParameter("@Exp", expirationDate);
 						}
 
-						PrimaryKey reqTypesKey = grpQuery.Run(null);
+						PrimaryKey reqTypesKey = grpQuery.Run((PrimaryKey)null);
 
 
 						switch (reqType)

@@ -514,7 +514,7 @@ namespace HQ.ActionSys
             nq.AddInputParameter("@Subject", email.Subject);
             nq.AddInputParameter("@MessageText", text);
             nq.AddInputParameter("@OriginalMessage", msgkey);
-            msgkey = await nq.RunAsync(null);
+            msgkey = await nq.RunAsync((PrimaryKey)null);
 
             PrimaryKey? fromkey = null;
             List<MailAddress> tos = new List<MailAddress>(email.To);
@@ -641,7 +641,7 @@ namespace HQ.ActionSys
             nq.Reset(sql4);
             nq.AddInputParameter("@EmailAddress", addr);
             nq.AddInputParameter("@FriendlyName", name);
-            PrimaryKey key = nq.Run(null);
+            PrimaryKey key = nq.Run((PrimaryKey)null);
             return CreateRecipient(nq, msgkey, ERecipOptions.None, acctOpts, key, PrimaryKey.EOwner.ePPTAddress);
         }
 
@@ -673,7 +673,7 @@ namespace HQ.ActionSys
             nq.AddInputParameter("@FK_Person", inPersonKey);
             nq.AddInputParameter("@FO_Person", inPersonOwner);
             nq.AddInputParameter("@FK_Folder", inFolderKey);
-            PrimaryKey key = nq.Run(null);
+            PrimaryKey key = nq.Run((PrimaryKey)null);
 
             SetupAccountOptions(nq, acctOpts, inPersonKey, inPersonOwner);
             return key;

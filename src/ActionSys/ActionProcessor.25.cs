@@ -670,7 +670,7 @@ WHERE AutoSchedule=@AutoSchedule";
 				insert.AddInputParameter("@BreakDur", offering["BreakDur"]);
 				insert.AddInputParameter("@UIBackColor", offering["UIBackColor"]);
 				insert.AddInputParameter("@FK_Offerings", offering["PK_Index"]);
-				var classKey = insert.Run(null);
+				var classKey = insert.Run((PrimaryKey)null);
 				insert.Close();
 				var message = string.Format(ActionSysLocalization.s_SchClass, className, newStartDate.ToShortDateString(), offering["StartTime"], newEndDate.ToShortDateString(), offering["EndTime"], offering["Name"]);
 				logger.Log(message);

@@ -525,9 +525,9 @@ namespace HQ.ActionSys
                 Criteria criteria = new Criteria(mConnMgr,trigger.CriteriaKey);
                 // empKey may be null when the schedule has no employee. The criteria are still
                 // evaluated with it.
-                bool result = criteria.Evaluate(mConnMgr,empKey,eval,null);
+                bool passed = criteria.Evaluate(mConnMgr,empKey,eval,null);
                 ui.ClearMessage();
-                if (!result)
+                if (!passed)
                 {
                     logger.Debug(ActionSysLocalization.s_CriteriaFailed + ": " + eval.Data,null);
                     return null;
@@ -793,9 +793,9 @@ namespace HQ.ActionSys
                 ui.ShowMessage(ActionSysLocalization.s_CheckingCriteria);
                 EvalLog eval = new EvalLog(EvalLog.ELogType.eDebug);
                 Criteria criteria = new Criteria(mConnMgr,trigger.CriteriaKey);
-                bool result = criteria.Evaluate(mConnMgr,empKey,eval,null);
+                bool passed = criteria.Evaluate(mConnMgr,empKey,eval,null);
                 ui.ClearMessage();
-                if (!result)
+                if (!passed)
                 {
                     logger.Debug(ActionSysLocalization.s_CriteriaFailed + ": " + eval.Data,null);
                     return null;

@@ -43,7 +43,7 @@ public partial class ActionProcessor : System.IDisposable
         string eventDetails = null;
         PrimaryKey div = null;
         PrimaryKey[] divisions = null;
-        int ec = e.EventCode;
+        int ec = (int)e.EventCode;
 
         TriggerResult triggerResult =
         new TriggerResult { EventName = evtStr, EventDetails = eventDetails, Division = div, Divisions = divisions, Row = new TriggerResultRow { Key = e.OwnerKey, KeyOwner = e.Owner }, Columns = columns }; // set up trigger result

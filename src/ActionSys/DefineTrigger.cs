@@ -236,7 +236,7 @@ namespace HQ.ActionSys
 			{
 				return;
 			}
-			PKListItem<TriggerConditions.TCMap> item = new PKListItem<TriggerConditions.TCMap>(null, "<No Condition>");
+			PKListItem<TriggerConditions.TCMap> item = new PKListItem<TriggerConditions.TCMap>((PrimaryKey)null, "<No Condition>");
 			cb_Cond1.Items.Add(item);
 			cb_Cond1.SelectedItem = item;
 			foreach (TriggerConditions.TCMap map in cond1Map)
@@ -270,7 +270,7 @@ namespace HQ.ActionSys
 			{
 				return;
 			}
-			PKListItem<TriggerConditions.TCMap> item = new PKListItem<TriggerConditions.TCMap>(null, "<No Secondary Condition>");
+			PKListItem<TriggerConditions.TCMap> item = new PKListItem<TriggerConditions.TCMap>((PrimaryKey)null, "<No Secondary Condition>");
 			cb_Cond2.Items.Add(item);
 			cb_Cond2.SelectedItem = item;
 			foreach (TriggerConditions.TCMap map in cond2Map)

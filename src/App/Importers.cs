@@ -112,7 +112,7 @@ namespace HQ.App
 			nq.AddInputParameter("@Comments", contactrow["Comments"]);
 			nq.AddInputParameter("@Active", contactrow["Active"]);
 			// Run(null) returns the key of the inserted row, which the two links below need.
-			PrimaryKey newkey = nq.Run(null);
+			PrimaryKey newkey = nq.Run((PrimaryKey)null);
 
 			// The contact is linked twice. The site link is Primary and Unrestricted, and the
 			// contract link is Unrestricted only.
@@ -186,7 +186,7 @@ namespace HQ.App
 					nq.AddInputParameter("@Name", siterow["Name"]);
 					nq.AddInputParameter("@Status", siterow["Status"]);
 					nq.AddInputParameter("@StartDate", DateTime.Today);
-					PrimaryKey newsitekey = nq.Run(null);
+					PrimaryKey newsitekey = nq.Run((PrimaryKey)null);
 					// The key is written back into the shared row so PrepareContactsForHomeland's
 					// contact loop reads the new site instead of DBNull.
 					siterow["HPSiteKey"] = newsitekey.Index;
@@ -247,7 +247,7 @@ namespace HQ.App
 				nonQuery.AddInputParameter("@FK_Limiter", inOwnerKey);
 				// The violation is inserted first because the translation row refers to the key it
 				// returns.
-				PrimaryKey newkey = nonQuery.Run(null);
+				PrimaryKey newkey = nonQuery.Run((PrimaryKey)null);
 
 				// An empty Spanish line inserts only the violation, with no translation.
 				if (!string.IsNullOrEmpty(span))

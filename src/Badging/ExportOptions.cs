@@ -82,8 +82,8 @@ namespace HQ.Badging
             this.c_UseBadgeNumAsID.Checked = this.mConnMgr.ReadLocalSetting("BadgeExport_UseBadgeNum", "NO").CompareTo("YES") == 0;
 
             // This entry must stay at index 0, because every fallback selects index 0.
-            this.cb_Flag.Items.Add(new PKListItem<ALFlags>(null, "Do not flag"));
-            this.cb_FlagErr.Items.Add(new PKListItem<ALFlags>(null, "Do not flag"));
+            this.cb_Flag.Items.Add(new PKListItem<ALFlags>((PrimaryKey)null, "Do not flag"));
+            this.cb_FlagErr.Items.Add(new PKListItem<ALFlags>((PrimaryKey)null, "Do not flag"));
 
             // With no flags to offer, both lists are pinned to the "Do not flag" entry and
             // disabled, so the Flag and FlagErr properties always return null and the saved flag

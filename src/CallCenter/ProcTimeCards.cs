@@ -399,7 +399,7 @@ namespace HQ.CallCenter
             /// and only the checksum test here can make it invalid.
             /// </summary>
             public STCEntry(string[] inItems)
-                : base(null)
+                : base((PrimaryKey)null)
             {
                 EmployeeName = "Unknown";
                 SiteName = "Unknown";

@@ -587,7 +587,7 @@ namespace HQ.Contracts
         {
             public CAReq Req { get; set; }
 
-            public CAPreReq( CAReq inReq ) : base( null )
+            public CAPreReq( CAReq inReq ) : base( (PrimaryKey)null )
             {
                 Req = inReq;
                 UpdateItems();
@@ -642,7 +642,7 @@ namespace HQ.Contracts
                 BaseKey = new PrimaryKey( row,"BaseKey");
             }
 
-            public CAReq( string inItemName, string inItemType, PrimaryKey inItemKey, PrimaryKey.EOwner inBaseOwner, PrimaryKey inBaseKey ) : base( null )
+            public CAReq( string inItemName, string inItemType, PrimaryKey inItemKey, PrimaryKey.EOwner inBaseOwner, PrimaryKey inBaseKey ) : base( (PrimaryKey)null )
             {
                 // New requirements default to Mandatory.
                 Level = ELevel.Mandatory;

@@ -228,7 +228,7 @@ namespace HQ.Contracts
 
             // The first item stands for "same as client". CreateContract relies on it being at
             // index 0 and stores it as a null division.
-            PKListItem same_pkli = new PKListItem(null, "<same as client>");
+            PKListItem same_pkli = new PKListItem((PrimaryKey)null, "<same as client>");
             cb_Division.Items.Add(same_pkli);
 
             foreach (DataRow r in dt.Rows)

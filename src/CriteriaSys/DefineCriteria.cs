@@ -77,55 +77,55 @@ namespace HQ.CriteriaSys
       cb_Type.Items.Clear();
       PKListItem<Type> item = null;
 
-      item = new PKListItem<Type>(null, "Criteria");
+      item = new PKListItem<Type>((PrimaryKey)null, "Criteria");
       item.Data = typeof(Dep_Criteria);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Authorization");
+      item = new PKListItem<Type>((PrimaryKey)null, "Authorization");
       item.Data = typeof(Dep_Auth);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "License");
+      item = new PKListItem<Type>((PrimaryKey)null, "License");
       item.Data = typeof(Dep_License);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Skill");
+      item = new PKListItem<Type>((PrimaryKey)null, "Skill");
       item.Data = typeof(Dep_Skill);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Receivable");
+      item = new PKListItem<Type>((PrimaryKey)null, "Receivable");
       item.Data = typeof(Dep_Receivable);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Person");
+      item = new PKListItem<Type>((PrimaryKey)null, "Person");
       item.Data = typeof(Dep_Person);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Employee");
+      item = new PKListItem<Type>((PrimaryKey)null, "Employee");
       item.Data = typeof(Dep_Employee);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Applicant");
+      item = new PKListItem<Type>((PrimaryKey)null, "Applicant");
       item.Data = typeof(Dep_Applicant);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Group");
+      item = new PKListItem<Type>((PrimaryKey)null, "Group");
       item.Data = typeof(Dep_Group);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Fringe");
+      item = new PKListItem<Type>((PrimaryKey)null, "Fringe");
       item.Data = typeof(Dep_Fringe);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Class");
+      item = new PKListItem<Type>((PrimaryKey)null, "Class");
       item.Data = typeof(Dep_Class);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Test");
+      item = new PKListItem<Type>((PrimaryKey)null, "Test");
       item.Data = typeof(Dep_Test);
       cb_Type.Items.Add(item);
 
-      item = new PKListItem<Type>(null, "Schedule");
+      item = new PKListItem<Type>((PrimaryKey)null, "Schedule");
       item.Data = typeof(Dep_Schedule);
       cb_Type.Items.Add(item);
     }
@@ -494,7 +494,7 @@ namespace HQ.CriteriaSys
 
       foreach (TestOptions test in mDep.GetTestOptions())
       {
-        PKListItem<TestOptions> item = new PKListItem<TestOptions>(null, test.Name);
+        PKListItem<TestOptions> item = new PKListItem<TestOptions>((PrimaryKey)null, test.Name);
         item.Data = test;
         cb_Test.Items.Add(item);
 
@@ -538,7 +538,7 @@ namespace HQ.CriteriaSys
       // Setup all of the operators that are possible with this test
       foreach (CriteriaDeps.EOperations value in mDep.AllowedOpsList)
       {
-        PKListItem<CriteriaDeps.EOperations> ops = new PKListItem<CriteriaDeps.EOperations>(null, mDep.OpString(value));
+        PKListItem<CriteriaDeps.EOperations> ops = new PKListItem<CriteriaDeps.EOperations>((PrimaryKey)null, mDep.OpString(value));
         ops.Data = value;
         cb_Op.Items.Add(ops);
 

@@ -221,7 +221,7 @@ namespace HQ.CriteriaSys
 // =============================================================================
 		public void SetTest (ETest inTest)
 			{
-			base.SetTest ((uint)inTest);
+			SetTest ((uint)inTest);
 			}
 
 // =============================================================================

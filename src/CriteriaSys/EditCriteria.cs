@@ -140,7 +140,7 @@ namespace HQ.CriteriaSys
 
                 // The row keeps a reference to the CriteriaDeps so Edit and Save reach the same
                 // object the criteria holds.
-                PKListItem<CriteriaDeps> item = new PKListItem<CriteriaDeps>(null, vals );
+                PKListItem<CriteriaDeps> item = new PKListItem<CriteriaDeps>((PrimaryKey)null, vals );
                 item.Data = dep;
                 lv_Deps.Items.Add(item);
             }
@@ -230,7 +230,7 @@ namespace HQ.CriteriaSys
         private void b_Test_Click(object sender, EventArgs e)
         {
             // Perform Test
-            PickEmployee dlg = new PickEmployee(mConnMgr, false, null);
+            PickEmployee dlg = new PickEmployee(mConnMgr, false, (PrimaryKey)null);
             if (dlg.ShowDialog(this) == DialogResult.Cancel) return;
 
             List<PrimaryKey> emps = dlg.SelectionList;

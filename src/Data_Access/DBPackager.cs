@@ -484,7 +484,7 @@ class DBPackager
                 // Because of self-referencing fields, a row can only be remapped to a parent
                 // inserted earlier in this loop, so parents must come before children in table
                 // order.
-                rm.NewRemoteKey = fnq.Run(null);
+                rm.NewRemoteKey = fnq.Run((PrimaryKey)null);
             }
         }
 

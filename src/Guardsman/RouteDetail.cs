@@ -92,7 +92,7 @@ namespace HQ.Guardsman
                 }
 
                 string[] strs = new string[] { hist.DateTime.ToString("HH:mm"), hist.Action, latStr, lonStr, travelStr, spdStr, waypointStr, wpDistStr };
-                PKListItem li = new PKListItem(null, strs);
+                PKListItem li = new PKListItem((PrimaryKey)null, strs);
                 // Speed takes priority over stopped, and offline is only set on rows without GPS.
                 if (hilite) li.BackColor = Color.Salmon;
                 else if (stopped) li.BackColor = Color.Yellow;

@@ -213,7 +213,7 @@ namespace HQ.HR
 
             foreach (SReq r in inReqs)
             {
-                PKListItem i = new PKListItem(null, r.mName);
+                PKListItem i = new PKListItem((PrimaryKey)null, r.mName);
                 this.lv_Reqs.Items.Add(i);
 
                 foreach (SAltAuth a in this.mAltAuths)

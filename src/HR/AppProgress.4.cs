@@ -856,7 +856,7 @@ namespace HQ.HR
           nq.AddInputParameter(@"@FK_User", mConnMgr.UserKey);
           // The generated hrgroups key is kept on the tab map so that deselecting the group later
           // deletes this row.
-          PrimaryKey hrKey = nq.Run(null);
+          PrimaryKey hrKey = nq.Run((PrimaryKey)null);
           nq.Close();
           LoadOneGroupTab(hrKey, pki.Key);
         }

@@ -90,7 +90,7 @@ namespace HQ.HR
 			// the override's name, and its action.
 			string[] items = {PrimaryKey.OwnerName(auth.mOwner), auth.mName, AppProgress.SAltAuth.Action(auth.mAction)};
 
-			PKListItem<AppProgress.SAltAuth> pLVI = new PKListItem<AppProgress.SAltAuth>(null, items);
+			PKListItem<AppProgress.SAltAuth> pLVI = new PKListItem<AppProgress.SAltAuth>((PrimaryKey)null, items);
 
 			// The alt auth travels with its row so that Edit and Delete can reach it from the
 			// selection.

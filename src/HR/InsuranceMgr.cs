@@ -150,20 +150,20 @@ public partial class InsuranceMgr : Form {
                 // Data. The first plan whose probation has already passed ends the loop. Otherwise
                 // each later plan overwrites status and date, so the last plan in the list
                 // decides.
-                foreach (PKListItem<InsPlan> item in this.cb_Plan.Items) {
-                    if (item.Data != null) {
-                        if (dInt >= item.Data.ProbationPeriod) {
+                foreach (PKListItem<InsPlan> planItem in this.cb_Plan.Items) {
+                    if (planItem.Data != null) {
+                        if (dInt >= planItem.Data.ProbationPeriod) {
                             index = 3;
                             status = "Probationary period has expired";
                             break;
                         }
-                        if (ndInt >= item.Data.ProbationPeriod) {
+                        if (ndInt >= planItem.Data.ProbationPeriod) {
                             index = 3;
                             status = "Probationary period will expire soon";
-                            date = hireDate.AddDays(item.Data.ProbationPeriod).ToShortDateString();
+                            date = hireDate.AddDays(planItem.Data.ProbationPeriod).ToShortDateString();
                         } else {
                             status = "Probation";
-                            date = hireDate.AddDays(item.Data.ProbationPeriod).ToShortDateString();
+                            date = hireDate.AddDays(planItem.Data.ProbationPeriod).ToShortDateString();
                         }
                     }
                 }

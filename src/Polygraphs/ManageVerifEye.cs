@@ -112,7 +112,7 @@ namespace HQ.Polygraphs
             foreach (var t in templates)
             {
                 string[] items = new string[] { t.examName, t.templateId };
-                var i = new PKListItem<VEExamTemplate>(null, items);
+                var i = new PKListItem<VEExamTemplate>((PrimaryKey)null, items);
                 i.Data = t;
                 lv_VEExams.Items.Add(i);
             }
@@ -392,7 +392,7 @@ namespace HQ.Polygraphs
                     t.ExamTemplate.examName, t.examId, t.templateId,
                     t.examURL, t.examStatus, t.examStep};
 
-                var i = new PKListItem<VEQueuedTest>(null, items);
+                var i = new PKListItem<VEQueuedTest>((PrimaryKey)null, items);
                 i.Data = t;
                 if (t.Subject.PersonKey == null)
                 {
@@ -430,7 +430,7 @@ namespace HQ.Polygraphs
                     t.ExamTemplate.examName, t.examId, t.templateId, t.examTopic,
                     t.examResult1, t.examResult2, t.examResult3, c1, c2, c3, c4 };
 
-                var i = new PKListItem<VECompletedTest>(null, items);
+                var i = new PKListItem<VECompletedTest>((PrimaryKey)null, items);
                 i.Data = t;
                 if (t.Subject.PersonKey == null)
                 {
@@ -561,7 +561,7 @@ namespace HQ.Polygraphs
                     test.ExamTemplate.examName, test.examId, test.templateId,
                     test.examURL, test.examStatus, test.examStep};
 
-                var i = new PKListItem<VEQueuedTest>(null, items);
+                var i = new PKListItem<VEQueuedTest>((PrimaryKey)null, items);
                 i.Data = test;
                 i.BackColor = Color.LightGreen;
                 lv_Tests.Items.Add(i);

@@ -123,7 +123,7 @@ namespace HQ.Polygraphs
                     notes = "Default";
                 }
                 string[] lvItems = { template.examName, template.templateId, notes };
-                PKListItem<VerifEyeSupport.VEExamTemplate> lvItem = new PKListItem<VerifEyeSupport.VEExamTemplate>(null, lvItems);
+                PKListItem<VerifEyeSupport.VEExamTemplate> lvItem = new PKListItem<VerifEyeSupport.VEExamTemplate>((PrimaryKey)null, lvItems);
                 lvItem.Data = template;
                 lvItem.ForeColor = color;
                 if (isSelected)

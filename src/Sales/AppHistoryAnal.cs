@@ -113,7 +113,7 @@ namespace HQ.Sales
 			mLoading = true;
 			foreach (DataRow row in dtable.Rows)
 			{
-				PKListItem<PrimaryKey> item = new PKListItem<PrimaryKey>(null, row["Name"] as string);
+				PKListItem<PrimaryKey> item = new PKListItem<PrimaryKey>((PrimaryKey)null, row["Name"] as string);
 				item.Data = new PrimaryKey(row, PrimaryKey.EOwner.eUnknown);
 				cb_Divisions.Items.Add(item);
 				// The division from the connection is preselected when it is in the list.

@@ -78,7 +78,7 @@ namespace HQ.Sales
 
         public Notes( ConnMgr inConnMgr, PrimaryKey inNoteKey )
         {
-            const string    SQL = "SELECT notes.*, users.FullName FROM notes LEFT JOIN users ON notes.FK_Users=users.PK_Index WHERE notes." + PrimaryKey.WhereClause;
+            string    SQL = "SELECT notes.*, users.FullName FROM notes LEFT JOIN users ON notes.FK_Users=users.PK_Index WHERE notes." + PrimaryKey.WhereClause;
 
             Query   query;
             DataTable   tbl;

@@ -187,7 +187,7 @@ namespace HQ.Sales
                             Client.Status(result.ClientStatus),
                             result.ContactName == null ? "" : result.ContactName };
 
-                        PKListItem<SearchResult> lvi = new PKListItem<SearchResult>(null, items);
+                        PKListItem<SearchResult> lvi = new PKListItem<SearchResult>((PrimaryKey)null, items);
                         lvi.Data = result;
                         lvis.Add(lvi);
 

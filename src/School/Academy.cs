@@ -662,7 +662,7 @@ public partial class Academy : Form
             }
         }
 
-        PKListItem<SClassInfo> xLI = new PKListItem<SClassInfo>(null, mItems)
+        PKListItem<SClassInfo> xLI = new PKListItem<SClassInfo>((PrimaryKey)null, mItems)
         {
             BackColor = ci.UIBackColor,
             ForeColor = Color.White,
@@ -677,7 +677,7 @@ public partial class Academy : Form
         {
             ClearItems(mItems);
             mItems[kNameColumn] = "   <No Students>";
-            PKListItem xNoStud = new PKListItem(null, mItems);
+            PKListItem xNoStud = new PKListItem((PrimaryKey)null, mItems);
             xLV.Items.Add(xNoStud);
         }
 
@@ -1140,7 +1140,7 @@ public partial class Academy : Form
     /// </summary>
     private void b_Enroll_Click(object sender, EventArgs e)
     {
-        PickEmployee xDlg1 = new PickEmployee(mConnMgr, true, null);
+        PickEmployee xDlg1 = new PickEmployee(mConnMgr, true, (PrimaryKey)null);
         if (xDlg1.ShowDialog(this) == DialogResult.Cancel)
         {
             return;

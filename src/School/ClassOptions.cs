@@ -236,7 +236,7 @@ namespace HQ.School
         string[] cols = new string[] { lvi.Text,
                                        School.Status((School.EStudentStatus)lvi.Tag) };
         // A null row marks the item as new, so SaveGroup inserts it and does not run an update.
-        PKListItem<PrimaryKey> nlvi = new PKListItem<PrimaryKey>(null,cols);
+        PKListItem<PrimaryKey> nlvi = new PKListItem<PrimaryKey>((PrimaryKey)null,cols);
         nlvi.Data = lvi.Key;
         nlvi.Tag  = lvi.Tag;
 
@@ -448,7 +448,7 @@ namespace HQ.School
         // The type text shown for new receivables comes from the type string above, not from the
         // "Receivable" text used when loading.
         string[] cols = new string[] { lvi.Text, type };
-        PKListItem<PrimaryKey> nlvi = new PKListItem<PrimaryKey>(null,cols);
+        PKListItem<PrimaryKey> nlvi = new PKListItem<PrimaryKey>((PrimaryKey)null,cols);
         nlvi.Data = lvi.Key;
         // Tag must be the requirement kind, since SaveReq writes it back as ReqType.
         nlvi.Tag  = inReqType;

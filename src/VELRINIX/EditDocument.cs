@@ -1240,7 +1240,7 @@ namespace HQ
 
 			// Item 0 is always the "not receivable" entry with a null key. Selecting it by default
 			// lets a save pass the receivable check.
-			cb_Receivable.Items.Add(new PKListItem<PrimaryKey>(null, DocumentLocalization.s_NotReceivable));
+			cb_Receivable.Items.Add(new PKListItem<PrimaryKey>((PrimaryKey)null, DocumentLocalization.s_NotReceivable));
 			if (inSetDefault) {
 				cb_Receivable.SelectedIndex = 0;
 			}
@@ -2005,7 +2005,7 @@ namespace HQ
 						recQ.AddInputParameter("@Exp", (PrimaryKey)null);
 					}
 					recQ.AddInputParameter("@Comment", "Auto-added with document");
-					PrimaryKey key = await recQ.RunAsync(null);
+					PrimaryKey key = await recQ.RunAsync((PrimaryKey)null);
 					recQ.Close();
 
 					string txt = DocumentLocalization.s_Received + " " + recv.Text;
