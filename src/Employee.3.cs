@@ -117,7 +117,7 @@ namespace HQ
 
 				// An applicant who already has an EmployeeID keeps it, so the next ID in the
 				// sequence is not consumed.
-				String employeeID = Query.QuickQuery( inConnMgr,inKey, "employees", "EmployeeID", null );
+				String employeeID = Query.QuickQuery( inConnMgr,inKey, "employees", "EmployeeID", (string)null );
 
 				if( (employeeID != null) && (employeeID.Length > 0) )
 					bAssignEmployeeID = false;

@@ -209,7 +209,7 @@ namespace HQ
                     mType, 
                     "firearmtypes", 
                     "Descr", 
-                    null) as string;
+                    (string)null) as string;
 
                 //
                 // get the size name
@@ -218,7 +218,7 @@ namespace HQ
                     mSize, 
                     "firearmcalibers", 
                     "Descr", 
-                    null) as string;
+                    (string)null) as string;
 
                 //
                 // create the subitem strings

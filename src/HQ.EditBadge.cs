@@ -930,7 +930,7 @@ namespace HQ
 
 			BadgeTypeListItem item = (BadgeTypeListItem)cb_BadgeType.SelectedItem;
 
-			return Query.QuickQuery(mConnMgr, item.Key, "badgetypes", "FK_TestTypes", null);
+			return Query.QuickQuery(mConnMgr, item.Key, "badgetypes", "FK_TestTypes", (PrimaryKey)null);
 		}
 		private void b_NewTest_Click(object sender, System.EventArgs e)
 		{

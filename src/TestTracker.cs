@@ -800,7 +800,7 @@ namespace HQ
 					if (lvi.ScheduleKey == null)
 					{
 						PKListItem pointLVI = new PKListItem(lvi.ExaminerKey, lvi.ExaminerName);
-						PrimaryKey types = Query.QuickQuery(mConnMgr, lvi.TestTypeKey, "poly_auths", "FK_TestTypes", null);
+						PrimaryKey types = Query.QuickQuery(mConnMgr, lvi.TestTypeKey, "poly_auths", "FK_TestTypes", (PrimaryKey)null);
 						sop = new ScheduleOnePolygraph(mConnMgr, DateTime.Today.AddDays(14),
 							lvi.TestTypeKey, lvi.ClientKey, types, lvi.Lang, lvi.LocationKey,
 							pointLVI, lvi.PersonKey);

@@ -451,7 +451,7 @@ namespace HQ.ActionSys
 
 		private void ProcessAction_CreateDeduction(Event e, TriggerResultRow row, TriggerData trigger, ActionDetail a, IUserInterface ui, Logger logger)
 		{
-			PrimaryKey divkey = Query.QuickQuery(mConnMgr, e.OwnerKey, "employees", "FK_Divisions", null);
+			PrimaryKey divkey = Query.QuickQuery(mConnMgr, e.OwnerKey, "employees", "FK_Divisions", (PrimaryKey)null);
 			logger.Debug(String.Format(ActionSysLocalization.s_CreatingDed, e.OwnerKey.Index, divkey.Index));
 			string name = ActionSysLocalization.s_AESDed;
 			// Get the debt code

@@ -36,7 +36,7 @@ internal class ChecklistAutomation
                 // Only eNews and eAction employee events also update a receivable. It is found
                 // through the event's foreign key, and nothing extra happens when none is linked.
                 PrimaryKey invoiceReceivableKey = Query.QuickQuery(inConnMgr, detKey, "received",
-                    "FK_Receivables", null);
+                    "FK_Receivables", (PrimaryKey)null);
                 if (invoiceReceivableKey != null)
                 {
                     logger.Log(ActionSysLocalization.s_ChecklistAutoEmp, null);

@@ -67,7 +67,7 @@ public class EditAnnotation : System.Windows.Forms.Form {
 		PrimaryKey key = null;
 		if (mOwner == PrimaryKey.EOwner.eBadge) {
 			eowner = PrimaryKey.EOwner.eBadgeType;
-			key = Query.QuickQuery(mConnMgr, mOwnerKey, "badges", "FK_BadgeTypes", null);
+			key = Query.QuickQuery(mConnMgr, mOwnerKey, "badges", "FK_BadgeTypes", (PrimaryKey)null);
 		}
 		// The LEFT JOIN gives types with no map row a null Owner, so those types are offered for
 		// every owner.

@@ -433,7 +433,7 @@ namespace HQ.Badging
       // See if anyone in the category has this badge type
       bool Match = false;
       Category old = (Category)cb_Category.SelectedItem;
-      PrimaryKey thisBadgeType = Query.QuickQuery(mConnMgr, mBadgeKey, "badges", "FK_BadgeTypes", null);
+      PrimaryKey thisBadgeType = Query.QuickQuery(mConnMgr, mBadgeKey, "badges", "FK_BadgeTypes", (PrimaryKey)null);
       // If the badge type is unchanged, the list and the selection are left alone.
       if (mBadgeTypeKey != null && mBadgeTypeKey == thisBadgeType)
         return;

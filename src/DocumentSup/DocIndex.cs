@@ -176,7 +176,7 @@ namespace HQ.DocumentSup
                     resultKey = inOwnerKey;
                     // Keep the original result key for the fringe join; only the owner is moved up
                     // to the series so GetKeysForFringe can read testseries.
-                    inOwnerKey = Query.QuickQuery(inConnMgr, inOwnerKey, "testresults", "FK_TestSeries", null);
+                    inOwnerKey = Query.QuickQuery(inConnMgr, inOwnerKey, "testresults", "FK_TestSeries", (PrimaryKey)null);
                     inOwner = PrimaryKey.EOwner.eTestSeries;
                     table = "testseries";
                     break;

@@ -202,13 +202,13 @@ namespace HQ.Scheduling {
             // post first. Each step costs one query.
             foreach (Permission p in permList) {
                 if (p.Post != null)
-                    p.Site = Query.QuickQuery(inConnMgr, p.Post, "posts", "FK_Sites", null);
+                    p.Site = Query.QuickQuery(inConnMgr, p.Post, "posts", "FK_Sites", (PrimaryKey)null);
                 if (p.Site != null)
-                    p.Contract = Query.QuickQuery(inConnMgr, p.Site, "sites", "FK_Contracts", null);
+                    p.Contract = Query.QuickQuery(inConnMgr, p.Site, "sites", "FK_Contracts", (PrimaryKey)null);
                 if (p.Contract != null)
-                    p.Client = Query.QuickQuery(inConnMgr, p.Contract, "contracts", "FK_Clients", null);
+                    p.Client = Query.QuickQuery(inConnMgr, p.Contract, "contracts", "FK_Clients", (PrimaryKey)null);
                 if (p.Client != null)
-                    p.Division = Query.QuickQuery(inConnMgr, p.Client, "clients", "FK_Divisions", null);
+                    p.Division = Query.QuickQuery(inConnMgr, p.Client, "clients", "FK_Divisions", (PrimaryKey)null);
             }
 
             return permList;
@@ -260,13 +260,13 @@ namespace HQ.Scheduling {
             }
             foreach (Permission p in permList) {
                 if (p.Post != null)
-                    p.Site = Query.QuickQuery(inConnMgr, p.Post, "posts", "FK_Sites", null);
+                    p.Site = Query.QuickQuery(inConnMgr, p.Post, "posts", "FK_Sites", (PrimaryKey)null);
                 if (p.Site != null)
-                    p.Contract = Query.QuickQuery(inConnMgr, p.Site, "sites", "FK_Contracts", null);
+                    p.Contract = Query.QuickQuery(inConnMgr, p.Site, "sites", "FK_Contracts", (PrimaryKey)null);
                 if (p.Contract != null)
-                    p.Client = Query.QuickQuery(inConnMgr, p.Contract, "contracts", "FK_Clients", null);
+                    p.Client = Query.QuickQuery(inConnMgr, p.Contract, "contracts", "FK_Clients", (PrimaryKey)null);
                 if (p.Client != null)
-                    p.Division = Query.QuickQuery(inConnMgr, p.Client, "clients", "FK_Divisions", null);
+                    p.Division = Query.QuickQuery(inConnMgr, p.Client, "clients", "FK_Divisions", (PrimaryKey)null);
             }
 
             return permList;
