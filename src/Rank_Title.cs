@@ -4,6 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 
 using Devart.Data.MySql;
+using static HQ.Groups;
 
 namespace HQ
 {

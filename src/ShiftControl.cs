@@ -840,7 +840,7 @@ namespace HQ
                                     // A TC-created fill needs both ends from a time clock, or one
                                     // end from a time clock and the other with no clock type at
                                     // all.
-                                    if ((start_isTC && end_isTC) || (start_isTC && actualShift.ClockType_End == EClockType.eNone) || (end_isTC && actualShift.ClockType_Start == EClockType.eNone))
+                                    if ((start_isTC && end_isTC) || (start_isTC && actualShift.ClockType_End == ActualShift.EClockType.eNone) || (end_isTC && actualShift.ClockType_Start == ActualShift.EClockType.eNone))
                                         e.Graphics.FillRectangle(sTCCreatedBrush, rectf);
                                 }
                             }

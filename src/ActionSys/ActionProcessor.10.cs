@@ -10,6 +10,7 @@ using System.Diagnostics;
 using HQ.App;
 using HQ.CriteriaSys;
 using HQ.School;
+using static HQ.ActionSys.ActionSys;
 
 namespace HQ.ActionSys
 {

@@ -11,6 +11,8 @@ using HQ.App;
 using HQ.Data_Access;
 using HQ.ActionSys;
 using System.Net.Mail;
+using static HQ.ActionSys.ActionSys;
+using HQ.RalleVia;
 
 
 

@@ -10,6 +10,7 @@ using Devart.Data.MySql;
 using HQ.App;
 using HQ.Scheduling;
 using SchedulingReports = HQ.Scheduling.SchedulingReports;
+using static HQ.ActionSys.ActionSys;
 
 namespace HQ.ActionSys
 {

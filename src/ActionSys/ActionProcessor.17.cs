@@ -11,6 +11,7 @@ using HQ.App;
 using HQ.CriteriaSys;
 using Syncfusion.Windows.Forms.Grid;
 using Syncfusion.Windows.Forms.Tools;
+using static HQ.ActionSys.ActionSys;
 
 namespace HQ.ActionSys
 {

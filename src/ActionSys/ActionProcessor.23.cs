@@ -24,6 +24,7 @@ using Syncfusion.Pdf.Parsing;
 
 using HQ.App;
 using static HQ.DocumentSup.DocAnalyzer;
+using static HQ.ActionSys.ActionSys;
 
 
 

@@ -4,6 +4,7 @@ using System.Data;
 
 using HQ.Data_Access;
 using HQ.Sales;
+using HQ.RalleVia;
 
 namespace HQ.ActionSys
 {

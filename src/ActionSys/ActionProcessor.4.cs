@@ -6,6 +6,7 @@ using System.Linq;
 using HQ.Data_Access;
 
 using System.Threading.Tasks;
+using HQ.RalleVia;
 
 namespace HQ.ActionSys
 {

@@ -12,6 +12,7 @@ using HQ.Sales;
 using Ical.Net;
 using Ical.Net.Serialization;
 using NodaTime;
+using HQ.RalleVia;
 
 namespace HQ.ActionSys
 {

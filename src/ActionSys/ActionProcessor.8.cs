@@ -1,3 +1,4 @@
+using HQ.RalleVia;
 namespace HQ.ActionSys;
 
 public partial class ActionProcessor : System.IDisposable

@@ -11,6 +11,7 @@ using Syncfusion.HtmlConverter;
 using Syncfusion.HtmlConverter.Properties;
 
 using HQ.App;
+using HQ.RalleVia;
 
 namespace HQ.ActionSys
 {

@@ -8,6 +8,7 @@ using System.Threading;
 using HQ.App;
 
 using System.Net.Sockets;
+using HQ.RalleVia;
 
 
 namespace HQ.ActionSys

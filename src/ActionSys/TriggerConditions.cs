@@ -8,6 +8,7 @@ using HQ.EntryControl;
 using HQ.Scheduling;
 using HQ.School;
 using HQ.Users;
+using static HQ.ActionSys.ActionSys;
 
 namespace HQ.ActionSys
 {

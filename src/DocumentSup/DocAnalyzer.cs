@@ -14,6 +14,7 @@ using Forge.OpenAI;
 using Forge.OpenAI.Interfaces.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using static HQ.DocumentSup.DocAnalyzer.DocIder;
 
 namespace HQ.DocumentSup
 {

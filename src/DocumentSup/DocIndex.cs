@@ -212,7 +212,7 @@ namespace HQ.DocumentSup
                             "WHERE " + PrimaryKey.WhereClauseForTable("charges");
                         Query lQuery = new Query(inConnMgr, lSQL, "testresults", false);
                         inOwnerKey.AddWhereParms(lQuery);
-                        lQuery.AddInputParameter("@RefOwner", Charge.EReference.eTestSeries);
+                        lQuery.AddInputParameter("@RefOwner", Accounting.Charge.EReference.eTestSeries);
                         DataTable lT = lQuery.Run();
                         lQuery.Close();
 

@@ -722,8 +722,8 @@ namespace HQ.HR
             foreach( DataRow dr in dtegp.Rows )
             {
                 // Both bits must be set; either one alone does not list the group.
-                if( ( ( (int)dr["PermFlags"] & (int)EmpGroup.GroupPermFlags.eView ) != 0 ) &&
-                    ( ( (int)dr["Options"] & (int)EmpGroup.GroupOptionFlags.eAppMgr ) != 0 ) )
+                if( ( ( (int)dr["PermFlags"] & (int)Groups.EPermFlags.eView ) != 0 ) &&
+                    ( ( (int)dr["Options"] & (int)Groups.EOptions.eAppManager ) != 0 ) )
                 {
                     CheckBox cb = new CheckBox();
                     cb.Text = dr["Name"] as string;

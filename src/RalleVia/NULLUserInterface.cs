@@ -1,3 +1,4 @@
+using HQ.ActionSys;
 namespace HQ.RalleVia
 {
     /// <summary>

@@ -11,6 +11,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading;
+using HQ.ActionSys;
 
 namespace HQ.RalleVia
 {

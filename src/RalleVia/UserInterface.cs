@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using HQ.ActionSys;
 
 namespace HQ.RalleVia {
     /*
