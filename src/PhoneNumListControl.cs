@@ -214,7 +214,7 @@ namespace HQ
         {
             return "Number=@Number, Ext=@Ext, Descr=@Descr, Valid=@Valid, Options=@Options, FK_CountryCode=@FK_CountryCode";
         }
-        protected override void Setup(HQ.Data_Access.NonQuery inQuery)
+        protected override void Setup(HQ.NonQuery inQuery)
         {
             // The number is stored stripped of the formatting PhoneNumFilter adds while typing.
             inQuery.AddInputParameter("@Number", PhoneNumFilter.Strip(Number));

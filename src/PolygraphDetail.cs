@@ -1488,7 +1488,7 @@ namespace HQ
                 string testDate = mTestDate.ToShortDateString();
                 string name = mLastName + ", " + mFirstName;
 
-                string status = HQ.Polygraphs.Tests.Status(mStatus);
+                string status = HQ.Tests.Status(mStatus);
                 string comments = "";
                 bool setBackground = false;
 
@@ -2527,7 +2527,7 @@ namespace HQ
             dt.Columns.Add("ExamineeLicenses");
             dt.Columns.Add("ContractName");
 
-            string status = HQ.Polygraphs.Tests.Status(mConnMgr, inTestItem.Status, reportLang);
+            string status = HQ.Tests.Status(mConnMgr, inTestItem.Status, reportLang);
             string comments = "";
             string result = "";
             bool failure = false;

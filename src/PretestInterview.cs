@@ -861,7 +861,7 @@ namespace HQ
             // new record.
             if (!await SaveCurrentQuestion(mCurQuestion)) return;
 
-            Polygraphs.ModifyQuestion dlog = new Polygraphs.ModifyQuestion(mConnMgr,
+            ModifyQuestion dlog = new ModifyQuestion(mConnMgr,
                 mCurQuestion.QuestionKey, mCurQuestion.TestItem.ResultKey, mTestItem.Key);
             if (dlog.ShowDialog(this) == DialogResult.Cancel)
                 return;

@@ -176,7 +176,7 @@ namespace HQ
 				"ORDER BY sites.Name ";
 			Query q = new(mConnMgr, sql, "sites", false);
 			q.AddInputParameter("@SelDate", dt_Date.Value.Date);
-			q.AddInputParameter("@Home", (int)LocScheduled.EOption.eHome);
+			q.AddInputParameter("@Home", (int)ExaminerLocation.LocationInfo.EOptions.eHome);
 			q.AddInputParameter("@LocOwner", (int)PrimaryKey.EOwner.eUser);
 			q.AddInputParameter("@Status", (int)HQ.Site.EStatus.eActive);
 			DataTable dt = q.Run();

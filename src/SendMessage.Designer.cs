@@ -189,7 +189,7 @@ namespace HQ
 
             var country = this.cb_Country.SelectedItem as HQ.Data_Access.CountryCode;
 
-            if (!HQ.ActionSys.SMSManager.Send(mConnMgr, null, t_Message.Text, target, country, null))
+            if (!HQ.RalleVia.SMSManager.Send(mConnMgr, null, t_Message.Text, target, country, null))
             {
                 MessageBox.Show("Failed to send message", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;

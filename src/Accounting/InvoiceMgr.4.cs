@@ -441,7 +441,7 @@ namespace HQ.Accounting
 			Invoice invoice = SelectedInvoice;
 			if(invoice==null)	return;
 
-			Documents dialog = new HQ.Accounting.Documents(mConnMgr, PrimaryKey.EOwner.eInvoice, invoice.Key);
+			Documents dialog = new HQ.Documents(mConnMgr, PrimaryKey.EOwner.eInvoice, invoice.Key);
 
 			dialog.ShowDialog(this);
 		}

@@ -558,7 +558,7 @@ namespace HQ.ActionSys
 				+ " WHERE FK_Employees=@FK_Employees AND Permission=@OldPermission";
 			Query Q = new Query(mConnMgr, sql, "authorizations");
             Q.AddInputParameter("@FK_Employees", e.OwnerKey);
-            Q.AddInputParameter("@OldPermission", (int)HQ.Authorization.Authorization.EPermission.eActive);
+            Q.AddInputParameter("@OldPermission", (int)HQ.Authorizations.EPermission.eActive);
             DataTable dt = Q.Run();
             Q.Close();
             if (dt.Rows.Count > 0)

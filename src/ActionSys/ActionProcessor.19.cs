@@ -704,13 +704,13 @@ namespace HQ.ActionSys
                 if ((DateTime)row["Expiration"] < DateTime.Today)
                 {
                     // already expired
-                    Event ee = new Event(HQ.ActionSys.EDocumentEvents.eExpired, new PrimaryKey(row));
+                    Event ee = new Event(HQ.ActionSys.ActionSys.EDocumentEvents.eExpired, new PrimaryKey(row));
                     ee.Save(mConnMgr);
                 }
                 else
                 {
                     // about to expire
-                    Event ee = new Event(HQ.ActionSys.EDocumentEvents.eWillExpire, new PrimaryKey(row));
+                    Event ee = new Event(HQ.ActionSys.ActionSys.EDocumentEvents.eWillExpire, new PrimaryKey(row));
                     ee.Save(mConnMgr);
                 }
             }

@@ -30,7 +30,7 @@ namespace HQ.ActionSys
         {
             // load door information
             string sql = "SELECT DoorCode, DoorControllerAddress, DoorControllerPort FROM actions_doors WHERE " + PrimaryKey.WhereClause;
-            HQ.EntryControl.Query q = new Query(mConnMgr, sql, "actions_doors", false);
+            HQ.Query q = new Query(mConnMgr, sql, "actions_doors", false);
             e.OwnerKey.AddWhereParms(q);
             DataTable dt = q.Run();
             q.Close();
@@ -111,7 +111,7 @@ namespace HQ.ActionSys
 
             // Load door data
             string sql = "SELECT Descr, RelockDelay, SiteCode, BaseCode FROM actions_doors WHERE " + PrimaryKey.WhereClause;
-            HQ.EntryControl.Query q = new Query(mConnMgr, sql, "actions_doors", false);
+            HQ.Query q = new Query(mConnMgr, sql, "actions_doors", false);
             e.OwnerKey.AddWhereParms(q);
             DataTable doorTable = q.Run();
             q.Close();

@@ -121,8 +121,8 @@ namespace HQ.ActionSys
 
 				q1.Reset( qry );
 				q1.AddInputParameter( "@Status", (int)Employee.EStatus.eDeleted );
-				q1.AddInputParameter( "@Employee", (int)Employees.EClassification.eEmployee );
-				q1.AddInputParameter( "@Applicant", (int)Employees.EClassification.eApplicant );
+				q1.AddInputParameter( "@Employee", (int)Employee.EClassification.eEmployee );
+				q1.AddInputParameter( "@Applicant", (int)Employee.EClassification.eApplicant );
 				q1.AddInputParameter( "@FK_Divisions", divKey );
 				DataTable tbl = q1.Run();
 				// Divisions with no matching employees are skipped before StartTask, so no
@@ -402,7 +402,7 @@ namespace HQ.ActionSys
 				//Query 1 Setup
 				q1.Reset( qry );
 				q1.AddInputParameter( "@Status", (int)Employee.EStatus.eActive );
-				q1.AddInputParameter( "@Classification", (int)Employees.EClassification.eEmployee );
+				q1.AddInputParameter( "@Classification", (int)Employee.EClassification.eEmployee );
 				q1.AddInputParameter( "@FK_Divisions", divKey );
 
 				//Run Query 1
@@ -574,7 +574,7 @@ namespace HQ.ActionSys
 					"INNER JOIN employees ON empphotos.FK_Employees=employees.PK_Index " +
 					"WHERE empphotothumbs.Photo IS NULL AND Classification=@Classification";
 				Query q = new Query( mConnMgr, qry, "empphotos" );
-				q.AddInputParameter( "@Classification", (int)Employees.EClassification.eEmployee );
+				q.AddInputParameter( "@Classification", (int)Employee.EClassification.eEmployee );
 				DataTable tbl = q.Run();
 				if ( tbl.Rows.Count == 0 )
 				{
@@ -674,7 +674,7 @@ namespace HQ.ActionSys
 						 "WHERE addresses.HUBZone IS NULL " +
 						 "  AND employees.Classification<=@Classification AND employees.Status<@Status";
 			Query q = new Query( mConnMgr, qry, "addresses" );
-			q.AddInputParameter( "@Classification", (int)Employees.EClassification.eEmployee );
+			q.AddInputParameter( "@Classification", (int)Employee.EClassification.eEmployee );
 			q.AddInputParameter( "@Status", (int)Employee.EStatus.eDeleted );
 			DataTable tbl = q.Run();
 			q.Close();

@@ -618,7 +618,7 @@ namespace HQ.ActionSys
 				// Saving a reviewed event here lets the event side raise the same triggers as a
 				// manual review; it runs after the update so the stored series already shows
 				// ReviewComplete.
-				Event		closedEvent	= new ActionSys.Event(Tests.ETestEvents.ePolygraphReviewed, examKey);
+				Event		closedEvent	= new Event(Tests.ETestEvents.ePolygraphReviewed, examKey);
 				closedEvent.Save(mConnMgr);
 
 				logger.Log("Auto-closed exam "+examKey);

@@ -64,8 +64,8 @@ namespace HQ.ActionSys
 				}
 
 				// Connect to the remote server
-				var server = new HQ.Comm.Server(name, address, port, false);
-				var conn = HQ.Comm.Connection.Create(Connection.EConnProtocol.eMySQL, server, user, pass, null, true);
+				var server = new HQ.Server(name, address, port, false);
+				var conn = HQ.Connection.Create(Connection.EConnProtocol.eMySQL, server, user, pass, null, true);
 				if (conn.HasError)
 				{
 					logger.Error(string.Format(ActionSysLocalization.s_ErrValidingSlave, row["Name"], conn.Error));
@@ -74,7 +74,7 @@ namespace HQ.ActionSys
 				}
 
 				// Check the status of the local slaves
-				var query2 = new HQ.Comm.Query(conn, sql, "valmemex_cc");
+				var query2 = new HQ.Query(conn, sql, "valmemex_cc");
 				var results = query2.Run();
 				query2.Close();
 
@@ -788,12 +788,12 @@ WHERE AutoSchedule=@AutoSchedule";
 		{
 			// Randomized test selection
 			ui.ShowMessage(ActionSysLocalization.s_CheckingRandTests);
-			if (!HQ.ActionSys.RandomTests.TimeToRunAutoTests(mConnMgr))
+			if (!HQ.RandomTests.TimeToRunAutoTests(mConnMgr))
 			{
 				return;
 			}
 			logger.Log(ActionSysLocalization.s_RandFound);
-			var evt = new Event(HQ.ActionSys.EInternalReports.eRandomTestSelection, null, PrimaryKey.EOwner.eEventReport);
+			var evt = new Event(HQ.ActionSys.ActionSys.EInternalReports.eRandomTestSelection, null, PrimaryKey.EOwner.eEventReport);
 			evt.Save(mConnMgr);
 		}
 

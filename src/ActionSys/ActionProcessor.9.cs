@@ -1016,7 +1016,7 @@ namespace HQ.ActionSys
          {
             // Only granted authorizations are changed. Others are reported on the row and left
             // unchanged.
-            if((byte)dr["Permission"] != (int)Authorization.EPermission.eGranted)
+            if((byte)dr["Permission"] != (int)Authorizations.EPermission.eGranted)
             {
                row.AddAction($"{ActionSysLocalization.s_AuthNotGranted}: {dr["Descr"]}");
                continue;
@@ -1028,7 +1028,7 @@ namespace HQ.ActionSys
 
             nq.Reset(sql);
             nq.AddInputParameter("@PK_Index", dr);
-            nq.AddInputParameter("@Permission", (int)Authorization.EPermission.eDenied);
+            nq.AddInputParameter("@Permission", (int)Authorizations.EPermission.eDenied);
             nq.Run();
             row.AddAction($"{ActionSysLocalization.s_AuthSusp} {dr["Descr"]}");
             Employee.AddHistoryEntry(row.Key, mConnMgr,

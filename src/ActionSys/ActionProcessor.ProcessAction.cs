@@ -263,7 +263,7 @@ namespace HQ.ActionSys
 			string atype = ActionSysLocalization.s_ActionNone;
 			switch (fieldtype)
 			{
-				case HQ.Util.Unmanaged.Groups.EFieldType.eText:
+				case HQ.Groups.EFieldType.eText:
 					{
 						string strValue = a.Value_Text;
 						// fill in {FIELD:name} text
@@ -314,16 +314,16 @@ namespace HQ.ActionSys
 						atype = ActionSysLocalization.s_ActionTextField;
 					}
 					break;
-				case HQ.Util.Unmanaged.Groups.EFieldType.eBoolean:
+				case HQ.Groups.EFieldType.eBoolean:
 					Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, a.Value_Bool);
 					atype = ActionSysLocalization.s_ActionBoolField;
 					break;
-				case HQ.Util.Unmanaged.Groups.EFieldType.eEnum:
+				case HQ.Groups.EFieldType.eEnum:
 					Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, a.Value_Enum);
 					atype = ActionSysLocalization.s_ActionEnumField;
 					break;
-				case HQ.Util.Unmanaged.Groups.EFieldType.eDate:
-				case HQ.Util.Unmanaged.Groups.EFieldType.eDateTime:
+				case HQ.Groups.EFieldType.eDate:
+				case HQ.Groups.EFieldType.eDateTime:
 					{
 						// The base date is now unless the action asks for the field's existing
 						// value. Unknown reference codes fall back to now.
@@ -372,7 +372,7 @@ namespace HQ.ActionSys
 								val = val.AddYears(qty);
 								break;
 						}
-						HQ.Util.Unmanaged.Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, val);
+						HQ.Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, val);
 						atype = "date field";
 					}
 					break;

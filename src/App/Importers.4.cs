@@ -443,7 +443,7 @@ namespace HQ.App
                 }
 
                 //We only care about regular employees, so filter out contractors, security, police, etc.
-                if (theShift.ContractType == Contracts.EContractType.eRegular)
+                if (theShift.ContractType == Contract.EContractType.eRegular)
                 {
                     //Get the employee
                     long theEmployeeKey = (long)theRow["FK_Employees"];

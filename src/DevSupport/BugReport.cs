@@ -118,7 +118,7 @@ namespace HQ.DevSupport
 
         public static void AddNote(ConnMgr inConnMgr, BugReport inReport)
         {
-            var dialog = new App.GetComment(App.GetComment.EButtonStyle.eOKCancel, "BugReport Notes", "Enter notes for the bug report");
+            var dialog = new GetComment(GetComment.EButtonStyle.eOKCancel, "BugReport Notes", "Enter notes for the bug report");
             if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel) return;
             AddNote(inConnMgr, inReport, dialog.Comment, true);
         }

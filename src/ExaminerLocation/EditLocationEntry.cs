@@ -134,7 +134,7 @@ public partial class EditLocationEntry : Form
 		if (mExaminer != null)
 			q.AddInputParameter("@FK_Examiner", mExaminer.ExaminerKey);
 
-		q.AddInputParameter("@SiteStatus", (byte) HQ.Polygraphs.Site.EStatus.eActive);
+		q.AddInputParameter("@SiteStatus", (byte) HQ.Site.EStatus.eActive);
 		q.AddInputParameter("@ContractStatus", (byte) Contract.EContractStatus.eExpired);
 
 		DataTable dt = q.Run();

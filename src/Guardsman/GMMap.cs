@@ -615,7 +615,7 @@ namespace HQ.Guardsman
                 {
                     aq.AddInputParameter("@ClientStatus", 300);
                     aq.AddInputParameter("@ContractStatus", 2);
-                    aq.AddInputParameter("@SiteStatus", (int)HQ.Scheduling.Site.EStatus.eActive);
+                    aq.AddInputParameter("@SiteStatus", (int)HQ.Site.EStatus.eActive);
                     DataTable dt = aq.Run();
                     aq.Close();
                     AddAddresses(dt);
@@ -663,7 +663,7 @@ namespace HQ.Guardsman
                     continue;
                 aq.AddInputParameter("@ClientStatus", 300);
                 aq.AddInputParameter("@ContractStatus", 2);
-                aq.AddInputParameter("@SiteStatus", (int)HQ.Scheduling.Site.EStatus.eActive);
+                aq.AddInputParameter("@SiteStatus", (int)HQ.Site.EStatus.eActive);
                 AddAddresses(aq.Run());
             }
             aq.Close();

@@ -1309,7 +1309,7 @@ namespace HQ.Patron
                         {
                             HQ.Data_Access.CountryCode countryCode = null;
                             // Every number of the person is texted with the same message.
-                            ActionSys.SMSManager.Send(this.mConnMgr, App.Logger.gLogger, message, num, countryCode);
+                            RalleVia.SMSManager.Send(this.mConnMgr, App.Logger.gLogger, message, num, countryCode);
                             if (first)
                                 first = false;
                             else

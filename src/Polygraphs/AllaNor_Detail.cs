@@ -376,7 +376,7 @@ namespace HQ.Polygraphs
         DoSave();
         // A null key skips linking and the questions. The creation event is still logged and the
         // status still moves to Setup below.
-        PrimaryKey tsKey = HQ.Polygraphs.PolygraphDetail.CreateTestSeries(mConnMgr, mExamineeKey, mTestTypeKey, mPolyAuthKey, mSchKey);
+        PrimaryKey tsKey = HQ.PolygraphDetail.CreateTestSeries(mConnMgr, mExamineeKey, mTestTypeKey, mPolyAuthKey, mSchKey);
         if (tsKey != null)
         {
           // save TestSeries key        
@@ -391,16 +391,16 @@ namespace HQ.Polygraphs
           string s = t_R1.Text.Trim();
           // Question text is trimmed, and blank questions are never added to the test series.
           if (s.Length > 0)
-            HQ.Polygraphs.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R1", Tests.EQuestionTypes.eExamRelevant, s);
+            HQ.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R1", Tests.EQuestionTypes.eExamRelevant, s);
           s = t_R2.Text.Trim();
           if (s.Length > 0)
-            HQ.Polygraphs.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R2", Tests.EQuestionTypes.eExamRelevant, s);
+            HQ.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R2", Tests.EQuestionTypes.eExamRelevant, s);
           s = t_R3.Text.Trim();
           if (s.Length > 0)
-            HQ.Polygraphs.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R3", Tests.EQuestionTypes.eExamRelevant, s);
+            HQ.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R3", Tests.EQuestionTypes.eExamRelevant, s);
           s = t_R4.Text.Trim();
           if (s.Length > 0)
-            HQ.Polygraphs.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R4", Tests.EQuestionTypes.eExamRelevant, s);
+            HQ.PolygraphDetail.ModifyQuestion(mConnMgr, tsKey, mTestTypeKey, "R4", Tests.EQuestionTypes.eExamRelevant, s);
         }
 
         HQ.ActionSys.Event ev = new HQ.ActionSys.Event(Tests.ETestEvents.eMyTestCreated, mMyTestKey);

@@ -183,7 +183,7 @@ namespace HQ.Polygraphs
 
 			// Find examiners restricted by the system.
 
-			ExaminerLocation.Restriction.FindRestrictedExaminers(mConnMgr, res, inExamDate, new PrimaryKey(dr, "FK_Clients"), new PrimaryKey(dr, "FK_Contracts"), inLocationKey);
+			Restriction.FindRestrictedExaminers(mConnMgr, res, inExamDate, new PrimaryKey(dr, "FK_Clients"), new PrimaryKey(dr, "FK_Contracts"), inLocationKey);
 
 			// If we weren't given an employee, return what we have.
 
