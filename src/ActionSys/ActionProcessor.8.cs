@@ -1,3 +1,4 @@
+using HQ.RalleVia;
 namespace HQ.ActionSys;
 
 public partial class ActionProcessor : System.IDisposable
@@ -43,7 +44,7 @@ public partial class ActionProcessor : System.IDisposable
         string eventDetails = null;
         PrimaryKey div = null;
         PrimaryKey[] divisions = null;
-        int ec = e.EventCode;
+        int ec = (int)e.EventCode;
 
         TriggerResult triggerResult =
         new TriggerResult { EventName = evtStr, EventDetails = eventDetails, Division = div, Divisions = divisions, Row = new TriggerResultRow { Key = e.OwnerKey, KeyOwner = e.Owner }, Columns = columns }; // set up trigger result
