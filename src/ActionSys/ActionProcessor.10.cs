@@ -278,7 +278,7 @@ namespace HQ.ActionSys
 		}
 
 
-public static async System.Threading.Tasks.Task<bool> SetupOpenAI(HQ.App.ConnMgr inConnMgr)
+public static async System.Threading.Tasks.Task<bool> SetupOpenAI(HQ.ConnMgr inConnMgr)
         {
             if (OpenAI != null)
             {

@@ -23,7 +23,7 @@ namespace HQ.Reports
 		/// <summary>
 		/// Runs once per process; later calls keep the first address and port until Shutdown.
 		/// </summary>
-		public static void Setup(App.ConnMgr inConnMgr)
+		public static void Setup(ConnMgr inConnMgr)
 		{
 			if (sClient != null) return;
 			string port = inConnMgr.ReadLocalSetting("REPORT_SERVER_PORT", "Report Server");
@@ -66,7 +66,7 @@ namespace HQ.Reports
 			sClient = new ReportClient(ip, kReportServerPort);
 		}
 
-		public static ReportClient GlobalClient(App.ConnMgr inConnMgr)
+		public static ReportClient GlobalClient(ConnMgr inConnMgr)
 		{
 			if (sClient == null) Setup(inConnMgr);
 			// Connects on every call, which may start the server process and block the caller for
