@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows.Forms;
 using HQ.ActionSys;
 using HQ.Polygraphs;
-using HQ.Polygraphs.ExamGeneration;
 
 namespace HQ
 {
@@ -862,7 +861,7 @@ namespace HQ
                     string lConcernTrim = lConcern.Trim();
                     bool lConcernChecked = false;
 
-                    if (lConcernTrim.StartsWith('+'))
+                    if (lConcernTrim.StartsWith("+"))
                     {
                         lConcernChecked = true;
                         lConcernTrim = lConcernTrim.Substring(1).Trim();

@@ -2,23 +2,14 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using HQ.App;
-using HQ.App.App_Interface;
 using HQ.EntryControl;
 using HQ.Accounting;
-using HQ.HQInterfaceServices;
-using HQ.LTHInterfaceServices;
 using System.Net.Sockets;
 using System.Net.Mail;
-using HQ.App.App_Interface.Mobile;
 using System.Runtime.CompilerServices;
 using System.Net.NetworkInformation;
 using System.Drawing.Printing;
 using NodaTime;
-using EmployeePosition = HQ.Sched.EmployeePosition;
-using OccurrenceClient = HQ.Sched.OccurrenceClient;
-using OccurrenceContract = HQ.Sched.OccurrenceContract;
-using OccurrenceDivision = HQ.Sched.OccurrenceDivision;
-using OccurrenceEmployee = HQ.Sched.OccurrenceEmployee;
 using Microsoft.CognitiveServices.Speech;
 using Microsoft.CognitiveServices.Speech.Audio;
 using Microsoft.CognitiveServices.Speech.Transcription;
@@ -57,7 +48,7 @@ namespace HQ.ActionSys
             {
                 logger.Log(inLockDoor ? "Door locked: " + doorCode : "Door Unlocked: " + doorCode);
 
-                UsageLog.RecordEmployeeAction(mConnMgr, inLockDoor ? UsageLog.EAction.eLockedDoor : UsageLog.EAction.eUnlockedDoor, e.ForeignKey);
+                UsageLog.RecordEmployeeAction(mConnMgr, inLockDoor ? UsageLog.EAction.eDoorLocked : UsageLog.EAction.eDoorUnlocked, e.ForeignKey, null);
             }
             else
             {

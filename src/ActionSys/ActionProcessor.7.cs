@@ -10,7 +10,6 @@ using Newtonsoft.Json;
 using HQ.CriteriaSys;
 using HQ.Reports;
 
-using PolygraphDetail = HQ.VSReports.PolygraphDetail;
 
 namespace HQ.ActionSys
 {
@@ -857,31 +856,6 @@ namespace HQ.ActionSys
             ui.ClearMessage();
             logger.Debug(ActionSysLocalization.s_ProcCompleted,null);
             return result;
-        }
-
-        struct SMyTestData
-        {
-            public string eac;
-            public string ptsc;
-            public string examinee;
-            public string requestor;
-            public string password;
-            public bool   hasMobile;
-            public bool   hasEyeDetect;
-            public bool   hasVerifEye;
-            public bool   isFollowupTnE;
-            public bool   hasSingleIssue;
-            public bool   hasMultiIssue;
-            public bool   hasScreening;
-            public bool   twoExams;
-            public bool   noShow;
-            public bool   hasVerifID;
-            public bool   didVerifID;
-            public bool   verifIDFailed;
-            public bool   hasIRIS;
-            public bool   hasIris;
-            public Employees.EScreeningScope scope;
-            public DateTime?      scheduleDate;
         }
 
         /// <summary>

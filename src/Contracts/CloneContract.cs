@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Threading;
 using Syncfusion.Windows.Forms.Grid;
 using HQ.App;
-using HQ.Data.Query;
-using HQ.OldDataset;
 
 namespace HQ.Contracts
 {
@@ -1803,7 +1801,7 @@ namespace HQ.Contracts
                     // keeps its own original start date instead of the clamped one.
                     if (endDate < StartDate)
                     {
-                        statusCode = Enum.Parse<Site.EStatus>("eInactive");
+                        statusCode = (Site.EStatus)Enum.Parse(typeof(Site.EStatus), "eInactive");
                         startDate = (DateTime)r["StartDate_"];
                     }
                     nq.AddInputParameter("@EndDate", endDate);

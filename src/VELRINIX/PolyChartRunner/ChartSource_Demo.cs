@@ -1,8 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Timer = System.Threading.Timer;
 
-namespace VELRINIX.PolyChartRunner;
+namespace HQ.PolyChartRunner;
 
 class ChartSource_Demo : IChartSource
 {

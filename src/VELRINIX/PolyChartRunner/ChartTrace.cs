@@ -1,6 +1,6 @@
 using System;
 
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
     public class ChartTrace
     {
@@ -33,7 +33,7 @@ namespace VELRINIX.PolyChartRunner
             Color = inColor;
             // System.Drawing drawing is Windows-only, so no Pen is made elsewhere. Pen stays null
             // there, and Color still holds the chosen value.
-            if ( !OperatingSystem.IsWindows())
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                 return;
             Pen = new System.Drawing.Pen(Color);
         }
@@ -47,7 +47,7 @@ namespace VELRINIX.PolyChartRunner
         {
             // This matches SetColor: off Windows there is no Pen to draw with, so nothing is
             // drawn.
-            if ( ! OperatingSystem.IsWindows())
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
                 return;
 
             var clipBound = e.ClipBounds;

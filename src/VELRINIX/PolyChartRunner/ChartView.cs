@@ -1,15 +1,13 @@
-using VELRINIX.PolyChartRunner;
+using HQ.PolyChartRunner;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Runtime.Versioning;
 using System.Windows.Forms;
-using static System.OperatingSystem;
 
-namespace VELRINIX.PolyChartRunner
+namespace HQ.PolyChartRunner
 {
-    [SupportedOSPlatform("windows")]
     public class ChartView : UserControl
     {
         private Color[] mDefColors = [Color.Red, Color.Blue, Color.Green, Color.Orange, Color.Purple, Color.Brown, Color.Black];
@@ -105,7 +103,7 @@ namespace VELRINIX.PolyChartRunner
 
         private void ChartView_Paint(object? sender, PaintEventArgs e)
         {
-            if (!IsWindows())
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT)
             {
                 return;
             }
