@@ -41,6 +41,52 @@ namespace HQ
 		}
 
 		/// <summary>
+		/// Adds a control to a panel's vertical stack (at the end, or at the top when inAtEnd is
+		/// false), as wide as the panel allows; inFocus scrolls to it and focuses it. Safe to call
+		/// from another thread.
+		/// </summary>
+		public static void InsertNewControl(Control inControl, Panel inPanel, bool inFocus = false, bool inAtEnd = true)
+		{
+			Insert(inControl, inPanel, inAtEnd ? -1 : 0, inFocus);
+		}
+
+		public static void InsertNewControlAtTop(Control inControl, Panel inPanel)
+		{
+			Insert(inControl, inPanel, 0, false);
+		}
+
+		/// <summary>
+		/// Adds a control right below inAfter (at the top when inAfter is null or not in the panel).
+		/// </summary>
+		public static void InsertNewControlAfter(Control inControl, Panel inPanel, Control inAfter, bool inFocus, bool inAtEnd)
+		{
+			int index = inAfter == null ? -1 : inPanel.Controls.GetChildIndex(inAfter, false);
+			Insert(inControl, inPanel, index + 1, inFocus);
+		}
+
+		private static void Insert(Control inControl, Panel inPanel, int inIndex, bool inFocus)
+		{
+			if (inPanel.InvokeRequired)
+			{
+				inPanel.Invoke(new ControlAddDelegate(c => Insert(c, inPanel, inIndex, inFocus)), inControl);
+				return;
+			}
+			inControl.Width = WidthForControl(inPanel);
+			// The stack is laid out from the top, so the scroll position must not shift it.
+			System.Drawing.Point scroll = inPanel.AutoScrollPosition;
+			inPanel.AutoScrollPosition = new System.Drawing.Point(0, 0);
+			inPanel.Controls.Add(inControl);
+			inPanel.Controls.SetChildIndex(inControl, inIndex < 0 ? inPanel.Controls.Count - 1 : inIndex);
+			ReorderControls(inPanel);
+			inPanel.AutoScrollPosition = new System.Drawing.Point(-scroll.X, -scroll.Y);
+			if (inFocus)
+			{
+				inPanel.ScrollControlIntoView(inControl);
+				inControl.Focus();
+			}
+		}
+
+		/// <summary>
 		/// Makes every visible control as wide as the panel allows; position and height are kept.
 		/// </summary>
 		public static void ResizeControls(Panel inPanel)

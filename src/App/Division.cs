@@ -227,7 +227,7 @@ namespace HQ.App
             {
                 // A ComboBox takes no separator, so the All option is the only item added before
                 // the divisions.
-                lPKAllOption = new PKListItem(null, "<All Divisions>");
+                lPKAllOption = new PKListItem((PrimaryKey)null, "<All Divisions>");
 
                 inCollection.Items.Add(lPKAllOption);
             }
@@ -285,7 +285,7 @@ namespace HQ.App
 
             if (inAllowAllOption)
             {
-                lPKAllOption = new PKListItem(null, "<All Divisions>");
+                lPKAllOption = new PKListItem((PrimaryKey)null, "<All Divisions>");
 
                 inCollection.Items.Add(lPKAllOption);
             }
