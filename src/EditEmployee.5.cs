@@ -4,11 +4,6 @@ using System.Data;
 using System.Windows.Forms;
 
 using HQ.EntryControl;
-using HQ.Secu;
-using HQ.Util.General;
-using HQ.Util.General.Application;
-using HQ.Util.General.NewDataSet;
-using HQ.Util.Unmanaged;
 
 namespace HQ {
 	//===========================================================================================================
@@ -55,16 +50,7 @@ namespace HQ {
 		//=======================================================================================================
 
 		private delegate void CloseWindowDelegate();
-		private delegate void SetGeneralCallback(DataRow row);
-		private delegate void SetPhotoInfoDelegate();
-		private delegate void SetupAddressesDelegate(DataTable dt);
-		private delegate void SetupEmailAddressesDelegate(DataTable dt);
-		private delegate void SetupEquipmentDelegate(DataTable dt);
-		private delegate void SetupFringeDelegate(List<EmpFringe> inFringe);
 		private delegate void SetupHistoryDelegate(DataTable dt);
-		private delegate void SetupLicensesDelegate(DataTable dt);
-		private delegate void SetupPhoneNumbersDelegate(DataTable dt);
-		private delegate void SetupSkillsDelegate(DataTable dt);
 
 		/// <summary>
 		/// Shared by every instance because it is static.

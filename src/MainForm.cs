@@ -1,53 +1,20 @@
 using System;
-using HQ.Common;
-using HQ.Common.Forms;
 
 using System.Windows.Forms;
-using HQ.Reporting;
-using HQ.UI;
+using Timer = System.Windows.Forms.Timer;
 using HQ.App;
-using HQ.UserManagement;
-using HQ.DataProcessing;
-using HQ.Connectivity;
-using HQ.Employees;
-using HQ.Equipment;
 using HQ.Accounting;
-using HQ.Backgrounds;
-using HQ.Common.Vehicles;
-using HQ.Common.MapUtils;
-using HQ.Common.Employees;
 using HQ.Scheduling;
-using HQ.Common.Radios;
-using HQ.Common.Communications;
-using HQ.Common.WorkScheduling;
-using HQ.Common.Employees.Assignments;
-using HQ.Common.HRSupport;
 using System.Diagnostics;
-using HQ.Common.QC;
-using HQ.Data;
-using HQ.Common.UserManagement;
 using HQ.BackgroundChecks;
-using HQ.Common.BadgeReader;
-using HQ.Patrons;
-using HQ.Common.Proposals;
-using HQ.Common.DirectDeposit;
 using System.ComponentModel;
-using HQ.Common.Excel;
 using System.Drawing;
 using Syncfusion.Windows.Forms.Tools;
-using HQ.Common.CallManager;
 using Syncfusion.SpellChecker;
-using HQ.Common.Payroll;
-using HQ.Common.Checks.Clients;
-using HQ.Common.Checks;
-using HQ.Common.Conversion;
 using NodaTime;
 using Syncfusion.Windows.Forms.BarcodeDecoder;
 using System.Runtime.InteropServices;
-using HQ.PayrollMgr;
 using System.Net;
-using HQ.Common.MapProximity;
-using HQ.Academy;
 
 namespace HQ
 {

@@ -2,22 +2,12 @@ using System;
 using System.Drawing;
 using System.Collections;
 using System.IO;
-using System.Windows;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Data;
-using ServerModule;
-using HQ.Util.Unmanaged;
 using HQ.HR;
 using HQ.Reports;
-using HQ.Payroll.Revenue;
 using HQ.Scheduling;
-using HQ.UI.Grading;
-using HQ.Common;
-using HQ.Common.Controls;
-using HQ.Util.General;
-using HQ.Util.General.Reporting;
-using HQ.Exceptions;
 using Syncfusion.Windows.Forms.Tools;
 using NodaTime;
 using NodaTime.Extensions;
@@ -33,17 +23,7 @@ namespace HQ
 
         private delegate void GeneralCallback_Key(PrimaryKey inKey);
 
-        private delegate void GetCurrentEmployeeDelegate(ref EmployeeListItem outItem);
-
-        private delegate void GetCurrentSiteDelegate(ref SiteListItem outItem);
-
         private delegate Employee GetSelectedEmployeeDelegate();
-
-        private delegate void PrepareToRunPostLoaderDelegate();
-
-        private delegate void SetCurrentSiteDelegate(SiteListItem inSite);
-
-        private delegate void ShowEmployeePhotoCallbackDelegate(bool inThumbnail, Employee inEmployee);
 
         private delegate void UpdateSiteCallback(SiteListItem inLVI);
 

@@ -13,7 +13,6 @@ using HQ.App;
 using HQ.DevSupport;
 using HQ.DocumentSup;
 using HQ.Sales;
-using HQ.UserSup;
 
 namespace HQ.Accounting
 {
@@ -50,7 +49,6 @@ namespace HQ.Accounting
         PdfLoadedDocument mPrint_PDF;
         PKListDialog mPreflightResDialog;
 
-        private System.ComponentModel.IContainer components;
         private ToolStripContainer toolStripContainer1;
         private ToolStrip ts_Charges;
         private ToolStripComboBox cb_Clients;

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net.Mail;
 using System.Threading;
@@ -49,7 +50,7 @@ public abstract class Logger
 
     protected static bool IsWindows()
     {
-        return OperatingSystem.IsWindows();
+        return Environment.OSVersion.Platform == PlatformID.Win32NT;
     }
 
     public virtual void StartSection()
