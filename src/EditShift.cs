@@ -1080,7 +1080,7 @@ namespace HQ
 			if (dlg.ShowDialog( this ) == DialogResult.Cancel)
 				return;
 
-            ArrayList		sel2 = dlg.GetSelection();
+            List<PKListItem> sel2 = dlg.GetSelection();
 
 			foreach (PKListItem item in sel2)
 			{
