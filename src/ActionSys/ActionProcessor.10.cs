@@ -10,6 +10,7 @@ using System.Diagnostics;
 using HQ.App;
 using HQ.CriteriaSys;
 using HQ.School;
+using static HQ.ActionSys.ActionSys;
 
 namespace HQ.ActionSys
 {
@@ -278,7 +279,7 @@ namespace HQ.ActionSys
 		}
 
 
-public static async System.Threading.Tasks.Task<bool> SetupOpenAI(HQ.App.ConnMgr inConnMgr)
+public static async System.Threading.Tasks.Task<bool> SetupOpenAI(HQ.ConnMgr inConnMgr)
         {
             if (OpenAI != null)
             {
@@ -899,7 +900,7 @@ WHERE FK_Classes=@ClassKey";
 							grpQuery.AddInputParameter("@Exp", expirationDate);
 						}
 
-						PrimaryKey reqTypesKey = grpQuery.Run(null);
+						PrimaryKey reqTypesKey = grpQuery.Run((PrimaryKey)null);
 
 
 						switch (reqType)
