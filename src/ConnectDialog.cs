@@ -1191,7 +1191,7 @@ namespace HQ
 		{
 			get
 			{
-				return new ConnMgr(Connection.EConnProtocol.eMySQL) { LoginName = "ResetHelper", LoginPassword = "<RESET_HELPER_PASSWORD>"};
+				return new ConnMgr(Connection.EConnProtocol.eMySQL) { LoginName = "ResetHelper", LoginPassword = mConnMgr.ReadMachineSetting("ResetHelperPassword", null)};
 			}
 		}
 

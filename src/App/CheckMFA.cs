@@ -67,7 +67,7 @@ namespace HQ.App
                 " AND (Device IS NULL OR Device=@Device)";
             Query q = new Query(inConnMgr, sQuery, "user_mfa");
             q.AddInputParameter("@FK_Users", inUserKey);
-            q.AddInputParameter("@Device", WindowsIdentity.GetCurrent().User.Value);
+            q.AddInputParameter("@Device", CurrentDevice());
             DataTable dt = await q.RunAsync();
             q.Close();
 
@@ -77,6 +77,22 @@ namespace HQ.App
                 ret = true;
 
             return ret;
+        }
+
+        /// <summary>
+        /// The account an MFA setting is bound to: the Windows account SID, or the account name
+        /// where the platform has no SIDs (Mono).
+        /// </summary>
+        public static string CurrentDevice()
+        {
+            try
+            {
+                return WindowsIdentity.GetCurrent().User.Value;
+            }
+            catch (NotImplementedException)
+            {
+                return WindowsIdentity.GetCurrent().Name;
+            }
         }
 
         /// <summary>

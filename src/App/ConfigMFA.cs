@@ -60,7 +60,7 @@ namespace HQ.App
         /// </summary>
         private void LoadData()
         {
-            mDevice = WindowsIdentity.GetCurrent().User.Value;
+            mDevice = CheckMFA.CurrentDevice();
             mDeviceName = System.Environment.MachineName;
 
             string sQuery = "SELECT * FROM user_mfa";
@@ -172,7 +172,7 @@ namespace HQ.App
             if (c_Device.Checked && mDevice == null)
             {
                 // save the new settings for this device only
-                mDevice = WindowsIdentity.GetCurrent().User.Value;
+                mDevice = CheckMFA.CurrentDevice();
                 mDeviceName = System.Environment.MachineName;
             }
 
