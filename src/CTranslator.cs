@@ -55,6 +55,8 @@ namespace HQ
 			return TranslateInternal(inValue.GetType().Name + "." + inValue.ToString(), inDefault, inRM);
 		}
 
+		public static string TranslateInternal<T>(T inValue, string inDefault, ResourceManager inRM = null) where T : Enum => TranslateInternal((Enum)inValue, inDefault, inRM);
+
 		/// <summary>
 		/// Looks the key up in inRM (the internal translator's ResourceManager when null) for the
 		/// current UI culture; a missing key or resource gives inDefault.

@@ -18,6 +18,14 @@ namespace HQ
 
 	public class Client : HQ.Scheduling.SchedulingElement
 	{
+		// Names in the clients table
+		public const string TableName = "clients";
+		public const string cPK_Index = "PK_Index";
+		public const string cName = "Name";
+		public const string cStatus = "Status";
+		public const string cFK_Divisions = "FK_Divisions";
+		public const string cClassification = "Classification";
+
 		/// <summary>
 		/// These values are stored as integers in the database, so existing numbers must not
 		/// change.

@@ -8,6 +8,15 @@ namespace HQ
 {
 	public class Contract : SchedulingElement
 	{
+		// Names in the contracts table (cPending names the parameter for the pending status)
+		public const string TableName = "contracts";
+		public const string cFK_Clients = "FK_Clients";
+		public const string cFK_Divisions = "FK_Divisions";
+		public const string cName = "Name";
+		public const string cStatus = "Status";
+		public const string cContractType = "ContractType";
+		public const string cPending = "Pending";
+
 		public enum EStatus
 		{
 			ePending = -1,

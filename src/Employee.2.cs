@@ -5,6 +5,7 @@ using System.Data;
 using System.Collections;
 
 using HQ.ActionSys;
+using HQ.Scheduling;
 
 namespace HQ
 {

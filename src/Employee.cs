@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
+using HQ.Scheduling;
 
 namespace HQ {
 	public partial class Employee : IDisposable {

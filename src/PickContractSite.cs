@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Windows.Forms;
+using HQ.Scheduling;
 
 namespace HQ
 {
@@ -357,7 +358,7 @@ namespace HQ
 			}
 			if (divKey == null && inClientKey != null)
 			{
-				divKey = Query.QuickQuery(mConnMgr, inClientKey, Customer.TableName, Customer.cFK_Divisions, divKey);
+				divKey = Query.QuickQuery(mConnMgr, inClientKey, Client.TableName, Client.cFK_Divisions, divKey);
 			}
 			if (divKey == null)
 			{
@@ -369,7 +370,7 @@ namespace HQ
 			string selStmt = "SELECT " + Division.cPK_Index + ", " + Division.cName +
 							" FROM " + Division.TableName +
 							" WHERE " + Division.cActive + "=@" + Division.cActive +
-							" AND " + PrimaryKey.IndexFieldName + " IN (";
+							" AND " + PrimaryKey.IndexField + " IN (";
 
 			bool first = true;
 			foreach (PrimaryKey inKey in userDivKeys)
@@ -428,31 +429,31 @@ namespace HQ
 			// client is counted only if it has an active contract of the requested type.
 			string anyInactives = mAllowInactive ? "" : " AND " + Contract.TableName + "." + Contract.cStatus + "<@ContractStatus";
 			// Hides clients unless their status is strictly between 100 and 300.
-			string inactives    = mAllowInactive ? "" : " AND " + Customer.cStatus + "<@" + Customer.cStatus + " AND " + Customer.cStatus + ">@" + Customer.cStatus + "2";
+			string inactives    = mAllowInactive ? "" : " AND " + Client.cStatus + "<@" + Client.cStatus + " AND " + Client.cStatus + ">@" + Client.cStatus + "2";
 
 			// HasContract is a count of contracts, not a flag. Clients with a count of zero are
 			// skipped below, so clients without a matching contract are never listed.
 			string selStmt = "SELECT " + PrimaryKey.KeyFields +
-						", " + Customer.cName +
+						", " + Client.cName +
 						", (SELECT COUNT(*) FROM " + Contract.TableName +
-						" WHERE " + Contract.TableName + "." + Contract.cFK_Clients + "=" + Customer.TableName + "." + Customer.cPK_Index +
+						" WHERE " + Contract.TableName + "." + Contract.cFK_Clients + "=" + Client.TableName + "." + Client.cPK_Index +
 						" AND " + Contract.TableName + "." + Contract.cContractType + "=@" + Contract.cContractType + anyInactives + ") AS HasContract" +
-						" FROM " + Customer.TableName +
-						" WHERE " + Customer.TableName + "." + Customer.cClassification + "=@" + Customer.cClassification + inactives +
-						"	AND " + Customer.cFK_Divisions + "=@" + Customer.cFK_Divisions +
-						" ORDER BY " + Customer.cName;
+						" FROM " + Client.TableName +
+						" WHERE " + Client.TableName + "." + Client.cClassification + "=@" + Client.cClassification + inactives +
+						"	AND " + Client.cFK_Divisions + "=@" + Client.cFK_Divisions +
+						" ORDER BY " + Client.cName;
 
-			Query query     = new Query(mConnMgr, selStmt, Customer.TableName, false);
-			query.AddInputParameter("@" + Customer.cFK_Divisions, sLastDiv);
-			query.AddInputParameter("@" + Customer.cClassification, (int)Customer.EClassification.eClient);
+			Query query     = new Query(mConnMgr, selStmt, Client.TableName, false);
+			query.AddInputParameter("@" + Client.cFK_Divisions, sLastDiv);
+			query.AddInputParameter("@" + Client.cClassification, (int)Client.EClassification.eClient);
 			query.AddInputParameter("@" + Contract.cContractType, (int)mContractType);
 			// These parameters exist only when the inactive filters were added to the text, so the
 			// two must stay in step.
 			if (mAllowInactive == false)
 			{
-				query.AddInputParameter("@" + Customer.cStatus + "", 300);
-				query.AddInputParameter("@" + Customer.cStatus + "2", 100);
-				query.AddInputParameter("@ContractStatus", (int)Contract.EContractStatus.eActive);
+				query.AddInputParameter("@" + Client.cStatus + "", 300);
+				query.AddInputParameter("@" + Client.cStatus + "2", 100);
+				query.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eCompleted);
 			}
 			DataTable dataTable = query.Run();
 			query.Close();
@@ -466,7 +467,7 @@ namespace HQ
 				bool hasContract = Query.ExtractBool(row, "HasContract", false);
 				if (hasContract == true)
 				{
-					string name = row[Customer.cName] as string;
+					string name = row[Client.cName] as string;
 					PKListItem item = new PKListItem(row, name);
 					lv_Clients.Items.Add(item);
 
@@ -534,7 +535,7 @@ namespace HQ
 			query.AddInputParameter("@" + Contract.cPending, -1);
 			if (mAllowInactive == false)
 			{
-				query.AddInputParameter("@" + Contract.cStatus, (int)Contract.EContractStatus.eActive);
+				query.AddInputParameter("@" + Contract.cStatus, (int)Contract.EStatus.eCompleted);
 			}
 			DataTable dataTable = query.Run();
 			query.Close();
@@ -594,7 +595,7 @@ namespace HQ
 			mContractKey.AddWhereParms(query, "@" + HQ.Site.cFK_Contracts);
 			if (mAllowInactive == false)
 			{
-				query.AddInputParameter("@" + HQ.Site.cStatus, (int)HQ.Site.ESiteStatus.eActive);
+				query.AddInputParameter("@" + HQ.Site.cStatus, (int)HQ.Site.EStatus.eActive);
 			}
 			DataTable dataTable = query.Run();
 			query.Close();
@@ -1029,5 +1030,15 @@ namespace HQ
 		{
 			mAllowInactive = c_ShowInactives.Checked;
 		}
+    }
+
+    /// <summary>
+    /// Names in the addresses table, in the pattern of Contract, Site and Post.
+    /// </summary>
+    public static class Addresses
+    {
+        public const string TableName = "addresses";
+        public const string cDescr = "Descr";
+        public const string cFK_Sites = "FK_Sites";
     }
 }

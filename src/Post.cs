@@ -8,6 +8,11 @@ namespace HQ
 {
     public class Post : SchedulingElement
     {
+        // Names in the posts table
+        public const string TableName = "posts";
+        public const string cFK_Sites = "FK_Sites";
+        public const string cName = "Name";
+        public const string cPIN = "PIN";
 
         List<LockStatus> mLocks = null;
         string mPIN;

@@ -44,6 +44,14 @@ Site
 Site
   : SchedulingElement
   {
+  // Names in the sites table
+  public const string TableName = "sites";
+  public const string cFK_Contracts = "FK_Contracts";
+  public const string cFK_Divisions = "FK_Divisions";
+  public const string cName = "Name";
+  public const string cPIN = "PIN";
+  public const string cStatus = "Status";
+
   public enum
 EStatus
   {

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 using HQ.App;
 using HQ.Scheduling;
+using Division = HQ.App.Division;
 
 namespace HQ
 {

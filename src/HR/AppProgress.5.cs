@@ -1,5 +1,6 @@
 using HQ.App;
 using HQ.Scheduling;
+using Division = HQ.App.Division;
 using Syncfusion.Windows.Forms;
 using Syncfusion.Windows.Forms.Grid.Grouping;
 using System;
