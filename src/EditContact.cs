@@ -136,7 +136,7 @@ namespace HQ
 				clientKey = mOwnerKey;
 				break;
 			case PrimaryKey.EOwner.eContract:
-				clientKey = Query.QuickQuery( mConnMgr, mOwnerKey, "contracts", "FK_Clients" );
+				clientKey = Query.QuickQuery( mConnMgr, mOwnerKey, "contracts", "FK_Clients", (PrimaryKey)null );
 				break;
 			case PrimaryKey.EOwner.eSite:
 				string siteSql = "SELECT contracts.FK_Clients " +

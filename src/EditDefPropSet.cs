@@ -187,7 +187,7 @@ namespace HQ
 		{
 			cb_Divisions.Items.Clear();
 			string sQuery = "SELECT PK_Index, Name FROM divisions WHERE Active=@Active ORDER BY Name";
-			Query titlesQ = new Query(mConnMgr, sQuery, "divisions", inSetChanged: false);
+			Query titlesQ = new Query(mConnMgr, sQuery, "divisions", inRequiresWriteAccess: false);
 			titlesQ.AddInputParameter("@Active", inValue: true);
 			DataTable titlesT = titlesQ.Run();
 			titlesQ.Close();
@@ -224,7 +224,7 @@ namespace HQ
 		private void LoadData()
 		{
 			string sQuery = "SELECT prop_types.Name, prop_types.ReportTitle, prop_types.ClientType, prop_types.FK_Divisions FROM prop_types WHERE prop_types.PK_Index=@FK_PropTypes";
-			Query propQ = new Query(mConnMgr, sQuery, "prop_types", inSetChanged: false);
+			Query propQ = new Query(mConnMgr, sQuery, "prop_types", inRequiresWriteAccess: false);
 			propQ.AddInputParameter("@FK_PropTypes", mPropTypesKey);
 			DataTable propT = propQ.Run();
 			propQ.Close();
@@ -262,7 +262,7 @@ namespace HQ
 		private void LoadPersonnel()
 		{
 			string sQuery = "SELECT prop_personnel.*,prop_defsets.MinBillRate, prop_defsets.MinWageRate,prop_defsets.PK_Index AS PropDefSetKey FROM prop_personnel LEFT JOIN prop_defsets ON prop_defsets.FK_PropPersonnel=prop_personnel.PK_Index WHERE prop_defsets.FK_PropTypes=@FK_PropTypes";
-			Query q = new Query(mConnMgr, sQuery, "prop_personnel", inSetChanged: false);
+			Query q = new Query(mConnMgr, sQuery, "prop_personnel", inRequiresWriteAccess: false);
 			q.AddInputParameter("@FK_PropTypes", mPropTypesKey);
 			DataTable t = q.Run();
 			q.Close();
@@ -284,7 +284,7 @@ namespace HQ
 		private void LoadEquipment()
 		{
 			string sQuery = "SELECT prop_equipment.*,prop_defsets.MinBillRate, prop_defsets.MinWageRate,prop_defsets.PK_Index AS PropDefSetKey FROM prop_equipment LEFT JOIN prop_defsets ON prop_defsets.FK_PropEquipment=prop_equipment.PK_Index WHERE prop_defsets.FK_PropTypes=@FK_PropTypes";
-			Query q = new Query(mConnMgr, sQuery, "prop_equipment", inSetChanged: false);
+			Query q = new Query(mConnMgr, sQuery, "prop_equipment", inRequiresWriteAccess: false);
 			q.AddInputParameter("@FK_PropTypes", mPropTypesKey);
 			DataTable t = q.Run();
 			q.Close();
@@ -320,7 +320,7 @@ namespace HQ
 		private void LoadVariables()
 		{
 			string sQuery = "SELECT prop_vars.*,prop_defsets.MinBillRate, prop_defsets.MinWageRate,prop_defsets.PK_Index AS PropDefSetKey FROM prop_vars LEFT JOIN prop_defsets ON prop_defsets.FK_PropVars=prop_vars.PK_Index WHERE prop_defsets.FK_PropTypes=@FK_PropTypes";
-			Query q = new Query(mConnMgr, sQuery, "prop_vars", inSetChanged: false);
+			Query q = new Query(mConnMgr, sQuery, "prop_vars", inRequiresWriteAccess: false);
 			q.AddInputParameter("@FK_PropTypes", mPropTypesKey);
 			DataTable t = q.Run();
 			q.Close();
@@ -472,14 +472,14 @@ namespace HQ
 		{
 			// Only personnel rows with no proposal and no type key are offered.
 			string sQuery = "SELECT PK_Index, Type FROM prop_personnel WHERE FK_Proposals IS NULL AND TypeKey IS NULL";
-			Query q = new Query(mConnMgr, sQuery, "prop_personnel", inSetChanged: false);
+			Query q = new Query(mConnMgr, sQuery, "prop_personnel", inRequiresWriteAccess: false);
 			DataTable t = q.Run();
 			q.Close();
-			PKListDialog list2 = new PKListDialog(ProposalsLocalization.s_AddPersonnelTitle, ProposalsLocalization.s_AddPersonnel, inMulti: true);
+			PKListDialog list2 = new PKListDialog(ProposalsLocalization.s_AddPersonnelTitle, ProposalsLocalization.s_AddPersonnel, inMultiSelect: true);
 			list2.AddColumn(ProposalsLocalization.s_Name);
 			foreach (DataRow r in t.Rows)
 			{
-				list2.AddRow(r, r["Type"] as string, inSelected: false);
+				list2.AddRow(r, r["Type"] as string);
 			}
 			if (list2.ShowDialog(this) == DialogResult.Cancel)
 			{
@@ -648,7 +648,7 @@ namespace HQ
 			NonQuery q = new NonQuery(mConnMgr);
 			foreach (LVI_Personnel item in mPersonnel)
 			{
-				if (item.Personnel.LVIStatus == Proposal.ELVIStatus.eNoChange)
+				if (item.Personnel.LVIStatus == Proposal.ELVIStatus.eNormal)
 				{
 					continue;
 				}
@@ -740,7 +740,7 @@ namespace HQ
 			{
 				e.LVIStatus = Proposal.ELVIStatus.eDeleted;
 			}
-			if (e.LVIStatus != Proposal.ELVIStatus.eNoChange)
+			if (e.LVIStatus != Proposal.ELVIStatus.eNormal)
 			{
 				if (e.LVIStatus == Proposal.ELVIStatus.eDeleted)
 				{
@@ -803,7 +803,7 @@ namespace HQ
 		/// </summary>
 		private void SaveVariable(Proposal.CVariable v, NonQuery q, PrimaryKey inPersonnelKey, PrimaryKey inEquipmentKey)
 		{
-			if (v.LVIStatus == Proposal.ELVIStatus.eNoChange)
+			if (v.LVIStatus == Proposal.ELVIStatus.eNormal)
 			{
 				return;
 			}

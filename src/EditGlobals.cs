@@ -172,7 +172,7 @@ namespace HQ {
         private void Save(Proposal.CVariable v) {
             NonQuery cmd = new NonQuery(mConnMgr);
             // Unchanged variables produce no database traffic.
-            if (v.LVIStatus == Proposal.ELVIStatus.eNoChange) { return; }
+            if (v.LVIStatus == Proposal.ELVIStatus.eNormal) { return; }
 
             // Delete?
             if (v.LVIStatus == Proposal.ELVIStatus.eDeleted) {

@@ -446,7 +446,7 @@ namespace HQ {
                          "FK_Divisions IN " + PrimaryKey.BuildList(divisions, false) + " ORDER BY Name";
             Query searchQuery = new Query(mConnMgr, cmd, "clients", false);
             searchQuery.AddInputParameter("@Status", (int)Client.EStatus.eActive);
-            searchQuery.AddInputParameter("@Classification", (int)Contact.EClassification.eCompany);
+            searchQuery.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
             DataTable results = searchQuery.Run();
             searchQuery.Close();
 
@@ -484,7 +484,7 @@ namespace HQ {
                          "FK_Divisions IN " + PrimaryKey.BuildList(divisions, false) + " ORDER BY Name";
             Query searchQuery = new Query(mConnMgr, cmd, "clients", false);
             searchQuery.AddInputParameter("@Status", (int)Client.EStatus.eActive);
-            searchQuery.AddInputParameter("@Classification", (int)Contact.EClassification.eCompany);
+            searchQuery.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
             DataTable results = searchQuery.Run();
             searchQuery.Close();
 
@@ -524,8 +524,8 @@ namespace HQ {
 				" ORDER BY clients.Name, contracts.Name";
             Query searchQuery = new Query(mConnMgr, cmd, "clients", false);
             searchQuery.AddInputParameter("@ClientStatus", (int)Client.EStatus.eActive);
-            searchQuery.AddInputParameter("@Classification", (int)Contact.EClassification.eCompany);
-            searchQuery.AddInputParameter("@Status", (int)Contract.EStatus.eEnded);
+            searchQuery.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
+            searchQuery.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted);
             searchQuery.AddInputParameter("@ContractType", (int)Contract.EContractType.eSecurity);
             DataTable results = searchQuery.Run();
             searchQuery.Close();
@@ -585,7 +585,7 @@ namespace HQ {
                          "WHERE Deprecated=@Deprecated AND `Type`=@Type ORDER BY Name";
             Query searchQuery = new Query(mConnMgr, cmd, "testtypes", false);
             searchQuery.AddInputParameter("@Deprecated", false);
-            searchQuery.AddInputParameter("@Type", (int)TestType.EType.ePolygraph);
+            searchQuery.AddInputParameter("@Type", (int)Tests.ETestTypes.ePolygraph);
             DataTable results = searchQuery.Run();
             searchQuery.Close();
 
@@ -648,8 +648,8 @@ namespace HQ {
                          "WHERE Deprecated=@Deprecated AND (`Type`=@Type OR `Type`=@SubType) ORDER BY Name";
             Query searchQuery = new Query(mConnMgr, cmd, "testtypes", false);
             searchQuery.AddInputParameter("@Deprecated", false);
-            searchQuery.AddInputParameter("@Type", (int)TestType.EType.eTest);
-            searchQuery.AddInputParameter("@SubType", (int)TestType.EType.eSubType);
+            searchQuery.AddInputParameter("@Type", (int)Tests.ETestTypes.eTopLevel);
+            searchQuery.AddInputParameter("@SubType", (int)Tests.ETestTypes.eSubTest);
             DataTable results = searchQuery.Run();
             searchQuery.Close();
 
@@ -766,7 +766,7 @@ namespace HQ {
             updateQuery.AddInputParameter("@SearchText", t_Search.Text);
             updateQuery.AddInputParameter("@Name", t_Name.Text);
             updateQuery.AddInputParameter("@Descr", t_Descr.Text);
-            updateQuery.AddInputParameter("@Repeat", (int)MailingList.ERepeat.eNoRepeat);
+            updateQuery.AddInputParameter("@Repeat", (int)MailingList.ERepeat.eInherit);
 
             // Run is given the current key and returns the list's key. For a new list this is how
             // mListKey is set before the division and item rows below refer to it.

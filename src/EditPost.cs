@@ -174,7 +174,7 @@ namespace HQ
 		protected void CreateDefaultShifts(bool inShowWarning)
 		{
 			// find out what's already been created
-			PrimaryKey contractKey = Query.QuickQuery(mConnMgr, mSiteKey, "sites", "FK_Contracts");
+			PrimaryKey contractKey = Query.QuickQuery(mConnMgr, mSiteKey, "sites", "FK_Contracts", (PrimaryKey)null);
 			string query = "SELECT * FROM sch_shifts WHERE FK_Sites=@FK_Sites OR FK_Contracts=@FK_Contracts";
 			Query q = new Query(mConnMgr, query, "sch_shifts");
 			q.AddInputParameter("@FK_Sites", mSiteKey);

@@ -366,7 +366,7 @@ namespace HQ
                     s2, 
                     row.IsNull("Division") ? "" : row["Division"] as string};
                 PKListItem item = new PKListItem(key, colums);
-                if (status == HQ.Site.EStatus.eInActive)
+                if (status == HQ.Site.EStatus.eInactive)
                     item.ForeColor = Color.Gray;
                 lv_Sites.Items.Add(item);
             }

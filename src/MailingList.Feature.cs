@@ -524,16 +524,16 @@ namespace HQ
                         if (!row.IsNull("SiteContractStatus"))
                         {
                             Contract.EStatus cs = (Contract.EStatus)(Int32)row["SiteContractStatus"];
-                            if ((inActive.Value && cs >= Contract.EStatus.eCanceled) ||
-                                (!inActive.Value && cs < Contract.EStatus.eCanceled))
+                            if ((inActive.Value && cs >= Contract.EStatus.eCompleted) ||
+                                (!inActive.Value && cs < Contract.EStatus.eCompleted))
                                 continue;
                         }
 
                         if (!row.IsNull("SiteStatus"))
                         {
                             Site.EStatus cs = (Site.EStatus)(Int32)row["SiteStatus"];
-                            if ((inActive.Value && cs >= Site.EStatus.ePending) ||
-                                (!inActive.Value && cs < Site.EStatus.ePending))
+                            if ((inActive.Value && cs != Site.EStatus.eActive) ||
+                                (!inActive.Value && cs == Site.EStatus.eActive))
                                 continue;
                         }
                     }
@@ -568,8 +568,8 @@ namespace HQ
                         if (!row.IsNull("ContractStatus"))
                         {
                             Contract.EStatus cs = (Contract.EStatus)(Int32)row["ContractStatus"];
-                            if ((inActive.Value && cs >= Contract.EStatus.eCanceled) ||
-                                (!inActive.Value && cs < Contract.EStatus.eCanceled))
+                            if ((inActive.Value && cs >= Contract.EStatus.eCompleted) ||
+                                (!inActive.Value && cs < Contract.EStatus.eCompleted))
                                 continue;
                         }
                     }
@@ -657,7 +657,7 @@ namespace HQ
             }
             else
             {
-                q.AddInputParameter("@Status", inActive.Value ? (Int32)Client.EStatus.eActive : (Int32)Client.EStatus.eExpired);
+                q.AddInputParameter("@Status", inActive.Value ? (Int32)Client.EStatus.eActive : (Int32)Client.EStatus.eInactive);
             }
             if (inSearchText != null)
                 q.AddInputParameter("@SearchText", "%" + inSearchText + "%");
@@ -1047,7 +1047,7 @@ namespace HQ
 
             Query q = new Query(inConnMgr, sqlCmd, "testtypes", false);
             q.AddInputParameter("@Deprecated", false);
-            q.AddInputParameter("@Type", (Int32)TestType.EType.ePolys);
+            q.AddInputParameter("@Type", (Int32)Tests.ETestTypes.ePolygraph);
             if (inSearchText != null)
                 q.AddInputParameter("@SearchText", "%" + inSearchText + "%");
             DataTable table = q.Run();
@@ -1446,7 +1446,7 @@ namespace HQ
             String sql = "SELECT PK_Index FROM contracts WHERE FK_Clients=@PK_Index AND contracts.Status<@Status";
             q.Reset(sql);
             client.AddWhereParms(q);
-            q.AddInputParameter("@Status", (Int32)Contract.EStatus.eCanceled);
+            q.AddInputParameter("@Status", (Int32)Contract.EStatus.eCompleted);
             DataTable table = q.Run();
             if (table.Rows.Count == 0)
                 return;
@@ -1486,7 +1486,7 @@ namespace HQ
             sql = "SELECT PK_Index FROM sites WHERE FK_Contracts=@PK_Index AND sites.Status=@Status";
             q.Reset(sql);
             contract.AddWhereParms(q);
-            q.AddInputParameter("@Status", (Int32)Site.EStatus.eNormal);
+            q.AddInputParameter("@Status", (Int32)Site.EStatus.eActive);
             table = q.Run();
             if (table.Rows.Count == 0)
                 return;

@@ -344,14 +344,14 @@ namespace HQ
 					"ORDER BY Name";
 
 			Query				qClients	= new Query(mConnMgr, sql, "clients", false);
-			qClients.AddInputParameter("@Status", (int)Client.eStatus.Active);
+			qClients.AddInputParameter("@Status", (int)Client.EStatus.eActive);
 			qClients.AddInputParameter("@Pending", -1);
-			qClients.AddInputParameter("@ConStatus", (int)Contract.eStatus.Active);
-			qClients.AddInputParameter("@Classification", (int)Client.eClassification.Normal);
+			qClients.AddInputParameter("@ConStatus", (int)Contract.EStatus.eCompleted);
+			qClients.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
 			if (rb_Security.Checked)
-				qClients.AddInputParameter("@ContractType", (int)Contract.eContractType.Security);
+				qClients.AddInputParameter("@ContractType", (int)Contract.EContractType.eSecurity);
 			else
-				qClients.AddInputParameter("@ContractType", (int)Contract.eContractType.Either);
+				qClients.AddInputParameter("@ContractType", (int)Contract.EContractType.eOffice);
 			DataTable			dtClients	= qClients.Run();
 			qClients.Close();
 
@@ -495,11 +495,11 @@ namespace HQ
 
 			Query				qContracts	= new Query(mConnMgr, sql, "contracts", false);
 			qContracts.AddInputParameter("@Pending", -1);
-			qContracts.AddInputParameter("@Status", (int)Contract.eStatus.Active);
+			qContracts.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted);
 			if (rb_Security.Checked)
-				qContracts.AddInputParameter("@ContractType", (int)Contract.eContractType.Security);
+				qContracts.AddInputParameter("@ContractType", (int)Contract.EContractType.eSecurity);
 			else
-				qContracts.AddInputParameter("@ContractType", (int)Contract.eContractType.Either);
+				qContracts.AddInputParameter("@ContractType", (int)Contract.EContractType.eOffice);
 			qContracts.AddInputParameter("@Start", mStartDate);
 			qContracts.AddInputParameter("@End", mEndDate);
 			DataTable			dtContracts	= qContracts.Run();

@@ -9,7 +9,7 @@ namespace HQ
             mIgnoreCase = inIgnoreCase;
         }
 
-        public StringSorter(ListView inListView, int inColumn, bool inIgnoreCase)
+        public StringSorter(ListView inListView, int inColumn, bool inIgnoreCase = false)
             : base(inListView, inColumn)
         {
             mIgnoreCase = inIgnoreCase;

@@ -513,7 +513,7 @@ namespace HQ.Contracts
                 nq.AddInputParameter("@Options", r["Options"]);
                 nq.AddInputParameter("@ScopeOwner", r["ScopeOwner"]);
                 nq.AddInputParameter("@ScopeOwnerKey", mContractKey);
-                map.mNew = nq.Run();
+                map.mNew = nq.Run((PrimaryKey)null);
 
                 // The same Query and NonQuery are reused for the plan's child rows, which are
                 // copied right after each plan insert.
@@ -654,7 +654,7 @@ namespace HQ.Contracts
                     nq.AddInputParameter("@FK_Contracts", r["FK_Contracts"]);
                     nq.AddInputParameter("@FK_PolyAuths", map.mNew);
                 }
-                fm.mNew = nq.Run();
+                fm.mNew = nq.Run((PrimaryKey)null);
                 mFringes.Add(fm);
             }
         }
@@ -753,7 +753,7 @@ namespace HQ.Contracts
             string sql = "SELECT poly_auths.* FROM poly_auths WHERE FK_Contracts=@FK_Contracts AND Status=@Status";
             Query q = new Query(mConnMgr, sql, "poly_auths");
             q.AddInputParameter("@FK_Contracts", mBaseContractKey);
-            q.AddInputParameter("@Status", (int)PolygraphContract.EPAStatus.eActive);
+            q.AddInputParameter("@Status", (int)Contract.EPolyExamStatus.eActive);
             DataTable dt = q.Run();
             q.Close();
 
@@ -794,7 +794,7 @@ namespace HQ.Contracts
                 nq.AddInputParameter("@ReleaseForm", r["ReleaseForm"]);
                 nq.AddInputParameter("@RestrictExaminerLevel", r["RestrictExaminerLevel"]);
                 nq.AddInputParameter("@PrefSite", prefSite);
-                auth_map.mNew = nq.Run();
+                auth_map.mNew = nq.Run((PrimaryKey)null);
 
                 // After reuse the EAC is cleared on the original authorisation, so the code now
                 // lives only on the copy.
@@ -934,7 +934,7 @@ namespace HQ.Contracts
 
                 SMap m = new SMap();
                 m.mOrig = new PrimaryKey(r);
-                m.mNew = nq.Run();
+                m.mNew = nq.Run((PrimaryKey)null);
                 mShifts.Add(m);
             }
             nq.Close();
@@ -1462,7 +1462,7 @@ namespace HQ.Contracts
                 eff = mStartDate;
             nq.AddInputParameter("@EffDate", eff);
 
-            return nq.Run();
+            return nq.Run((PrimaryKey)null);
         }
 
         private bool CreatePayRates()
@@ -1621,7 +1621,7 @@ namespace HQ.Contracts
                 nq.AddInputParameter("@Gender", r["Gender"]);
                 SMap m = new SMap();
                 m.mOrig = new PrimaryKey(r);
-                m.mNew = nq.Run();
+                m.mNew = nq.Run((PrimaryKey)null);
                 mAssignments.Add(m);
             }
             nq.Close();
@@ -1675,7 +1675,7 @@ namespace HQ.Contracts
 
                 SMap m = new SMap();
                 m.mOrig = new PrimaryKey(r);
-                m.mNew = nq.Run();
+                m.mNew = nq.Run((PrimaryKey)null);
                 mShifts.Add(m);
             }
             nq.Close();
@@ -1731,7 +1731,7 @@ namespace HQ.Contracts
 
                 SMap m = new SMap();
                 m.mOrig = new PrimaryKey(r);
-                m.mNew = nq.Run();
+                m.mNew = nq.Run((PrimaryKey)null);
                 mPosts.Add(m);
             }
             nq.Close();
@@ -1811,7 +1811,7 @@ namespace HQ.Contracts
                 
                 SMap m = new SMap();
                 m.mOrig = new PrimaryKey(r);
-                m.mNew = nq.Run();
+                m.mNew = nq.Run((PrimaryKey)null);
                 mSites.Add(m);
             }
 
@@ -1889,7 +1889,7 @@ namespace HQ.Contracts
             nq.AddInputParameter("@ContractType", (int)mContractType);
             // The new key must be set before any other step runs, since every later insert links
             // to it.
-            mContractKey = nq.Run();
+            mContractKey = nq.Run((PrimaryKey)null);
             return true;
         }
         #endregion

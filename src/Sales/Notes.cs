@@ -208,7 +208,7 @@ namespace HQ.Sales
                     // A badge brings in notes from all of the person's test series and all of
                     // their badges. Only the requested badge stays unmarked.
                     case PrimaryKey.EOwner.eBadge:
-                        emplKey     = Query.QuickQuery( inConnMgr, inOwnerKey, "badges", "FK_Employees" );
+                        emplKey     = Query.QuickQuery( inConnMgr, inOwnerKey, "badges", "FK_Employees", (PrimaryKey)null );
                         if ( emplKey != null )
                         {
                             string  sql;
@@ -236,7 +236,7 @@ namespace HQ.Sales
                         break;
 
                     case PrimaryKey.EOwner.eTestSeries:
-                        emplKey     = Query.QuickQuery( inConnMgr, inOwnerKey, "testseries", "FK_Employees" );
+                        emplKey     = Query.QuickQuery( inConnMgr, inOwnerKey, "testseries", "FK_Employees", (PrimaryKey)null );
                         if ( emplKey != null )
                         {
                             string  sql;
@@ -256,7 +256,7 @@ namespace HQ.Sales
                     case PrimaryKey.EOwner.ePolygraph:
                         // A polygraph key is looked up in the testseries table, so this owner
                         // shares its keys with test series records.
-                        emplKey         = Query.QuickQuery( inConnMgr, inOwnerKey, "testseries", "FK_Employees" );
+                        emplKey         = Query.QuickQuery( inConnMgr, inOwnerKey, "testseries", "FK_Employees", (PrimaryKey)null );
                         if ( emplKey != null )
                         {
                             string  sql;
@@ -286,7 +286,7 @@ namespace HQ.Sales
                         break;
 
                     case PrimaryKey.EOwner.eSchPolygraph:
-                        emplKey         = Query.QuickQuery( inConnMgr, inOwnerKey, "sch_polygraph", "FK_Employees" );
+                        emplKey         = Query.QuickQuery( inConnMgr, inOwnerKey, "sch_polygraph", "FK_Employees", (PrimaryKey)null );
                         if ( emplKey != null )
                         {
                             string      sql;
@@ -619,7 +619,7 @@ namespace HQ.Sales
             query.AddInputParameter( "@Flags", ( int ) flags );
             query.AddInputParameter( "@Exp", inExp );
 
-            noteKey   = query.Run();
+            noteKey   = query.Run((PrimaryKey)null);
 
             query.Close();
 
