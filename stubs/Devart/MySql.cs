@@ -288,7 +288,7 @@ namespace Devart.Data.MySql
                 return;
             }
             int thread = inConn.mInner.ServerThread;
-            var builder = new Inner.MySqlConnectionStringBuilder(inConn.mInner.ConnectionString) { Pooling = false };
+            var builder = new Inner.MySqlConnectionStringBuilder(inConn.mBuilder.ConnectionString) { Pooling = false };
             using (var killer = new Inner.MySqlConnection(builder.ConnectionString))
             {
                 Run(() =>
