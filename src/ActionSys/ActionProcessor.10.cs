@@ -10,6 +10,7 @@ using System.Diagnostics;
 using HQ.App;
 using HQ.CriteriaSys;
 using HQ.School;
+using static HQ.ActionSys.ActionSys;
 
 namespace HQ.ActionSys
 {
@@ -899,7 +900,7 @@ WHERE FK_Classes=@ClassKey";
 							grpQuery.AddInputParameter("@Exp", expirationDate);
 						}
 
-						PrimaryKey reqTypesKey = grpQuery.Run(null);
+						PrimaryKey reqTypesKey = grpQuery.Run((PrimaryKey)null);
 
 
 						switch (reqType)

@@ -11,6 +11,7 @@ using Syncfusion.HtmlConverter;
 using Syncfusion.HtmlConverter.Properties;
 
 using HQ.App;
+using HQ.RalleVia;
 
 namespace HQ.ActionSys
 {
@@ -262,7 +263,7 @@ namespace HQ.ActionSys
 			string atype = ActionSysLocalization.s_ActionNone;
 			switch (fieldtype)
 			{
-				case HQ.Util.Unmanaged.Groups.EFieldType.eText:
+				case HQ.Groups.EFieldType.eText:
 					{
 						string strValue = a.Value_Text;
 						// fill in {FIELD:name} text
@@ -313,16 +314,16 @@ namespace HQ.ActionSys
 						atype = ActionSysLocalization.s_ActionTextField;
 					}
 					break;
-				case HQ.Util.Unmanaged.Groups.EFieldType.eBoolean:
+				case HQ.Groups.EFieldType.eBoolean:
 					Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, a.Value_Bool);
 					atype = ActionSysLocalization.s_ActionBoolField;
 					break;
-				case HQ.Util.Unmanaged.Groups.EFieldType.eEnum:
+				case HQ.Groups.EFieldType.eEnum:
 					Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, a.Value_Enum);
 					atype = ActionSysLocalization.s_ActionEnumField;
 					break;
-				case HQ.Util.Unmanaged.Groups.EFieldType.eDate:
-				case HQ.Util.Unmanaged.Groups.EFieldType.eDateTime:
+				case HQ.Groups.EFieldType.eDate:
+				case HQ.Groups.EFieldType.eDateTime:
 					{
 						// The base date is now unless the action asks for the field's existing
 						// value. Unknown reference codes fall back to now.
@@ -371,7 +372,7 @@ namespace HQ.ActionSys
 								val = val.AddYears(qty);
 								break;
 						}
-						HQ.Util.Unmanaged.Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, val);
+						HQ.Groups.SetCustomField(mConnMgr, a.FieldKey, memkey, val);
 						atype = "date field";
 					}
 					break;
@@ -451,7 +452,7 @@ namespace HQ.ActionSys
 
 		private void ProcessAction_CreateDeduction(Event e, TriggerResultRow row, TriggerData trigger, ActionDetail a, IUserInterface ui, Logger logger)
 		{
-			PrimaryKey divkey = Query.QuickQuery(mConnMgr, e.OwnerKey, "employees", "FK_Divisions", null);
+			PrimaryKey divkey = Query.QuickQuery(mConnMgr, e.OwnerKey, "employees", "FK_Divisions", (PrimaryKey)null);
 			logger.Debug(String.Format(ActionSysLocalization.s_CreatingDed, e.OwnerKey.Index, divkey.Index));
 			string name = ActionSysLocalization.s_AESDed;
 			// Get the debt code
