@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using HQ.App;
 using Xunit;
@@ -69,14 +70,14 @@ namespace HQ.Tests.Core
         }
 
         [Fact]
-        public void CodeFromTheAuthenticatorPassesAndAnOldOneDoesNot()
+        public async Task CodeFromTheAuthenticatorPassesAndAnOldOneDoesNot()
         {
             ConnMgr connMgr = mDb.AdminSession();
             string secret = Guid.NewGuid().ToString().Replace("-", "");
             try
             {
                 SaveMfa(connMgr, secret, null);
-                Assert.True(CheckMFA.HasMFA(connMgr, connMgr.UserKey).Result);
+                Assert.True(await CheckMFA.HasMFA(connMgr, connMgr.UserKey));
 
                 Assert.Equal(DialogResult.OK, Verify(connMgr, Totp(secret, DateTime.UtcNow)));
                 Assert.NotEqual(DialogResult.OK, Verify(connMgr, Totp(secret, DateTime.UtcNow.AddHours(-1))));
@@ -88,16 +89,16 @@ namespace HQ.Tests.Core
         }
 
         [Fact]
-        public void SettingBoundToAnotherAccountIsNotAskedForHere()
+        public async Task SettingBoundToAnotherAccountIsNotAskedForHere()
         {
             ConnMgr connMgr = mDb.AdminSession();
             try
             {
-                Assert.False(CheckMFA.HasMFA(connMgr, connMgr.UserKey).Result);
+                Assert.False(await CheckMFA.HasMFA(connMgr, connMgr.UserKey));
                 SaveMfa(connMgr, "another-secret", "S-1-5-21-0-0-0-1001");
-                Assert.False(CheckMFA.HasMFA(connMgr, connMgr.UserKey).Result);
+                Assert.False(await CheckMFA.HasMFA(connMgr, connMgr.UserKey));
                 SaveMfa(connMgr, "this-secret", CheckMFA.CurrentDevice());
-                Assert.True(CheckMFA.HasMFA(connMgr, connMgr.UserKey).Result);
+                Assert.True(await CheckMFA.HasMFA(connMgr, connMgr.UserKey));
             }
             finally
             {
