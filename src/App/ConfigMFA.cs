@@ -109,7 +109,7 @@ namespace HQ.App
             if (dt.Rows.Count > 0)
             {
                 DataRow dr = dt.Rows[0];
-                mEmailAddress = (string)dr["Email"];
+                mEmailAddress = dr["Email"] as string;
             }
         }
 
