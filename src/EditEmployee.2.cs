@@ -256,6 +256,7 @@ namespace HQ
 				}
 					
 			}
+			mLoadedNames = new string[] { lName, fName, mName, suffix };
 
 			if(mKey != null && mDirtyComments && tb_Comments.Text.Length > 0)
 			{

@@ -12,7 +12,7 @@ namespace HQ {
 		//=======================================================================================================
 		//-------------------------------------	constructor	---------------------------------------------------
 
-		public EditLeave(ConnMgr inConnMgr, PrimaryKey inEmployeeKey, PrimaryKey inVacationKey) {
+		public EditLeave(ConnMgr inConnMgr, PrimaryKey inEmployeeKey, PrimaryKey inVacationKey = null) {
 			// Controls must exist before LoadData or PrepareForNew touches them.
 			InitializeComponent();
 

@@ -297,7 +297,7 @@ namespace HQ
 			lQuery.AddInputParameter("@Status", (int)EStatus.eActive);
 			lQuery.AddInputParameter("@Classification", (int)EClassification.eEmployee);
 			lQuery.AddInputParameter("@StandIn", (int)EClassification.eStandIn);
-			lQuery.AddInputParameter("@Permission", (int)EAuthority.eWarn);
+			lQuery.AddInputParameter("@Permission", (int)Authorizations.EPermission.eGranted);
 			DataTable lDT = lQuery.Run();
 			lQuery.Close();
 
@@ -312,7 +312,7 @@ namespace HQ
 			string s = "SELECT FK_Employees,FK_AuthTypes,Permission,Exp,Comment,`Date`, authtypes.BadgeCode FROM authorizations INNER JOIN authtypes ON authorizations.FK_AuthTypes=authtypes.PK_Index WHERE FK_Employees=@FK_Employees AND Permission>=@Permission";
 			Query lQuery = new Query(inConnMgr, s, "authorizations");
 			lQuery.AddInputParameter("@FK_Employees", mKey);
-			lQuery.AddInputParameter("@Permission", (int)EAuthority.eWarn);
+			lQuery.AddInputParameter("@Permission", (int)Authorizations.EPermission.eGranted);
 			DataTable lDT = lQuery.Run();
 			lQuery.Close();
 
@@ -838,7 +838,7 @@ namespace HQ
 		/// swallowed, and an unsaved employee key means nothing is written.
 		/// </summary>
 		public static async void AddHistoryEntry(PrimaryKey inKey, ConnMgr inConnMgr,
-			EEvents inEvent, string inDescr, string inComment)
+			EEvents inEvent, string inDescr, string inComment = null)
 		{
 			if (inKey == null)
 				return;	//Key not yet saved

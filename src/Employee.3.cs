@@ -385,7 +385,7 @@ namespace HQ
 							nq.AddInputParameter( "@Date", DateTime.Today );
 							nq.AddInputParameter( "@FK_Users", inConnMgr.UserKey );
 							nq.AddInputParameter( "@FK_Employees", inKey );
-							nq.AddInputParameter( "@Permission", (Int32)Employee.EAuthStatus.ePass );
+							nq.AddInputParameter( "@Permission", (Int32)Authorizations.EPermission.eGranted );
 							nq.AddInputParameter( "@FK_AuthTypes", authType );
 							nq.AddInputParameter( "@Comment", HQ.EmployeeLocalization.s_HireAuthAuto );
 							nq.Run();

@@ -65,7 +65,7 @@ namespace HQ
 			q.AddInputParameter("@SiteKey", siteKey);
 			q.AddInputParameter("@ContractKey", contractKey);
 			q.AddInputParameter("@ClientKey", clientKey);
-			q.AddInputParameter("@EmergencyContact", (Int32)PhoneNumber.EOptions.eEmergency);
+			q.AddInputParameter("@EmergencyContact", (Int32)Equipment.EPhoneNumOptions.eEmergencyContact);
 			DataTable dt = q.Run();
 			foreach (DataRow row in dt.Rows)
 			{
@@ -461,9 +461,9 @@ namespace HQ
 			q.AddInputParameter("@ContractKey", inContractKey);
 			q.AddInputParameter("@SiteKey", inSiteKey);
 			q.AddInputParameter("@PostKey", inPostKey);
-			q.AddInputParameter("@Perms", (int)Supervisor.EPermissions.eSchedule);
+			q.AddInputParameter("@Perms", (int)HQ.Scheduling.Permission.EPermissions.eEdit);
 			// The status test relies on every kept status being numerically below eTerminated.
-			q.AddInputParameter("@EmpStatus", (int)EmployeeStatusTable.EValidOptions.eTerminated);
+			q.AddInputParameter("@EmpStatus", (int)EStatus.eTerminated);
 			q.AddInputParameter("@CanSchedule", false);
 			dtDivs = q.Run();
 			foreach (DataRow row in dtDivs.Rows)

@@ -27,9 +27,9 @@ namespace HQ
                          " ORDER BY actions_events.StartDate";
             // Events are ordered by StartDate, so row 0 below is the earliest pending termination;
             // any later ones are left in place.
-            Query sQuery = new Query(inConnMgr, sSQL, "actions_events", _TableLock.No);
-            sQuery.AddInputParameter("@Event", Actions.EEventType.eStatusTerminated);
-            sQuery.AddInputParameter("@Owner", (int)Actions.EOwner.eEmployee);
+            Query sQuery = new Query(inConnMgr, sSQL, "actions_events", false);
+            sQuery.AddInputParameter("@Event", (int)EEvents.ePendingTermination);
+            sQuery.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eEmployee);
             sQuery.AddInputParameter("@OwnerKey", inKey);
             DataTable sEvents = sQuery.Run();
             sQuery.Close();
@@ -323,7 +323,7 @@ namespace HQ
 						 "FROM licenses " +
 						 "INNER JOIN licensetypes ON licenses.FK_LicenseTypes=licensetypes.PK_Index " +
 						 "WHERE FK_LicenseTypes=@FK_LicenseTypes AND FK_Employees=@FK_Employees";
-			Query sQuery = new Query(inConnMgr, sSQL, "licenses", _TableLock.No);
+			Query sQuery = new Query(inConnMgr, sSQL, "licenses", false);
 			inBaseLicenseKey.AddWhereParms(sQuery, "@FK_LicenseTypes");
 			inEmployeeKey.AddWhereParms(sQuery, "@FK_Employees");
 			DataTable sListTable = sQuery.Run();
@@ -752,7 +752,7 @@ namespace HQ
             if ((sEntry != null) && !inIgnoreCache) { return (sEntry.Type == Authorizations.EPermission.eGranted); }
 
 			string sSQL = "SELECT Permission FROM authorizations WHERE FK_AuthTypes=@FK_AuthTypes AND FK_Employees=@FK_Employees";
-			Query sQuery = new Query(inConnMgr, sSQL, "authorizations", _TableLock.No);
+			Query sQuery = new Query(inConnMgr, sSQL, "authorizations", false);
 			inAuthTypeKey.AddWhereParms(sQuery, "@FK_AuthTypes");
 			inEmployeeKey.AddWhereParms(sQuery, "@FK_Employees");
 			DataTable sTable = sQuery.Run();

@@ -36,6 +36,14 @@ namespace HQ
             return new PrimaryKey(t.Rows[0]);
         }
 
+        /// <summary>
+        /// Opens the TOPS licensing portal for the person, with their TOPS information beside it.
+        /// </summary>
+        public static void ShowPSBWebsite(ConnMgr inConnMgr, PrimaryKey inEmployeeKey)
+        {
+            TOPSSupport.GetTOPSSupport(inConnMgr).OpenPSBWebsiteForEmployee(inEmployeeKey);
+        }
+
         public static void PrintLicensePicture(ConnMgr inConnMgr, PrimaryKey inEmployeeKey)
         {
             String cmd = "SELECT employees.FirstName,employees.LastName,employees.EmployeeID,empphotos.Photo FROM employees INNER JOIN empphotos ON empphotos.FK_Employees=employees.PK_Index WHERE employees." + PrimaryKey.WhereClause;

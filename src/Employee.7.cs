@@ -483,8 +483,8 @@ namespace HQ
 					bool fndPref = false;
 					foreach (DataRow row in dt.Rows)
 					{
-						CAddress.EOptions options = (CAddress.EOptions)(int)row["Options"];
-						if ((options & CAddress.EOptions.ePreferred) != 0)
+						AddressSup.EOptions options = (AddressSup.EOptions)(int)row["Options"];
+						if ((options & AddressSup.EOptions.ePrimary) != 0)
 						{
 							fndPref = true;
 							SetupAddress(sd, row["Address"], row["City"], row["State"], row["Zip"]);

@@ -215,9 +215,9 @@ namespace HQ
 						if (super.Type == Supervisor.EType.eManagement && super.EEOWeight == 0)
 							continue;
 
-						// This relies on the EType ordering: anything after ePostSupervisor is
+						// This relies on the EType ordering: anything after ePost is
 						// omitted.
-						if (super.Type > Supervisor.EType.ePostSupervisor)
+						if (super.Type > Supervisor.EType.ePost)
 							continue; // don't list supervisors higher than this
 
 						// Only supervisors with a phone number are listed.
@@ -426,7 +426,7 @@ namespace HQ
 			Query query = new Query(inConnMgr, sql, "employees", false);
 			// Only employees whose Status value is below eActive's value are counted.
 			query.AddInputParameter("@Status", (int)Employee.EStatus.eActive);
-			query.AddInputParameter("@Classification", (int)Employee.EClassification.eInformed);
+			query.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
 			if (!selDiv.AllDivisions)
 			{
 				int i = 0;
@@ -478,7 +478,7 @@ namespace HQ
 			query.AddInputParameter("@FK_Receivables", pkl.Selection);
 			query.AddInputParameter("@Complete", false);
 			query.AddInputParameter("@Status", (int)HQ.Employee.EStatus.eActive);
-			query.AddInputParameter("@Classification", (int)HQ.Employee.EClassification.eInformed);
+			query.AddInputParameter("@Classification", (int)HQ.Employee.EClassification.eEmployee);
 			dt = query.Run();
 			query.Close();
 

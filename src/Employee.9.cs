@@ -16,7 +16,9 @@ namespace HQ
 		public delegate void PhotoLoadedCallback(bool inThumbnail, Employee inEmployee);
 
 		//beware:	these values are stored in the database
-		public enum EClassification { eUnknown = 0, eApplicant = 100, eEmployee = 200, eContractor = 300, eContact = 400, eBadgingPerson = 500, eAnonymous = 600, eSchedulingStandIn = 1000 }
+		public enum EClassification { eUnknown = 0, eApplicant = 100, eEmployee = 200, eContractor = 300, eContact = 400, eBadgingPerson = 500, eAnonymous = 600, eSchedulingStandIn = 1000,
+			// other names the code uses for the same values
+			eStandIn = eSchedulingStandIn, eWorker = eEmployee }
 
 		/// <summary>
 		/// The numeric values of these enums are written to and read from the database, so an
@@ -193,7 +195,10 @@ namespace HQ
 
 		public enum EScheduleOptions { eNone = 0, eAlwaysFilterByContract = 1, eNeverFilterByContract = 2 }
 
-		public enum EStatus { eUnknown = -1, eSetup = 0, ePending = 100, eActive = 200, eHolding = 250, eExpired = 260, eInactive = 300 }
+		public enum EStatus { eUnknown = -1, eSetup = 0, ePending = 100, eActive = 200, eHolding = 250, eExpired = 260, eInactive = 300,
+			// other names the code uses for the same values: eHolding reads "on leave" for staff and
+			// Terminate sets eInactive
+			eOnLeave = eHolding, eTerminated = eInactive }
 
 		private static List<Permissions.SPerm<Authorizations.EPermission, PrimaryKey>> sPermCache = new List<Permissions.SPerm<Authorizations.EPermission, PrimaryKey>>();
 
@@ -623,6 +628,46 @@ namespace HQ
 				{
 					mComm = value ? 'C' : 'N';
 				}
+			}
+		}
+
+		/// <summary>
+		/// Adds the hours of a Cougar time report (tab-separated: employee ID, post, rate, hours;
+		/// lines that do not parse, such as headings, are skipped) to the person data.
+		/// </summary>
+		static void LoadCougarData(List<InTimePersonData> ioData, string inFileName)
+		{
+			LoadTimeFile(ioData, inFileName, "");
+		}
+
+		/// <summary>
+		/// Adds the hours of an InTime export (inReportName.txt, laid out as the Cougar report) to
+		/// the person data. InTime numbers staff without the division prefix, so inPrefix is put in
+		/// front of each ID; inDivisionKey names the division the export came from.
+		/// </summary>
+		static void LoadInTimeData(List<InTimePersonData> ioData, string inReportName, string inPrefix, int inDivisionKey)
+		{
+			LoadTimeFile(ioData, inReportName + ".txt", inPrefix);
+		}
+
+		static void LoadTimeFile(List<InTimePersonData> ioData, string inFileName, string inPrefix)
+		{
+			foreach (string line in File.ReadAllLines(inFileName))
+			{
+				string[] fields = line.Split('\t');
+				double rate, hours;
+				if (fields.Length < 4 || !double.TryParse(fields[2], out rate) || !double.TryParse(fields[3], out hours))
+					continue;
+				string id = fields[0].Trim();
+				if (!id.StartsWith(inPrefix))
+					id = inPrefix + id;
+				InTimePersonData person = ioData.Find(p => p.ID == id);
+				if (person == null)
+				{
+					person = new InTimePersonData(id);
+					ioData.Add(person);
+				}
+				person.Add(rate, hours, fields[1].Trim());
 			}
 		}
 

@@ -543,7 +543,7 @@ namespace HQ
                     break;
                     
                     case (1):
-                    search_query.AddInputParameter("@Emp_Status", (int)Employee.EStatus.eSuspended);
+                    search_query.AddInputParameter("@Emp_Status", (int)Employee.EStatus.eHolding);
                     break;
 
                     case (2):
@@ -561,7 +561,7 @@ namespace HQ
                     break;
                     
                     case (1):
-                    search_query.AddInputParameter("@App_Status", (int)Employee.EStatus.eSuspended);
+                    search_query.AddInputParameter("@App_Status", (int)Employee.EStatus.eHolding);
                     break;
 
                     case (2):

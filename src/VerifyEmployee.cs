@@ -596,7 +596,7 @@ namespace HQ
 
             q.Reset(sql);
             q.AddInputParameter("@Number", t_EmployeeID.Text);
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;
@@ -619,7 +619,7 @@ namespace HQ
 
             q.Reset(sql);
             q.AddInputParameter("@Number", num);
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;
@@ -656,7 +656,7 @@ namespace HQ
             q.AddInputParameter("@Number", t_EmployeeID.Text.ToUpper());
             q.AddInputParameter("@PIN", t_EmployeeID.Text);
             q.AddInputParameter("@SSN", SSNFilter.Strip(t_EmployeeID.Text));
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;
@@ -677,7 +677,7 @@ namespace HQ
             q.Reset(sql);
             q.AddInputParameter("@Num1", t_EmployeeID.Text);
             q.AddInputParameter("@Num2", t_EmployeeID.Text);
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;

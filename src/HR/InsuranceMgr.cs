@@ -99,7 +99,7 @@ public partial class InsuranceMgr : Form {
         }
         Query query = new Query(mConnMgr, sqlStr, "employees", false);
         query.AddInputParameter("@Status", (int)Employee.EStatus.eTerminated);
-        query.AddInputParameter("@Classification", (int)Employee.EClassification.eRegular);
+        query.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
         query.AddInputParameter("@Enrolled", (int)EEnrollmentStatus.eEnrolled);
         if (plan != null) {
             query.AddInputParameter("@ThePlan", plan.Key);
