@@ -80,7 +80,7 @@ namespace HQ
             
             if (Checklist.Template != null)
             {
-                ClientUser.EUserType responsibleRole = Checklist.Template.ResponsibleParty;
+                PrimaryKey.EOwner responsibleRole = Checklist.Template.ResponsibleParty;
             }
 
             Color backColor = Color.White;

@@ -342,9 +342,9 @@ namespace HQ
             }
             if (inItemOwner == PrimaryKey.EOwner.eGroupMemField)
             {
-                PrimaryKey groupField = await Query.QuickQueryAsync(inConnMgr, inItemKey, "empgroupmemfields", "FK_EmpGroupFields");
+                PrimaryKey groupField = await Query.QuickQueryAsync(inConnMgr, inItemKey, "empgroupmemfields", "FK_EmpGroupFields", (PrimaryKey)null);
                 TemplateLoadItem.Add(loaditems, PrimaryKey.EOwner.eGroupField, groupField);
-                PrimaryKey group = await Query.QuickQueryAsync(inConnMgr, groupField, "empgroupfields", "FK_Groups");
+                PrimaryKey group = await Query.QuickQueryAsync(inConnMgr, groupField, "empgroupfields", "FK_Groups", (PrimaryKey)null);
                 TemplateLoadItem.Add(loaditems, PrimaryKey.EOwner.eGroup, group);
             }
 

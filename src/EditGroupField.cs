@@ -81,7 +81,7 @@ namespace HQ
 			// type leaves all default controls disabled.
 			switch((Groups.EFieldType)cb_Type.SelectedIndex)
 			{
-				case Groups.EFieldType.eString:
+				case Groups.EFieldType.eText:
 					t_DefString.Enabled = true;
 					break;
 				case Groups.EFieldType.eBoolean:
@@ -91,7 +91,7 @@ namespace HQ
 				case Groups.EFieldType.eDate:
 					dt_DefDate.Enabled = true;
 					break;
-				case Groups.EFieldType.eTimestamp:
+				case Groups.EFieldType.eDateTime:
 					dt_DefDate.Enabled = true;
 					dt_DefTime.Enabled = true;
 					break;
@@ -343,23 +343,23 @@ namespace HQ
 			string additionalConstraint_SELECT = null;
 			switch((Groups.EFieldType)cb_Type.SelectedIndex)
 			{
-				case Groups.EFieldType.eAuthType:
+				case Groups.EFieldType.eAuthorization:
 					table = "authtypes";
 					break;
-				case Groups.EFieldType.eLicenseType:
+				case Groups.EFieldType.eLicense:
 					table = "licensetypes";
 					break;
-				case Groups.EFieldType.eSkillType:
+				case Groups.EFieldType.eSkill:
 					table = "skilltypes";
 					break;
-				case Groups.EFieldType.eTestType:
+				case Groups.EFieldType.eTest:
 					table = "testtypes";
 					columnName = "Name";
 					break;
-				case Groups.EFieldType.eReceivables:
+				case Groups.EFieldType.eReceivable:
 					table = "receivables";
 					break;
-				case Groups.EFieldType.eEmployeeGroup:
+				case Groups.EFieldType.eGroup:
 					table = "empgroups";
 					columnName = "Name";
 					isActive = false;
@@ -422,7 +422,7 @@ namespace HQ
 				// carries one.
 				bool enable = (mField.Values != null);
 				// Check if null because we may be creating a new field, but we initialize values list.
-				if(mField.New && cb_Type.SelectedIndex == (int)Groups.EFieldType.eCheckbox) enable = true; // let this type have values list
+				if(mField.New && cb_Type.SelectedIndex == (int)Groups.EFieldType.eEnum) enable = true; // let this type have values list
 				lv_Values.Enabled = enable;
 				b_Add.Enabled = enable;
 				b_Edit.Enabled = enable;

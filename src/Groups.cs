@@ -1551,6 +1551,15 @@ namespace HQ
         }
         #endregion
 
+        #region EGroupEvents...
+
+        public enum EGroupEvents
+        {
+            eNone,
+            eBulkEntered
+        }
+        #endregion
+
         #region EFieldType...
 
         public enum EFieldType
@@ -1895,7 +1904,7 @@ namespace HQ
             {
                 q.AddInputParameter("@Color", ((Color)inColor).ToArgb());
             }
-            PrimaryKey memKey = q.Run();
+            PrimaryKey memKey = q.Run((PrimaryKey)null);
             q.Close();
 
             // Record event in either the employee log or phantom event monitor.
@@ -1935,7 +1944,7 @@ namespace HQ
             }
             q.AddInputParameter("@Ref", inRefKey);
             q.AddInputParameter("@RefOwner", (int)inRefOwner);
-            PrimaryKey memKey = q.Run();
+            PrimaryKey memKey = q.Run((PrimaryKey)null);
             q.Close();
 
             // Record event in either the employee log or phantom event monitor.
@@ -2085,7 +2094,7 @@ namespace HQ
             {
                 q.AddInputParameter("@Color", ((Color)inColor).ToArgb());
             }
-            return q.Run();
+            return q.Run((PrimaryKey)null);
         }
 
 //----------------------------------------------------------------
@@ -2107,7 +2116,7 @@ namespace HQ
             q.AddInputParameter("@Ordinal", inOrdinal);
             q.AddInputParameter("@FK_DepType", inDepTypeKey);
 
-            return q.Run();
+            return q.Run((PrimaryKey)null);
         }
 
         public static PrimaryKey CreateEnum(ConnMgr inConnMgr,
@@ -2119,7 +2128,7 @@ namespace HQ
             q.AddInputParameter("@Value", inValue);
             q.AddInputParameter("@FK_EmpGroupFields", inGroupFieldKey);
 
-            return q.Run();
+            return q.Run((PrimaryKey)null);
         }
 
         public static EFieldType GetFieldType(ConnMgr inConnMgr,
@@ -2160,7 +2169,7 @@ namespace HQ
             q.AddInputParameter("@FK_EmpGroupMems", inMemberKey);
             q.AddInputParameter("@FK_EmpGroupFields", inFieldKey);
             q.AddInputParameter("@Value", inValue);
-            return q.Run();
+            return q.Run((PrimaryKey)null);
         }
         public static PrimaryKey SetCustomField(ConnMgr inConnMgr, PrimaryKey inFieldKey, PrimaryKey inMemberKey, DateTime inValue)
         {
@@ -2170,7 +2179,7 @@ namespace HQ
             q.AddInputParameter("@FK_EmpGroupMems", inMemberKey);
             q.AddInputParameter("@FK_EmpGroupFields", inFieldKey);
             q.AddInputParameter("@Value", inValue);
-            PrimaryKey result = q.Run();
+            PrimaryKey result = q.Run((PrimaryKey)null);
             q.Close();
             return result;
         }
@@ -2182,7 +2191,7 @@ namespace HQ
             q.AddInputParameter("@FK_EmpGroupMems", inMemberKey);
             q.AddInputParameter("@FK_EmpGroupFields", inFieldKey);
             q.AddInputParameter("@Value", inValue);
-            PrimaryKey result = q.Run();
+            PrimaryKey result = q.Run((PrimaryKey)null);
             q.Close();
             return result;
         }
@@ -2194,7 +2203,7 @@ namespace HQ
             q.AddInputParameter("@FK_EmpGroupMems", inMemberKey);
             q.AddInputParameter("@FK_EmpGroupFields", inFieldKey);
             q.AddInputParameter("@Value", inValue);
-            PrimaryKey result = q.Run();
+            PrimaryKey result = q.Run((PrimaryKey)null);
             q.Close();
             return result;
         }
@@ -2370,7 +2379,7 @@ namespace HQ
                 {
                     q.AddInputParameter("@Color", item.BackColor.ToArgb());
                 }
-                PrimaryKey memKey = q.Run();
+                PrimaryKey memKey = q.Run((PrimaryKey)null);
 
                 // The value is written with the same NonQuery right after the member insert,
                 // because the insert's key is needed first.
@@ -2861,7 +2870,7 @@ namespace HQ
             insert.AddInputParameter("@EmailOptions", groups.Rows[0]["EmailOptions"]);
             insert.AddInputParameter("@EmailDescr", groups.Rows[0]["EmailDescr"]);
 
-            PrimaryKey groupKey = insert.Run();
+            PrimaryKey groupKey = insert.Run((PrimaryKey)null);
 
             // Create field copies.
             sql = "SELECT * FROM empgroupfields WHERE FK_Groups=@FK_Groups";
@@ -2890,7 +2899,7 @@ namespace HQ
                 insert.AddInputParameter("@Width", group["Width"]);
                 insert.AddInputParameter("@FK_DepType", group["FK_DepType"]);
 
-                PrimaryKey newFieldKey = insert.Run();
+                PrimaryKey newFieldKey = insert.Run((PrimaryKey)null);
 
                 SFieldMap map = new SFieldMap();
                 map.mOrigField = new PrimaryKey(group, PrimaryKey.EOwner.eUnknown);
@@ -2914,7 +2923,7 @@ namespace HQ
                         insert.Reset(sql2);
                         insert.AddInputParameter("@Value", @enum["Value"]);
                         insert.AddInputParameter("@FK_EmpGroupFields", newFieldKey);
-                        PrimaryKey newEnumKey = insert.Run();
+                        PrimaryKey newEnumKey = insert.Run((PrimaryKey)null);
 
                         SFieldMap emap = new SFieldMap();
                         emap.mOrigField = new PrimaryKey(@enum, PrimaryKey.EOwner.eUnknown);
@@ -3063,7 +3072,7 @@ namespace HQ
                 insert.AddInputParameter("@FK_Groups", inNewGroupKey);
                 insert.AddInputParameter("@FK_Employees", mem["FK_Employees"]);
                 insert.AddInputParameter("@Color", mem["Color"]);
-                PrimaryKey newMemKey = insert.Run();
+                PrimaryKey newMemKey = insert.Run((PrimaryKey)null);
 
                 // Get custom fields.
                 string sql2 = "SELECT * FROM empgroupmemfields WHERE FK_EmpGroupMems=@FK_EmpGroupMems";

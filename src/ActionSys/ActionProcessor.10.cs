@@ -678,9 +678,9 @@ WHERE aca_classes.PK_Index=@ClassKey";
 						OR (Owner=@OffOwner AND OwnerKey=@OffOwnerKey)";
 
 			query1.Reset(query);
-			query1.AddInputParameter("@ClassOwner", (int) NoteGuidLink.EOwner.eAcaClasses);
+			query1.AddInputParameter("@ClassOwner", (int) PrimaryKey.EOwner.eClassType);
 			query1.AddInputParameter("@ClassOwnerKey", classTypeKey);
-			query1.AddInputParameter("@OffOwner", (int) NoteGuidLink.EOwner.eAcaOfferings);
+			query1.AddInputParameter("@OffOwner", (int) PrimaryKey.EOwner.eClassOffering);
 			query1.AddInputParameter("@OffOwnerKey", offeringKey);
 			DataTable groups = query1.Run();
 
@@ -691,9 +691,9 @@ WHERE aca_classes.PK_Index=@ClassKey";
 						OR (Owner=@OffOwner AND OwnerKey=@OffOwnerKey)";
 
 			query1.Reset(query);
-			query1.AddInputParameter("@ClassOwner", (int) NoteGuidLink.EOwner.eAcaClasses);
+			query1.AddInputParameter("@ClassOwner", (int) PrimaryKey.EOwner.eClassType);
 			query1.AddInputParameter("@ClassOwnerKey", classTypeKey);
-			query1.AddInputParameter("@OffOwner", (int) NoteGuidLink.EOwner.eAcaOfferings);
+			query1.AddInputParameter("@OffOwner", (int) PrimaryKey.EOwner.eClassOffering);
 			query1.AddInputParameter("@OffOwnerKey", offeringKey);
 			DataTable reqs = query1.Run();
 

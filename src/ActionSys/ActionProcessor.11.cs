@@ -37,12 +37,12 @@ namespace HQ.ActionSys
 				case 10: case 11: case 12: quarter = 3; break;
 			}
 
-			Server server = new Server("CMSDENALIDB", mConnMgr.GetServerValue("DenaliServer","denalidb.example"), null, false);
+			Server server = new Server("CMSDENALIDB", mConnMgr.GetServerValue("DenaliServer","denalidb.example"), (int?)null, false);
 			string database = mConnMgr.GetServerValue("DenaliDatabase","RPSDAT");
 			logger.Log("Accessing Denali DB " + database);
 
 			Connection conn = Connection.Create(Connection.EConnProtocol.eSQLServer, server, mConnMgr.GetServerValue("DenaliUsername","sa"),
-				mConnMgr.GetServerValue("DenaliPassword","<denali-password>"), database, false);
+				mConnMgr.GetServerValue("DenaliPassword","<denali-password>"), database, false, null);
 
 			string query = "SELECT strEmployee,decRegular, decOtherTime1, decOtherTime2, decHoliday, decOtherLeave, decPTO, decSickLeave, decVacation,curRegular, curOtherTime1, curOtherTime2, curHoliday, curOtherLeave, curPTO, curSickLeave, curVacation,curAddToGross, curOtherAddition, curOtherBenefit FROM PR_QuarterYTD WHERE bytQuarter=@bytQuarter AND intYear=@intYear";
 			Query q = new Query(conn, query, "PR_QuarterYTD");

@@ -235,7 +235,7 @@ namespace HQ.ActionSys
 			foreach (DataRow dr in cDT.Rows)
 			{
 				// Contacts that have the ePolyAlerts bit set are excluded from this notification.
-				if (((int) dr["PermsPolygraph"] & (int) HQContact.EPolyPerms.ePolyAlerts) == 0)
+				if (((int) dr["PermsPolygraph"] & (int) Tests.ETestUserPerms.eNoNotifications) == 0)
 				{
 					string s = dr["Address"] as string;
 					s = s?.Trim();
@@ -574,8 +574,8 @@ namespace HQ.ActionSys
                 sql = "UPDATE authorizations SET Permission=@NewPermission WHERE FK_Employees=@FK_Employees AND Permission=@OldPermission";
                 NQ = new NonQuery(mConnMgr, sql);
                 NQ.AddInputParameter("@FK_Employees", e.OwnerKey);
-                NQ.AddInputParameter("@OldPermission", (int)Authorization.Authorization.EPermission.eActive);
-                NQ.AddInputParameter("@NewPermission", (int)Authorization.Authorization.EPermission.eActiveWithExceptions);
+                NQ.AddInputParameter("@OldPermission", (int)HQ.Authorizations.EPermission.eActive);
+                NQ.AddInputParameter("@NewPermission", (int)HQ.Authorizations.EPermission.eActiveWithExceptions);
                 int changed = NQ.Exec();
                 NQ.Close();
                 NQ = null;

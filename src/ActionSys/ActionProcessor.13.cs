@@ -357,7 +357,7 @@ namespace HQ.ActionSys
 
             string eventDetails = null;
             string path = mConnMgr.GetServerValue("DenaliDatabase", "RPSDAT", false);
-            Server s = new Server("CMSDENALIDB", mConnMgr.GetServerValue("DenaliServer", "CMSDENALIDB", false), null, false);
+            Server s = new Server("CMSDENALIDB", mConnMgr.GetServerValue("DenaliServer", "CMSDENALIDB", false), (int?)null, false);
             string countSql = "SELECT COUNT(*) FROM PR_EmployeeBenDed WHERE strEmployee=@strEmployee AND strCode=@strCode";
             // With no division list the default database path is used; the caller in this file
             // always passes a non-null list, so that path is checked only through divisions.
@@ -365,7 +365,7 @@ namespace HQ.ActionSys
             {
                 logger.Log("Accessing Denali DB " + path, null);
                 Connection conn = Connection.Create(Connection.EConnProtocol.eSQLServer, s, mConnMgr.GetServerValue("DenaliUsername", "sa", false),
-                    mConnMgr.GetServerValue("DenaliPassword", "<DENALI_PASSWORD>", false), path, false);
+                    mConnMgr.GetServerValue("DenaliPassword", "<DENALI_PASSWORD>", false), path, false, null);
                 Query qq = new Query(conn, countSql, "PR_EmployeeBenDed");
                 qq.AddInputParameter("@strEmployee", inEmployeeID);
                 qq.AddInputParameter("@strCode", dedCode);
@@ -401,7 +401,7 @@ namespace HQ.ActionSys
                     {
                         logger.Log("Accessing Denali DB " + dpath, null);
                         Connection conn = Connection.Create(Connection.EConnProtocol.eSQLServer, s, mConnMgr.GetServerValue("DenaliUsername", "sa", false),
-                            mConnMgr.GetServerValue("DenaliPassword", "<DENALI_PASSWORD>", false), dpath, false);
+                            mConnMgr.GetServerValue("DenaliPassword", "<DENALI_PASSWORD>", false), dpath, false, null);
                         Query qq = new Query(conn, countSql, "PR_EmployeeBenDed");
                         qq.AddInputParameter("@strEmployee", inEmployeeID);
                         qq.AddInputParameter("@strCode", dedCode);

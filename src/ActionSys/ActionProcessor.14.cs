@@ -725,7 +725,7 @@ namespace HQ.ActionSys {
         {
             // Only checklist assignment sends mail here. Every user event returns true, so
             // processing continues.
-            if(e.EventCode == (uint)EUserEvents.eUserAssignedToChecklist)
+            if(e.EventCode == (uint)HQ.Users.User.EUserEvents.eAssignedToChecklistItem)
             {
                 // send an email so they know
                 SendUserAssignedToChecklistNotification(ui, e, logger);

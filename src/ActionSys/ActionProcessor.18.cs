@@ -447,7 +447,7 @@ namespace HQ.ActionSys {
                 if (r.IsNull("WBaseRate")) {
                     ActionProcessor.TriggerResultRow rr = new ActionProcessor.TriggerResultRow();
                     rr.Fields = new String[] { r["ContractName"] as String, r["ClientName"] as String, "" };
-                    rr.Key = new PrimaryKey(r, owner: PrimaryKey.EOwner.eUnknown);
+                    rr.Key = new PrimaryKey(r, PrimaryKey.EOwner.eUnknown);
                     // The key is the contract's PK_Index, the first selected column, so the owner
                     // is set to contract.
                     rr.KeyOwner = PrimaryKey.EOwner.eContract;
@@ -506,7 +506,7 @@ namespace HQ.ActionSys {
                 if (d1 > DateTime.Today) {
                     var rr = new ActionProcessor.TriggerResultRow();
                     rr.Fields = new String[] { d1.ToShortDateString(), r["Name"] as String, r["SiteName"] as String, r["ContractName"] as String, r["ClientName"] as String, "" };
-                    rr.Key = new PrimaryKey(r, owner: PrimaryKey.EOwner.eUnknown);
+                    rr.Key = new PrimaryKey(r, PrimaryKey.EOwner.eUnknown);
                     // The key here is the post's PK_Index, even though the owner is set to
                     // contract.
                     rr.KeyOwner = PrimaryKey.EOwner.eContract;
@@ -519,7 +519,7 @@ namespace HQ.ActionSys {
                     if (d2 <= sd) {
                         var rr = new ActionProcessor.TriggerResultRow();
                         rr.Fields = new String[] { d2.ToShortDateString(), r["Name"] as String, r["SiteName"] as String, r["ContractName"] as String, r["ClientName"] as String, "" };
-                        rr.Key = new PrimaryKey(r, owner: PrimaryKey.EOwner.eUnknown);
+                        rr.Key = new PrimaryKey(r, PrimaryKey.EOwner.eUnknown);
                         rr.KeyOwner = PrimaryKey.EOwner.eContract;
                         rr.ActionsField = rr.Fields.Length - 1;
                         res3.Rows.Add(rr);

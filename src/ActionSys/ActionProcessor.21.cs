@@ -767,7 +767,7 @@ namespace HQ.ActionSys
 			bool			useEmail	= false;
 			try
 			{
-				List<PdfLoadedDocument>		docs	= ActionSys.ActionProcessor.LoadEML(path, email.Subject);
+				List<PdfLoadedDocument>		docs	= LoadEML(path, email.Subject);
 				// Client info is processed even when no defined form matched, but only the form
 				// result decides deletion.
 				useEmail = ProcessAESEmailForDefinedForms(path, docs, email, logger);

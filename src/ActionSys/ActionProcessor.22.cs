@@ -323,7 +323,7 @@ namespace HQ.ActionSys
                 }
                 // Every page is rendered to an image. The text array has one entry per image,
                 // which is how FirstPage and LastPage index into it later.
-                var prom = DocAnalyzer.AnalyzeImages(imgs.ToArray());
+                var prom = DocAnalyzer.AnalyzeImages(imgs.ToArray(), null);
                 prom.Wait();
                 string[] texts = prom.Result;
                 var proc = DocAnalyzer.DocDefinition.Analyze(mConnMgr, texts, imgs, null, null, false);
@@ -525,7 +525,7 @@ namespace HQ.ActionSys
                 nonquery.AddInputParameter("@Owner2", owner2.Owner);
                 nonquery.AddInputParameter("@Owner2Key", owner2);
             }
-            PrimaryKey docKey = nonquery.Run();
+            PrimaryKey docKey = nonquery.Run((PrimaryKey)null);
             nonquery.Close();
             logger.Log($"Document saved as {docKey}");
             return docKey;
@@ -566,7 +566,7 @@ namespace HQ.ActionSys
                 nonquery.AddInputParameter("@Owner2", owner2.Owner);
                 nonquery.AddInputParameter("@Owner2Key", owner2);
             }
-            PrimaryKey docKey = nonquery.Run();
+            PrimaryKey docKey = nonquery.Run((PrimaryKey)null);
             nonquery.Close();
             logger.Log($"Document saved as {docKey}");
             return docKey;
@@ -582,7 +582,7 @@ namespace HQ.ActionSys
                 return null;
 
             // create a new group instance
-            PrimaryKey? key = Groups.AddGroupMem(mConnMgr, kUnassignedDocGroup);
+            PrimaryKey? key = Groups.AddGroupMem(mConnMgr, kUnassignedDocGroup, (PrimaryKey)null);
             // If the group member cannot be created, the saved document stays in place but is not
             // listed in the group.
             if (key == null)

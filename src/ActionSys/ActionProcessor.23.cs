@@ -452,7 +452,7 @@ namespace HQ.ActionSys
             Regex regIDs = new Regex(@"MessageID*\s*:\s*\[\s*(?<id>[0-9a-fA-F]+)\s*\]");
             for (Match m = regIDs.Match(messageBody); m.Success; m = m.NextMatch())
             {
-                foreach (Group g in m.Groups)
+                foreach (System.Text.RegularExpressions.Group g in m.Groups)
                 {
                     if (!g.Success || g.Name != "id")
                         continue;

@@ -65,7 +65,7 @@ namespace HQ.ActionSys
 
 				// Connect to the remote server
 				var server = new HQ.Server(name, address, port, false);
-				var conn = HQ.Connection.Create(Connection.EConnProtocol.eMySQL, server, user, pass, null, true);
+				var conn = HQ.Connection.Create(Connection.EConnProtocol.eMySQL, server, user, pass, null, true, null);
 				if (conn.HasError)
 				{
 					logger.Error(string.Format(ActionSysLocalization.s_ErrValidingSlave, row["Name"], conn.Error));
@@ -187,8 +187,8 @@ LIMIT 1000";
 			var now = DateTime.Today;
 			var earliestCutoff = now.AddMonths(-1);
 			query.AddInputParameter("@EarliestDate", earliestCutoff);
-			query.AddInputParameter("@Employee", (int)HQAddress.ECategory.eEmployee);
-			query.AddInputParameter("@Applicant", (int)HQAddress.ECategory.eApplicant);
+			query.AddInputParameter("@Employee", (int)Employee.EClassification.eEmployee);
+			query.AddInputParameter("@Applicant", (int)Employee.EClassification.eApplicant);
 			var results = query.Run();
 			query.Close();
 			if (results.Rows.Count == 0)
@@ -324,7 +324,7 @@ LIMIT 1000";
 			// The query includes timers due within the next five minutes, so timers that are
 			// almost due can shorten the returned wake time without firing yet.
 			query.AddInputParameter("@CheckTime", DateTime.Now.AddMinutes(5));
-			query.AddInputParameter("@Status", (int)Event.EStatus.eActive);
+			query.AddInputParameter("@Status", (int)ActionSys.ETriggerStatus.eActive);
 			var timers = query.Run();
 			query.Close();
 			ui.ClearMessage();
@@ -718,7 +718,7 @@ WHERE AutoSchedule=@AutoSchedule";
 						sql = "SELECT COUNT(*) FROM aca_students WHERE FK_Classes=@FK_Classes AND Status=@Status";
 						var query2 = new Query(mConnMgr, sql, "aca_students");
 						query2.AddInputParameter("@FK_Classes", row["PK_Index"]);
-						query2.AddInputParameter("@Status", (int)Class.StudentsClass.EStatus.eAccepted);
+						query2.AddInputParameter("@Status", (int)HQ.School.School.EStudentStatus.eActive);
 						var res = query2.Run();
 						query2.Close();
 						long curEnrollment = (long)res.Rows[0][0];

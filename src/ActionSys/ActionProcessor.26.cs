@@ -187,6 +187,11 @@ AND (
 		}
 		public class ActionDetail
 		{
+			// Stored in actions.ValueDateRef/ValueDateOp/ValueDateUnit for a date field update
+			public enum EDateRef { eNow, eExisting }
+			public enum EDateOp { eAdd, eSubtract }
+			public enum EDateUnit { eHour, eDay, eWeek, eMonth, eYear }
+
 			public PrimaryKey Key { get; set; }
 			public string Name { get; set; }
 			public ActionSys.eActions Action { get; set; }
@@ -430,7 +435,7 @@ ORDER BY Ordinal";
 					qTriggers = new Query( inConnMgr, sql, "actions_triggers", false );
 					qTriggers.AddInputParameter( "@Event", e.EventCode );
 					qTriggers.AddInputParameter( "@Owner", (int)e.Owner );
-					qTriggers.AddInputParameter( "@Status", (byte)ActionSys.ETriggerStatus.eEnabled );
+					qTriggers.AddInputParameter( "@Status", (byte)ActionSys.ETriggerStatus.eActive );
 				}
 				else
 				{

@@ -218,10 +218,10 @@ namespace HQ.ActionSys
                     if (address.Length!=0)
                     {
                         // Contacts chosen explicitly get the report even if their
-                        // eNoReceiveReports permission is set. Contacts from the contract list are
+                        // eNoReports permission is set. Contacts from the contract list are
                         // skipped when that bit is set. A null PermsPolygraph (no gm_contacts row)
                         // counts as allowed.
-                        if (sCustomContacts!=null || dr.IsNull("PermsPolygraph") || (((int)dr["PermsPolygraph"] & (int)Employees.EPerms.eNoReceiveReports))==0)
+                        if (sCustomContacts!=null || dr.IsNull("PermsPolygraph") || (((int)dr["PermsPolygraph"] & (int)Tests.ETestUserPerms.eNoReports))==0)
                         {
                             emailList.Add(address);
                         }
@@ -253,7 +253,7 @@ namespace HQ.ActionSys
                         address = address.Trim();
                         if (address.Length!=0)
                         {
-                            if (dr.IsNull("PermsPolygraph") || (((int)dr["PermsPolygraph"] & (int)Employees.EPerms.eNoReceiveReports))==0)
+                            if (dr.IsNull("PermsPolygraph") || (((int)dr["PermsPolygraph"] & (int)Tests.ETestUserPerms.eNoReports))==0)
                             {
                                 // name_ is always null here, so the second format branch never
                                 // runs. A contact with both names gets the form "First

@@ -67,7 +67,7 @@ namespace HQ.ActionSys
                 cmdInsert.AddInputParameter("@Comment", "Added by Action");
 				// The key returned by the insert links the new authorization to the event saved
 				// below.
-				PrimaryKey authkey = cmdInsert.Run();
+				PrimaryKey authkey = cmdInsert.Run((PrimaryKey)null);
 				cmdInsert.Close();
 
 				row.AddAction("Denied Authorization: " + desc);
@@ -158,7 +158,7 @@ namespace HQ.ActionSys
 				cmdInsert.AddInputParameter("@Permission", 1);
 				cmdInsert.AddInputParameter("@FK_AuthTypes", a.ItemKey);
                 cmdInsert.AddInputParameter("@Comment", "Added by Action");
-				PrimaryKey authkey = cmdInsert.Run();
+				PrimaryKey authkey = cmdInsert.Run((PrimaryKey)null);
 				cmdInsert.Close();
 
 				row.AddAction(ActionSysLocalization.s_GrantedAuth + ": " + desc);

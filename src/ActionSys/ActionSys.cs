@@ -112,7 +112,8 @@ namespace HQ.ActionSys
 			eAcademy, ePolygraph, eBadging, eAccounting,
 			eScheduling,
 			eUsers,
-			eDoors
+			eDoors,
+			eRandom
 		};
 
 		public enum EActionStatus
@@ -148,6 +149,11 @@ namespace HQ.ActionSys
 		{
 			eNone = 0,
 			eSendEmptyReports = 1,
+			// IDs of the report period options (TriggerConditions.GetDefTriggerOptions)
+			ePeriod = 0,
+			eExtent = 1,
+			ePeriods = 2,
+			eTestExport = 2,
 		};
 
 		/// <summary>
@@ -215,6 +221,8 @@ namespace HQ.ActionSys
 			ePhantomAddedToGroup = 4,
 			ePhantomRemovedFromGroup,
 			eArchiveGM = 10,
+			eReceivedGM,
+			eDeliveredGM,
 			ePPTNewMessage = 20
 		};
 
@@ -282,6 +290,9 @@ namespace HQ.ActionSys
 			eAdded,
 			eRemoved,
 			eUpdated,
+			eMadeCurrent,
+			eMadePending,
+			eScanned,
 		}
 
 		/// <summary>
@@ -508,6 +519,8 @@ namespace HQ.ActionSys
 			None = 0,
 
 			ForwardMessages = 1,
+
+			OnlyForwardMessages = 2 | ForwardMessages,
 		}
 
 		/// <summary>

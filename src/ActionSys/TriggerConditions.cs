@@ -227,7 +227,7 @@ namespace HQ.ActionSys
 			Query			            sqlQuery=null;
 			switch (evt)
 			{
-			case EDocumentEvents.eCreated:
+			case EDocumentEvents.eAdded:
 			case EDocumentEvents.eMadeCurrent:
 			case EDocumentEvents.eMadePending:
 			case EDocumentEvents.eScanned:
@@ -264,9 +264,9 @@ namespace HQ.ActionSys
 			{
 			case EDocumentEvents.eMadeCurrent:
 			case EDocumentEvents.eMadePending:
-			case EDocumentEvents.eCreated:
+			case EDocumentEvents.eAdded:
 			case EDocumentEvents.eScanned:
-			case EDocumentEvents.eDeleted:
+			case EDocumentEvents.eRemoved:
 				// Get all document types that are not deprecated or are the current value
 				PrimaryKey.EOwner owner = PrimaryKey.EOwner.eUnknown;
 				// The category is mapped to the owner number stored in doctypes.Category.
@@ -314,9 +314,9 @@ namespace HQ.ActionSys
 			{
 			case EDocumentEvents.eMadeCurrent:
 			case EDocumentEvents.eMadePending:
-			case EDocumentEvents.eCreated:
+			case EDocumentEvents.eAdded:
 			case EDocumentEvents.eScanned:
-			case EDocumentEvents.eDeleted:
+			case EDocumentEvents.eRemoved:
 				if (inCond1Owner == PrimaryKey.EOwner.eDocument)
 				{ // Condition 1 is document
 					// A document condition matches only the exact document the event concerns.
@@ -325,7 +325,7 @@ namespace HQ.ActionSys
 				else if (inCond1Owner == PrimaryKey.EOwner.eDocumentType)
 				{ // Condition 1 is document type
 					// Check document type
-					PrimaryKey typeKey = Query.QuickQuery(inConnMgr, inDocKey, "documents", "FK_DocTypes");
+					PrimaryKey typeKey = Query.QuickQuery(inConnMgr, inDocKey, "documents", "FK_DocTypes", (PrimaryKey)null);
 					if (inCond1Key == typeKey)return true;
 				}
 				break;
@@ -1033,7 +1033,7 @@ namespace HQ.ActionSys
 			case Tests.ETestEvents.ePolygraphReScheduled:
 				// Scheduled events carry a schedule row key, so the test type comes from
 				// sch_polygraph instead of testseries.
-				PrimaryKey schTestTypeKey = Query.QuickQuery(inConnMgr, inTestKey, "sch_polygraph", "FK_TestTypes");
+				PrimaryKey schTestTypeKey = Query.QuickQuery(inConnMgr, inTestKey, "sch_polygraph", "FK_TestTypes", (PrimaryKey)null);
 				if (inCond1Key == schTestTypeKey) return true;
 				break;
 			}
@@ -1545,7 +1545,7 @@ namespace HQ.ActionSys
 				{ // Check authorization type
 					// The event reports the authorization row, but the condition is an
 					// authorization type, so the type key is looked up before comparing.
-					PrimaryKey authTypeKey = Query.QuickQuery(inConnMgr, inForeignKey, "authorizations", "FK_AuthTypes");
+					PrimaryKey authTypeKey = Query.QuickQuery(inConnMgr, inForeignKey, "authorizations", "FK_AuthTypes", (PrimaryKey)null);
 					if (inCond1Key == authTypeKey) return true;
 				}
 				break;

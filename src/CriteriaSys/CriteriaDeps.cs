@@ -662,8 +662,8 @@ public abstract class CriteriaDeps : PKItem {
   public bool DoCompare(decimal inLength, TestValue_Period.EDuration inDuration, TestValue_Period v) {
     // When both bounds are zero the period has no range, so every operator yields false.
     if (
-      v.Start.Duration == TestValue_Period.EDuration.eZero &&
-        v.End.Duration == TestValue_Period.EDuration.eZero
+      v.Start.Duration == TestValue_Period.EDuration.eNone &&
+        v.End.Duration == TestValue_Period.EDuration.eNone
     ) {
       return false;
     }
@@ -675,7 +675,7 @@ public abstract class CriteriaDeps : PKItem {
 
     // A zero start means the period is "up to End": eEqual matches any length at or below End, and
     // less-than operators always fail because nothing lies below a zero start.
-    if (v.Start.Duration == TestValue_Period.EDuration.eZero) {
+    if (v.Start.Duration == TestValue_Period.EDuration.eNone) {
       endSec = v.End.DurationAs(TestValue_Period.EDuration.eSeconds);
       switch (SelectedOp) {
         case EOperations.eEqual:
@@ -692,7 +692,7 @@ public abstract class CriteriaDeps : PKItem {
           return lengthSec >= endSec;
       }
     }
-    else if (v.End.Duration == TestValue_Period.EDuration.eZero) {
+    else if (v.End.Duration == TestValue_Period.EDuration.eNone) {
       startSec = v.Start.DurationAs(TestValue_Period.EDuration.eSeconds);
       switch (SelectedOp) {
         case EOperations.eEqual:

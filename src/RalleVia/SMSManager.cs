@@ -115,10 +115,7 @@ namespace HQ.RalleVia
                         if(Send(inConnMgr, inLogger, message, to, countryCode, @from)){
                             success = true;
                             Sales.Notes.CreateNote(inConnMgr, $"{RalleViaLocalization.s_SMSSentTo} {to}:\r\n{message}", 
-                                                   sNoteType: Sales.Notes.EPriority.eLow, 
-                                                   sFlags: Sales.Notes.EFlags.eNone, 
-                                                   inReminder: null,
-                                                   inPKIndex: inEmployeeKey);
+                                                   Sales.Notes.EPriority.eLow, Sales.Notes.EFlags.eNone, null, PrimaryKey.EOwner.eEmployee, inEmployeeKey);
                         }
                     } catch {
                     }
@@ -148,10 +145,7 @@ namespace HQ.RalleVia
                 // optional confirmation note
                 if (inEmployeeKey != null) {
                     Sales.Notes.CreateNote(inConnMgr, $"{RalleViaLocalization.s_SMSSentTo} {num}:\r\n{message}",
-                                       sNoteType: Sales.Notes.EPriority.eLow,
-                                       sFlags: Sales.Notes.EFlags.eNone,
-                                       inReminder: null,
-                                       inPKIndex: inEmployeeKey);
+                                       Sales.Notes.EPriority.eLow, Sales.Notes.EFlags.eNone, null, PrimaryKey.EOwner.eEmployee, inEmployeeKey);
                 }
                 return true;
             } catch (Exception) {
@@ -387,7 +381,7 @@ namespace HQ.RalleVia
             if (num == null) {
                 return true;
             }
-            List<CountryCode> countryCodes = CountryCode.CountryCodes(mConnMgr, includeDefault: true);
+            List<CountryCode> countryCodes = CountryCode.CountryCodes(mConnMgr, false);
             CountryCode? countryCode = null;
             foreach (CountryCode cc in countryCodes) {
                 if (num.StartsWith(cc.Code)) {
@@ -423,7 +417,7 @@ namespace HQ.RalleVia
 
             if (!dt.Rows[0].IsNull("UserKey")) {
                 Employee.EClassification eclass = (Employee.EClassification)(int)(long)dt.Rows[0]["Classification"];
-                if ((int)(long)dt.Rows[0]["Status"] == (int)Record.EStatus.Current) {
+                if ((int)(long)dt.Rows[0]["Status"] == (int)Employee.EStatus.eActive) {
                     if (eclass == Employee.EClassification.eEmployee || eclass == Employee.EClassification.eContractor) {
                         PrimaryKey userKey = new PrimaryKey(dt.Rows[0], "UserKey");
                         PrimaryKey? empKey = dt.Rows[0].IsNull("FK_Employees") ? null : new PrimaryKey(dt.Rows[0], "FK_Employees");
@@ -438,10 +432,7 @@ namespace HQ.RalleVia
             PrimaryKey? key = dt.Rows[0].IsNull("FK_Employees") ? null : new PrimaryKey(dt.Rows[0], "FK_Employees");
             if (key != null) {
                 Sales.Notes.CreateNote(mConnMgr, $"{RalleViaLocalization.s_SMSRecFrom} {num}:\r\n{sms.body}",
-                                   sNoteType: Sales.Notes.EPriority.eLow,
-                                   sFlags: Sales.Notes.EFlags.eNone,
-                                   inReminder: null,
-                                   inPKIndex: key);
+                                   Sales.Notes.EPriority.eLow, Sales.Notes.EFlags.eNone, null, PrimaryKey.EOwner.eEmployee, key);
             }
 
             string forward = "sms-forward@customer.example";

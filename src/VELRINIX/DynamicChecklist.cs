@@ -542,7 +542,7 @@ public class DynamicChecklist
         // the assignment and skips the lookup.
         if (AssignedUserName == null && AssignedUser != null)
         {
-            AssignedUserName = Query.QuickQuery(inConnMgr, AssignedUser, "users", "FullName");
+            AssignedUserName = Query.QuickQuery(inConnMgr, AssignedUser, "users", "FullName", (string)null);
         }
 
         // Comments are overwritten with inComments here, but the in-memory Comments property is
@@ -953,7 +953,7 @@ public class DynamicChecklist
             case PrimaryKey.EOwner.eTestSeries:
             {
                 // load up existing test series checklist
-                PrimaryKey schPolyKey = await Query.QuickQueryAsync(inConnMgr, "FK_TestSeries", inItemKey, "sch_polygraph", "PK_Index");
+                PrimaryKey schPolyKey = await Query.QuickQueryAsync(inConnMgr, "FK_TestSeries", inItemKey, "sch_polygraph", "PK_Index", (PrimaryKey)null);
                 // A test series with no sch_polygraph row has no earlier checklist to copy from.
                 if (schPolyKey == null)
                 {

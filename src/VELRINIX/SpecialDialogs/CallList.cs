@@ -293,7 +293,7 @@ namespace HQ.SpecialDialogs {
                 NonQuery nonQuery = new(inConnMgr, sql);
                 nonQuery.AddInputParameter("@Name", outName);
                 nonQuery.AddInputParameter("@FK_User", inConnMgr.UserKey);
-                outKey = nonQuery.Run();
+                outKey = nonQuery.Run((PrimaryKey)null);
                 return true;
                 }
             }
