@@ -37,6 +37,10 @@ namespace HQ {
       /// implies being able to view them.
       /// </summary>
       eSetPerms                   = unchecked((int)0xC0000000),
+      /// <summary>
+      /// The bit eSetPerms adds to eViewPerms: whoever may set permissions may also clear them.
+      /// </summary>
+      eClearPerms                 = unchecked((int)0x80000000),
       eAllPermsMask               = unchecked((int)0xFFFFFFFF),
       /// <summary>
       /// eFullControl and eAdmin are the same value as eAllPermsMask (-1 as int), so a switch can

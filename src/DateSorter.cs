@@ -5,12 +5,12 @@ namespace HQ
 {
     public class DateSorter : Sorters
     {
-        public DateSorter(int[] inDateColumns)
+        public DateSorter(params int[] inDateColumns)
         {
             mDateColumns = inDateColumns;
         }
 
-        public DateSorter(ListView inListView, int inColumn, int[] inDateColumns)
+        public DateSorter(ListView inListView, int inColumn, params int[] inDateColumns)
             : base(inListView, inColumn)
         {
             mDateColumns = inDateColumns;

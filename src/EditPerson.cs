@@ -2005,7 +2005,7 @@ namespace HQ
 				return ( false, null );
 			}
 
-			MainForm.SetupOpenAI( mConnMgr ).Wait();
+			HQ.ActionSys.ActionProcessor.SetupOpenAI( mConnMgr ).Wait();
 
 			List<string> altFn = null;
 			List<string> altLn = null;
@@ -2185,7 +2185,7 @@ namespace HQ
 
 			try
 			{
-				var client = MainForm.OpenAI?.ChatCompletionService;
+				var client = HQ.ActionSys.ActionProcessor.OpenAI?.ChatCompletionService;
 				if ( client == null )
 				{
 					return aliases;

@@ -25,7 +25,7 @@ namespace HQ
         public GetString(EButtonStyle inButtonStyle,
                          string inTitle,
                          string inMessage,
-                         string inDefault)
+                         string inDefault = null)
         {
             InitializeComponent();
 

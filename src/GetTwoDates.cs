@@ -26,7 +26,7 @@ namespace HQ
                             DateTime inDate1,
                             string inTitle2,
                             DateTime? inDate2,
-                            string inComments)
+                            string inComments = null)
         {
             InitializeComponent();
 

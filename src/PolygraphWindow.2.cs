@@ -173,7 +173,7 @@ public partial class PolygraphWindow : Form
 
         int iitem = 0;
 
-        MainForm.SetupOpenAI(mConnMgr).Wait();
+        HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr).Wait();
 
         while (true)
         {

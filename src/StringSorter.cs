@@ -4,12 +4,12 @@ namespace HQ
 {
     public class StringSorter : Sorters
     {
-        public StringSorter(bool inIgnoreCase)
+        public StringSorter(bool inIgnoreCase = false)
         {
             mIgnoreCase = inIgnoreCase;
         }
 
-        public StringSorter(ListView inListView, int inColumn, bool inIgnoreCase)
+        public StringSorter(ListView inListView, int inColumn, bool inIgnoreCase = false)
             : base(inListView, inColumn)
         {
             mIgnoreCase = inIgnoreCase;

@@ -38,7 +38,7 @@ internal partial class Importers
     private static async Task PerformPretestAdmissionsAnalysis(StreamWriter aiwriter, Exam exam, DateTime? dob, string model, BGRData bgr)
     {
         Logger.gLogger.Log("PerformPretestAdmissionsAnalysis");
-        var openAI = MainForm.OpenAI;
+        var openAI = HQ.ActionSys.ActionProcessor.OpenAI;
         if (openAI == null) return;
         try
         {

@@ -374,7 +374,7 @@ namespace HQ.App
         /// </summary>
         private static async Task AssociateRelevants(List<Question> questionList, List<Question> relevantList, StreamWriter aiwriter, string model)
         {
-			var openAI = MainForm.OpenAI;
+			var openAI = HQ.ActionSys.ActionProcessor.OpenAI;
 			// With no OpenAI client configured, the method does nothing and no question is
 			// changed.
 			if (openAI != null)
@@ -520,7 +520,7 @@ namespace HQ.App
             try
             {
                 aiwriter.WriteLine($"Performing Pretest Analysis: {exam.Key.Index}");
-                var service = MainForm.OpenAI?.ChatCompletionService;
+                var service = HQ.ActionSys.ActionProcessor.OpenAI?.ChatCompletionService;
                 if (service != null)
                 {
                     var responses = new System.Text.StringBuilder();
@@ -679,7 +679,7 @@ namespace HQ.App
         private async Task PerformPosttestAdmissionsAnalysis(StreamWriter aiwriter, Exam exam, DateTime? dob, string model, BGRData bgr)
         {
             Logger.gLogger.Log("PerformPosttestAdmissionsAnalysis");
-            var openAI = MainForm.OpenAI;
+            var openAI = HQ.ActionSys.ActionProcessor.OpenAI;
             if (openAI != null)
             {
                 try

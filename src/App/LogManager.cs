@@ -18,7 +18,7 @@ namespace HQ.App
         {
             mFileLogger = inLogger;
             mDaysToKeep = inDaysToKeep;
-            Setup(Run, inConnMgr, "Log Manager");
+            Setup(Run, inConnMgr, "Log Manager", null);
             Start();
         }
 
@@ -26,7 +26,7 @@ namespace HQ.App
         {
             mLogPath = inLogPath;
             mDaysToKeep = inDaysToKeep;
-            Setup(Run, inConnMgr, "Log Manager");
+            Setup(Run, inConnMgr, "Log Manager", null);
             Start();
         }
 

@@ -603,8 +603,8 @@ namespace HQ.Polygraphs
 				LoadQuestions(lvi);
 
 			// Stops without a message if the client or chat service is not available.
-			await MainForm.SetupOpenAI(mConnMgr);
-			var ai = MainForm.OpenAI;
+			await HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr);
+			var ai = HQ.ActionSys.ActionProcessor.OpenAI;
 			if (ai == null)
 			{
 				progress?.Close();

@@ -8,8 +8,12 @@ namespace HQ.Users {
             eLogin = 1,
             eLogout = 2,
             eNewVersion = 3,
+            eLockedOut = 4,
+            ePasswordExpired = 5,
+            ePasswordNeedsReset = 6,
+            eSuspended = 7,
             /// <summary>
-            /// Value 10 leaves a gap after 3; stored codes depend on these numbers, so existing
+            /// Value 10 leaves a gap after 7; stored codes depend on these numbers, so existing
             /// members must keep their values.
             /// </summary>
             eAssignedToChecklistItem = 10
