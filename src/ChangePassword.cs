@@ -53,7 +53,7 @@ namespace HQ
             {
                 // SET PASSWORD takes literals, so quotes are doubled and backslashes escaped;
                 // O'Brien becomes O''Brien.
-                string sql = "SET PASSWORD FOR '" + EscapeSqlLiteral(mLoginName) + "'@'%' = '" + EscapeSqlLiteral(t_Password1.Text) + "'";
+                string sql = "SET PASSWORD FOR '" + EscapeSqlLiteral(mLoginName) + "'@'%' = PASSWORD('" + EscapeSqlLiteral(t_Password1.Text) + "')";
 
                 NonQuery q = new NonQuery(mConnMgr, sql);
                 q.Exec();

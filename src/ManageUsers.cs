@@ -451,7 +451,7 @@ namespace HQ
                     // passwords are changed only on request.
                     if (lUser.NewPassword != null)
                     {
-                        string lCmdStr = "SET PASSWORD FOR " + SqlLiteral(lUser.LoginName) + "@'%' = " + SqlLiteral(lUser.NewPassword);
+                        string lCmdStr = "SET PASSWORD FOR " + SqlLiteral(lUser.LoginName) + "@'%' = PASSWORD(" + SqlLiteral(lUser.NewPassword) + ")";
                         lCmd.Reset(lCmdStr);
                         lCmd.Exec();
                     }
