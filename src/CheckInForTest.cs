@@ -131,7 +131,7 @@ namespace HQ
                 foreach (PolygraphDetail.Question aQuestion in mTestItem.Questions)
                 {
                     //Make sure we have only questions & not comments.
-                    if (aQuestion.AnswerKey == null && (int)aQuestion.QuestionType < (int)PolygraphDetail.QuestionTypes.eComment)
+                    if (aQuestion.AnswerKey == null && (int)aQuestion.QuestionType < (int)Tests.EQuestionTypes.eMaxPretest)
                     {
                         unansweredCount++;
                     }

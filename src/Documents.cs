@@ -15,6 +15,8 @@ namespace HQ
 {
 	public class Documents : Form
 	{
+    // doctypes key of the documents a scheduled polygraph hands on to its examinee
+    public enum EDocType { eSchPolygraph = 26 }
     // fields;
     private const string kUserWantsAltClick = "DOCUMENTS_ALTCLICK";
     

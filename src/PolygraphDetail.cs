@@ -46,7 +46,7 @@ namespace HQ
 
             public override void UpdateItems()
             {
-                SetItems(mDescr);
+                SetItems(mDescr, null);
             }
 
             public string DefLangAnswer { get { return mDescr; } }
@@ -3196,7 +3196,7 @@ namespace HQ
                 nq = new NonQuery(inConnMgr, q);
                 inScheduleKey.AddWhereParms(nq);
                 nq.AddInputParameter("@ResetStation", (PrimaryKey)null);
-                nq.AddInputParameter("@Status", (int)Tests.EScheduleStatus.eInProgress);
+                nq.AddInputParameter("@Status", (int)Tests.ESchPolyStatus.eInUse);
                 nq.AddInputParameter("@FK_TestSeries", ckey);
                 nq.AddInputParameter("@FK_Employees", inEmployee);
                 nq.Exec();
@@ -3225,7 +3225,7 @@ namespace HQ
                 nq.Reset(q);
                 nq.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eTestSeries);
                 nq.AddInputParameter("@OwnerKey", ckey);
-                nq.AddInputParameter("@SchOwner", (int)PrimaryKey.EOwner.eSchPolygraphs);
+                nq.AddInputParameter("@SchOwner", (int)PrimaryKey.EOwner.eSchPolygraph);
                 nq.AddInputParameter("@SchOwnerKey", inScheduleKey);
                 nq.Exec();
 
@@ -3234,9 +3234,9 @@ namespace HQ
                     + "FK_DocTypes=@FK_DocTypes WHERE Owner=@CurOwner AND OwnerKey=@CurOwnerKey";
 
                 nq.Reset(q);
-                nq.AddInputParameter("@CurOwner", (int)PrimaryKey.EOwner.eSchPolygraphs);
+                nq.AddInputParameter("@CurOwner", (int)PrimaryKey.EOwner.eSchPolygraph);
                 nq.AddInputParameter("@CurOwnerKey", inScheduleKey);
-                nq.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eEmployees);
+                nq.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eEmployee);
                 nq.AddInputParameter("@OwnerKey", inEmployee);
                 nq.AddInputParameter("@Owner2", (int)PrimaryKey.EOwner.eTestSeries);
                 nq.AddInputParameter("@Owner2Key", ckey);
@@ -3247,9 +3247,9 @@ namespace HQ
                     + "FK_DocTypes=@FK_DocTypes WHERE Owner2=@CurOwner AND Owner2Key=@CurOwnerKey";
 
                 nq.Reset(q);
-                nq.AddInputParameter("@CurOwner", (int)PrimaryKey.EOwner.eSchPolygraphs);
+                nq.AddInputParameter("@CurOwner", (int)PrimaryKey.EOwner.eSchPolygraph);
                 nq.AddInputParameter("@CurOwnerKey", inScheduleKey);
-                nq.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eEmployees);
+                nq.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eEmployee);
                 nq.AddInputParameter("@OwnerKey", inEmployee);
                 nq.AddInputParameter("@Owner2", (int)PrimaryKey.EOwner.eTestSeries);
                 nq.AddInputParameter("@Owner2Key", ckey);

@@ -51,14 +51,14 @@ namespace HQ
             StringBuilder sb = new StringBuilder();
 
             // Add the current question and it's response, if any, to the prompt.
-            foreach (var question in poly.Questions)
+            foreach (PolygraphDetail.IQuestion question in poly.Questions)
             {
                 if (question.Inactive)
                     continue;
 
                 // Only question types up to and including control questions go into the prompt.
                 // This comparison depends on the order of the QuestionType enum values.
-                if (question.QuestionType <= PolygraphDetail.QuestionType.eControlQuestion)
+                if (question.QuestionType <= Tests.EQuestionTypes.eExamControl)
                 {
                     sb.AppendLine(question.FullQuestionText(mConnMgr, CLang.Default, poly));
 

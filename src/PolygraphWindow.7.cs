@@ -338,7 +338,7 @@ namespace HQ
         {
             if (test.Questions != null)
             {
-                foreach (var iq in test.Questions)
+                foreach (PolygraphDetail.IQuestion iq in test.Questions)
                 {
                     var key = iq.QuestionKey;
                     if (key != null)
@@ -348,7 +348,7 @@ namespace HQ
 
                         if (iq.Answers != null)
                         {
-                            foreach (var ans in iq.Answers)
+                            foreach (PolygraphDetail.Answer ans in iq.Answers)
                             {
                                 p.CopyRecord("translations", ans.Key, "OwnerKey", 42, "Owner");
                             }

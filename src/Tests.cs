@@ -15,6 +15,9 @@ namespace HQ
 
 	public class Tests
 	{
+		public const int TRUE = 1;
+		public const int FALSE = 0;
+
 		/// <summary>
 		/// A shared cache for InstCodeForTestType with no locking. Entries expire 120 minutes after
 		/// their last use.
@@ -992,11 +995,11 @@ namespace HQ
 			query.AddInputParameter("@Type2", 18);
 			DataTable dataTable = query.Run();
 			query.Close();
-			HQ.Reports.ReportProxy reportProxy = new HQ.Reports.ReportProxy("HQ.Polygraphs.TeleTesterCard", dataTable, inConnMgr, usePageNums: true, null, null);
+			HQ.Reports.ReportProxy reportProxy = new HQ.Reports.ReportProxy("HQ.Polygraphs.TeleTesterCard", dataTable, inConnMgr, inCanRename: true, null, null);
 			printer = printer.PrepareToPrint("TELETESTERCARD", "TeleTester Card", "Print TeleTester Card");
 			if (printer != null && printer.SetupReport(reportProxy))
 			{
-				reportProxy.PrintToPrinter(1, inCollate: true, 1, 1);
+				reportProxy.PrintToPrinter(1, collated: true, 1, 1);
 				reportProxy.Close();
 				reportProxy.Dispose();
 			}
@@ -1062,7 +1065,7 @@ namespace HQ
 			{
 				TranslateQuestionsInTable(inConnMgr, dataTable, inTranslationLang);
 			}
-			HQ.Reports.ReportProxy proxy = new HQ.Reports.ReportProxy("Reports.TestQuestions", dataTable, inConnMgr, usePageNums: true, inLang, inDivision);
+			HQ.Reports.ReportProxy proxy = new HQ.Reports.ReportProxy("Reports.TestQuestions", dataTable, inConnMgr, inCanRename: true, inLang, inDivision);
 			proxy.SetDataSource(dataTable);
 			proxy.UseHeader = true;
 			proxy.DisplayReport(CTranslator.TranslateInternal("s_RptTestQuestionList", "Test Question List"));
@@ -1267,8 +1270,8 @@ namespace HQ
 			GatherTestInformation(vars, io, list, list2);
 			io.TotalSeries = list2.Count;
 			io.TestTypes = list.Count;
-			string testtypesstr = ((list.Count != 0) ? PrimaryKey.BuildList(list, embed: false) : "");
-			string testseriesstr = ((list2.Count != 0) ? PrimaryKey.BuildList(list2, embed: false) : "");
+			string testtypesstr = ((list.Count != 0) ? PrimaryKey.BuildList(list, inIncludeOwner: false) : "");
+			string testseriesstr = ((list2.Count != 0) ? PrimaryKey.BuildList(list2, inIncludeOwner: false) : "");
 			GatherTestResults(inConnMgr, vars, testtypesstr, testseriesstr);
 			GatherFringe(inConnMgr, vars, testtypesstr, testseriesstr);
 			GatherTestAccessData(inConnMgr, io, vars, testtypesstr, testseriesstr);
@@ -2582,7 +2585,7 @@ namespace HQ
 				query.Close();
 				limitstr = PrimaryKey.BuildList("OwnerKey", dataTable);
 			}
-			string clientRecordList = PrimaryKey.BuildList(vars.clientkey, embed: false);
+			string clientRecordList = PrimaryKey.BuildList(vars.clientkey, inIncludeOwner: false);
 			string text = "SELECT badges.BadgeNum, badges.IssueDate, badges.PickUpDate, badges.LastPickupNotice,badges.Expiration, badges.Status, badges.Comments, badges.PK_Index AS BadgeKey,clients.Name AS ClientName, employees.FirstName, employees.LastName, employees.MiddleName,employees.SSN, employees.DOB, employees.PK_Index AS EmpKey, badgetypes.Descr, testtypes.Name AS TestName,badgetypes.FK_TestTypes, testresults.PK_Index AS TestResult, testresults.FK_TestSeries,testresults.TestDate,(SELECT MAX(CurrentDate) FROM dates WHERE Owner=@Owner AND OwnerKey=badges.PK_Index AND EventCode=@CreatedCode) AS CreatedDate,(SELECT MAX(CurrentDate) FROM dates WHERE Owner=@Owner AND OwnerKey=badges.PK_Index AND EventCode=@DestructionCode) AS DestructionDate,(SELECT MAX(CurrentDate) FROM dates WHERE Owner=@Owner AND OwnerKey=badges.PK_Index AND EventCode=@ReturnCode) AS ReturnedDate,(SELECT MAX(CurrentDate) FROM dates WHERE Owner=@Owner AND OwnerKey=badges.PK_Index AND EventCode=@SuspensionCode) AS SuspensionDate FROM badges INNER JOIN employees ON badges.FK_Employees=employees.PK_Index INNER JOIN clients ON badges.FK_Clients=clients.PK_Index INNER JOIN badgetypes ON badges.FK_BadgeTypes=badgetypes.PK_Index INNER JOIN testresults ON testresults.FK_TestSeries=badges.FK_Tests INNER JOIN testtypes ON testresults.FK_TestTypes=testtypes.PK_Index WHERE (FK_Clients IN " + clientRecordList + " OR FK_AltClient IN " + clientRecordList + " )   AND badges.Status<@Status AND ParentTest IS NULL";
 			if ((vars.bi & EBIOptions.eSearchOnTestDate) != 0)
 			{
@@ -2668,7 +2671,7 @@ namespace HQ
 		private static bool GetReportPolys(ConnMgr inConnMgr, ReportVars vars, TestExportIO io)
 		{
 			vars.dt = null;
-			string clientRecordList = PrimaryKey.BuildList(vars.clientkey, embed: false);
+			string clientRecordList = PrimaryKey.BuildList(vars.clientkey, inIncludeOwner: false);
 			string text = "SELECT testseries.Comments, testseries.Locked, testanswers.InstCode,testresults.TestDate, users.FullName AS Examiner,clients.Name AS ClientName, employees.FirstName, employees.LastName, employees.MiddleName,employees.SSN, employees.DOB, employees.PK_Index AS EmpKey, testtypes.Descr, testtypes.Name AS TestName,testtypes.PK_Index AS FK_TestTypes, testtypes.Name AS TestTypes, testresults.PK_Index AS TestResult, testresults.FK_TestSeries,testresults.TestDate FROM testseries INNER JOIN poly_auths ON testseries.FK_PolyAuths=poly_auths.PK_Index INNER JOIN contracts ON poly_auths.FK_Contracts=contracts.PK_Index INNER JOIN clients ON contracts.FK_Clients=clients.PK_Index INNER JOIN employees ON testseries.FK_Employees=employees.PK_Index INNER JOIN testresults ON testseries.PK_Index=testresults.FK_TestSeries INNER JOIN testtypes ON testresults.FK_TestTypes=testtypes.PK_Index LEFT JOIN testanswers ON testresults.FK_TestAnswers=testanswers.PK_Index LEFT JOIN testexaminers ON testseries.FK_Examiner=testexaminers.PK_Index LEFT JOIN users ON testexaminers.FK_Users=users.PK_Index WHERE (contracts.FK_Clients IN " + clientRecordList + " OR testseries.FK_Clients IN " + clientRecordList + " )   AND testresults.TestDate>=@StartDate AND testresults.TestDate<=@EndDate   AND (testseries.Locked & @Status)=0 AND testresults.ParentTest IS NULL";
 			if ((vars.polyi & EPolyIOptions.eTestDate) != 0)
 			{
@@ -2714,7 +2717,7 @@ namespace HQ
 		private static bool GetReportRandTest(ConnMgr inConnMgr, ReportVars vars, TestExportIO io)
 		{
 			vars.dt = null;
-			string testPoolList = PrimaryKey.BuildList(vars.clientkey, embed: false);
+			string testPoolList = PrimaryKey.BuildList(vars.clientkey, inIncludeOwner: false);
 			string text = "SELECT testseries.Comments, testseries.Locked, testanswers.InstCode, testseries.Reason,testseries.FK_TestRandTypes, testresults.TestDate,employees.FirstName, employees.LastName, employees.MiddleName,employees.SSN, employees.DOB, employees.PK_Index AS EmpKey, testtypes.Descr, testtypes.Name AS TestName,testtypes.PK_Index AS FK_TestTypes, testtypes.Name AS TestTypes, testresults.PK_Index AS TestResult, testresults.FK_TestSeries FROM testseries INNER JOIN employees ON testseries.FK_Employees=employees.PK_Index INNER JOIN testresults ON testseries.PK_Index=testresults.FK_TestSeries INNER JOIN testtypes ON testresults.FK_TestTypes=testtypes.PK_Index LEFT JOIN testanswers ON testresults.FK_TestAnswers=testanswers.PK_Index WHERE testseries.FK_TestRandTypes IN " + testPoolList + "   AND testresults.TestDate>=@StartDate AND testresults.TestDate<=@EndDate   AND (testseries.Locked & @Status)=0 AND testresults.ParentTest IS NULL";
 			if ((vars.randi & ERandIOptions.eTestDate) != 0)
 			{
@@ -2847,7 +2850,7 @@ namespace HQ
 		{
 			outClientName = null;
 			string sql = "SELECT DISTINCT testrandtypes.PK_Index, testtypes.Name FROM testrandtypes INNER JOIN testtypes ON testrandtypes.FK_TestTypes=testtypes.PK_Index WHERE Active=@Active ORDER BY Name";
-			Query query = new Query(inConnMgr, sql, "clients", logRun: false);
+			Query query = new Query(inConnMgr, sql, "clients");
             query.AddInputParameter("@Active", true);
 			DataTable dataTable = query.Run();
 			query.Close();
@@ -2871,7 +2874,7 @@ namespace HQ
 		{
 			outClientName = null;
 			string sql = "SELECT DISTINCT clients.PK_Index, clients.Name FROM clients INNER JOIN contracts ON contracts.FK_Clients=clients.PK_Index INNER JOIN poly_auths ON poly_auths.FK_Contracts=contracts.PK_Index WHERE clients.Status=@Status ORDER BY Name";
-			Query query = new Query(inConnMgr, sql, "clients", logRun: false);
+			Query query = new Query(inConnMgr, sql, "clients");
             query.AddInputParameter("@Status", 200);
 			DataTable dataTable = query.Run();
 			query.Close();
@@ -2893,7 +2896,7 @@ namespace HQ
 		{
 			outClientName = null;
 			string sql = "SELECT DISTINCT clients.PK_Index,Name FROM clients INNER JOIN badge_clientauth ON badge_clientauth.FK_Clients=clients.PK_Index WHERE clients.Status=@Status ORDER BY Name";
-			Query query = new Query(inConnMgr, sql, "clients", logRun: false);
+			Query query = new Query(inConnMgr, sql, "clients");
             query.AddInputParameter("@Status", 200);
 			DataTable dataTable = query.Run();
 			query.Close();
@@ -2913,7 +2916,7 @@ namespace HQ
 
 		private static bool GetExportRange(ref DateTime outStart, ref DateTime outEnd)
 		{
-			GetTwoDates getTwoDates = new GetTwoDates(CTranslator.TranslateInternal("s_ExportDates", "Select the start and end dates:"), CTranslator.TranslateInternal("s_ExportStartDate", "Start Date"), outStart, CTranslator.TranslateInternal("s_ExportEndDate", "End Date"), outEnd);
+			GetTwoDates getTwoDates = new GetTwoDates(CTranslator.TranslateInternal("s_ExportDates", "Select the start and end dates:"), CTranslator.TranslateInternal("s_ExportStartDate", "Start Date"), outStart, CTranslator.TranslateInternal("s_ExportEndDate", "End Date"), outEnd, null);
 			if (getTwoDates.ShowDialog() == DialogResult.Cancel)
 			{
 				return false;
@@ -3233,7 +3236,9 @@ namespace HQ
 			/// values the TeleTester card query selects.
 			/// </summary>
 			eTTPolygraph = ePolygraphQs | eTeleTester,
-			eAllowPolyContractTypes = eVerifEye | eEyeDetect | eTTPolygraph
+			eAllowPolyContractTypes = eVerifEye | eEyeDetect | eTTPolygraph,
+			ePoly = ePolygraph,
+			eUnknown = -1
 		}
 
 		private class SInstCodeCache
@@ -3456,7 +3461,7 @@ namespace HQ
                 nonQuery.AddInputParameter("@FK_Employees", (PrimaryKey)null);
                 nonQuery.AddInputParameter("@Code", code);
                 nonQuery.AddInputParameter("@Exp", exp);
-				PrimaryKey inKey = nonQuery.Run();
+				PrimaryKey inKey = nonQuery.Run("testcodes");
 				nonQuery.Close();
 				return new PTSC(null, inKey, code, exp);
 			}
@@ -3559,7 +3564,7 @@ namespace HQ
                 nonQuery.AddInputParameter("@FK_Employees", inEmployeeKey);
                 nonQuery.AddInputParameter("@Code", code);
                 nonQuery.AddInputParameter("@Exp", exp);
-				PrimaryKey inKey = nonQuery.Run();
+				PrimaryKey inKey = nonQuery.Run("testcodes");
 				nonQuery.Close();
 				return new PTSC(inEmployeeKey, inKey, code, exp);
 			}
@@ -3910,7 +3915,11 @@ namespace HQ
 			eDeceptive = 3,
 			eNotApplicable = 4,
 			eNotTested = 5,
-			eNoShow = 6
+			eNoShow = 6,
+			eError = 7,
+			eNotCompleted = 8,
+			eNoisy = 9,
+			eIncomplete = eNotCompleted
 		}
 
 		public enum EFailureCode
@@ -3952,6 +3961,19 @@ namespace HQ
 			/// separate state.
 			/// </summary>
 			eExamStarted = eComplete | eInProgress | ePretestComplete | eExamComplete | ePostTestComplete,
+			eRTI = 0x1000,
+			eScoring = 0x2000,
+			eScoreComplete = 0x4000,
+			eCompleteINC = 0x8000,
+			eCompleteNS = 0x10000,
+			eLockedNoPolyContactField = 0x20000,
+			eNoStatus = eOpen,
+			eNotLocked = eOpen,
+			eUnlocked = eOpen,
+			/// <summary>
+			/// The closing bits: while none of them is set, the exam is still open.
+			/// </summary>
+			kOpenMask = eComplete | eCompleteINC | eCompleteNS | eCancelled | eVoided | eNoShow,
 			eMovie = 0x20000000,
 			eExaminerWeb = 0x40000000
 		}
@@ -3976,7 +3998,9 @@ namespace HQ
 			ePolygraphVideoRequest = 21,
 			ePolygraphVideoCopyRequest = 22,
 			ePolygraphISOFileRequest = 23,
+			ePolygraphVideoFileNotify = 24,
 			ePolygraphVideoProcess = 25,
+			ePolygraphVideoCopyNotify = 26,
 			eMyTestCreated = 30,
 			eMyTestPaid = 31,
 			eMyTestScheduled = 32,
@@ -3993,7 +4017,11 @@ namespace HQ
 			eAutoPretestComplete = 63,
 			eAutoScoreComplete = 64,
 			eAutoFinalized = 65,
-			eQuestionnaireSubmitted = 70
+			eQuestionnaireSubmitted = 70,
+			eSendReport = ePolygraphSendReport,
+			eESFinalizedComplete = ePolygraphCompleted,
+			eESReviewComplete = ePolygraphReviewed,
+			eBadgeScheduleAdded = eBadgeScheduled
 		}
 
 		[Serializable]
@@ -4007,7 +4035,8 @@ namespace HQ
 			eReport = 0x8,
 			eUppercase = 0x10,
 			eRecordDefs = 0x20,
-			eAllowCustomValue = 0x40
+			eAllowCustomValue = 0x40,
+			eShowInReport = eReport
 		}
 
 		public enum EFringeTypes
@@ -4114,7 +4143,23 @@ namespace HQ
 			eExamSRelevant = 22,
 			eExamSDampening = 23,
 			eInformational = 30,
-			eIrrelevant = 31
+			eIrrelevant = 31,
+			eRelevant = eExamRelevant,
+			eExamComparison = eExamControl,
+			eExamIrrelevant = eIrrelevant,
+			eRRT = 40,
+			ePolyNormal = 41,
+			ePolyRelevant = 42,
+			ePolyControl = 43,
+			ePolyIncident = 44,
+			ePolyRecord = 45,
+			ePolyBehaviorAnalysis = 46,
+			ePolySingleControl = 47,
+			ePolyMultiControl = 48,
+			eSaveQuestionInBarks = 50,
+			eSaveQuestionInBarksOnDrug = 51,
+			eSaveQuestionInBarksOnChart = 52,
+			eVariableQuestion = 53
 		}
 
 		public enum ESchPolyStatus

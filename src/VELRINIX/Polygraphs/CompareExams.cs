@@ -110,7 +110,7 @@ namespace HQ.Polygraphs
 				if (iq is PolygraphDetail.QuestionProxy)
 					continue;
 
-				if (iq.QuestionType > HQ.Central.EQuestionType.ePoly)
+				if (iq.QuestionType > Tests.EQuestionTypes.eMaxPretest)
 					continue;
 
 				Debug.Assert (iq is PolygraphDetail.Question);
@@ -327,7 +327,7 @@ namespace HQ.Polygraphs
 					Debug.Assert (iq is PolygraphDetail.Question);
 
 					// only include poly qs
-					if (iq.QuestionType <= HQ.Central.EQuestionType.ePoly)
+					if (iq.QuestionType <= Tests.EQuestionTypes.eMaxPretest)
 						questions.Add (iq as PolygraphDetail.Question);
 				}
 
@@ -618,11 +618,11 @@ namespace HQ.Polygraphs
 			}
 
 			StringBuilder sb = new StringBuilder();
-			foreach (var q in lvi.Questions)
+			foreach (PolygraphDetail.IQuestion q in lvi.Questions)
 			{
 				// Only active questions of type ePoly or below are sent. Each one is sent with its
 				// default-language text, its answer, and any pretest or posttest notes.
-				if (!q.Inactive && q.QuestionType <= HQ.Central.EQuestionType.ePoly)
+				if (!q.Inactive && q.QuestionType <= Tests.EQuestionTypes.eMaxPretest)
 				{
 					sb.AppendLine(q.FullQuestionText(mConnMgr, CLang.Default, lvi, true));
 
