@@ -32,7 +32,7 @@ namespace HQ
 					continue;
 				if (!poly.HasStation)
 					continue;
-				if (poly.CurStatus != ScheduledPolygraph.EStatus.Pending)
+				if (poly.CurStatus != Tests.ESchPolyStatus.eOpen)
 					continue;
 				switch (poly.Station)
 				{

@@ -30,7 +30,7 @@ namespace HQ
 
 			// Only text fields get controls, so the dialog never changes values of other types.
 			foreach( TestFringeValue fringe in mFringe )
-				if( fringe.Type == ETestFringeTypes.eFringeText )
+				if( fringe.Type == EFringeTypes.eText )
 				{
 					Label l = new Label();
 					l.Text = fringe.Name;

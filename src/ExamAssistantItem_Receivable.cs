@@ -30,7 +30,7 @@ namespace HQ
                 Query query = new Query(mAssistant.ConnMgr, qstr, "documents");
                 query.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eEmployee);
                 query.AddInputParameter("@OwnerKey", TestItem.EmployeeKey);
-                query.AddInputParameter("@Owner2", (int)PrimaryKey.EOwner.eTest);
+                query.AddInputParameter("@Owner2", (int)PrimaryKey.EOwner.eTestSeries);
                 query.AddInputParameter("@Owner2Key", TestItem.Key);
 
                 System.Data.DataTable dt = query.Run();

@@ -39,7 +39,7 @@ namespace HQ {
 			mTestResultKey = inTestResultKey;
 			mTestSeriesKey = inTestSeriesKey;
 
-			var t = MainForm.SetupOpenAI (mConnMgr);
+			var t = HQ.ActionSys.ActionProcessor.SetupOpenAI (mConnMgr);
 			LoadData(inQuestionKey);
 			LoadLanguages();
 
@@ -343,7 +343,7 @@ namespace HQ {
 		/// replaces the reworded text for the target language and shows it in t_ModText.
 		/// </summary>
 		private async void b_Translate_Click(object sender, EventArgs e) {
-			IOpenAIService service = MainForm.OpenAI;
+			IOpenAIService service = HQ.ActionSys.ActionProcessor.OpenAI;
 			if (service?.ChatCompletionService == null) {
 				return;
 			}

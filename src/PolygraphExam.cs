@@ -47,7 +47,7 @@ namespace HQ
 
     #region Construction and desctruction
 
-    public PolygraphExam(ConnMgr inConnMgr, PolygraphDetail.TestItem inTestItem, CLang inLang, bool inReviewerMode)
+    public PolygraphExam(ConnMgr inConnMgr, PolygraphDetail.TestItem inTestItem, CLang inLang, bool inReviewerMode = false)
     {
       //
       // Required for Windows Form Designer support

@@ -173,7 +173,7 @@ public partial class PolygraphWindow : Form
 
         int iitem = 0;
 
-        MainForm.SetupOpenAI(mConnMgr).Wait();
+        HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr).Wait();
 
         while (true)
         {
@@ -455,7 +455,7 @@ public partial class PolygraphWindow : Form
 
                 bool bAdd = false;
 
-                if (sp.CurStatus == Tests.ESchPolyStatus.eSchedulied)
+                if (sp.CurStatus == Tests.ESchPolyStatus.eOpen)
                 {
                     bAdd = true;
                 }
@@ -1006,7 +1006,7 @@ public partial class PolygraphWindow : Form
         Query tiQuery = new(mConnMgr, sql, "sch_polygraph", false);
 
         tiQuery.AddInputParameter("@DocOwner", (int)EOwner.eSchPolygraph);
-        tiQuery.AddInputParameter("@DocType", (int)EOwner.eTest);
+        tiQuery.AddInputParameter("@DocType", (int)EOwner.eTestSeries);
         tiQuery.AddInputParameter("@DocType2", (int)EOwner.eTestSeries);
 
         if (inSearchTerms == null)

@@ -171,7 +171,7 @@ namespace HQ
                         // it is in use, or it is no longer scheduled and inactive items are
                         // hidden.
                         if ((restrictToAssignedExams && (schitem.ExaminerKey != null && schitem.ExaminerKey != ExaminerKey)) ||
-                            schitem.CurStatus == ESchPolyStatus.eInUse || (schitem.CurStatus != ESchPolyStatus.eScheduled && !c_Inactive.Checked))
+                            schitem.CurStatus == ESchPolyStatus.eInUse || (schitem.CurStatus != ESchPolyStatus.eOpen && !c_Inactive.Checked))
                         {
                             lv_Tests.Items.Remove(schitem);
                         }
@@ -289,7 +289,7 @@ namespace HQ
                         // test-type filter is applied after that.
                         bool passfilter = false;
                         // Add scheduled tests to list
-                        if (item.CurStatus == ESchPolyStatus.eScheduled)
+                        if (item.CurStatus == ESchPolyStatus.eOpen)
                         {
                             passfilter = true;
                             newSchPoly.Add(item);
@@ -801,7 +801,7 @@ namespace HQ
 
                     // Only scheduled polygraphs that are still in the scheduled state and dated on
                     // the current day add to their location's scheduled count.
-                    if (schpoly.CurStatus == ESchPolyStatus.eScheduled)
+                    if (schpoly.CurStatus == ESchPolyStatus.eOpen)
                     {
                         if (schpoly.Date == this.mCurDate)
                         {

@@ -75,7 +75,7 @@ namespace HQ
 						{
 							inc = false;
 						}
-						else if (!c_Inactive.Checked && lvi.CurStatus != ESchPolyStatus.eUnclaimed)
+						else if (!c_Inactive.Checked && lvi.CurStatus != ESchPolyStatus.eOpen)
 						{
 							inc = false;
 						}
@@ -188,7 +188,7 @@ namespace HQ
 				else
 				{
 					ScheduleOnePolygraph	sop = new ScheduleOnePolygraph(mConnMgr, lvi.TestDate, lvi.TestTypeKey, lvi.ClientKey, null,
-																		   lvi.Language, lvi.LocationKey);
+																		   lvi.Language, lvi.LocationKey, null);
 
 					sp = sop.Poly;
 					sp.TestSeriesKey = lvi.Key;
@@ -205,7 +205,7 @@ namespace HQ
 					sp.PaymentKey = lvi.PaymentKey;
 					sp.Language = lvi.Language;
 					sp.OverrideExternalTestID = lvi.OverrideExternalTestID;
-					sp.PTSC = Query.QuickQuery(mConnMgr, "FK_Employees", lvi.EmployeeKey, "testcodes", "Code");
+					sp.PTSC = Query.QuickQuery(mConnMgr, "FK_Employees", lvi.EmployeeKey, "testcodes", "Code", (string)null);
 					sop.SetupPoly(sp);
 					if (sop.ShowDialog(this) == DialogResult.Cancel)
 					{
@@ -734,7 +734,7 @@ namespace HQ
 				{
 					mAssistant.Dispose();
 				}
-				mAssistant = new ExamAssistant(mConnMgr, lvi, sp, ts_Assistant);
+				mAssistant = new ExamAssistant(mConnMgr, lvi, sp, ts_Assistant, ExaminerKey);
 			}
 			else
 			{

@@ -39,10 +39,10 @@ namespace HQ
                 LoadQuestions(poly, false);
             }
 
-            await MainForm.SetupOpenAI(mConnMgr);
+            await HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr);
 
             // The progress box has to be closed on this early return, or it stays on screen.
-            if (MainForm.OpenAI?.ChatCompletionService is not {} chatService)
+            if (HQ.ActionSys.ActionProcessor.OpenAI?.ChatCompletionService is not {} chatService)
             {
                 progress?.Close();
                 return;

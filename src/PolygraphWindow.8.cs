@@ -30,9 +30,9 @@ public partial class PolygraphWindow : Form
 
         Query q = new Query(mConnMgr, _q1, "sites", false);
         q.AddInputParameter("@SelDate", inDate.Date);
-        q.AddInputParameter("@Home", (int)PrimaryKey.EOptions.eHome);
-        q.AddInputParameter("@LocOwner", (int)PrimaryKey.EOwner.eLocation);
-        q.AddInputParameter("@Status", (int)Row.EStatus.eActive);
+        q.AddInputParameter("@Home", (int)ExaminerLocation.LocationInfo.EOptions.eHome);
+        q.AddInputParameter("@LocOwner", (int)PrimaryKey.EOwner.eSite);
+        q.AddInputParameter("@Status", (int)HQ.Site.EStatus.eActive);
         DataTable dt = q.Run();
         q.Close();
 
@@ -127,7 +127,7 @@ public partial class PolygraphWindow : Form
             + " ORDER BY sites.Name";
         query = new Query(mConnMgr, q, "sites", false);
         query.AddInputParameter("@ContractKey", contractKey);
-        query.AddInputParameter("@Status", (int)Row.EStatus.eActive);
+        query.AddInputParameter("@Status", (int)HQ.Site.EStatus.eActive);
         dt = query.Run();
         query.Close();
 

@@ -51,7 +51,7 @@ namespace HQ {
         private string mFollowupText;
 
         //------------------------------------------------------------------
-        public PosttestInterview(ConnMgr inConnMgr, PolygraphDetail.TestItem inTestItem, CLang inLang, bool inReviewerMode)
+        public PosttestInterview(ConnMgr inConnMgr, PolygraphDetail.TestItem inTestItem, CLang inLang, bool inReviewerMode = false)
 		{
 			InitializeComponent();
 

@@ -19,6 +19,7 @@ namespace HQ
         /// </summary>
         public enum EScope
         {
+            Unknown = -1,
             None = 0,
             Relationships = 10,
             Employee = 20,

@@ -918,7 +918,7 @@ namespace HQ
 					string update = "UPDATE sch_polygraph SET Status=@Status WHERE " + PrimaryKey.WhereClause;
 					NonQuery nq = new NonQuery(mConnMgr, update);
 					lvi.ScheduleKey.AddWhereParms(nq);
-					nq.AddInputParameter("@Status",  (int)ScheduledPolygraph.EStatus.eCancelled);
+					nq.AddInputParameter("@Status",  (int)Tests.ESchPolyStatus.eCancelled);
 					nq.Run();
 					nq.Close();
 
@@ -2147,7 +2147,7 @@ namespace HQ
 							update = "UPDATE sch_polygraph SET Status=@Status WHERE " + PrimaryKey.WhereClause;
 							nq.Reset(update);
 							lvi.ScheduleKey.AddWhereParms(nq);
-							nq.AddInputParameter("@Status", (long)ScheduledPolygraph.EStatus.eCancelled);
+							nq.AddInputParameter("@Status", (long)Tests.ESchPolyStatus.eCancelled);
 							nq.Exec();
 
 							PrimaryKey note = Notes.CreateNote(mConnMgr, "Cancelled schedule due to cancelled exam",
@@ -2269,7 +2269,7 @@ namespace HQ
 							update = "UPDATE sch_polygraph SET Status=@Status WHERE " + PrimaryKey.WhereClause;
 							nq.Reset(update);
 							lvi.ScheduleKey.AddWhereParms(nq);
-							nq.AddInputParameter("@Status", (long)ScheduledPolygraph.EStatus.eVoid);
+							nq.AddInputParameter("@Status", (long)Tests.ESchPolyStatus.eVoided);
 							nq.Exec();
 
 							break;
@@ -2370,7 +2370,7 @@ namespace HQ
 							lvi.ScheduleKey.AddWhereParms(nq);
 							// The schedule returns to its "exam" state if an exam exists,
 							// otherwise to "scheduled".
-							nq.AddInputParameter("@Status", (lvi.TestSeriesKey == null ? (long)ScheduledPolygraph.EStatus.eScheduled : (long)ScheduledPolygraph.EStatus.eExam));
+							nq.AddInputParameter("@Status", (lvi.TestSeriesKey == null ? (long)Tests.ESchPolyStatus.eOpen : (long)Tests.ESchPolyStatus.eInUse));
 							nq.Exec();
 							break;
 					}

@@ -96,7 +96,7 @@ public partial class EditLocationEntry : Form
 			return new LocationWeek.Entry()
 			{
 				EntryKey	= mEntryKey,
-				EntryType	= mExaminer == null ? LocationWeek.Entry.EEntryType.eOfficeEvent : LocationWeek.Entry.EEntryType.eExaminerSchedule,
+				EntryType	= mExaminer == null ? LocationWeek.Entry.EEntryType.eReservation : LocationWeek.Entry.EEntryType.eNormal,
 				StartDate	= Start,
 				EndDate		= End,
 				Comments	= t_Comments.Text,

@@ -38,13 +38,13 @@ namespace HQ.Polygraphs
             this.InitializeComponent();
 
             mConnMgr = inConnMgr;
-            var openAIInit = MainForm.SetupOpenAI(inConnMgr);
+            var openAIInit = HQ.ActionSys.ActionProcessor.SetupOpenAI(inConnMgr);
 
             this.t_Command.Text = inCommand;
             foreach (var item in inConcerns)
                 this.lv_Concerns.Items.Add(item);
             // Waits at most 1 ms, so the dialog opens without waiting for the OpenAI setup.
-            // MainForm.OpenAI may still be null when Generate is first clicked, which the handler
+            // HQ.ActionSys.ActionProcessor.OpenAI may still be null when Generate is first clicked, which the handler
             // reports.
             openAIInit.Wait(1);
         }
@@ -62,7 +62,7 @@ namespace HQ.Polygraphs
 
         private async void b_Generate_Click(object sender, EventArgs e)
         {
-            var oai = MainForm.OpenAI;
+            var oai = HQ.ActionSys.ActionProcessor.OpenAI;
             if (oai == null)
             {
                 MessageBox.Show("OpenAI is not available", "Error");

@@ -979,8 +979,11 @@ namespace HQ.Polygraphs
 
 		protected void PrintResponseReport()
 		{
-			PrimaryKey? testSeriesKey	= mTestItem.Key;
+			PrintResponseReport(mConnMgr, mTestItem.Key);
+		}
 
+		internal static void PrintResponseReport(ConnMgr mConnMgr, PrimaryKey? testSeriesKey)
+		{
 			if (testSeriesKey == null)
 			{
 				return;

@@ -1745,6 +1745,12 @@ namespace HQ.Polygraphs {
             }
         }
         
+        internal static string s_SchSummary {
+            get {
+                return ResourceManager.GetString("s_SchSummary", resourceCulture);
+            }
+        }
+        
         internal static string s_SchSummaryEmpty {
             get {
                 return ResourceManager.GetString("s_SchSummaryEmpty", resourceCulture);

@@ -311,9 +311,9 @@ namespace HQ.Polygraphs
 
         private async void b_Translate_Click(object sender, EventArgs e)
         {
-            var setupSuccessful = await MainForm.SetupOpenAI(mConnMgr);
+            var setupSuccessful = await HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr);
 
-            var openai = MainForm.OpenAI;   
+            var openai = HQ.ActionSys.ActionProcessor.OpenAI;   
 
             if (openai == null || openai.ChatCompletionService == null)
             {

@@ -172,13 +172,13 @@ namespace HQ.Polygraphs
 					if ((stat & Tests.ELockStatus.eVoided) != 0)
 						continue;
                     else if ((stat & Tests.ELockStatus.eCancelled) != 0)
-                        opinion = T.sTranslate(Tests.ELockStatus.eCancelled);
+                        opinion = Tests.Status(Tests.ELockStatus.eCancelled);
                     else if ((stat & Tests.ELockStatus.eComplete) != 0)
-                        opinion = T.sTranslate(Tests.ELockStatus.eComplete);
+                        opinion = Tests.Status(Tests.ELockStatus.eComplete);
                     else if ((stat & Tests.ELockStatus.eInProgress) != 0)
-                        opinion = T.sTranslate(Tests.ELockStatus.eInProgress);
+                        opinion = Tests.Status(Tests.ELockStatus.eInProgress);
                     else if (stat == Tests.ELockStatus.eOpen)
-                        opinion = T.sTranslate(Tests.ELockStatus.eOpen);
+                        opinion = Tests.Status(Tests.ELockStatus.eOpen);
 
 					string[] items = { 
 						((DateTime)dr["TestDate"]).ToShortDateString(), 
@@ -603,8 +603,8 @@ namespace HQ.Polygraphs
 				LoadQuestions(lvi);
 
 			// Stops without a message if the client or chat service is not available.
-			await MainForm.SetupOpenAI(mConnMgr);
-			var ai = MainForm.OpenAI;
+			await HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr);
+			var ai = HQ.ActionSys.ActionProcessor.OpenAI;
 			if (ai == null)
 			{
 				progress?.Close();
