@@ -45,6 +45,9 @@ namespace HQ
 			eTest_Refused	= 209,
 			eTest_SupplementalTest = 210,
 			eTest_NotTested = 211,
+			// Exams closed by the automated actions once their authorization expired
+			eExamendedDueToExpirationNotLocked = 212,
+			eExamControlled = 213,
 			eTest_Max		= 299,
 		};
 
@@ -76,6 +79,8 @@ namespace HQ
 					return CTranslator.TranslateInternal(EStatus.eIssuedWithOverride, "Issued (Override)", BadgingLocalization.ResourceManager);
 				case EStatus.ePostTesting:
 					return CTranslator.TranslateInternal(EStatus.ePostTesting, "Post Testing", BadgingLocalization.ResourceManager);
+				case EStatus.eExamOverride:
+					return CTranslator.TranslateInternal(EStatus.eExamOverride, "Exam Override", BadgingLocalization.ResourceManager);
 				case EStatus.eSuspended:
 					return CTranslator.TranslateInternal(EStatus.eSuspended, "Suspended", BadgingLocalization.ResourceManager);
 				case EStatus.eExpired:
@@ -137,17 +142,36 @@ namespace HQ
             eUnknown                = -1,
             eOpen                   = 0,
             eRenew                  = 1,
+            eRequested              = 2,
+            eProvisional            = 3,
             ePreIssued              = 5,
             ePreIssuedWithOverride  = 6,
+            eIssuing                = 8,
             eIssued                 = 10,
             eIssuedWithOverride     = 11,
+            ePrinted                = 12,
             ePostTesting            = 13,
+            eExamOverride           = 14,
             eSuspended              = 15,
             eExpired                = 16,
+            eTested                 = 17,
+            eTestError              = 18,
             eDenied                 = 20,
             eCancelled              = 30,
             eDestroyed              = 90,
+            eMIA                    = 91,
             eVoided                 = 99,
+        };
+
+        /// <summary>
+        /// Badge statuses as the automated actions name them; the same stored numbers as EStatus
+        /// (an active badge is one issued with an override).
+        /// </summary>
+        public enum EBadgeStatus
+        {
+            eActive     = EStatus.eIssuedWithOverride,
+            eIssued     = EStatus.eIssued,
+            eExpired    = EStatus.eExpired,
         };
 
 		/// <summary>
@@ -844,7 +868,7 @@ namespace HQ
         /// <returns>The primary key of the charge</returns>
         public static PrimaryKey RecordCharge_Client(ConnMgr inConnMgr, EChargeType inType, PrimaryKey inClientKey, PrimaryKey inReference, PrimaryKey.EOwner inRefOwner, string inComments, string inComments2, PaymentInfo inPayment, DateTime? inOrderDate = null)
         {
-            PrimaryKey divKey = Query.QuickQuery(inConnMgr, inClientKey, "clients", "FK_Divisions");
+            PrimaryKey divKey = Query.QuickQuery(inConnMgr, inClientKey, "clients", "FK_Divisions", (PrimaryKey)null);
             return RecordCharge(inConnMgr, inType, inClientKey, null, divKey, inReference, inRefOwner, inComments, inComments2, inPayment, inOrderDate);
         }
 
@@ -2084,7 +2108,7 @@ namespace HQ
                 // The prepayment is tied to the employee; cancelling the payment dialog cancels
                 // the reprint.
                 PaymentDetails paymentDlg = new PaymentDetails(inConnMgr, (PrimaryKey.EOwner.eEmployee, inEmployeeKey),
-                    BadgingLocalization.s_PrePayReason, null, null);
+                    BadgingLocalization.s_PrePayReason, null, null, false);
                 if (paymentDlg.ShowDialog() == DialogResult.Cancel)
                     return false;
 
@@ -2616,7 +2640,7 @@ namespace HQ
         {
             // Attaches a badge-completed event to the badge's client, keyed to the badge so it can
             // be traced to its charge.
-            PrimaryKey clientKey = Query.QuickQuery(inConnMgr, inBadgeKey, "badges", "FK_Clients");
+            PrimaryKey clientKey = Query.QuickQuery(inConnMgr, inBadgeKey, "badges", "FK_Clients", (PrimaryKey)null);
 
             Event evt = new Event(Client.EEvents.eBadgeCompleted, clientKey);
             evt.SetForeignKey(inBadgeKey, PrimaryKey.EOwner.eBadge);  // needed to connect back to invoice
@@ -4243,7 +4267,7 @@ namespace HQ
 
                 query.Reset(sqlstr);
                 query.SetTimeout(120);
-                query.AddInputParameter("@PolygraphType", (int)HQ.Polygraphs.Polygraph.EType.eExam);
+                query.AddInputParameter("@PolygraphType", (int)Tests.ETestTypes.ePolygraph);
                 badgeTable = query.Run();
             }
 

@@ -427,7 +427,7 @@ namespace HQ
 		/// Stores the display name from Employee.EventMessage together with the numeric event code,
 		/// so the row can be matched by code whatever text the name holds.
 		/// </summary>
-		public static void AddDate(ConnMgr inConnMgr, System.DateTime? inDate, PrimaryKey.EOwner inOwner, PrimaryKey inOwnerKey, Employee.EEvents inEvent, string inDescr, EFlags inFlags, string? inUsageCode = null)
+		public static void AddDate(ConnMgr inConnMgr, System.DateTime? inDate, PrimaryKey.EOwner inOwner, PrimaryKey inOwnerKey, Employee.EEvents inEvent, string inDescr, EFlags inFlags = EFlags.eNone, string? inUsageCode = null)
 		{
 			string SQL =
 				"INSERT dates SET Name=@Name, EventCode=@EventCode, Descr=@Descr, CurrentDate=@CurrentDate,UsageCode=@UsageCode, Owner=@Owner, OwnerKey=@OwnerKey, Flags=@Flags, BuiltIn=@BuiltIn";
