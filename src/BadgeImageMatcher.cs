@@ -379,7 +379,7 @@ namespace HQ
 
             Query q = new Query(mConnMgr, query, "doctypes");
 
-            q.AddInputParameter("@Category", Category.eTestDocument);
+            q.AddInputParameter("@Category", (int)PrimaryKey.EOwner.eEmployee);
             q.AddInputParameter("@Deprecated", false);
 
             DataTable dt = q.Run();
@@ -731,7 +731,7 @@ namespace HQ
                 q.AddInputParameter("@FK_DocTypes", key);
                 q.AddInputParameter("@Owner", PrimaryKey.EOwner.eEmployee);
                 q.AddInputParameter("@OwnerKey", data.EmployeeKey);
-                q.AddInputParameter("@Owner2", PrimaryKey.EOwner.eTest);
+                q.AddInputParameter("@Owner2", PrimaryKey.EOwner.eTestSeries);
                 q.AddInputParameter("@Owner2Key", data.TestSeries);
                 q.Run();
 

@@ -296,9 +296,9 @@ namespace HQ {
 
             Query qC = new Query( mConnMgr, sql, "contracts", false );
             qC.AddInputParameter( "@FK_Clients", mOwnerKey );
-            // Only contracts whose status is below eInvalid are listed.
-            qC.AddInputParameter( "@Status", (int) WorkOrder.EStatus.eInvalid );
-            qC.AddInputParameter( "@ContractType", (int) ContractBase.EType.eClient );
+            // Only contracts whose status is below eCompleted are listed.
+            qC.AddInputParameter( "@Status", (int) Contract.EStatus.eCompleted );
+            qC.AddInputParameter( "@ContractType", (int) Contract.EContractType.eBadging );
             DataTable dt = qC.Run();
             qC.Close();
 
@@ -357,9 +357,9 @@ namespace HQ {
                          + " ORDER BY clients.Name";
             Query    qC = new Query( mConnMgr, sql, "clients", false );
             qC.AddInputParameter( "@Status", (int) Client.EStatus.eActive);
-            qC.AddInputParameter( "@ContractStatus", (int) WorkOrder.EStatus.eActive);
-            qC.AddInputParameter( "@Classification", (int) Client.EClassification.eGeneric);
-            qC.AddInputParameter( "@ContractType", (int) ContractBase.EType.eClient);
+            qC.AddInputParameter( "@ContractStatus", (int) Contract.EStatus.eIndefinite);
+            qC.AddInputParameter( "@Classification", (int) Client.EClassification.eClient);
+            qC.AddInputParameter( "@ContractType", (int) Contract.EContractType.eBadging);
             DataTable dt = qC.Run();
             qC.Close();
 

@@ -262,7 +262,7 @@ namespace HQ
                     mOwnerKey = new PrimaryKey(inRow, "OwnerKey");
                 }
                 ClientName = inRow["ClientName"] as string;
-                ClientPrefix = inRow["Prefix"] as string;
+                ClientPrefix = inRow["ClientPrefix"] as string;
             }
             // Called after Start and End are set from the row.
             mDay.ResizeElement(this);

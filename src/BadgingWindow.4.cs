@@ -347,7 +347,7 @@ namespace HQ
 			var item = SelectedBadge;
 			if (item == null) return;
 
-			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", null);
+			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", (PrimaryKey)null);
 			EditDocument wDocument = new EditDocument(mConnMgr, EditPerson.kPersonIDDocTypeKey, BadgingLocalization.s_IDPresented + " " + DateTime.Today.ToShortDateString(), PrimaryKey.EOwner.eEmployee, item.EmployeeKey);
 			// Badges with no test series get a document owned only by the person.
 			if (testSeriesKey != null)
@@ -360,7 +360,7 @@ namespace HQ
 			var item = SelectedBadge;
 			if (item == null) return;
 
-			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", null);
+			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", (PrimaryKey)null);
 			EditDocument wDocument = new EditDocument(mConnMgr, EditPerson.kPersonIDDocTypeKey, BadgingLocalization.s_IDPresented + " " + DateTime.Today.ToShortDateString(), PrimaryKey.EOwner.eEmployee, item.EmployeeKey);
 			if (testSeriesKey != null)
 				wDocument.SetSecondaryOwner(PrimaryKey.EOwner.eTestSeries, testSeriesKey);
@@ -372,7 +372,7 @@ namespace HQ
 			var item = SelectedBadge;
 			if (item == null) return;
 			
-			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", null);
+			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", (PrimaryKey)null);
 			EditDocument wDocument = new EditDocument(mConnMgr, EditPerson.kTestResultsDocTypeKey, BadgingLocalization.s_TestResultsFor + " " + DateTime.Today.ToShortDateString(), PrimaryKey.EOwner.eEmployee, item.EmployeeKey);
 			if (testSeriesKey != null)
 				wDocument.SetSecondaryOwner(PrimaryKey.EOwner.eTestSeries, testSeriesKey);
@@ -384,7 +384,7 @@ namespace HQ
 			var item = SelectedBadge;
 			if (item == null) return;
 
-			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", null);
+			var testSeriesKey = Query.QuickQuery(mConnMgr, item.BadgeKey, "badges", "FK_Tests", (PrimaryKey)null);
 			EditDocument wDocument = new EditDocument(mConnMgr, EditPerson.kTestResultsDocTypeKey, BadgingLocalization.s_TestResultsFor + " " + DateTime.Today.ToShortDateString(), PrimaryKey.EOwner.eEmployee, item.EmployeeKey);
 			if (testSeriesKey != null)
 				wDocument.SetSecondaryOwner(PrimaryKey.EOwner.eTestSeries, testSeriesKey);

@@ -19,7 +19,7 @@ namespace HQ
                 + "ORDER BY Name";
 
             Query qListClients = new Query(mConnMgr, sql, "clients", false);
-            qListClients.AddInputParameter("@Status", (int)Badges.EClientStatus.eActive);
+            qListClients.AddInputParameter("@Status", (int)Client.EStatus.eActive);
             DataTable results = qListClients.Run();
             qListClients.Close();
             //--------------------
@@ -181,7 +181,7 @@ namespace HQ
                 + "ORDER BY Name";
 
             Query qListClients = new Query(mConnMgr, sql, "clients", false);
-            qListClients.AddInputParameter("@Status", (int)Badges.EClientStatus.eActive);
+            qListClients.AddInputParameter("@Status", (int)Client.EStatus.eActive);
             DataTable results = qListClients.Run();
             //--------------------
             //Get the client from which to get the count.

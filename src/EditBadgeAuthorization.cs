@@ -262,7 +262,7 @@ namespace HQ
 					// existing item.
 					if( active )
 					{
-						PKListItem< PrimaryKey > toAdd = new PKListItem< PrimaryKey >( r, name, detail );
+						PKListItem< PrimaryKey > toAdd = new PKListItem< PrimaryKey >( r, new string[] { name, detail } );
 						toAdd.Data = reportViaKey;
 						toAdd.Checked = checkIt;
 
@@ -307,7 +307,7 @@ namespace HQ
 				{
 					bool active = Query.ExtractBool( r, "Active", false );
 
-					PKListItem< PrimaryKey > toAdd =  new PKListItem< PrimaryKey >( r, name, detail );
+					PKListItem< PrimaryKey > toAdd =  new PKListItem< PrimaryKey >( r, new string[] { name, detail } );
 
 					// A linked number is always shown, greyed when the contact is inactive, so the
 					// existing link stays visible and can be removed.

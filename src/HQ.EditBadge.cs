@@ -117,10 +117,10 @@ namespace HQ
 
 			Query select = new Query(mConnMgr, sql, "clients", false);
 			select.AddInputParameter("@Status", 200);
-			select.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eSigned);
+			select.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eIndefinite);
 			select.AddInputParameter("@ClientKey", mClientKey);
-			select.AddInputParameter("@Classification", (int)Clients.EClassification.ePerson);
-			select.AddInputParameter("@ContractType", (int)Contract.EContractType.eContract);
+			select.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
+			select.AddInputParameter("@ContractType", (int)Contract.EContractType.eBadging);
 			System.Data.DataTable table = select.Run();
 			select.Close();
 
@@ -1554,10 +1554,10 @@ namespace HQ
 
 			Query select = new Query(mConnMgr, sql, "clients", false);
 			select.AddInputParameter("@Status", 200);
-			select.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eSigned);
+			select.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eIndefinite);
 			select.AddInputParameter("@ClientKey", whichClient);
-			select.AddInputParameter("@Classification", (int)Clients.EClassification.ePerson);
-			select.AddInputParameter("@ContractType", (int)Contract.EContractType.eContract);
+			select.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
+			select.AddInputParameter("@ContractType", (int)Contract.EContractType.eBadging);
 			System.Data.DataTable table = select.Run();
 			select.Close();
 

@@ -217,7 +217,7 @@ namespace HQ
 			q.AddInputParameter("@Disposed", false);
 			if (!c_ShowAll.Checked)
 			{
-				q.AddInputParameter("@Status", (int)Equipment.EVehStatus.eDisposed);
+				q.AddInputParameter("@Status", (int)Equipment.EVehStatus.eOutOfService);
 			}
 			q.AddInputParameter("@FK_Divisions", divisionKey);
 
@@ -793,7 +793,7 @@ namespace HQ
 			qAdd.AddInputParameter("@InvNumber", t_Invoice.Text);
 			qAdd.AddInputParameter("@Vendor", t_Vendor.Text);
 			qAdd.AddInputParameter("@Amount", amt);
-			qAdd.AddInputParameter("@MaintType", (int)Equipment.EVehMaintType.eVehMaintInternal);
+			qAdd.AddInputParameter("@MaintType", (int)Equipment.EMaintenanceType.eRepair);
 			qAdd.AddInputParameter("@FK_Clients", veh.ClientKey);
 			qAdd.AddInputParameter("@FK_Contracts", veh.ContractKey);
 			qAdd.AddInputParameter("@FK_Sites", veh.SiteKey);
@@ -835,7 +835,7 @@ namespace HQ
 				cmd = "UPDATE eq_vehicles SET Status=@Status WHERE " + PrimaryKey.WhereClause;
 				qAdd.Reset(cmd);
 				veh.Key.AddWhereParms(qAdd);
-				qAdd.AddInputParameter("@Status", (int)Equipment.EVehStatus.eAvailable);
+				qAdd.AddInputParameter("@Status", (int)Equipment.EVehStatus.eNormal);
 				qAdd.Run();
 			}
 
@@ -876,7 +876,7 @@ namespace HQ
 						{
 							// A Disposed status always triggers check-in, so a disposed vehicle
 							// never keeps an open checkout record.
-							if (re.Checkin || re.NewStatus == (int)Equipment.EVehStatus.eDisposed)
+							if (re.Checkin || re.NewStatus == (int)Equipment.EVehStatus.eOutOfService)
 							{
 								HandleCheckIn(veh, re);
 							}
@@ -1513,7 +1513,7 @@ namespace HQ
 			{
 				// An owner transfer always leaves the vehicle Available and keeps the owner key,
 				// which Name uses to show the destination.
-				NewStatus = (int)Equipment.EVehStatus.eAvailable;
+				NewStatus = (int)Equipment.EVehStatus.eNormal;
 				mTransferOwner = inOwner;
 				mTransferOwnerKey = inOwnerKey;
 				mTransferLoc = inLocName;
@@ -1672,8 +1672,8 @@ namespace HQ
 				mLocation = "";
 				// The status prefix comes before the holder name. For example, "<repair> "
 				// followed by a client name.
-				if (mStatus == (int)Equipment.EVehStatus.eInRepair) mLocation = "<repair> ";
-				else if (mStatus == (int)Equipment.EVehStatus.eDisposed) mLocation = "<out of service> ";
+				if (mStatus == (int)Equipment.EVehStatus.eRepair) mLocation = "<repair> ";
+				else if (mStatus == (int)Equipment.EVehStatus.eOutOfService) mLocation = "<out of service> ";
 
 				// Only the first non-null holder is shown, in the order client, contract, site,
 				// employee.
@@ -1766,17 +1766,17 @@ namespace HQ
 
 			public bool Status_OnDuty
 			{
-				get { return mStatus == (int)Equipment.EVehStatus.eAvailable; }
+				get { return mStatus == (int)Equipment.EVehStatus.eNormal; }
 			}
 
 			public bool Status_InRepair
 			{
-				get { return mStatus == (int)Equipment.EVehStatus.eInRepair; }
+				get { return mStatus == (int)Equipment.EVehStatus.eRepair; }
 			}
 
 			public bool Status_OutOfService
 			{
-				get { return mStatus == (int)Equipment.EVehStatus.eDisposed; }
+				get { return mStatus == (int)Equipment.EVehStatus.eOutOfService; }
 			}
 
 			public bool HasLastFuelInfo

@@ -644,7 +644,7 @@ namespace HQ.Badging
       if (result == DialogResult.Cancel)
         return;
 
-      PKListItem item = dialog.Selection;
+      PKListItem item = dialog.LVI;
       // Cases 0, 1 and 2 correspond to the three rows added to the dialog above, in that order.
       long type = item.Index;
       switch (type)
