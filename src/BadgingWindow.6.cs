@@ -504,6 +504,17 @@ namespace HQ
         /// </summary>
         protected class ALListItem : PKListItem
         {
+            /// <summary>
+            /// Icons of il_BadgeList; eImageNone shows no icon.
+            /// </summary>
+            public enum EImageIndex
+            {
+                eImageNone = -1,
+                eImagePhoto = 0,
+                eImageMissing = 1,
+                eImageFlag = 2
+            }
+
             public enum EStatusDetail
             {
                 eUnknown,
