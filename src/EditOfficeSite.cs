@@ -244,7 +244,7 @@ namespace HQ
 				dt_EndDate.Checked = true;
 			}
 
-			PolyScheduler.EOptions siteOptions = theSite.IsNull("SiteDefSchOptions") ? PolyScheduler.EOptions.eNoOptions : (PolyScheduler.EOptions)theSite["SiteDefSchOptions"];
+			PolyScheduler.EOptions siteOptions = theSite.IsNull("SiteDefSchOptions") ? PolyScheduler.EOptions.eNone : (PolyScheduler.EOptions)theSite["SiteDefSchOptions"];
 			c_WaiveCopay.Checked = (siteOptions & PolyScheduler.EOptions.eWaiveCopay) != 0;
 
 			// When the window is opened for an existing site without a contract key, the key is
@@ -687,7 +687,7 @@ namespace HQ
 	private void mi_MapSite_Click(object sender, System.EventArgs e)
 	{
         // On a new, unsaved site the key passed here is null.
-        MainForm mf = MainForm.GetMap(mConnMgr);
+        Map mf = MainForm.GetMap(mConnMgr);
         mf.MapSite(mSiteKey);
 	}
 }

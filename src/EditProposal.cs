@@ -2388,7 +2388,7 @@ namespace HQ
             dlg.AddColumn("Sales Rep");
 
             foreach (DataRow r in dt.Rows)
-                dlg.AddRow(r, r["FullName"] as string, lvi => lvi.Key == this.mSalesRep.Index);
+                dlg.AddRow(r, r["FullName"] as string, (long)r["PK_Index"] == this.mSalesRep.Index);
 
             if (dlg.ShowDialog(this) == DialogResult.Cancel)
                 return;

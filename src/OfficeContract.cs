@@ -265,7 +265,7 @@ namespace HQ
 
         private void mi_MapContract_Click(object sender, EventArgs e)
         {
-            MapWindow lMap = MainForm.GetMap(mConnMgr);
+            Map lMap = MainForm.GetMap(mConnMgr);
             lMap.MapContract(mContractKey);
         }
     }

@@ -135,10 +135,10 @@ namespace HQ {
 							{
                                 switch (quest.QuestionType)
 								{
-                                case Tests.EQuestionTypes.eRRT:
+                                case Tests.EQuestionTypes.eExamSRelevant:
                                 case Tests.EQuestionTypes.eExamRelevant:
-                                case Tests.EQuestionTypes.eExamIrrelevant:
-                                case Tests.EQuestionTypes.eExamComparison:
+                                case Tests.EQuestionTypes.eIrrelevant:
+                                case Tests.EQuestionTypes.eExamControl:
                                     tb_ExamQs.DropDownItems.Add(new PKMenuItem(quest.QuestionKey, quest.FullQuestionText(mConnMgr, mLang, mTestItem, true), exam_handler));
 									break;
 								}

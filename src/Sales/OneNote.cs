@@ -95,10 +95,10 @@ namespace HQ.Sales
       switch (owner)
       {
         case PrimaryKey.EOwner.eEmployee:
-        case PrimaryKey.EOwner.eAccount:
+        case PrimaryKey.EOwner.eClient:
         case PrimaryKey.EOwner.eContact:
-        case PrimaryKey.EOwner.eOpportunity:
-        case PrimaryKey.EOwner.eQuote:
+        case PrimaryKey.EOwner.eHotListItem:
+        case PrimaryKey.EOwner.eProposal:
         case PrimaryKey.EOwner.eCallCenter:
           mi_UseCallCenter.Enabled = true;
           break;

@@ -164,7 +164,7 @@ namespace HQ.Sales
 			{
 				lvi.ForeColor = Color.DarkBlue;
 			}
-			if ((int)pi.Status < (int)Proposal.EStatus.eClosedWon)
+			if ((int)pi.Status < (int)Proposal.EStatus.eAccepted)
 			{
 				if (pi.DueDate > DateTime.Today.AddDays(14))
 				{
@@ -224,7 +224,7 @@ namespace HQ.Sales
 
 			// Open proposals show their due date and later ones show their expiration, all in the
 			// same column.
-			duedatestr = ((int)pi.Status < (int)Proposal.EStatus.eClosedWon) ? pi.DueDate.ToShortDateString() : pi.ExpDate.ToShortDateString();
+			duedatestr = ((int)pi.Status < (int)Proposal.EStatus.eAccepted) ? pi.DueDate.ToShortDateString() : pi.ExpDate.ToShortDateString();
 
 			string[] items = { "", pi.ClientName, pi.Title, Proposal.Status(pi.Status), duedatestr, pi.LastNote == null ? "" : pi.LastNote, pi.OwnerName };
 
