@@ -147,8 +147,8 @@ namespace HQ.App
         + " ORDER BY BaseType, SerialNumber";
 
       Query q = new Query(inConnMgr, sql, "employees", false);
-      q.AddInputParameter("@Status", (int)Employee.EEmpStatus.eActive);
-      q.AddInputParameter("@Classification", (int)Employee.EEmpClassification.eEmployee);
+      q.AddInputParameter("@Status", (int)Employee.EStatus.eActive);
+      q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
       DataTable table = q.Run();
 
       // Create the output file
@@ -208,8 +208,8 @@ namespace HQ.App
         + " WHERE Status<@Status AND Classification=@Classification AND (FK_Titles IS NULL OR FK_Titles=1)"
         + " ORDER BY EmployeeID";
       Query q = new Query(inConnMgr, sql, "employees", false);
-      q.AddInputParameter("@Status", (int)Employee.EEmpStatus.eActive);
-      q.AddInputParameter("@Classification", (int)Employee.EEmpClassification.eEmployee);
+      q.AddInputParameter("@Status", (int)Employee.EStatus.eActive);
+      q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
       DataTable empTable = q.Run();
       PrimaryKey.BuildList(empTable);
 
@@ -246,8 +246,8 @@ namespace HQ.App
           + " ORDER BY clients.Name";
 
       Query q = new Query(inConnMgr, query, "contracts", false);
-      q.AddInputParameter("@Status", (int)Contract.EContractStatus.eActive);
-      q.AddInputParameter("@SecContract", (int)Contract.EContractType.eNormal); // prevent showing the division protection contract
+      q.AddInputParameter("@Status", (int)Contract.EStatus.eNormal);
+      q.AddInputParameter("@SecContract", (int)Contract.EContractType.eSecurity); // prevent showing the division protection contract
       DataTable ctable = q.Run();
       q.Close();
 

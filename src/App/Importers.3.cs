@@ -58,7 +58,7 @@ namespace HQ.App
                int type = (int)row["Type"];
                // Only work entries are exported. Other account entry types in the window are
                // dropped.
-               if (type == (int)SAcctEntry.EType.eWork)
+               if (type == (int)Payroll.EAcctEntryType.ePayroll)
                {
                   Utilities.WriteCSVField(file, row["EmployeeID"], false);
                   Utilities.WriteCSVField(file, row["FirstName"], false);
@@ -160,7 +160,7 @@ namespace HQ.App
                         state = (aRow["State"] as string).Trim();
                         zip = (aRow["Zip"] as string).Trim();
 
-                        if (((int)aRow["Options"] & AddrMgr.kMailing) != 0 || (type == "Home" && state == "TX"))
+                        if (((int)aRow["Options"] & (int)AddressSup.EOptions.eMailing) != 0 || (type == "Home" && state == "TX"))
                            break;
                      }
                   }
@@ -196,11 +196,11 @@ namespace HQ.App
 
       private static void ExportEmployeesToCSV(ConnMgr inConnMgr)
       {
-         // Includes only working employees (status up to limited service) with the employee
+         // Includes only working employees (status up to active) with the employee
          // classification and no title or title 1. IsUSCitizen counts valid skills of type 9.
          string sql = "SELECT employees.*,(SELECT COUNT(*) FROM skills WHERE FK_SkillTypes=9 AND Valid<>0 AND FK_Employees=employees.PK_Index) AS IsUSCitizen FROM employees WHERE Status<=@Status AND Classification=@Classification AND (FK_Titles IS NULL OR FK_Titles=1) ORDER BY EmployeeID";
          Query query = new Query(inConnMgr,sql,"employees");
-         query.AddInputParameter("@Status", (int)Employee.EStatus.eLimitedService);  // Only People who currently work
+         query.AddInputParameter("@Status", (int)Employee.EStatus.eActive);  // Only People who currently work
          query.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee); // No Applicants
          DataTable table = query.Run();
 
@@ -228,9 +228,9 @@ namespace HQ.App
 
          string payrollSql = "SELECT bytMaritalStatus, bytNumberOfExemptions, curAdditionalTaxWithheld FROM PR_Master INNER JOIN PR_EmployeeTaxInfo ON PR_Master.strEmployee = PR_EmployeeTaxInfo.strEmployee AND PR_EmployeeTaxInfo.strTaxType = 'F' WHERE PR_Master.strEmployee=@strEmployee";
 
-         Server DServer = new Server("CMSDENALIDB", inConnMgr.GetServerValue("DenaliServer", "CMSDENALIDB"));
+         Server DServer = new Server("CMSDENALIDB", inConnMgr.GetServerValue("DenaliServer", "CMSDENALIDB"), (string)null);
          string DDatabase = inConnMgr.GetServerValue("DenaliDatabase", "NGCDAT");
-         Connection DConnection = Connection.Create(Connection.EConnProtocol.eSQLServer, DServer, inConnMgr.GetServerValue("DenaliUsername", "sa"), inConnMgr.GetServerValue("DenaliPassword", "<DENALI_PASSWORD>"), DDatabase);
+         Connection DConnection = Connection.Create(Connection.EConnProtocol.eSQLServer, DServer, inConnMgr.GetServerValue("DenaliUsername", "sa"), inConnMgr.GetServerValue("DenaliPassword", "<DENALI_PASSWORD>"), DDatabase, false, null);
          Query PRQuery = new Query(DConnection);
 
          StreamWriter file = new StreamWriter(new FileStream(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop) + @"\EmployeeData.csv", FileMode.Create));
@@ -291,7 +291,7 @@ namespace HQ.App
                   state = (aRow["State"] as string).Trim();
                   zip = (aRow["Zip"] as string).Trim();
 
-                  if (((int)aRow["Options"] & AddrMgr.kMailing) != 0 || (type == "Home" && state == "TX"))
+                  if (((int)aRow["Options"] & (int)AddressSup.EOptions.eMailing) != 0 || (type == "Home" && state == "TX"))
                      break;
                }
             }
@@ -562,7 +562,7 @@ namespace HQ.App
          // Equipment
          sql = "SELECT eq_checkout.Quantity, equipment.Descr FROM eq_checkout INNER JOIN equipment ON eq_checkout.FK_Equipment=equipment.PK_Index WHERE FK_Employees IN " + pkeys + "   AND equipment.BaseType=@EqType ORDER BY equipment.Descr";
          query.Reset(sql);
-         query.AddInputParameter("@EqType", (int)Equipment.EBaseType.eClothing);
+         query.AddInputParameter("@EqType", (int)Equipment.EBaseTypes.eUniform);
          DataTable equip = query.Run();
          query.Close();
 

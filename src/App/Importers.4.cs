@@ -385,7 +385,7 @@ namespace HQ.App
             theQuery.Reset(theSQL);
             theQuery.AddInputParameter("@Start", theStart);
             theQuery.AddInputParameter("@End", theEnd);
-            theQuery.AddInputParameter("@Type", (int)PayrollData.EAcctEntryType.eNormalPay);
+            theQuery.AddInputParameter("@Type", (int)Payroll.EAcctEntryType.ePayroll);
             theTable = theQuery.Run();
 
             //Aggregate it by employee
@@ -443,7 +443,7 @@ namespace HQ.App
                 }
 
                 //We only care about regular employees, so filter out contractors, security, police, etc.
-                if (theShift.ContractType == Contract.EContractType.eRegular)
+                if (theShift.ContractType == Contract.EContractType.eSecurity)
                 {
                     //Get the employee
                     long theEmployeeKey = (long)theRow["FK_Employees"];
@@ -762,7 +762,7 @@ namespace HQ.App
         /// </summary>
         static void TestEmailManager(ConnMgr inConnMgr)
         {
-            EmailManager theEM = EmailManager.Start(inConnMgr);
+            EmailManager theEM = EmailManager.Start(inConnMgr, Logger.gLogger);
             theEM.Stop();
 
             System.Net.Mail.MailMessage theMessage = new System.Net.Mail.MailMessage("it@northwind.example", "test@northwind.example",
@@ -774,7 +774,7 @@ namespace HQ.App
 
             theEM.Send(theMessage, EmailManager.EMsgPriority.eNormal, true);
 
-            EmailManager.Start(inConnMgr);
+            EmailManager.Start(inConnMgr, Logger.gLogger);
         }
 
         /// <summary>

@@ -379,7 +379,7 @@ namespace HQ.App
 				update.AddInputParameter("@ContractType", 2);
 
 				// Run returns the new contract's key, and the UPDATE that follows depends on it.
-				fkContract = update.Run();
+				fkContract = update.Run("contracts");
 
 				update.Reset(sql);
 				update.AddInputParameter("@FK_Contracts", fkContract);

@@ -67,6 +67,7 @@ namespace HQ.App
 			public Question? Question { get; set; }
 			public Tests.EInstCode InstCode { get; set; }
 			public string? PossibleAdmissions { get; set; }
+			public string? PreTest { get; set; }
 			public string? PostTest { get; set; }
 			public string? ModText { get; set; }
 			public string? QText { get => ModText ?? Question!.Text; }
@@ -80,7 +81,7 @@ namespace HQ.App
 				Key = new(row, PrimaryKey.EOwner.eUnknown);
 				// A null response code counts as incomplete, and only deceptive, truthful and
 				// inconclusive results add to the tallies.
-				InstCode = row.IsNull("InstResponseCode") ? Tests.EInstCode.eIncomplete : (Tests.EInstCode)(long)row["InstResponseCode"];
+				InstCode = row.IsNull("InstResponseCode") ? Tests.EInstCode.eNoInstCode : (Tests.EInstCode)(long)row["InstResponseCode"];
 
 				switch (InstCode)
 				{
@@ -558,11 +559,11 @@ namespace HQ.App
 				// With a one-word name, that word becomes the first name and the last name stays
 				// empty. A middle name is taken only when there are exactly three words.
 				string f = name.Length == 0 ? "" : name[0];
-				f = NameFilter.Format(f);
+				f = NameFilter.Format(f, false);
 				string m = name.Length == 3 ? name[1] : "";
-				m = NameFilter.Format(m);
+				m = NameFilter.Format(m, false);
 				string l = name.Length <= 1 ? "" : name[name.Length - 1];
-				l = NameFilter.Format(l);
+				l = NameFilter.Format(l, false);
 				PrimaryKey ck = AddContact(n, f, m, l, line[0].Trim(), null, cl);
 				string ph = line[7].Trim();
 				// Only a phone value that is exactly ten characters after trimming is stored.
