@@ -204,7 +204,7 @@ namespace HQ
             aQry.AddInputParameter("@Height", Size.Height);
             // The returned key marks the element as saved, which locks editing until it is
             // deleted.
-            this.mSigKey = aQry.Run(); // new PrimaryKey
+            this.mSigKey = aQry.Run("sig_bitmaps"); // new PrimaryKey
             aQry.Close();
             this.mSigName = aDlg.String;
             if (this.mClearButton != null)

@@ -136,7 +136,7 @@ namespace HQ
 			aCmd.AddInputParameter("@FK_User", inGlobal ? null : mConnMgr.UserKey);
 			aCmd.AddInputParameter("@FKRef", mOwnerKey);
 			aCmd.AddInputParameter("@FORef", (int)mOwner);
-			PrimaryKey aKey = aCmd.Run();
+			PrimaryKey aKey = aCmd.Run("doctemplates");
 
 			aCmdText = "INSERT doctemplatefld SET X=@X, Y=@Y, Width=@Width, Height=@Height, Font=@Font,FK_DocTemplates=@FK_DocTemplates, Page=@Page, FieldID=@FieldID, FieldName=@FieldName";
 			foreach(EditablePictureBox.PageInfo tPageInfo in mTarget.Pages)

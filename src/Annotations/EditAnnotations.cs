@@ -59,7 +59,7 @@ public class EditAnnotations : System.Windows.Forms.Form {
 	private void LoadData() {
 		lv_Annotations.Items.Clear();
 
-		Annotation[] anns = Annotation.GetAnnotations(mConnMgr, mOwner, mOwnerKey);
+		List<Annotation> anns = Annotation.GetAnnotations(mConnMgr, mOwner, mOwnerKey);
 		foreach (Annotation ann in anns) {
 			// Annotations whose IsDirect is false are drawn gray to set them apart.
 			if (!ann.IsDirect) {

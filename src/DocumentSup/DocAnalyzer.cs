@@ -179,7 +179,7 @@ namespace HQ.DocumentSup
 
                     // Only the first two space-separated parts are used. Middle names and suffixes
                     // are dropped, and a double space yields an empty part.
-                    string[] parts = full.Split(' ', StringSplitOptions.None);
+                    string[] parts = full.Split(new[] { ' ' }, StringSplitOptions.None);
                     if (lastFirst)
                     {
                         if (parts.Length >= 1)

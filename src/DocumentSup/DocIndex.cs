@@ -140,7 +140,7 @@ namespace HQ.DocumentSup
                 "testfringetypes.FK_PolyAuths=@FK_PolyAuths)";
             Query lQuery2 = new Query(inConnMgr, lSQL2, "testfringetypes", false);
             lQuery2.AddInputParameter("@FringeLinkKey", fringeKey);
-            lQuery2.AddInputParameter("@Type", EFringeType.eIndex);
+            lQuery2.AddInputParameter("@Type", Tests.EFringeTypes.eFile);
             lQuery2.AddInputParameter("@FK_TestTypes", testTypeKey);
             lQuery2.AddInputParameter("@FK_Clients", clientKey);
             lQuery2.AddInputParameter("@FK_Contracts", contractKey);
@@ -212,7 +212,7 @@ namespace HQ.DocumentSup
                             "WHERE " + PrimaryKey.WhereClauseForTable("charges");
                         Query lQuery = new Query(inConnMgr, lSQL, "testresults", false);
                         inOwnerKey.AddWhereParms(lQuery);
-                        lQuery.AddInputParameter("@RefOwner", Accounting.Charge.EReference.eTestSeries);
+                        lQuery.AddInputParameter("@RefOwner", PrimaryKey.EOwner.eTestSeries);
                         DataTable lT = lQuery.Run();
                         lQuery.Close();
 
@@ -245,7 +245,7 @@ namespace HQ.DocumentSup
                 "testfringetypes.FK_PolyAuths=@FK_PolyAuths)";
             Query lQuery2 = new Query(inConnMgr, lSQL2, "testfringetypes", false);
             lQuery2.AddInputParameter("@FK_TestResults", resultKey);
-            lQuery2.AddInputParameter("@Type", EFringeType.eIndex);
+            lQuery2.AddInputParameter("@Type", Tests.EFringeTypes.eFile);
             lQuery2.AddInputParameter("@FK_TestTypes", testTypeKey);
             lQuery2.AddInputParameter("@FK_Clients", clientKey);
             lQuery2.AddInputParameter("@FK_Contracts", contractKey);

@@ -162,7 +162,8 @@ namespace HQ.DocumentSup
 												"FK_TestSeries",
 												mDateOwnerKey,
 												"sch_polygraph",
-												"PK_Index");
+												"PK_Index",
+												(PrimaryKey)null);
 						}
 						break;
 					case PrimaryKey.EOwner.eSchPolygraph:

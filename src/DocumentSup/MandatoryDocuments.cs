@@ -37,8 +37,8 @@ namespace HQ.DocumentSup
                    "    OR (Owner2=@TestSeries AND Owner2Key=@TestSeriesKey))";
       Query seriesDocQ = new Query(inConnMgr, sql, "documents", false);
       seriesDocQ.AddInputParameter("@TestSeriesKey", inTestSeriesKey);
-      seriesDocQ.AddInputParameter("@TestSeries", (int)Documents.EOwner.eTestSeries);
-      seriesDocQ.AddInputParameter("@Mandatory", (int)Documents.EDocOptions.eMandatory);
+      seriesDocQ.AddInputParameter("@TestSeries", (int)PrimaryKey.EOwner.eTestSeries);
+      seriesDocQ.AddInputParameter("@Mandatory", (int)DocSupport.EDocOptions.Mandatory);
       seriesDocQ.AddInputParameter("@FK_User", inConnMgr.UserKey);
       DataTable dt = seriesDocQ.Run();
       seriesDocQ.Close();
@@ -89,8 +89,8 @@ namespace HQ.DocumentSup
       Query docQ = new Query(mConnMgr, sql, "documents", false);
       docQ.AddInputParameter("@FK_User", mConnMgr.UserKey);
       docQ.AddInputParameter("@TestSeriesKey", mTestSeriesKey);
-      docQ.AddInputParameter("@TestSeries", (int)Documents.EOwner.eTestSeries);
-      docQ.AddInputParameter("@Mandatory", (int)Documents.EDocOptions.eMandatory);
+      docQ.AddInputParameter("@TestSeries", (int)PrimaryKey.EOwner.eTestSeries);
+      docQ.AddInputParameter("@Mandatory", (int)DocSupport.EDocOptions.Mandatory);
       DataTable docDT = docQ.Run();
       docQ.Close();
       foreach (DataRow drow in docDT.Rows)
@@ -118,7 +118,7 @@ namespace HQ.DocumentSup
       PKListItem item = lv_Docs.SelectedItems.Cast<PKListItem>().FirstOrDefault();
       if (item == null)
         return;
-      EditDocument docDlg = new EditDocument(mConnMgr, item.Key, allow_newversion: true);
+      EditDocument docDlg = new EditDocument(mConnMgr, item.Key, true);
       docDlg.LoadDocument(item.Key);
       docDlg.ShowDialog(this);
       // Reloads after the modal dialog closes so any new review date shows up.

@@ -498,7 +498,7 @@ namespace HQ.Patron
                 "     AND DATE(StartDate)<=@TODAY AND (EndDate IS NULL OR DATE(EndDate)>=@TODAY)";
             Query q = new Query(mConnMgr, cmd, "employees");
             q.AddInputParameter("@TODAY", DateTime.Today);
-            q.AddInputParameter("@Status", (long)Leaves.Approval.eApproved);
+            q.AddInputParameter("@Status", (long)HQ.Leave.EStatus.eApproved);
             DataTable hits = q.Run();
             q.Close();
 

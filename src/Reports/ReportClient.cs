@@ -26,7 +26,7 @@ namespace HQ.Reports
 		public static void Setup(ConnMgr inConnMgr)
 		{
 			if (sClient != null) return;
-			string port = inConnMgr.ReadLocalSetting("REPORT_SERVER_PORT", "Report Server");
+			string port = inConnMgr.ReadLocalSetting("REPORT_SERVER_PORT");
 			if (port != null)
 			{
 				// A setting that is not a number throws here and no client is made.
@@ -274,7 +274,7 @@ namespace HQ.Reports
 
 				// The watcher thread starts only after the ping, so it never takes the ping reply
 				// itself.
-				mThread = new VALMEMEXThread(Run, "Response Watcher");
+				mThread = new VALMEMEXThread(Run, "Response Watcher", null);
 				mThread.Start();
 
 				return true;

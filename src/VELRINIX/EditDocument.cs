@@ -605,7 +605,7 @@ namespace HQ
 			q = "SELECT TextValue, Name, TestDate FROM testresults INNER JOIN testfringe ON testfringe.FK_TestResults=testresults.PK_Index INNER JOIN testfringetypes ON testfringe.FK_TestFringeTypes=testfringetypes.PK_Index WHERE testfringetypes.Type=@Type AND testresults.FK_TestSeries=@FK_TestSeries";
 			resultsT.Reset(q);
 			resultsT.AddInputParameter("@FK_TestSeries", inKey);
-			resultsT.AddInputParameter("@Type", (int)EFringeType.eText);
+			resultsT.AddInputParameter("@Type", (int)Tests.EFringeTypes.eText);
 			results = resultsT.Run();
 			foreach (DataRow fr in results.Rows) {
 				if (!fr.IsNull("Name")) {
@@ -675,7 +675,7 @@ namespace HQ
 			string q = "SELECT clients.Name AS ClientName, contracts.Number, TestDate, testresults.FK_TestSeries, Location, clients.FK_Divisions FROM testresults INNER JOIN testseries ON testseries.PK_Index=testresults.FK_TestSeries INNER JOIN poly_auths ON testseries.FK_PolyAuths=poly_auths.PK_Index INNER JOIN contracts ON poly_auths.FK_Contracts=contracts.PK_Index INNER JOIN clients ON contracts.FK_Clients=clients.PK_Index WHERE testresults.PK_Index=@FK_TestResults";
 			Query resultsT = new Query(mConnMgr, q, "testresults");
 			resultsT.AddInputParameter("@FK_TestResults", inKey);
-			resultsT.AddInputParameter("@Type", (int)EFringeType.eText);
+			resultsT.AddInputParameter("@Type", (int)Tests.EFringeTypes.eText);
 			DataTable results = resultsT.Run();
 			if (results.Rows.Count == 0) {
 				resultsT.Close();
@@ -749,7 +749,7 @@ namespace HQ
 			q = "SELECT TextValue, testfringetypes.Name FROM testresults LEFT JOIN testfringe ON testfringe.FK_TestResults=testresults.PK_Index INNER JOIN testfringetypes ON testfringe.FK_TestFringeTypes=testfringetypes.PK_Index WHERE testfringetypes.Type=@Type AND testresults.PK_Index=@FK_TestResults";
 			resultsT.Reset(q);
 			resultsT.AddInputParameter("@FK_TestResults", inKey);
-			resultsT.AddInputParameter("@Type", (int)EFringeType.eText);
+			resultsT.AddInputParameter("@Type", (int)Tests.EFringeTypes.eText);
 			results = resultsT.Run();
 			foreach (DataRow fr in results.Rows) {
 				if (!fr.IsNull("Name")) {
@@ -861,7 +861,7 @@ namespace HQ
 			q = "SELECT TextValue, Name FROM testfringe INNER JOIN testfringetypes ON testfringe.FK_TestFringeTypes=testfringetypes.PK_Index WHERE testfringetypes.Type=@Type AND testfringe.FK_SchPolygraph=@FK_SchPolygraph";
 			resultsT.Reset(q);
 			resultsT.AddInputParameter("@FK_SchPolygraph", inKey);
-			resultsT.AddInputParameter("@Type", (int)EFringeType.eText);
+			resultsT.AddInputParameter("@Type", (int)Tests.EFringeTypes.eText);
 			results = resultsT.Run();
 			foreach (DataRow fr in results.Rows) {
 				if (!fr.IsNull("Name")) {
