@@ -462,18 +462,30 @@ namespace HQ
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, EEvents inEvent, DateTime inStartDate, DateTime inEndDate  )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.StartDate = inStartDate;
+			lEvent.EndDate = inEndDate;
+			lEvent.Save( inConnMgr );
 		}
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, EEvents inEvent )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.Save( inConnMgr );
 		}
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, EEvents inEvent, PrimaryKey inItemKey )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.SetForeignKey( inItemKey, inItemKey == null ? PrimaryKey.EOwner.eUnknown : inItemKey.Owner );
+			lEvent.Save( inConnMgr );
 		}
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, Client.EEvents inEvent, string inComment )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.Comments = inComment;
+			lEvent.Save( inConnMgr );
 		}
 	}
 

@@ -102,9 +102,36 @@ namespace HQ
 			DoEdit();
 		}
 
+		/// <summary>
+		/// Deletes the selected proposal type with its default set: the personnel, equipment and
+		/// variable rows the set holds (its prop_defsets rows point at them) and those links.
+		/// </summary>
 		private void b_Remove_Click(object sender, System.EventArgs e)
 		{
+			if (lv_Sets.SelectedItems.Count == 0)
+				return;
+			PKListItem item = (PKListItem) lv_Sets.SelectedItems[0];
+			if (MessageBox.Show(this, "Remove the proposal type '" + item.Text + "' and its default set?", "Remove",
+					MessageBoxButtons.YesNo, MessageBoxIcon.Question) != DialogResult.Yes)
+				return;
 
+			NonQuery nq = new NonQuery(mConnMgr);
+			foreach (string part in new string[] { "prop_personnel", "prop_equipment", "prop_vars" })
+			{
+				string fk = part == "prop_personnel" ? "FK_PropPersonnel" : part == "prop_equipment" ? "FK_PropEquipment" : "FK_PropVars";
+				nq.Reset("DELETE FROM " + part + " WHERE PK_Index IN (SELECT " + fk + " FROM prop_defsets WHERE FK_PropTypes=@FK_PropTypes)");
+				nq.AddInputParameter("@FK_PropTypes", item.Key);
+				nq.Run();
+			}
+			nq.Reset("DELETE FROM prop_defsets WHERE FK_PropTypes=@FK_PropTypes");
+			nq.AddInputParameter("@FK_PropTypes", item.Key);
+			nq.Run();
+			nq.Reset("DELETE FROM prop_types WHERE " + PrimaryKey.WhereClause);
+			item.Key.AddWhereParms(nq);
+			nq.Run();
+			nq.Close();
+
+			LoadData();
 		}
 
 		private void lv_Sets_DoubleClick(object sender, System.EventArgs e)
