@@ -39,10 +39,10 @@ namespace HQ
                 LoadQuestions(poly, false);
             }
 
-            await MainForm.SetupOpenAI(mConnMgr);
+            await HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr);
 
             // The progress box has to be closed on this early return, or it stays on screen.
-            if (MainForm.OpenAI?.ChatCompletionService is not {} chatService)
+            if (HQ.ActionSys.ActionProcessor.OpenAI?.ChatCompletionService is not {} chatService)
             {
                 progress?.Close();
                 return;
@@ -51,14 +51,14 @@ namespace HQ
             StringBuilder sb = new StringBuilder();
 
             // Add the current question and it's response, if any, to the prompt.
-            foreach (var question in poly.Questions)
+            foreach (PolygraphDetail.IQuestion question in poly.Questions)
             {
                 if (question.Inactive)
                     continue;
 
                 // Only question types up to and including control questions go into the prompt.
                 // This comparison depends on the order of the QuestionType enum values.
-                if (question.QuestionType <= PolygraphDetail.QuestionType.eControlQuestion)
+                if (question.QuestionType <= Tests.EQuestionTypes.eExamControl)
                 {
                     sb.AppendLine(question.FullQuestionText(mConnMgr, CLang.Default, poly));
 

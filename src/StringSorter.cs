@@ -4,7 +4,7 @@ namespace HQ
 {
     public class StringSorter : Sorters
     {
-        public StringSorter(bool inIgnoreCase)
+        public StringSorter(bool inIgnoreCase = false)
         {
             mIgnoreCase = inIgnoreCase;
         }
