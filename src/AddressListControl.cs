@@ -254,9 +254,9 @@ namespace HQ
       inQuery.AddInputParameter("@State", lState);
       inQuery.AddInputParameter("@Zip", lZip);
       inQuery.AddInputParameter("@Descr", lDescr);
-      inQuery.AddInputParameter("@HUBZone");
-      inQuery.AddInputParameter("@GPS_Lat");
-      inQuery.AddInputParameter("@GPS_Lon");
+      inQuery.AddInputParameter("@HUBZone", (object)null);
+      inQuery.AddInputParameter("@GPS_Lat", (object)null);
+      inQuery.AddInputParameter("@GPS_Lon", (object)null);
       // Options is stored as an int to match the cast used when the row is read.
       inQuery.AddInputParameter("@Options", (int)lOptions);
     }
@@ -266,7 +266,7 @@ namespace HQ
     {
       // History is only written for addresses linked to an employee. Contact and site addresses
       // log nothing.
-      if (inLinkTable != ItemBaseForm.ELinkTable.eEmployee)
+      if (inLinkTable != ItemBaseForm.ELinkTable.eEmployees)
         return;
 
       string addr = "";

@@ -493,7 +493,7 @@ namespace HQ
 				lUpdate.AddInputParameter("@FK_Employees", mEmployeeKey);
 
 			if (lComplete)
-				lUpdate.AddInputParameter("@Status", (int)Employee.EDedStatus.eCompleted);
+				lUpdate.AddInputParameter("@Status", (int)Employee.EDedStatus.eComplete);
 
 			lUpdate.AddInputParameter("@StartDate", dt_Start.SelectionStart);
 			lUpdate.AddInputParameter("@Balance", Failsafe);

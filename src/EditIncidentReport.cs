@@ -1405,10 +1405,10 @@ namespace HQ
 
 		private void b_SelVehicle_Click(object sender, System.EventArgs e)
 		{
-			// Revoked vehicles are left out of the choice list.
+			// Vehicles out of service are left out of the choice list.
 			string sql = "SELECT eq_vehicles.PK_Index, UnitID, equipment.Descr FROM eq_vehicles INNER JOIN serialnumbers ON eq_vehicles.FK_SerialNumbers=serialnumbers.PK_Index INNER JOIN equipment ON equipment.PK_Index=serialnumbers.FK_Equipment WHERE eq_vehicles.Status<>@Status";
 			Query q = new Query(mConnMgr,sql,"eq_vehicles");
-			q.AddInputParameter("@Status",(int)Equipment.EVehicleStatus.eRevoked);
+			q.AddInputParameter("@Status",(int)Equipment.EVehStatus.eOutOfService);
 			DataTable table = q.Run();
 			q.Close();
 

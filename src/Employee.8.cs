@@ -297,6 +297,24 @@ namespace HQ
 
 		#endregion
 
+		/// <summary>
+		/// Shows the applicant's acknowledgment form (name, employee ID, application date) for
+		/// printing and signing; ReviewApp's Acknowledgment button.
+		/// </summary>
+		public static void PrintApplicantAcknowledgment(ConnMgr inConnMgr, PrimaryKey inEmployeeKey)
+		{
+			string sql = "SELECT FirstName, MiddleName, LastName, Suffix, EmployeeID, AppDate FROM employees WHERE " + PrimaryKey.WhereClause;
+			Query query = new Query(inConnMgr, sql, "employees", false);
+			inEmployeeKey.AddWhereParms(query);
+			DataTable dt = query.Run();
+			query.Close();
+
+			ReportProxy rp = new ReportProxy("HQ.Reports.ApplicantAcknowledgment", dt, inConnMgr, true, null, null);
+			rp.DisplayReport("Applicant Acknowledgment");
+			rp.Close();
+			rp.Dispose();
+		}
+
 		#region Counseling Statement
 
 		/// <summary>

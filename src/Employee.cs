@@ -52,6 +52,23 @@ namespace HQ {
 			return "unknown";
 		}
 
+		/// <summary>
+		/// One row of a deduction's history (empdedhist), shown by PayrollDetails' History.
+		/// </summary>
+		public static void RecordDeductionHistory(ConnMgr inConnMgr, PrimaryKey inDeductionKey, DateTime inDate, string inComment) {
+			RecordDeductionHistory(inConnMgr, inDeductionKey, null, inDate, inComment);
+		}
+
+		public static void RecordDeductionHistory(ConnMgr inConnMgr, PrimaryKey inDeductionKey, decimal? inPayment, DateTime inDate, string inComment) {
+			NonQuery insert = new NonQuery(inConnMgr, "INSERT empdedhist SET FK_EmpDeductions=@FK_EmpDeductions, Payment=@Payment, PayDate=@PayDate, Comment=@Comment");
+			insert.AddInputParameter("@FK_EmpDeductions", inDeductionKey);
+			insert.AddInputParameter("@Payment", inPayment);
+			insert.AddInputParameter("@PayDate", inDate);
+			insert.AddInputParameter("@Comment", inComment);
+			insert.Run();
+			insert.Close();
+		}
+
 
 
 		protected PrimaryKey mKey;

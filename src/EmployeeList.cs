@@ -2520,11 +2520,11 @@ namespace HQ
 				return;
 			EmployeeListItem item = (EmployeeListItem)lv_Employees.SelectedItems[0];
 			List<AccessControl.ACLMap> aclMap = AccessControl.CreateMap(AccessControl.EACLPerms.eAllPermsMask, "Employee");
-			AccessControl.AddCustomMap(aclMap, HQ.AccessControl.EACLPerms.eViewAddresses, "Allow Viewing Addresses");
-			AccessControl.AddCustomMap(aclMap, HQ.AccessControl.EACLPerms.eViewPhoneNumbers, "Allow Viewing Phone Numbers");
-			AccessControl.AddCustomMap(aclMap, HQ.AccessControl.EACLPerms.eViewDOB, "Allow Viewing DOB");
-			AccessControl.AddCustomMap(aclMap, HQ.AccessControl.EACLPerms.eViewSSN, "Allow Viewing SSN");
-			AccessControl.AddCustomMap(aclMap, HQ.AccessControl.EACLPerms.eViewPayrate, "Allow Viewing Payrate");
+			AccessControl.AddCustomMap(aclMap, (AccessControl.EACLPerms)Employee.EACLPerms.eViewAddress, "Allow Viewing Addresses");
+			AccessControl.AddCustomMap(aclMap, (AccessControl.EACLPerms)Employee.EACLPerms.eViewPhoneNums, "Allow Viewing Phone Numbers");
+			AccessControl.AddCustomMap(aclMap, (AccessControl.EACLPerms)Employee.EACLPerms.eViewDOB, "Allow Viewing DOB");
+			AccessControl.AddCustomMap(aclMap, (AccessControl.EACLPerms)Employee.EACLPerms.eViewSSN, "Allow Viewing SSN");
+			AccessControl.AddCustomMap(aclMap, (AccessControl.EACLPerms)Employee.EACLPerms.eViewPayRate, "Allow Viewing Payrate");
 			EditACLs editForm = new EditACLs(mConnMgr, item.Key, PrimaryKey.EOwner.eEmployee, aclMap);
 			editForm.ShowDialog(this);
 		}

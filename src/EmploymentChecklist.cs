@@ -197,7 +197,7 @@ namespace HQ
 				{
 					return;
 				}
-				if (control.Value == ECheckValue.eNo)
+				if (control.Value == CheckListControl.EValue.eIncomplete)
 				{
 					completed = false;
 				}

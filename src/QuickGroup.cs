@@ -54,7 +54,7 @@ namespace HQ
             mQGKey = inQGKey;
 
             // The window title is the quick group's stored name.
-            Text = Query.QuickQuery(mConnMgr, mQGKey, "empgroupsquick", "Name");
+            Text = Query.QuickQuery(mConnMgr, mQGKey, "empgroupsquick", "Name", "");
 
             LoadGroups();
         }

@@ -4,7 +4,7 @@ using System.Data;
 using System.Windows.Forms;
 
 using Devart.Data.MySql;
-using static HQ.Groups;
+using EPermFlags = HQ.Scheduling.Permission.EPermissions;
 
 namespace HQ
 {
@@ -148,7 +148,7 @@ namespace HQ
 						sPerms += ", ";
 					sPerms += "Edit Schedules";
 				}
-				if ((perm & (int) EPermFlags.ePreparePayroll) != 0)
+				if ((perm & (int) EPermFlags.ePrepPayroll) != 0)
 				{
 					if (sPerms.Length > 0)
 						sPerms += ", ";

@@ -218,7 +218,7 @@ namespace HQ
             q.Reset(sql);
             q.AddInputParameter("@FK_Employees", mEmployeeKey);
             q.AddInputParameter("@Exp", DateTime.Today);
-            q.AddInputParameter("@Options", Receivables.EOptions.eInterview);
+            q.AddInputParameter("@Options", (int)Define_Receivables.EOptions.eReportInterview);
 
             foreach (DataRow row in q.Run().Rows)
             {
@@ -243,7 +243,7 @@ namespace HQ
 
                 q.Reset(sql);
                 q.AddInputParameter("@FK_Employees", mEmployeeKey);
-                q.AddInputParameter("@Permission", Driver.EPermission.eAllowed);
+                q.AddInputParameter("@Permission", (int)Authorizations.EPermission.eGranted);
                 q.AddInputParameter("@Deprecated", false);
                 foreach (DataRow row in q.Run().Rows)
                 {

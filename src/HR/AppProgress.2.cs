@@ -699,8 +699,8 @@ namespace HQ.HR
             Query Q = new Query(mConnMgr, Sql, "employees", false);
 
             Q.AddInputParameter("@Status", (int)Status);
-            Q.AddInputParameter("@Classification", (int)Employee.EEmpType.eApplicant);
-            Q.AddInputParameter("@Owner", (int)Note.EType.eEmployee);
+            Q.AddInputParameter("@Classification", (int)Employee.EClassification.eApplicant);
+            Q.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eEmployee);
 
             DataTable DT = Q.Run();
             Q.Close();

@@ -20,7 +20,7 @@ namespace HQ.HR
         private PrimaryKey mDivision;
         private List<EmpFringe> mFringe;
         private ArrayList mPerms;
-        private List<SGroupTabAssign> mGroupTabAssigns;
+        private List<GroupTabMap> mGroupTabAssigns;
         List<SApplicant> mApplicants;
         List<SApplicant> mMatchedApplicants;
         List<SVacancyAssign> mVacancyAssigns;
@@ -760,7 +760,7 @@ namespace HQ.HR
             foreach( DataRow dr in dtr.Rows )
             {
                 // Options is read as a long here, whereas the group flags above are read as int.
-                if( ( (long)dr["Options"] & (int)Receivable.EOptions.eAppMgr ) != 0 )
+                if( ( (long)dr["Options"] & (int)Define_Receivables.EOptions.eAppManager ) != 0 )
                 {
                     CheckBox cb = new CheckBox();
                     cb.Text = dr["Descr"] as string;
