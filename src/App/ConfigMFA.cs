@@ -60,7 +60,7 @@ namespace HQ.App
         /// </summary>
         private void LoadData()
         {
-            mDevice = WindowsIdentity.GetCurrent().User.Value;
+            mDevice = CheckMFA.CurrentDevice();
             mDeviceName = System.Environment.MachineName;
 
             string sQuery = "SELECT * FROM user_mfa";
@@ -109,7 +109,7 @@ namespace HQ.App
             if (dt.Rows.Count > 0)
             {
                 DataRow dr = dt.Rows[0];
-                mEmailAddress = (string)dr["Email"];
+                mEmailAddress = dr["Email"] as string;
             }
         }
 
@@ -172,7 +172,7 @@ namespace HQ.App
             if (c_Device.Checked && mDevice == null)
             {
                 // save the new settings for this device only
-                mDevice = WindowsIdentity.GetCurrent().User.Value;
+                mDevice = CheckMFA.CurrentDevice();
                 mDeviceName = System.Environment.MachineName;
             }
 

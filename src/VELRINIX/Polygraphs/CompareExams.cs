@@ -110,7 +110,7 @@ namespace HQ.Polygraphs
 				if (iq is PolygraphDetail.QuestionProxy)
 					continue;
 
-				if (iq.QuestionType > HQ.Central.EQuestionType.ePoly)
+				if (iq.QuestionType > Tests.EQuestionTypes.eMaxPretest)
 					continue;
 
 				Debug.Assert (iq is PolygraphDetail.Question);
@@ -172,13 +172,13 @@ namespace HQ.Polygraphs
 					if ((stat & Tests.ELockStatus.eVoided) != 0)
 						continue;
                     else if ((stat & Tests.ELockStatus.eCancelled) != 0)
-                        opinion = T.sTranslate(Tests.ELockStatus.eCancelled);
+                        opinion = Tests.Status(Tests.ELockStatus.eCancelled);
                     else if ((stat & Tests.ELockStatus.eComplete) != 0)
-                        opinion = T.sTranslate(Tests.ELockStatus.eComplete);
+                        opinion = Tests.Status(Tests.ELockStatus.eComplete);
                     else if ((stat & Tests.ELockStatus.eInProgress) != 0)
-                        opinion = T.sTranslate(Tests.ELockStatus.eInProgress);
+                        opinion = Tests.Status(Tests.ELockStatus.eInProgress);
                     else if (stat == Tests.ELockStatus.eOpen)
-                        opinion = T.sTranslate(Tests.ELockStatus.eOpen);
+                        opinion = Tests.Status(Tests.ELockStatus.eOpen);
 
 					string[] items = { 
 						((DateTime)dr["TestDate"]).ToShortDateString(), 
@@ -327,7 +327,7 @@ namespace HQ.Polygraphs
 					Debug.Assert (iq is PolygraphDetail.Question);
 
 					// only include poly qs
-					if (iq.QuestionType <= HQ.Central.EQuestionType.ePoly)
+					if (iq.QuestionType <= Tests.EQuestionTypes.eMaxPretest)
 						questions.Add (iq as PolygraphDetail.Question);
 				}
 
@@ -603,8 +603,8 @@ namespace HQ.Polygraphs
 				LoadQuestions(lvi);
 
 			// Stops without a message if the client or chat service is not available.
-			await MainForm.SetupOpenAI(mConnMgr);
-			var ai = MainForm.OpenAI;
+			await HQ.ActionSys.ActionProcessor.SetupOpenAI(mConnMgr);
+			var ai = HQ.ActionSys.ActionProcessor.OpenAI;
 			if (ai == null)
 			{
 				progress?.Close();
@@ -618,11 +618,11 @@ namespace HQ.Polygraphs
 			}
 
 			StringBuilder sb = new StringBuilder();
-			foreach (var q in lvi.Questions)
+			foreach (PolygraphDetail.IQuestion q in lvi.Questions)
 			{
 				// Only active questions of type ePoly or below are sent. Each one is sent with its
 				// default-language text, its answer, and any pretest or posttest notes.
-				if (!q.Inactive && q.QuestionType <= HQ.Central.EQuestionType.ePoly)
+				if (!q.Inactive && q.QuestionType <= Tests.EQuestionTypes.eMaxPretest)
 				{
 					sb.AppendLine(q.FullQuestionText(mConnMgr, CLang.Default, lvi, true));
 
