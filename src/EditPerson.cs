@@ -2215,10 +2215,10 @@ namespace HQ
 					return aliases;
 				}
 
-				if ( !all.StartsWith( '{' ) )
+				if ( !all.StartsWith( "{" ) )
 					all = all.Substring( all.IndexOf( '{' ) );
 
-				if (!all.EndsWith('}'))
+				if (!all.EndsWith("}"))
 					all = all.Substring( 0, all.LastIndexOf('}') + 1 );
 
 
