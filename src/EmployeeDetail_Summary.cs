@@ -585,5 +585,144 @@ namespace HQ
             HQ.Reports.ReportProxy rpt = new Reports.ReportProxy("HQ.Reports.Licenses", licenseInfo, inConnMgr, true, null, null);
             rpt.DisplayReport(EmployeeLocalization.s_RptLicense);
         }
+
+        /// <summary>
+        /// Per division: current employees, of them on leave, contractors and applicants in
+        /// process (everyone not inactive).
+        /// </summary>
+        public static void ShowCurrentEmployeeStats(ConnMgr inConnMgr)
+        {
+            string sql = "SELECT divisions.Name AS Division," +
+                " SUM(Classification=@Employee) AS Employees," +
+                " SUM(Classification=@Employee AND Status=@OnLeave) AS OnLeave," +
+                " SUM(Classification=@Contractor) AS Contractors," +
+                " SUM(Classification=@Applicant) AS Applicants" +
+                " FROM employees LEFT JOIN divisions ON employees.FK_Divisions=divisions.PK_Index" +
+                " WHERE Status<@Inactive GROUP BY divisions.Name ORDER BY divisions.Name";
+            Query query = new Query(inConnMgr, sql, "employees", false);
+            query.AddInputParameter("@Employee", (int)EClassification.eEmployee);
+            query.AddInputParameter("@Contractor", (int)EClassification.eContractor);
+            query.AddInputParameter("@Applicant", (int)EClassification.eApplicant);
+            query.AddInputParameter("@OnLeave", (int)EStatus.eOnLeave);
+            query.AddInputParameter("@Inactive", (int)EStatus.eInactive);
+            DataTable table = query.Run();
+            query.Close();
+
+            PKListDialog dlg = new PKListDialog("Current Employee Statistics", "People not inactive, by division.", false);
+            string[] columns = { "Division", "Employees", "OnLeave", "Contractors", "Applicants" };
+            foreach (string column in new[] { "Division", "Employees", "On Leave", "Contractors", "Applicants" })
+                dlg.AddColumn(column, column == "Division" ? 200 : 80);
+            foreach (DataRow row in table.Rows)
+                dlg.AddRow(row, Array.ConvertAll(columns, c => Convert.ToString(row[c])));
+            dlg.ShowDialog();
+        }
+
+        /// <summary>
+        /// Current employees counted by the ZIP code (first five digits) of their addresses.
+        /// </summary>
+        public static void ShowCountsByZipcode(ConnMgr inConnMgr)
+        {
+            string sql = "SELECT LEFT(addresses.Zip,5) AS Zip, COUNT(DISTINCT employees.PK_Index) AS Employees" +
+                " FROM employees INNER JOIN addresses ON addresses.FK_Employees=employees.PK_Index" +
+                " WHERE Classification=@Classification AND Status<@Inactive" +
+                " GROUP BY LEFT(addresses.Zip,5) ORDER BY Employees DESC, Zip";
+            Query query = new Query(inConnMgr, sql, "employees", false);
+            query.AddInputParameter("@Classification", (int)EClassification.eEmployee);
+            query.AddInputParameter("@Inactive", (int)EStatus.eInactive);
+            DataTable table = query.Run();
+            query.Close();
+
+            PKListDialog dlg = new PKListDialog("Employees by ZIP Code", "Current employees by the ZIP code of their addresses.", false);
+            dlg.AddColumn("ZIP", 80);
+            dlg.AddColumn("Employees", 80);
+            foreach (DataRow row in table.Rows)
+                dlg.AddRow(new PKListItem(new string[] { row["Zip"] as string, Convert.ToString(row["Employees"]) }));
+            dlg.ShowDialog();
+        }
+
+        /// <summary>
+        /// The share of current employees who live in a HUBZone (an address the HUBZone check of
+        /// the event server marked), against the 35 % the program asks for. Addresses not yet
+        /// checked are counted apart.
+        /// </summary>
+        public static void ShowHUBZoneStats(ConnMgr inConnMgr)
+        {
+            string sql = "SELECT COUNT(*) AS Total," +
+                " SUM(EXISTS(SELECT * FROM addresses WHERE addresses.FK_Employees=employees.PK_Index AND addresses.HUBZone<>0)) AS InZone," +
+                " SUM(EXISTS(SELECT * FROM addresses WHERE addresses.FK_Employees=employees.PK_Index AND addresses.HUBZone IS NULL)) AS Unchecked" +
+                " FROM employees WHERE Classification=@Classification AND Status<@Inactive";
+            Query query = new Query(inConnMgr, sql, "employees", false);
+            query.AddInputParameter("@Classification", (int)EClassification.eEmployee);
+            query.AddInputParameter("@Inactive", (int)EStatus.eInactive);
+            DataRow row = query.Run().Rows[0];
+            query.Close();
+
+            long total = Convert.ToInt64(row["Total"]);
+            long inZone = row.IsNull("InZone") ? 0 : Convert.ToInt64(row["InZone"]);
+            long notChecked = row.IsNull("Unchecked") ? 0 : Convert.ToInt64(row["Unchecked"]);
+            double pct = total == 0 ? 0 : 100.0 * inZone / total;
+            MessageBox.Show(string.Format("Current employees: {0}\nLiving in a HUBZone: {1} ({2:F1} %)\nWith addresses not yet checked: {3}\n\nThe HUBZone program asks for at least 35 %.",
+                total, inZone, pct, notChecked), "HUBZone Statistics");
+        }
+
+        /// <summary>
+        /// Lists current employees and applicants whose SSN is missing, not a possible number (nine
+        /// digits; area not 000, 666 or 9xx; group not 00; serial not 0000) or shared with another
+        /// person.
+        /// </summary>
+        public static void VerifySSNs(ConnMgr inConnMgr)
+        {
+            string sql = "SELECT PK_Index, LastName, FirstName, EmployeeID, SSN FROM employees" +
+                " WHERE (Classification=@Employee OR Classification=@Applicant) AND Status<@Inactive ORDER BY LastName, FirstName";
+            Query query = new Query(inConnMgr, sql, "employees", false);
+            query.AddInputParameter("@Employee", (int)EClassification.eEmployee);
+            query.AddInputParameter("@Applicant", (int)EClassification.eApplicant);
+            query.AddInputParameter("@Inactive", (int)EStatus.eInactive);
+            DataTable table = query.Run();
+            query.Close();
+
+            var counts = new System.Collections.Generic.Dictionary<string, int>();
+            foreach (DataRow row in table.Rows)
+            {
+                string ssn = SSNFilter.Strip(row["SSN"] as string ?? "");
+                if (ssn.Length > 0)
+                    counts[ssn] = counts.TryGetValue(ssn, out int n) ? n + 1 : 1;
+            }
+
+            PKListDialog dlg = new PKListDialog("Verify SSNs", "Current employees and applicants whose SSN needs attention.", false);
+            dlg.AddColumn("Name", 200);
+            dlg.AddColumn("Employee ID", 90);
+            dlg.AddColumn("SSN", 90);
+            dlg.AddColumn("Problem", 150);
+            foreach (DataRow row in table.Rows)
+            {
+                string ssn = SSNFilter.Strip(row["SSN"] as string ?? "");
+                string problem = SSNProblem(ssn);
+                if (problem == null && counts[ssn] > 1)
+                    problem = "Shared with another person";
+                if (problem != null)
+                    dlg.AddRow(row, new string[] { row["LastName"] + ", " + row["FirstName"], row["EmployeeID"] as string, ssn, problem });
+            }
+            dlg.ShowDialog();
+        }
+
+        /// <summary>
+        /// Why the (stripped) SSN cannot be a real one, or null when it can.
+        /// </summary>
+        public static string SSNProblem(string inSSN)
+        {
+            if (inSSN.Length == 0)
+                return "Missing";
+            if (inSSN.Length != 9 || !long.TryParse(inSSN, out _))
+                return "Not nine digits";
+            string area = inSSN.Substring(0, 3);
+            if (area == "000" || area == "666" || area[0] == '9')
+                return "Invalid area number";
+            if (inSSN.Substring(3, 2) == "00")
+                return "Invalid group number";
+            if (inSSN.Substring(5, 4) == "0000")
+                return "Invalid serial number";
+            return null;
+        }
     }
 }
