@@ -1,0 +1,535 @@
+-- Groups, checklists, criteria and the action system (events, triggers, actions, mail cache),
+-- call lists and PPT messages: the tables the groups part's SQL reads and writes.
+-- Every table: PK_Index (key, read as Int64), PK_Modified (stamped by NonQuery), PK_User (writer).
+-- Types follow the code's casts: keys BIGINT, flags TINYINT UNSIGNED (read as byte), INT where it
+-- casts (int), BIGINT where (long); enum and flag columns NOT NULL DEFAULT 0 (read without a
+-- null check).
+
+-- A group of people (Groups menu, ManageGroup). DisplayFields: Groups.EDBFields; Options: Groups.EOptions; EmailOptions: Groups.EEmailOptions.
+CREATE TABLE IF NOT EXISTS empgroups (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    Comments MEDIUMTEXT NULL,
+    Category VARCHAR(255) NULL,
+    Deprecated TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    DisplayFields INT NOT NULL DEFAULT 0,
+    SortColumn INT NOT NULL DEFAULT 0,
+    Options INT NOT NULL DEFAULT 0,
+    EmailOptions INT NOT NULL DEFAULT 0,
+    EmailDescr VARCHAR(255) NULL,
+    WindowWidth INT NOT NULL DEFAULT 0,
+    WindowHeight INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A custom field of a group. Type: Groups.EFieldType; FK_DepType the row of the table the type names.
+CREATE TABLE IF NOT EXISTS empgroupfields (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Groups BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    Type INT NOT NULL DEFAULT 0,
+    FK_DepType BIGINT NULL,
+    Ordinal INT NOT NULL DEFAULT 0,
+    Width INT NOT NULL DEFAULT 100,
+    DefText MEDIUMTEXT NULL,
+    DefBool TINYINT UNSIGNED NULL,
+    DefDateTime DATETIME NULL,
+    KEY (FK_Groups)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A value of a choice (eEnum) field.
+CREATE TABLE IF NOT EXISTS empgroupenum (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_EmpGroupFields BIGINT NULL,
+    Value VARCHAR(255) NULL,
+    KEY (FK_EmpGroupFields)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A member: an employee, or none (a phantom). Color: ARGB, NULL for none; Ref/RefOwner: what added it (an event's record or a trigger).
+CREATE TABLE IF NOT EXISTS empgroupmems (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Groups BIGINT NULL,
+    FK_Employees BIGINT NULL,
+    Color INT NULL,
+    Ref BIGINT NULL,
+    RefOwner INT NOT NULL DEFAULT 0,
+    KEY (FK_Groups),
+    KEY (FK_Employees)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A member's value of a custom field (one row per member and field: REPLACE keys on them).
+CREATE TABLE IF NOT EXISTS empgroupmemfields (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_EmpGroupMems BIGINT NULL,
+    FK_EmpGroupFields BIGINT NULL,
+    TextValue MEDIUMTEXT NULL,
+    DateTimeValue DATETIME NULL,
+    BoolValue TINYINT UNSIGNED NULL,
+    KeyValue BIGINT NULL,
+    UNIQUE KEY (FK_EmpGroupMems, FK_EmpGroupFields),
+    KEY (FK_EmpGroupFields)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Who may do what in a group (Groups.EPermFlags): a user, a division, members of another group (FK_GroupPerm); NULL matches all.
+CREATE TABLE IF NOT EXISTS empgroupperms (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Groups BIGINT NULL,
+    FK_Users BIGINT NULL,
+    FK_Divisions BIGINT NULL,
+    FK_GroupPerm BIGINT NULL,
+    PermFlags INT NOT NULL DEFAULT 0,
+    KEY (FK_Groups)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- One user's columns, sort and window place of a group in one window (UIRef). ColumnOrder: built-in columns as negated EDBFields, custom fields as their key.
+CREATE TABLE IF NOT EXISTS empgroupprefs (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Groups BIGINT NULL,
+    FK_User BIGINT NULL,
+    UIRef BIGINT NOT NULL DEFAULT 0,
+    DisplayFields INT NULL,
+    SortColumn INT NULL,
+    ColumnOrder MEDIUMTEXT NULL,
+    ColumnSizes MEDIUMTEXT NULL,
+    WindowSize VARCHAR(50) NULL,
+    WindowLoc VARCHAR(50) NULL,
+    KEY (FK_Groups, FK_User, UIRef)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A user's quick group (tabs of groups).
+CREATE TABLE IF NOT EXISTS empgroupsquick (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Users BIGINT NULL,
+    Name VARCHAR(255) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A group in a quick group.
+CREATE TABLE IF NOT EXISTS empgroupsquickmem (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_EmpGroupsQuick BIGINT NULL,
+    FK_EmpGroups BIGINT NULL,
+    KEY (FK_EmpGroupsQuick)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Employment checklist items (CheckListControl).
+CREATE TABLE IF NOT EXISTS chk_items (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Title VARCHAR(255) NULL,
+    Descr MEDIUMTEXT NULL,
+    Optional TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    FK_LicenseTypes BIGINT NULL,
+    Deprecated TINYINT UNSIGNED NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- An employee's value of a checklist item (CheckListControl.EValue).
+CREATE TABLE IF NOT EXISTS chk_values (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_ChkItems BIGINT NULL,
+    FK_Employees BIGINT NULL,
+    FK_Users BIGINT NULL,
+    Value TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Comments MEDIUMTEXT NULL,
+    KEY (FK_Employees)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Checklist templates (ChecklistEditor). ItemType/DueType: DynamicChecklistTemplate enums; owners are PrimaryKey.EOwner numbers.
+CREATE TABLE IF NOT EXISTS checklist_templates (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    Descr MEDIUMTEXT NULL,
+    DuePeriod INT NOT NULL DEFAULT 0,
+    DueType TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    ResponsibleParty INT NOT NULL DEFAULT 0,
+    ItemType TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    FO_Owner INT NOT NULL DEFAULT 0,
+    FK_Owner BIGINT NULL,
+    FK_Divisions BIGINT NULL,
+    FK_Users BIGINT NULL,
+    FK_Examiners BIGINT NULL,
+    Deprecated TINYINT UNSIGNED NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A template that waits for another template's status.
+CREATE TABLE IF NOT EXISTS checklist_templatedeps (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    BaseTemplate BIGINT NULL,
+    DepTemplate BIGINT NULL,
+    DepStatus TINYINT UNSIGNED NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A checklist item of a record (FO_Item/FK_Item) made from a template or custom. Status: DynamicChecklist.EStatus.
+CREATE TABLE IF NOT EXISTS checklist (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Item BIGINT NULL,
+    FO_Item INT NOT NULL DEFAULT 0,
+    FK_CLTemplate BIGINT NULL,
+    CustomName VARCHAR(255) NULL,
+    FK_Assigned BIGINT NULL,
+    RefKey BIGINT NULL,
+    RefOwner INT NOT NULL DEFAULT 0,
+    Status TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    DateAdded DATETIME NULL,
+    DueDate DATETIME NULL,
+    DateCompleted DATETIME NULL,
+    Comments MEDIUMTEXT NULL,
+    KEY (FO_Item, FK_Item)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- An item that waits for another item.
+CREATE TABLE IF NOT EXISTS checklist_deps (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    BaseItem BIGINT NULL,
+    DepItem BIGINT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Events that complete a template's items (ChecklistAutoCompleteOptions, ChecklistAutomation).
+CREATE TABLE IF NOT EXISTS checklist_autocomplete (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_ChecklistTemplate BIGINT NULL,
+    EventCode INT NOT NULL DEFAULT 0,
+    Target INT NOT NULL DEFAULT 0,
+    DetailType INT NOT NULL DEFAULT 0,
+    DetailKey BIGINT NULL,
+    NewStatus INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A criteria (CriteriaSys.Criteria). Operation: Criteria.EOperation.
+CREATE TABLE IF NOT EXISTS criteria (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    SystemTag VARCHAR(255) NULL,
+    Operation TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Negate TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    IsGlobal TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Deprecated TINYINT UNSIGNED NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- One test of a criteria (CriteriaDeps): Owner/OwnerKey the thing tested, Test the field, Operation CriteriaDeps.EOperations.
+CREATE TABLE IF NOT EXISTS criteria_dep (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Criteria BIGINT NULL,
+    Owner INT NOT NULL DEFAULT 0,
+    OwnerKey BIGINT NULL,
+    Field BIGINT NULL,
+    Test BIGINT NOT NULL DEFAULT 0,
+    Operation INT NOT NULL DEFAULT 0,
+    ValueType INT NOT NULL DEFAULT 0,
+    Value MEDIUMTEXT NULL,
+    KEY (FK_Criteria)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Events queued by Event.Save for the event server. Event: the owner's event enum; Status: ActionSys.EEventStatus; Options: EEventOptions.
+CREATE TABLE IF NOT EXISTS actions_events (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Event BIGINT NOT NULL DEFAULT 0,
+    Owner INT NOT NULL DEFAULT 0,
+    OwnerKey BIGINT NULL,
+    ForeignOwner INT NOT NULL DEFAULT 0,
+    ForeignKey BIGINT NULL,
+    FK_Triggers BIGINT NULL,
+    Status INT NOT NULL DEFAULT 0,
+    Options INT NOT NULL DEFAULT 0,
+    StartDate DATETIME NULL,
+    EndDate DATETIME NULL,
+    FireTime DATETIME NULL,
+    ExpTime DATETIME NULL,
+    Comments MEDIUMTEXT NULL,
+    KEY (Status)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Parameters of an event (Event.AddParm).
+CREATE TABLE IF NOT EXISTS actions_eventparms (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Events BIGINT NULL,
+    ParmCode BIGINT NOT NULL DEFAULT 0,
+    ParmValue MEDIUMTEXT NULL,
+    KEY (FK_Events)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A trigger: what to do for an event (DefineTrigger). Status: ActionSys.ETriggerStatus; Options: ETriggerOptions.
+CREATE TABLE IF NOT EXISTS actions_triggers (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    TriggerName VARCHAR(255) NULL,
+    Category INT NOT NULL DEFAULT 0,
+    Event BIGINT NOT NULL DEFAULT 0,
+    Owner INT NOT NULL DEFAULT 0,
+    Cond1Owner INT NOT NULL DEFAULT 0,
+    Cond1Key BIGINT NULL,
+    Cond2Owner INT NOT NULL DEFAULT 0,
+    Cond2Key BIGINT NULL,
+    FK_Criteria BIGINT NULL,
+    Ordinal INT NOT NULL DEFAULT 0,
+    Status TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Options INT NOT NULL DEFAULT 0,
+    KEY (Event, Owner)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A trigger's option values (TriggerConditions.CTriggerOptions by OptionID).
+CREATE TABLE IF NOT EXISTS actions_trigopts (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Triggers BIGINT NULL,
+    OptionID INT NOT NULL DEFAULT 0,
+    Value_Enum INT NULL,
+    Value_Numeric FLOAT NULL,
+    Value_String MEDIUMTEXT NULL,
+    Value_Date DATETIME NULL,
+    KEY (FK_Triggers)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- When a timed trigger fires (TimerSettings).
+CREATE TABLE IF NOT EXISTS actions_timers (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Triggers BIGINT NULL,
+    StartDate DATETIME NULL,
+    NextFireTime DATETIME NULL,
+    TOD_Start TIME NULL,
+    TOD_End TIME NULL,
+    RptDaily TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    RptDailyCount INT NOT NULL DEFAULT 0,
+    RptDailyOp TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    RptWeekly TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    RptWeeklyCount INT NOT NULL DEFAULT 0,
+    RptWeeklyOp TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    DOW INT NOT NULL DEFAULT 0,
+    DOM INT NOT NULL DEFAULT 0,
+    Months INT NOT NULL DEFAULT 0,
+    KEY (FK_Triggers)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- An action of a trigger (DefineAction; ActionProcessor.ActionDetail). Action: ActionSys.eActions; ItemType/FieldType: PrimaryKey.EOwner; ValueDate*: ActionDetail.EDateOp/EDateUnit/EDateRef.
+CREATE TABLE IF NOT EXISTS actions (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Triggers BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    Action INT NOT NULL DEFAULT 0,
+    Active TINYINT UNSIGNED NOT NULL DEFAULT 1,
+    Ordinal INT NOT NULL DEFAULT 0,
+    FK_ItemKey BIGINT NULL,
+    ItemType INT NOT NULL DEFAULT 0,
+    FK_FieldKey BIGINT NULL,
+    FieldType INT NOT NULL DEFAULT 0,
+    ValueBool TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    ValueText MEDIUMTEXT NULL,
+    ValueEnum BIGINT NULL,
+    ValueDateOp TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    ValueDateQty TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    ValueDateUnit TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    ValueDateRef TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    KEY (FK_Triggers)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Users an action notifies.
+CREATE TABLE IF NOT EXISTS actions_usermap (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Actions BIGINT NULL,
+    FK_Users BIGINT NULL,
+    KEY (FK_Actions)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Divisions an action applies to.
+CREATE TABLE IF NOT EXISTS actions_divmap (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Actions BIGINT NULL,
+    FK_Divisions BIGINT NULL,
+    KEY (FK_Actions)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Client contacts an action notifies.
+CREATE TABLE IF NOT EXISTS actions_contacts (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Actions BIGINT NULL,
+    FK_Contacts BIGINT NULL,
+    KEY (FK_Actions)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- The ACL item of an event category or an event (ManageActions; acl rows point here).
+CREATE TABLE IF NOT EXISTS actions_aclmap (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Category INT NOT NULL DEFAULT 0,
+    Event BIGINT NOT NULL DEFAULT 0,
+    Owner INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Mail the EmailManager has not sent yet (attachments are documents of owner eMailMessage).
+CREATE TABLE IF NOT EXISTS actions_msgcache (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Subject VARCHAR(255) NULL,
+    Body MEDIUMTEXT NULL,
+    BodyIsHTML TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `From` VARCHAR(255) NULL,
+    `To` TEXT NULL,
+    CC TEXT NULL,
+    BCC TEXT NULL,
+    HasAttachments TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    Priority INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- New hires waiting for the Texas new hire report.
+CREATE TABLE IF NOT EXISTS actions_newhires (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Employees BIGINT NULL,
+    FK_Divisions BIGINT NULL,
+    Processed TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    UNIQUE KEY (FK_Employees)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Divisions whose new hires are reported.
+CREATE TABLE IF NOT EXISTS actions_newhirediv (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Divisions BIGINT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A user's call list (CallList tab).
+CREATE TABLE IF NOT EXISTS phonelistcats (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_User BIGINT NULL,
+    Name VARCHAR(255) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A person or number on a call list: Owner eContact, eEmployee or ePhoneNum.
+CREATE TABLE IF NOT EXISTS phonelist (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_PhoneListCat BIGINT NULL,
+    FK_User BIGINT NULL,
+    Owner INT NOT NULL DEFAULT 0,
+    OwnerKey BIGINT NULL,
+    KEY (FK_PhoneListCat)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Mail addresses of PPT messages.
+CREATE TABLE IF NOT EXISTS ppt_addrs (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    EmailAddress VARCHAR(255) NULL,
+    FriendlyName VARCHAR(255) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A PPT message. Status: ActionSys.EStatus_APIMessage.
+CREATE TABLE IF NOT EXISTS ppt_messages (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Subject VARCHAR(255) NULL,
+    MessageText MEDIUMTEXT NULL,
+    DateSent DATETIME NULL,
+    Priority TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    OriginalMessage BIGINT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A PPT mail folder (ActionSys.EFolderType).
+CREATE TABLE IF NOT EXISTS ppt_folders (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FolderType TINYINT UNSIGNED NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A recipient's copy of a PPT message. Options: EPPTRecipOptions.
+CREATE TABLE IF NOT EXISTS ppt_recips (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_PPTMessages BIGINT NULL,
+    FK_Person BIGINT NULL,
+    FO_Person INT NOT NULL DEFAULT 0,
+    FK_Folder BIGINT NULL,
+    `From` BIGINT NULL,
+    Options INT NOT NULL DEFAULT 0,
+    Status INT NOT NULL DEFAULT 0,
+    KEY (FK_PPTMessages)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A person's PPT options (ActionSys.EAccountOptions).
+CREATE TABLE IF NOT EXISTS ppt_clientopts (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Person BIGINT NULL,
+    FO_Person INT NOT NULL DEFAULT 0,
+    Options INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- PPT registration requests.
+CREATE TABLE IF NOT EXISTS ppt_regreqs (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- PPT limit violations.
+CREATE TABLE IF NOT EXISTS ppt_violations (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_Limiter BIGINT NULL,
+    FO_Limiter INT NOT NULL DEFAULT 0,
+    Descr VARCHAR(255) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
