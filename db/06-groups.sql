@@ -75,6 +75,7 @@ CREATE TABLE IF NOT EXISTS empgroupmemfields (
     DateTimeValue DATETIME NULL,
     BoolValue TINYINT UNSIGNED NULL,
     KeyValue BIGINT NULL,
+    Color INT NULL,
     UNIQUE KEY (FK_EmpGroupMems, FK_EmpGroupFields),
     KEY (FK_EmpGroupFields)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -481,7 +482,8 @@ CREATE TABLE IF NOT EXISTS ppt_messages (
     DateSent DATETIME NULL,
     Priority TINYINT UNSIGNED NOT NULL DEFAULT 0,
     Status INT NOT NULL DEFAULT 0,
-    OriginalMessage BIGINT NULL
+    OriginalMessage BIGINT NULL,
+    `From` BIGINT NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- A PPT mail folder (ActionSys.EFolderType).
@@ -532,4 +534,34 @@ CREATE TABLE IF NOT EXISTS ppt_violations (
     FK_Limiter BIGINT NULL,
     FO_Limiter INT NOT NULL DEFAULT 0,
     Descr VARCHAR(255) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Notices the event server sent (scheduled polygraph mail/SMS, shift SMS) and the temporary
+-- password codes it hands out.
+CREATE TABLE IF NOT EXISTS sch_polygraph_notifications (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_SchPolygraph BIGINT NULL,
+    DateSent DATETIME NULL,
+    KEY (FK_SchPolygraph)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS sch_smsnotifications (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    FK_ActualShifts BIGINT NULL,
+    FK_Employees BIGINT NULL,
+    KEY (FK_ActualShifts)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS pwd_temp (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Owner INT NOT NULL DEFAULT 0,
+    OwnerKey BIGINT NULL,
+    Code VARCHAR(255) NULL,
+    CodeExp DATETIME NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
