@@ -512,7 +512,7 @@ namespace HQ
                 string lQuery = "SELECT PK_Index FROM testexaminers WHERE FK_Users=@FK_Users AND ExamType=@ExamType";
                 Query lQry = new Query(mConnMgr, lQuery, "testexaminers", false);
                 lQry.AddInputParameter("@FK_Users", inUser.Key);
-                lQry.AddInputParameter("@ExamType", (int)Tests.ETestTypes.ePoly);
+                lQry.AddInputParameter("@ExamType", (int)Tests.ETestTypes.ePolygraph);
                 DataTable lTable = lQry.Run();
                 lQry.Close();
 
@@ -530,7 +530,7 @@ namespace HQ
                 lCmd.AddInputParameter("@Active", (int)lType);
                 // A null licence is stored as an empty string.
                 lCmd.AddInputParameter("@License", (inUser.PELicense == null) ? "" : inUser.PELicense);
-                lCmd.AddInputParameter("@ExamType", (int)Tests.ETestTypes.ePoly);
+                lCmd.AddInputParameter("@ExamType", (int)Tests.ETestTypes.ePolygraph);
                 lCmd.Run();
                 lCmd.Close();
             }
