@@ -1,3 +1,4 @@
+using System.Text;
 using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 
@@ -34,6 +35,23 @@ namespace HQ
             public static int GetInt32(int inToExclusive)
             {
                 return RandomNumberGenerator.GetInt32(0, inToExclusive);
+            }
+        }
+
+        extension(string inText)
+        {
+            /// <summary>Replaces every occurrence of inOld, found with inComparison; a null inNew removes them.</summary>
+            public string Replace(string inOld, string inNew, StringComparison inComparison)
+            {
+                StringBuilder sb = new StringBuilder();
+                int start = 0;
+                int at;
+                while ((at = inText.IndexOf(inOld, start, inComparison)) >= 0)
+                {
+                    sb.Append(inText, start, at - start).Append(inNew);
+                    start = at + inOld.Length;
+                }
+                return sb.Append(inText, start, inText.Length - start).ToString();
             }
         }
 
