@@ -196,7 +196,7 @@ namespace HQ
 				startDate = startDate.AddYears( -1 );
 
 			GetTwoDates getDateForm = new GetTwoDates(	"Select the start and end dates for the report",
-														"Start Date", startDate, "End Date", DateTime.Today );
+														"Start Date", startDate, "End Date", DateTime.Today, null );
 			if (getDateForm.ShowDialog( this ) == DialogResult.Cancel)
 				return;
 

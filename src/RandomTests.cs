@@ -214,7 +214,7 @@ namespace HQ
 				q.AddInputParameter("@FK_Employees", data.Key);
 				// The key returned by this insert links the field row below, so the two inserts
 				// must stay in this order.
-				PrimaryKey memKey = q.Run();
+				PrimaryKey memKey = q.Run("empgroupmems");
 
 				query = "INSERT empgroupmemfields SET FK_EmpGroupMems=@FK_EmpGroupMems, DateTimeValue=@DateTimeValue,FK_EmpGroupFields=@Field";
 				q.Reset(query);
@@ -548,7 +548,7 @@ namespace HQ
 			{
 				q.AddInputParameter("@FK_AuthTypes", authKey);
 				// This value must match exactly; the comparison is equality, not a minimum.
-				q.AddInputParameter("@AuthPerm", (int)Authorization.EPerm.eAudit);	// must be at least audit
+				q.AddInputParameter("@AuthPerm", (int)Authorizations.EPermission.eGranted);	// must be at least audit
 			}
 			if( licUsed )
 				q.AddInputParameter("@FK_LicenseTypes", licKey);

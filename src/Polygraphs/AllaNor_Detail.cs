@@ -261,7 +261,7 @@ namespace HQ.Polygraphs
     private void b_NotePad_Click(object sender, System.EventArgs e)
     {
       // The notepad is opened modeless, so it can stay open after this dialog closes.
-      HQ.Sales.NotePad d = HQ.Sales.NotePad.GetNotePad(mConnMgr, PrimaryKey.EOwner.eMyTest, mMyTestKey, HQ.Sales.Notes.EPerms.eFullControl);
+      HQ.Sales.NotePad d = HQ.Sales.NotePad.GetNotePad(mConnMgr, PrimaryKey.EOwner.eMyTest, mMyTestKey, HQ.Sales.Notes.EPerms.eFullControl, true);
       d.Show();
     } // b_NotePad_Click
 

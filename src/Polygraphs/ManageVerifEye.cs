@@ -486,7 +486,7 @@ namespace HQ.Polygraphs
 
         private async Task AddSubject()
         {
-            var dlg = new PickEmployee(mConnMgr, true);
+            var dlg = new PickEmployee(mConnMgr, true, (PrimaryKey)null);
             if (dlg.ShowDialog(this) == DialogResult.Cancel)
             {
                 return;
@@ -542,7 +542,7 @@ namespace HQ.Polygraphs
 
             FloatingMessageBox fmb = new FloatingMessageBox("New Test Link", "Creating link...");
             fmb.Show(this);
-            var link = await VETestLink.Create(mConnMgr, sub.subjectId, template.templateId);
+            var link = await VETestLink.Create(mConnMgr, sub.subjectId, template.templateId, (Dictionary<string, string>)null);
             if (link == null)
             {
                 fmb.Close();

@@ -1123,7 +1123,7 @@ public partial class Academy : Form
 
             if (inDefClassKey != null)
             {
-                PrimaryKey xRowKey = (long)xRow["PK_Index"];
+                PrimaryKey xRowKey = new PrimaryKey(xRow);
                 if (inDefClassKey == xRowKey)    // inDefClassKey will never be null here so don't worry about it.
                 {
                     xSelected = true;

@@ -180,7 +180,7 @@ namespace HQ.School
 
 		private void b_AddInst_Click(object sender, System.EventArgs e)
 		{
-			PickEmployee pe = new PickEmployee(mConnMgr, true);
+			PickEmployee pe = new PickEmployee(mConnMgr, true, (PrimaryKey)null);
 
 			if (pe.ShowDialog(this) == DialogResult.Cancel)
 				return;

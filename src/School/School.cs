@@ -44,6 +44,12 @@ namespace HQ.School
 			/// Comment on the student.
 			/// </summary>
 			eStudentComment = 6,
+			eAttended = 7,
+			eNoShow = 8,
+			eGraded = 9,
+			eCertified = 10,
+			eRegistered = eStudentEnrolled,
+			eRemoved = eStudentDropped,
 		}
 		/// <summary>
 		/// Events for a class activity record.
@@ -86,6 +92,13 @@ namespace HQ.School
 			/// Printed the class roster.
 			/// </summary>
 			eRosterPrinted = 20,
+			eClassPretestsComplete = 21,
+			eClassMidTestsComplete = 22,
+			eClassPostTestsComplete = 23,
+			eAllTestsComplete = 24,
+			eClassInstructorAssigned = 25,
+			eClassEnrollerAssigned = 26,
+			ePostCompleted = eClassCompleted,
 		}
 		/// <summary>
 		/// Automation options. 
@@ -141,6 +154,9 @@ namespace HQ.School
 			eInProgress = 20,
 			eCompleted = 50,
 			eCancelled = 99,
+			eScheduled = eOpen,
+			eClosed = eEnrollmentClosed,
+			eStarted = eInProgress,
 		}
 		/// <summary>
 		/// Status of the student in the academy.
