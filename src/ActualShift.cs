@@ -75,6 +75,7 @@ namespace HQ
       eNoChange = 5,
       eSchedulingReq = 10,
       ePermanentAssignment = 11,
+      eAssignmentChangedHR = 12,  // removed from the shift by HR (termination)
       // Values to be entered when a tentative assignment is cancelled/unfilled and it derives from the following circumstances
       eEmployeeTerminated = 100,  // AKA Terminated
       eEmployeeSick_Valid = 101,
@@ -83,6 +84,8 @@ namespace HQ
       eEmployeeVacation = 104,
       eEmployeeCallOff_Valid = 105,
       eEmployeeCallOff_Invalid = 106,
+      eEmployeeArrivedLate = 107,
+      eEmployeeEarlyDeparture = 108,
       eConfirmation = 200,
 
       // The following are to be used when a cancelled/unfilled shift is confirmed by an employee
@@ -93,6 +96,8 @@ namespace HQ
       // This is used for any wrong PIN input
       eEmployeeError_WrongPIN = 210,
       eCustomerRequest = 300, // AKA CS
+      eCustomChg_OTRefused = 301,
+      eCustomChg_OTAccepted = 302,
       eOpenShiftNotification = 1000,
     }
 
@@ -813,6 +818,7 @@ namespace HQ
         case EReasonCode.eNoChange:                     return "No change";
         case EReasonCode.eInitialAssignment:            return "Initial Assignment";
         case EReasonCode.ePermanentAssignment:          return "Permanent Assignment";
+        case EReasonCode.eAssignmentChangedHR:          return "Assignment changed by HR";
         case EReasonCode.eCancelled:                    return "Cancelled";
         case EReasonCode.eRestored:                     return "Restored";
         case EReasonCode.eConfirmation:                 return "Tentative Assignment Confirmed";
@@ -825,10 +831,14 @@ namespace HQ
         case EReasonCode.eEmployeeVacation:             return "Employee vacation/time-off";
         case EReasonCode.eEmployeeCallOff_Valid:        return "Employee call-off (acceptable notice)";
         case EReasonCode.eEmployeeCallOff_Invalid:      return "Employee call-off (unacceptable notice)";
+        case EReasonCode.eEmployeeArrivedLate:          return "Employee arrived late";
+        case EReasonCode.eEmployeeEarlyDeparture:       return "Employee left early";
         case EReasonCode.eEmployeeRefused_Valid:        return "Employee refused assignment (valid reason)";
         case EReasonCode.eEmployeeRefused_Invalid:      return "Employee refused assignment (invalid reason)";
         case EReasonCode.eEmployeeError_WrongPIN:       return "Employee error (wrong PIN)";
         case EReasonCode.eCustomerRequest:              return "Customer Request";
+        case EReasonCode.eCustomChg_OTRefused:          return "Customer change (overtime refused)";
+        case EReasonCode.eCustomChg_OTAccepted:         return "Customer change (overtime accepted)";
         case EReasonCode.eOpenShiftNotification:        return "Open Shift Notification";
         default:                                        return "unknown reason code";
       }
@@ -1116,7 +1126,7 @@ namespace HQ
       // Every successful write also records an add or change event keyed to this shift; that event
       // is saved only after the key exists.
       Event shiftEvent = new Event( // Notification of display object
-                          isNew ? ESchedulingEvents.eActualShiftAdded : ESchedulingEvents.eActualShiftChanged,
+                          isNew ? ESchedulingEvents.eActualShiftAdded : ESchedulingEvents.eActualShiftUpdated,
                           mKey, PrimaryKey.EOwner.eActualShift );
       shiftEvent.Save( inConnMgr );
       mChanged = false;

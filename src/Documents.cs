@@ -16,7 +16,7 @@ namespace HQ
 	public class Documents : Form
 	{
     // doctypes key of the documents a scheduled polygraph hands on to its examinee
-    public enum EDocType { eSchPolygraph = 26 }
+    public enum EDocType { eSchPolygraph = 26, eResForm = 27, eResForSchEmail = 28 }
     // fields;
     private const string kUserWantsAltClick = "DOCUMENTS_ALTCLICK";
     

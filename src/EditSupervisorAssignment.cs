@@ -185,7 +185,7 @@ namespace HQ
 
 			PrimaryKey key = mConnMgr.GetDivision();
 
-			bool isCorp = Query.QuickQuery(mConnMgr, key, "divisions", "CorpHQ");
+			bool isCorp = Query.QuickQuery(mConnMgr, key, "divisions", "CorpHQ", false);
 
 			string sql;
 			//Limit query to just current division 

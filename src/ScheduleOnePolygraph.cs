@@ -298,8 +298,8 @@ namespace HQ {
 			var q = new Query(mConnMgr, SQL, "sch_polygraph", false);
 			inPolyKey.AddWhereParms(q);
 			q.AddInputParameter("@DocOwner", (int)PrimaryKey.EOwner.eSchPolygraph);
-			q.AddInputParameter("@DocType", (int)Document.EDocTypes.eResForm);
-			q.AddInputParameter("@DocType2", (int)Document.EDocTypes.eResForSchEmail);
+			q.AddInputParameter("@DocType", (int)Documents.EDocType.eResForm);
+			q.AddInputParameter("@DocType2", (int)Documents.EDocType.eResForSchEmail);
 
 			var data = q.Run();
 			q.Close();
@@ -405,7 +405,7 @@ namespace HQ {
 			}
 			SQL += " ORDER BY Name";
 			var q = new Query(mConnMgr, SQL, "clients", false);
-			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eValid);
+			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eIndefinite);
 			q.AddInputParameter("@Status", (int)Client.EStatus.eActive);
 			q.AddInputParameter("@ContractType", (int)Contract.EContractType.ePolygraph);
 			var clients = q.Run();
@@ -436,9 +436,9 @@ namespace HQ {
 				" ORDER BY sites.Name";
 			var q = new Query(mConnMgr, SQL, "sites", false);
 			q.AddInputParameter("@SelDate", dt_Date.SelectionStart.Date);
-			q.AddInputParameter("@Home", (int)HQ.ExaminerLocation.LocationInfo.AvailabilityInfo.EOptions.eHome);
-			q.AddInputParameter("@LocOwner", (int)PrimaryKey.EOwner.eExaminer);
-			q.AddInputParameter("@Status", (int)LocationInfo.ELocStatus.eActive);
+			q.AddInputParameter("@Home", (int)HQ.ExaminerLocation.LocationInfo.EOptions.eHome);
+			q.AddInputParameter("@LocOwner", (int)PrimaryKey.EOwner.eSite);
+			q.AddInputParameter("@Status", (int)HQ.Site.EStatus.eActive);
 
 			int selected = -1;
 			var data = q.Run();
@@ -497,7 +497,7 @@ namespace HQ {
 					" ORDER BY sites.Name";
 				var q = new Query(mConnMgr, SQL, "sites", false);
 				q.AddInputParameter("@PolyAuthKey", lvi.PolyAuthKey);
-				q.AddInputParameter("@Status", (int)LocationInfo.ELocStatus.eActive);
+				q.AddInputParameter("@Status", (int)HQ.Site.EStatus.eActive);
 
 				var data = q.Run();
 				q.Close();
@@ -816,7 +816,7 @@ namespace HQ {
 			var q = new Query(mConnMgr, SQL1 + contractFilter + SQL2, "testtypes", false);
 			q.AddInputParameter("@FK_Clients", mLastClientKey);
 			q.AddInputParameter("@Status", true);
-			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eValid);
+			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eIndefinite);
 			var data = q.Run();
 			q.Close();
 			if (data.Rows.Count == 0)
@@ -1278,8 +1278,8 @@ namespace HQ {
 					q.AddInputParameter("@OwnerKey", inPoly.EmployeeKey);
 					q.AddInputParameter("@Owner2", (int)PrimaryKey.EOwner.eSchPolygraph);
 					q.AddInputParameter("@Owner2Key", inPoly.Key);
-					q.AddInputParameter("@FK_DocTypes", (int)Document.EDocTypes.eResForm);
-					q.AddInputParameter("@FK_DocTypes2", (int)Document.EDocTypes.eResForSchEmail);
+					q.AddInputParameter("@FK_DocTypes", (int)Documents.EDocType.eResForm);
+					q.AddInputParameter("@FK_DocTypes2", (int)Documents.EDocType.eResForSchEmail);
 					q.Exec();
 				} catch {
 				}
@@ -1560,7 +1560,7 @@ namespace HQ {
 		{
 			PrimaryKey licenseTyoe = null;
 			if (cb_TestType.SelectedItem is TestTypeListItem sel)
-				licenseTyoe = Query.QuickQuery(mConnMgr, sel.ContractKey, "contracts", "ReportLicenseType");
+				licenseTyoe = Query.QuickQuery(mConnMgr, sel.ContractKey, "contracts", "ReportLicenseType", (PrimaryKey)null);
 			var frm = mEmployeeKey == null 
 				? new EditPerson(mConnMgr, t_FirstName.Text, t_LastName.Text, licenseTyoe)
 				: new EditPerson(mConnMgr, mEmployeeKey);

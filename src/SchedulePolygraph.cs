@@ -251,7 +251,7 @@ namespace HQ
 
 		/// <summary>
 		/// Lists clients that have a polygrapher contract whose status is at or below
-		/// ePendingActive. When assignments exist, the client must match at least one of them.
+		/// eIndefinite. When assignments exist, the client must match at least one of them.
 		/// </summary>
 		protected async Task LoadClients()
 		{
@@ -294,9 +294,9 @@ namespace HQ
 			sql += " ORDER BY Name";
 
 			Query q = new Query(mConnMgr, sql, "clients", false);
-			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.ePendingActive);
+			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eIndefinite);
 			q.AddInputParameter("@Status", (int)Client.EStatus.eActive);
-			q.AddInputParameter("@ContractType", (int)Contract.EType.ePolygrapher);
+			q.AddInputParameter("@ContractType", (int)Contract.EContractType.ePolygraph);
 			DataTable dt = await q.RunAsync();
 			q.Close();
 
@@ -317,7 +317,7 @@ namespace HQ
 
 		/// <summary>
 		/// Test types come from the selected client's active poly_auths on contracts at or below
-		/// ePendingActive. Each item's Key is the test type and its Data is the poly_auth key,
+		/// eIndefinite. Each item's Key is the test type and its Data is the poly_auth key,
 		/// which later drives locations and examiners.
 		/// </summary>
 		protected async Task LoadTestTypes()
@@ -342,7 +342,7 @@ namespace HQ
 			Query q = new(mConnMgr, sql, "testtypes", false);
 			q.AddInputParameter("@FK_Clients", ((PKListItem<ClientData>)cb_Client.SelectedItem).Key);
 			q.AddInputParameter("@Status", true);
-			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.ePendingActive);
+			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eIndefinite);
 			q.AddInputParameter("@Deprecated", false);
 			DataTable dt = await q.RunAsync();
 			q.Close();

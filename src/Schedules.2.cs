@@ -266,7 +266,7 @@ namespace HQ
                                                         }
 
                                                         lStatus.Update(SchedulingLocalization.s_LoadSites);
-                                                        ArrayList sites = Site.LoadAll(mConnMgr, mPermRecords, contracts, mStartDate, mEndDate);
+                                                        ArrayList sites = HQ.Site.LoadAll(mConnMgr, mPermRecords, contracts, mStartDate, mEndDate);
 
                                                         //Check cancel
                                                         if (mStopThread)
@@ -286,8 +286,8 @@ namespace HQ
                                                             BuildSitesList();
 
                                                             lStatus.Update(SchedulingLocalization.s_LoadSiteRes);
-                                                            siteTable = Site.LoadAllRestrictions(mConnMgr);
-                                                            reqTable = Site.LoadAllRequirements(mConnMgr);
+                                                            siteTable = HQ.Site.LoadAllRestrictions(mConnMgr);
+                                                            reqTable = HQ.Site.LoadAllRequirements(mConnMgr);
                                                             foreach (Site s in sites)
                                                             {
                                                                 s.LoadRestrictions(siteTable, mEmployees);

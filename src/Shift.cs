@@ -367,7 +367,7 @@ namespace HQ
 				{
 					continue;
 				}
-				if((long)row["FK_Shifts"] != this.Key)
+				if(this.Key != (long)row["FK_Shifts"])
 				{
 					continue;
 				}

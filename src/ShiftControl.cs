@@ -1153,7 +1153,7 @@ namespace HQ
             // shift with the same weekday, and that dialog opens before any shift is changed.
             if (item.Object == null)    // clear all.
             {
-                AssignmentChange assignment_change = new AssignmentChange(mConnMgr, null);
+                AssignmentChange assignment_change = new AssignmentChange(mConnMgr, null, null);
                 assignment_change.DefaultReasons(DateTime.MaxValue, false);
 
                 if (assignment_change.ShowDialog() == DialogResult.Cancel)
@@ -1182,7 +1182,7 @@ namespace HQ
                 if( !actualShift.Assigned )
                     return;
 
-                AssignmentChange assignment_change = new AssignmentChange(mConnMgr, actualShift);
+                AssignmentChange assignment_change = new AssignmentChange(mConnMgr, actualShift, null);
                 assignment_change.DefaultReasons(actualShift.OrigStart, actualShift.Tentative);
 
                 if (assignment_change.ShowDialog() == DialogResult.Cancel)

@@ -459,10 +459,10 @@ namespace HQ.Guardsman
 
             Query waypointQuery = new Query(mConnMgr, queryStr, "gm_items", false);
              waypointQuery.AddInputParameter("@Active", true);
-            waypointQuery.AddInputParameter("@SiteType", (int)OwnerType.eType.eSite);
-            waypointQuery.AddInputParameter("@ContractType", (int)OwnerType.eType.eContract);
+            waypointQuery.AddInputParameter("@SiteType", (int)PrimaryKey.EOwner.eSite);
+            waypointQuery.AddInputParameter("@ContractType", (int)PrimaryKey.EOwner.eContract);
             waypointQuery.AddInputParameter("@ConStatus", 1);
-            waypointQuery.AddInputParameter("@ClientType", (int)OwnerType.eType.eClient);
+            waypointQuery.AddInputParameter("@ClientType", (int)PrimaryKey.EOwner.eClient);
             waypointQuery.AddInputParameter("@ClientStatus", 200);
             DataTable dt = waypointQuery.Run();
             waypointQuery.Close();

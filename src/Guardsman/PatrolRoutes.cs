@@ -483,6 +483,61 @@ namespace HQ.Guardsman {
 		}
 
 
+		/// <summary>
+		/// Edits the description and barcode of the first selected tag, then reloads its row.
+		/// </summary>
+		private void DoEditTag() {
+			if (lv_Tags.SelectedItems.Count == 0)
+				return;
+			TagInfo tag = lv_Tags.SelectedItems[0] as TagInfo;
+			DataTable dt = LoadTagRow(tag.Key);
+			if (dt.Rows.Count == 0)
+				return;
+			Get2Strings gs = new Get2Strings(Get2Strings.EButtonStyle.eOKCancel, "Edit Tag", tag.Text,
+				"Description:", dt.Rows[0]["Descr"] as string, "Barcode:", dt.Rows[0]["Barcode"] as string);
+			if (gs.ShowDialog(this) != System.Windows.Forms.DialogResult.OK)
+				return;
+			var nq = new NonQuery(mConnMgr, "UPDATE gm_items SET Descr=@Descr, Barcode=@Barcode WHERE PK_Index=@PK_Index");
+			nq.AddInputParameter("@Descr", gs.String1);
+			nq.AddInputParameter("@Barcode", gs.String2);
+			nq.AddInputParameter("@PK_Index", tag.Key);
+			nq.Run();
+			nq.Close();
+			dt = LoadTagRow(tag.Key);
+			if (dt.Rows.Count > 0)
+				tag.UpdateItems(dt.Rows[0]);
+		}
+
+
+		private DataTable LoadTagRow(PrimaryKey inKey) {
+			Query q = new Query(mConnMgr, @"SELECT PK_Index, PK_Modified, Barcode, Descr, GPS_Lat, GPS_Lon, Radius, Active
+				FROM gm_items WHERE PK_Index=@PK_Index", "gm_items");
+			q.AddInputParameter("@PK_Index", inKey);
+			DataTable dt = q.Run();
+			q.Close();
+			return dt;
+		}
+
+
+		/// <summary>
+		/// Turns the selected route's eActive flag off, or back on for an inactive route.
+		/// </summary>
+		private void b_DeprecateRoute_Click(object sender, EventArgs e) {
+			if (lv_Routes.SelectedItems.Count == 0)
+				return;
+			RouteInfo ri = lv_Routes.SelectedItems[0] as RouteInfo;
+			if (ri == null)
+				return;
+			var nq = new NonQuery(mConnMgr, "UPDATE gm_routes SET Options=@Options WHERE PK_Index=@PK_Index");
+			nq.AddInputParameter("@Options", (int)(ri.RouteOptions ^ Options.EPatrolRouteOptions.eActive));
+			nq.AddInputParameter("@PK_Index", ri.Key);
+			nq.Run();
+			nq.Close();
+			ri.RouteOptions ^= Options.EPatrolRouteOptions.eActive;
+			DisplayRoutesAsync(null);
+		}
+
+
 		private void DoCreateTagRoute() {
 			// A tag route needs at least one checked tag in the list.
 			if (lv_Tags.CheckedItems.Count == 0)
@@ -1132,7 +1187,7 @@ namespace HQ.Guardsman {
 			}
 
 			protected string RouteName { get; set; }
-			protected Options.EPatrolRouteOptions RouteOptions { get; set; }
+			public Options.EPatrolRouteOptions RouteOptions { get; set; }
 			protected Options.EPatrolRouteType RouteType { get; set; }
 			protected string User { get; set; }
 			protected DateTime Created { get; set; }
