@@ -804,7 +804,7 @@ namespace HQ
 			menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
 			badgingToolStripMenuItem});
 			menuStrip1.Name = "menuStrip1";
-			menuStrip1.Stretch = false;
+			menuStrip1.Stretch = true;  // Mono gives a menu strip that does not stretch no width in a tool strip panel
 			// 
 			// badgingToolStripMenuItem
 			// 
