@@ -18,6 +18,14 @@ namespace HQ
 
 	public class Client : HQ.Scheduling.SchedulingElement
 	{
+		// Names in the clients table
+		public const string TableName = "clients";
+		public const string cPK_Index = "PK_Index";
+		public const string cName = "Name";
+		public const string cStatus = "Status";
+		public const string cFK_Divisions = "FK_Divisions";
+		public const string cClassification = "Classification";
+
 		/// <summary>
 		/// These values are stored as integers in the database, so existing numbers must not
 		/// change.
@@ -454,18 +462,30 @@ namespace HQ
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, EEvents inEvent, DateTime inStartDate, DateTime inEndDate  )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.StartDate = inStartDate;
+			lEvent.EndDate = inEndDate;
+			lEvent.Save( inConnMgr );
 		}
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, EEvents inEvent )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.Save( inConnMgr );
 		}
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, EEvents inEvent, PrimaryKey inItemKey )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.SetForeignKey( inItemKey, inItemKey == null ? PrimaryKey.EOwner.eUnknown : inItemKey.Owner );
+			lEvent.Save( inConnMgr );
 		}
 
 		public static void		RecordEvent( PrimaryKey inKey, ConnMgr inConnMgr, Client.EEvents inEvent, string inComment )
 		{
+			HQ.ActionSys.Event lEvent = new HQ.ActionSys.Event( inEvent, inKey );
+			lEvent.Comments = inComment;
+			lEvent.Save( inConnMgr );
 		}
 	}
 

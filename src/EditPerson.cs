@@ -2005,7 +2005,7 @@ namespace HQ
 				return ( false, null );
 			}
 
-			MainForm.SetupOpenAI( mConnMgr ).Wait();
+			HQ.ActionSys.ActionProcessor.SetupOpenAI( mConnMgr ).Wait();
 
 			List<string> altFn = null;
 			List<string> altLn = null;
@@ -2185,7 +2185,7 @@ namespace HQ
 
 			try
 			{
-				var client = MainForm.OpenAI?.ChatCompletionService;
+				var client = HQ.ActionSys.ActionProcessor.OpenAI?.ChatCompletionService;
 				if ( client == null )
 				{
 					return aliases;
@@ -2215,10 +2215,10 @@ namespace HQ
 					return aliases;
 				}
 
-				if ( !all.StartsWith( '{' ) )
+				if ( !all.StartsWith( "{" ) )
 					all = all.Substring( all.IndexOf( '{' ) );
 
-				if (!all.EndsWith('}'))
+				if (!all.EndsWith("}"))
 					all = all.Substring( 0, all.LastIndexOf('}') + 1 );
 
 

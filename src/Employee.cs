@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using System.Drawing;
+using HQ.Scheduling;
 
 namespace HQ {
 	public partial class Employee : IDisposable {
@@ -50,6 +51,23 @@ namespace HQ {
 			// An undefined numeric value cast to EDedStatus returns this literal, which is not
 			// localized.
 			return "unknown";
+		}
+
+		/// <summary>
+		/// One row of a deduction's history (empdedhist), shown by PayrollDetails' History.
+		/// </summary>
+		public static void RecordDeductionHistory(ConnMgr inConnMgr, PrimaryKey inDeductionKey, DateTime inDate, string inComment) {
+			RecordDeductionHistory(inConnMgr, inDeductionKey, null, inDate, inComment);
+		}
+
+		public static void RecordDeductionHistory(ConnMgr inConnMgr, PrimaryKey inDeductionKey, decimal? inPayment, DateTime inDate, string inComment) {
+			NonQuery insert = new NonQuery(inConnMgr, "INSERT empdedhist SET FK_EmpDeductions=@FK_EmpDeductions, Payment=@Payment, PayDate=@PayDate, Comment=@Comment");
+			insert.AddInputParameter("@FK_EmpDeductions", inDeductionKey);
+			insert.AddInputParameter("@Payment", inPayment);
+			insert.AddInputParameter("@PayDate", inDate);
+			insert.AddInputParameter("@Comment", inComment);
+			insert.Run();
+			insert.Close();
 		}
 
 

@@ -218,7 +218,7 @@ namespace HQ
             q.Reset(sql);
             q.AddInputParameter("@FK_Employees", mEmployeeKey);
             q.AddInputParameter("@Exp", DateTime.Today);
-            q.AddInputParameter("@Options", Receivables.EOptions.eInterview);
+            q.AddInputParameter("@Options", (int)Define_Receivables.EOptions.eReportInterview);
 
             foreach (DataRow row in q.Run().Rows)
             {
@@ -243,7 +243,7 @@ namespace HQ
 
                 q.Reset(sql);
                 q.AddInputParameter("@FK_Employees", mEmployeeKey);
-                q.AddInputParameter("@Permission", Driver.EPermission.eAllowed);
+                q.AddInputParameter("@Permission", (int)Authorizations.EPermission.eGranted);
                 q.AddInputParameter("@Deprecated", false);
                 foreach (DataRow row in q.Run().Rows)
                 {
@@ -596,7 +596,7 @@ namespace HQ
 
             q.Reset(sql);
             q.AddInputParameter("@Number", t_EmployeeID.Text);
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;
@@ -619,7 +619,7 @@ namespace HQ
 
             q.Reset(sql);
             q.AddInputParameter("@Number", num);
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;
@@ -656,7 +656,7 @@ namespace HQ
             q.AddInputParameter("@Number", t_EmployeeID.Text.ToUpper());
             q.AddInputParameter("@PIN", t_EmployeeID.Text);
             q.AddInputParameter("@SSN", SSNFilter.Strip(t_EmployeeID.Text));
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;
@@ -677,7 +677,7 @@ namespace HQ
             q.Reset(sql);
             q.AddInputParameter("@Num1", t_EmployeeID.Text);
             q.AddInputParameter("@Num2", t_EmployeeID.Text);
-            q.AddInputParameter("@Classification", Employee.EClassification.ePayDriver);
+            q.AddInputParameter("@Classification", (int)Employee.EClassification.eEmployee);
             DataTable dt = q.Run();
             if (dt.Rows.Count == 0)
                 return null;
