@@ -266,7 +266,7 @@ namespace HQ
     {
       // History is only written for addresses linked to an employee. Contact and site addresses
       // log nothing.
-      if (inLinkTable != ItemBaseForm.ELinkTable.eEmployee)
+      if (inLinkTable != ItemBaseForm.ELinkTable.eEmployees)
         return;
 
       string addr = "";

@@ -182,7 +182,7 @@ namespace HQ
 				case EEvents.eAccountModified:
 					return CTranslator.TranslateInternal<Client.EEvents>(Client.EEvents.eAccountModified, "Account Modified", null);
 				case EEvents.eRegistrationRequest:
-					return CTranslator.TranslateInternal<Client.EEvents>(Client.EEvents.eAccountModified, "Registration Request", null);
+					return CTranslator.TranslateInternal<Client.EEvents>(Client.EEvents.eRegistrationRequest, "Registration Request", null);
 				case EEvents.eProposalChanged:
 					return CTranslator.TranslateInternal<Client.EEvents>(Client.EEvents.eProposalChanged, "Proposal Changed", null);
 				case EEvents.eProposalCreated:

@@ -506,7 +506,7 @@ namespace HQ
             foreach (LVI_SchPostStatus item in this.mPosts)
             {
                 Post.EStatus status = item.GetPost.Status(this.mStartDate);
-                if (status != Post.EStatus.eOpen)
+                if (status != Post.EStatus.eUnlocked)
                     continue;
                 MessageBox.Show(this, SchedulingLocalization.s_ProcCannotLock, SchedulingLocalization.s_ProcCannotLockTitle, MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 return;
@@ -586,7 +586,7 @@ namespace HQ
             // Check all
             LVI_SchPostStatus selItem = (LVI_SchPostStatus)this.lv_Posts.SelectedItems[0];
             Post post = selItem.GetPost;
-            if (post.Status(this.mStartDate) == Post.EStatus.eOpen)
+            if (post.Status(this.mStartDate) == Post.EStatus.eUnlocked)
                 return;
 
             // A lock held under another session needs an explicit yes before it is removed; No is

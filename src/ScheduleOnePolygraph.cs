@@ -405,7 +405,7 @@ namespace HQ {
 			}
 			SQL += " ORDER BY Name";
 			var q = new Query(mConnMgr, SQL, "clients", false);
-			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eValid);
+			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eIndefinite);
 			q.AddInputParameter("@Status", (int)Client.EStatus.eActive);
 			q.AddInputParameter("@ContractType", (int)Contract.EContractType.ePolygraph);
 			var clients = q.Run();
@@ -816,7 +816,7 @@ namespace HQ {
 			var q = new Query(mConnMgr, SQL1 + contractFilter + SQL2, "testtypes", false);
 			q.AddInputParameter("@FK_Clients", mLastClientKey);
 			q.AddInputParameter("@Status", true);
-			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eValid);
+			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eIndefinite);
 			var data = q.Run();
 			q.Close();
 			if (data.Rows.Count == 0)

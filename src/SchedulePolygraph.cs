@@ -294,9 +294,9 @@ namespace HQ
 			sql += " ORDER BY Name";
 
 			Query q = new Query(mConnMgr, sql, "clients", false);
-			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.ePendingActive);
+			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eIndefinite);
 			q.AddInputParameter("@Status", (int)Client.EStatus.eActive);
-			q.AddInputParameter("@ContractType", (int)Contract.EType.ePolygrapher);
+			q.AddInputParameter("@ContractType", (int)Contract.EContractType.ePolygraph);
 			DataTable dt = await q.RunAsync();
 			q.Close();
 
@@ -342,7 +342,7 @@ namespace HQ
 			Query q = new(mConnMgr, sql, "testtypes", false);
 			q.AddInputParameter("@FK_Clients", ((PKListItem<ClientData>)cb_Client.SelectedItem).Key);
 			q.AddInputParameter("@Status", true);
-			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.ePendingActive);
+			q.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eIndefinite);
 			q.AddInputParameter("@Deprecated", false);
 			DataTable dt = await q.RunAsync();
 			q.Close();

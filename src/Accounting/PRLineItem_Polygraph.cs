@@ -70,7 +70,7 @@ namespace HQ.Accounting
             switch (paymentBy)
             {
                 // A payor copay adds what the examinee paid on top of the charge.
-                case Contract.EPaymentBy.ePayor:
+                case Contract.EPaymentBy.eClient:
                     Value = chamt;
                     if (isCopay)
                     {

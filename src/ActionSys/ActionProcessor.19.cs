@@ -121,7 +121,7 @@ namespace HQ.ActionSys
                         // retired
                         cmd = "UPDATE sites SET Status=@Status WHERE PK_Index=@PK_Index";
                         var nq = new NonQuery(mConnMgr, cmd);
-                        nq.AddInputParameter("@Status", Site.EStatus.eRetired);
+                        nq.AddInputParameter("@Status", Site.EStatus.eInactive);
                         nq.AddInputParameter("@PK_Index", row["PK_Index"]);
                         nq.Run();
                         nq.Close();
@@ -157,7 +157,7 @@ namespace HQ.ActionSys
             // One below eComplete, so together with the >@Pending test only statuses strictly
             // between pending and complete are selected; this is why an expired contract is closed
             // once and never reported again.
-            q.AddInputParameter("@Status", (int)Contract.EStatus.eComplete - 1);
+            q.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted - 1);
             q.AddInputParameter("@Today", DateTime.Today);
             q.AddInputParameter("@SD", when);
             DataTable table = q.Run();
@@ -207,7 +207,7 @@ namespace HQ.ActionSys
                     r.ActionsField = r.Fields.Length - 1;
                     crSec.Rows.Add(r);
                 }
-                else if ((int)row["Status"] == (int)Contract.EStatus.eActive)
+                else if ((int)row["Status"] == (int)Contract.EStatus.eNormal)
                 {
                     // Only active contracts reach here; a row matched by its start window has a
                     // start after today and is handled above, so this branch is for rows matched
@@ -232,7 +232,7 @@ namespace HQ.ActionSys
 
                         cmd = "UPDATE contracts SET Status=@Status WHERE " + PrimaryKey.WhereClause;
                         var nq = new NonQuery(mConnMgr, cmd);
-                        nq.AddInputParameter("@Status", Contract.EStatus.eComplete);
+                        nq.AddInputParameter("@Status", Contract.EStatus.eCompleted);
                         nq.AddInputParameter("@PK_Index", row["PK_Index"]);
                         nq.Run();
                         nq.Close();
@@ -362,7 +362,7 @@ namespace HQ.ActionSys
                 q.Reset(cmd);
                 q.AddInputParameter("@BillingID", "");
                 q.AddInputParameter("@FK_Clients", row["PK_Index"]);
-                q.AddInputParameter("@Status", Contract.EStatus.eComplete);  // redundant but precise
+                q.AddInputParameter("@Status", Contract.EStatus.eCompleted);  // redundant but precise
                 DataTable ctab = q.Run();
                 // The single Query object is reused for the nested lookups; q.Reset replaces its
                 // text and parameters, so the outer table must already be fully read, which it is
@@ -427,7 +427,7 @@ namespace HQ.ActionSys
             Query q = new Query(mConnMgr, cmd, "contracts", false);
             q.AddInputParameter("@FK_Divisions", inDiv);
 
-            q.AddInputParameter("@Status", Contract.EStatus.eComplete);
+            q.AddInputParameter("@Status", Contract.EStatus.eCompleted);
             DataTable table = q.Run();
 
             if (table.Rows.Count == 0)

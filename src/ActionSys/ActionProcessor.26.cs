@@ -52,7 +52,7 @@ AND (
 			Query qQCEntry = new Query( mConnMgr, sql, "qc_entry", false );
 			qQCEntry.AddInputParameter( "@Active", true );
 			qQCEntry.AddInputParameter( "@ClientActive", (byte)Client.EStatus.eActive );
-			qQCEntry.AddInputParameter( "@ContractActive", (byte)Contract.EStatus.eContractActive );
+			qQCEntry.AddInputParameter( "@ContractActive", (byte)Contract.EStatus.eCompleted );
 			qQCEntry.AddInputParameter( "@SiteStatus", (byte)Site.EStatus.eActive );
 			qQCEntry.AddInputParameter( "@ContactActive", true );
 			// NextSend is compared against UTC now, so stored NextSend values must also be in UTC

@@ -438,7 +438,7 @@ namespace HQ.ActionSys
                 else if (!row.IsNull("Fee_SelfPay"))
                     fee = (decimal)(float)row["Fee_SelfPay"];
             }
-            else if (paymentBy == Contract.EPaymentBy.eContract)
+            else if (paymentBy == Contract.EPaymentBy.eClient)
             {
                 // A copay is shown only when it is not waived and the USE_COPAY_SMS server setting
                 // is true. bool.Parse throws if that setting is neither "True" nor "False".

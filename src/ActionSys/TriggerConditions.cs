@@ -803,9 +803,9 @@ namespace HQ.ActionSys
 				// Contract
 				string	sqlStmt	= "SELECT contracts.PK_Index, contracts.Name, clients.Name AS ClientName FROM contracts LEFT JOIN clients ON contracts.FK_Clients=clients.PK_Index WHERE contracts.Status<@Status AND contracts.ContractType=@ContractType AND clients.Status<@ClientStatus ORDER BY ClientName, Name";
 				Query sqlQuery = new Query(inConnMgr, sqlStmt, "doctypes", false);
-        sqlQuery.AddInputParameter("@ClientStatus", (int)Client.EStatus.eExActive);
-				sqlQuery.AddInputParameter("@Status", (int)Contract.EStatus.eActive);
-				sqlQuery.AddInputParameter("@ContractType", (int)Contract.EContractType.ePoly);
+        sqlQuery.AddInputParameter("@ClientStatus", (int)Client.EStatus.eInactive);
+				sqlQuery.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted);
+				sqlQuery.AddInputParameter("@ContractType", (int)Contract.EContractType.ePolygraph);
 				DataTable dt = sqlQuery.Run();
 				sqlQuery.Close();
 				option = new CTriggerOptions(2, ActionSysLocalization.s_Contract, TestValue.EValueTypes.eEnum);

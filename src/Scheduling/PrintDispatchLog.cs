@@ -204,12 +204,12 @@ namespace HQ.Scheduling
 
 			Query				q = new Query(mConnMgr, cmd, "clients", false);
 
-			q.AddInputParameter("@Status", (int)Client.EClientStatus.eNormal);			// Active
+			q.AddInputParameter("@Status", (int)Client.EStatus.eActive);			// Active
 			q.AddInputParameter("@Pending", (int)Contract.EStatus.ePending);			// Contract Pending
-			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eClosed);			// Contract Closed
-			q.AddInputParameter("@Classification", (int)Client.EClassification.eNormal);
+			q.AddInputParameter("@ConStatus", (int)Contract.EStatus.eCompleted);			// Contract Closed
+			q.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
 			item1.Key.AddWhereParms(q, "@FK_Divisions");
-			q.AddInputParameter("@ContractType", (int)Contract.EContractType.eClient);
+			q.AddInputParameter("@ContractType", (int)Contract.EContractType.eSecurity);
 
 			DataTable			dt = q.Run();
 			q.Close();
@@ -263,9 +263,9 @@ namespace HQ.Scheduling
 
 			q.AddInputParameter("@FK_Clients", item2.Key);
 			q.AddInputParameter("@Pending", (int)Contract.EStatus.ePending);		// Contract Pending
-			q.AddInputParameter("@Status", (int)Contract.EStatus.eClosed);			// Contract Closed
+			q.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted);			// Contract Closed
 			item1.Key.AddWhereParms(q, "@FK_Divisions");
-			q.AddInputParameter("@ContractType", (int)Contract.EContractType.eClient);
+			q.AddInputParameter("@ContractType", (int)Contract.EContractType.eSecurity);
 			q.AddInputParameter("@Start", StartDate);
 			q.AddInputParameter("@End", EndDate);
 
