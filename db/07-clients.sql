@@ -4,8 +4,8 @@
 -- Every table: PK_Index (key, read as Int64), PK_Modified (stamped by NonQuery), PK_User (writer).
 -- Types follow the code's casts: keys BIGINT, flags TINYINT UNSIGNED (read as byte), INT where it
 -- casts (int), BIGINT where (long), FLOAT where (float); enum and flag columns NOT NULL DEFAULT 0.
--- notes, dates, history, addresses, phonenums and emails are shared with the employees part
--- (IF NOT EXISTS: whichever file makes them first).
+-- notes, history, addresses, phonenums and emails are shared with the employees part
+-- (IF NOT EXISTS: whichever file makes them first); dates (DatesSupport) is mainform's (14).
 
 CREATE TABLE IF NOT EXISTS clients (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -564,21 +564,6 @@ CREATE TABLE IF NOT EXISTS notes (
     `Owner` INT NOT NULL DEFAULT 0,
     `OwnerKey` BIGINT NULL,
     `Priority` TINYINT UNSIGNED NOT NULL DEFAULT 0
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE IF NOT EXISTS dates (
-    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
-    PK_User BIGINT NULL,
-    `BuiltIn` TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    `CurrentDate` DATETIME NULL,
-    `Descr` VARCHAR(255) NULL,
-    `EventCode` INT NOT NULL DEFAULT 0,
-    `Flags` INT NOT NULL DEFAULT 0,
-    `Name` VARCHAR(255) NULL,
-    `Owner` INT NOT NULL DEFAULT 0,
-    `OwnerKey` BIGINT NULL,
-    `UsageCode` VARCHAR(255) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS history (
