@@ -251,7 +251,7 @@ namespace HQ
 
 		/// <summary>
 		/// Lists clients that have a polygrapher contract whose status is at or below
-		/// ePendingActive. When assignments exist, the client must match at least one of them.
+		/// eIndefinite. When assignments exist, the client must match at least one of them.
 		/// </summary>
 		protected async Task LoadClients()
 		{
@@ -317,7 +317,7 @@ namespace HQ
 
 		/// <summary>
 		/// Test types come from the selected client's active poly_auths on contracts at or below
-		/// ePendingActive. Each item's Key is the test type and its Data is the poly_auth key,
+		/// eIndefinite. Each item's Key is the test type and its Data is the poly_auth key,
 		/// which later drives locations and examiners.
 		/// </summary>
 		protected async Task LoadTestTypes()
