@@ -45,6 +45,7 @@ namespace HQ
         private ToolStripMenuItem                       mi_NotePad;
         private ToolStripMenuItem                       mi_ChecklistEditor;
         private ToolStripMenuItem                       qualityControlEmailsToolStripMenuItem;
+        private ToolStripMenuItem                       mi_BadgeAuthorizations;
 
 		private delegate void ItemAddDelegate(ListView inView, ListViewItem[] inItems);
 		private delegate void QueryUICallback(bool						inStarting,
@@ -460,6 +461,7 @@ namespace HQ
 			this.checkOutEquipmentToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
 			this.qualityControlEmailsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.mi_BadgeAuthorizations = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
 			this.mi_Docs = new System.Windows.Forms.ToolStripMenuItem();
 			this.mi_NotePad = new System.Windows.Forms.ToolStripMenuItem();
@@ -565,6 +567,7 @@ namespace HQ
             this.checkOutEquipmentToolStripMenuItem,
             this.toolStripSeparator2,
             this.qualityControlEmailsToolStripMenuItem,
+            this.mi_BadgeAuthorizations,
             this.toolStripMenuItem1,
             this.mi_Docs,
             this.mi_NotePad,
@@ -609,6 +612,14 @@ namespace HQ
 			this.qualityControlEmailsToolStripMenuItem.MergeIndex = 22;
 			this.qualityControlEmailsToolStripMenuItem.Name = "qualityControlEmailsToolStripMenuItem";
 			this.qualityControlEmailsToolStripMenuItem.Click += new System.EventHandler(this.mi_QCEmailer_Click);
+			// 
+			// mi_BadgeAuthorizations
+			// 
+			resources.ApplyResources(this.mi_BadgeAuthorizations, "mi_BadgeAuthorizations");
+			this.mi_BadgeAuthorizations.MergeAction = System.Windows.Forms.MergeAction.Insert;
+			this.mi_BadgeAuthorizations.MergeIndex = 23;
+			this.mi_BadgeAuthorizations.Name = "mi_BadgeAuthorizations";
+			this.mi_BadgeAuthorizations.Click += new System.EventHandler(this.mi_BadgeAuthorizations_Click);
 			// 
 			// toolStripMenuItem1
 			// 

@@ -220,6 +220,7 @@ namespace HQ
         private Label label1;
         private ToolStrip toolStrip1;
         private ToolStripButton b_PrintProposal;
+        private ToolStripButton b_PropSections;
         private ToolStripSeparator toolStripSeparator1;
         private ToolStripButton b_SaveVariation;
         private ToolStripDropDownButton b_Variations;
@@ -2492,6 +2493,7 @@ namespace HQ
             this.b_Recalc = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator3 = new System.Windows.Forms.ToolStripSeparator();
             this.b_PrintProposal = new System.Windows.Forms.ToolStripButton();
+            this.b_PropSections = new System.Windows.Forms.ToolStripButton();
             this.b_Documents = new System.Windows.Forms.ToolStripButton();
             this.b_NotePad = new System.Windows.Forms.ToolStripButton();
             this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();
@@ -2980,6 +2982,7 @@ namespace HQ
             this.b_Recalc,
             this.toolStripSeparator3,
             this.b_PrintProposal,
+            this.b_PropSections,
             this.b_Documents,
             this.b_NotePad,
             this.toolStripSeparator1,
@@ -3010,6 +3013,12 @@ namespace HQ
             resources.ApplyResources(this.b_PrintProposal, "b_PrintProposal");
             this.b_PrintProposal.Name = "b_PrintProposal";
             this.b_PrintProposal.Click += new System.EventHandler(this.b_PrintProposal_Click);
+            // 
+            // b_PropSections
+            // 
+            resources.ApplyResources(this.b_PropSections, "b_PropSections");
+            this.b_PropSections.Name = "b_PropSections";
+            this.b_PropSections.Click += new System.EventHandler(this.b_PropSections_Click);
             // 
             // b_Documents
             // 

@@ -19,6 +19,7 @@ namespace HQ
 		Printer					mPrinter;
 
 		private System.Windows.Forms.Button b_Print;
+		private System.Windows.Forms.Button b_PageSetup;
 		private System.Windows.Forms.Label label1;
 		private System.Windows.Forms.ComboBox cb_Client;
 		private System.Windows.Forms.ComboBox cb_Contract;
@@ -1384,6 +1385,7 @@ namespace HQ
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PrintSignInSheets));
 			this.b_Print = new System.Windows.Forms.Button();
+			this.b_PageSetup = new System.Windows.Forms.Button();
 			this.label1 = new System.Windows.Forms.Label();
 			this.cb_Client = new System.Windows.Forms.ComboBox();
 			this.cb_Contract = new System.Windows.Forms.ComboBox();
@@ -1411,6 +1413,13 @@ namespace HQ
 			this.b_Print.Name = "b_Print";
 			this.b_Print.UseVisualStyleBackColor = true;
 			this.b_Print.Click += new System.EventHandler(this.b_Print_Click);
+			// 
+			// b_PageSetup
+			// 
+			resources.ApplyResources(this.b_PageSetup, "b_PageSetup");
+			this.b_PageSetup.Name = "b_PageSetup";
+			this.b_PageSetup.UseVisualStyleBackColor = true;
+			this.b_PageSetup.Click += new System.EventHandler(this.b_PageSetup_Click);
 			// 
 			// label1
 			// 
@@ -1577,6 +1586,7 @@ namespace HQ
 			this.Controls.Add(this.cb_Client);
 			this.Controls.Add(this.label1);
 			this.Controls.Add(this.b_Print);
+			this.Controls.Add(this.b_PageSetup);
 			this.Name = "PrintSignInSheets";
 			((System.ComponentModel.ISupportInitialize)(this.t_Qty)).EndInit();
 			this.ResumeLayout(false);
