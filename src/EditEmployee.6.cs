@@ -185,10 +185,10 @@ namespace HQ
 		{
 			string summary = Employee.Classification(mClassification) + ": " + Employee.Status(mClassification, mStatus);
 			if (mHasHireDate)
-				summary += "\r\nHire date: " + mHireDate.ToShortDateString();
+				summary += "; hired " + mHireDate.ToShortDateString();
 			if (mHasTermDate)
 			{
-				summary += "\r\nTermination date: " + mTermDate.ToShortDateString();
+				summary += "; termination date " + mTermDate.ToShortDateString();
 				if (!mEligibleForRehire)
 					summary += " (not eligible for rehire)";
 			}
