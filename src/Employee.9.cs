@@ -55,6 +55,10 @@ namespace HQ
 			eHired = 200,
 			eAssignedDivision = 201,
 			eAssignedHomeDivision = 202,
+			// The event server records these two as new hires and the checklists react to eNews,
+			// eAction and the two badge events; nothing in this program raises them.
+			eRehired = 203,
+			eReinstated = 204,
 			eLeaveScheduled = 250,
 			eLeaveUpdated = 256,
 			eLeaveStarted = 251,
@@ -143,6 +147,8 @@ namespace HQ
 			eTestOpened = 1015,
 			eSDNCheckPassed = 1016,
 			eSDNCheckFailed = 1017,
+			eNews = 1020,
+			eAction = 1021,
 			eGroupAddedTo = 1050,
 			eGroupRemovedFrom = 1051,
 			eLMCheckRequest = 1100,
@@ -165,6 +171,8 @@ namespace HQ
 			eBadgeReturned = 2017,
 			eBadgeCreated = 2018,
 			eBadgeDeniedAfterPreIssue = 2019,
+			eGotTestBadge = 2020,
+			eGotVisitorBadge = 2021,
 			ePolygraphOpenedTest = 2100,
 			ePolygraphCheckedIn = 2101,
 			ePolygraphCompleted = 2102,
@@ -198,7 +206,9 @@ namespace HQ
 		public enum EStatus { eUnknown = -1, eSetup = 0, ePending = 100, eActive = 200, eHolding = 250, eExpired = 260, eInactive = 300,
 			// other names the code uses for the same values: eHolding reads "on leave" for staff and
 			// Terminate sets eInactive
-			eOnLeave = eHolding, eTerminated = eInactive }
+			eOnLeave = eHolding, eTerminated = eInactive,
+			// people are deleted outright (DeleteApplicant), so no row has it: Status<eDeleted is everyone
+			eDeleted = 1000 }
 
 		private static List<Permissions.SPerm<Authorizations.EPermission, PrimaryKey>> sPermCache = new List<Permissions.SPerm<Authorizations.EPermission, PrimaryKey>>();
 

@@ -552,13 +552,13 @@ namespace HQ.ActionSys
         private bool ProcessEmployeeTerminated(IUserInterface ui, Event e, Logger logger)
         {
             NonQuery NQ;
-            // Active authorizations are moved to eActiveWithExceptions, not deleted. The list of
+            // Granted authorizations are suspended, not deleted. The list of
             // descriptions is read first so it can go into the recorded event text.
             string sql = "SELECT authtypes.Descr, authorizations.PK_Index FROM authorizations INNER JOIN authtypes ON authorizations.FK_AuthTypes=authtypes.PK_Index"
 				+ " WHERE FK_Employees=@FK_Employees AND Permission=@OldPermission";
 			Query Q = new Query(mConnMgr, sql, "authorizations");
             Q.AddInputParameter("@FK_Employees", e.OwnerKey);
-            Q.AddInputParameter("@OldPermission", (int)HQ.Authorizations.EPermission.eActive);
+            Q.AddInputParameter("@OldPermission", (int)HQ.Authorizations.EPermission.eGranted);
             DataTable dt = Q.Run();
             Q.Close();
             if (dt.Rows.Count > 0)
@@ -574,8 +574,8 @@ namespace HQ.ActionSys
                 sql = "UPDATE authorizations SET Permission=@NewPermission WHERE FK_Employees=@FK_Employees AND Permission=@OldPermission";
                 NQ = new NonQuery(mConnMgr, sql);
                 NQ.AddInputParameter("@FK_Employees", e.OwnerKey);
-                NQ.AddInputParameter("@OldPermission", (int)HQ.Authorizations.EPermission.eActive);
-                NQ.AddInputParameter("@NewPermission", (int)HQ.Authorizations.EPermission.eActiveWithExceptions);
+                NQ.AddInputParameter("@OldPermission", (int)HQ.Authorizations.EPermission.eGranted);
+                NQ.AddInputParameter("@NewPermission", (int)HQ.Authorizations.EPermission.eSuspended);
                 int changed = NQ.Exec();
                 NQ.Close();
                 NQ = null;

@@ -581,7 +581,7 @@ namespace HQ.ActionSys
                 q.Reset(cmd);
                 q.AddInputParameter("@ExpDate", asOf);
                 q.AddInputParameter("@FK_Divisions", divs[i]);
-                q.AddInputParameter("@Permission", Employee.EAuthorizationType.eAuthorized);
+                q.AddInputParameter("@Permission", (int)Authorizations.EPermission.eGranted);
                 DataTable rows = q.Run();
 
                 // Divisions with no matches keep a null slot in the returned array, so callers
@@ -658,7 +658,7 @@ namespace HQ.ActionSys
 
                         // change status to expired
                         q2.Reset(cmdUpd);
-                        q2.AddInputParameter("@Permission", Employee.EAuthorizationType.eExpired);
+                        q2.AddInputParameter("@Permission", (int)Authorizations.EPermission.eExpired);
                         authKey.AddWhereParms(q2);
                         q2.Run();
 
@@ -751,7 +751,7 @@ namespace HQ.ActionSys
 
                 // get the data and run the rule
                 q.Reset(cmd);
-                q.AddInputParameter("@Status", Employee.EDeductionStatus.eActive);
+                q.AddInputParameter("@Status", (int)Employee.EDedStatus.eActive);
                 q.AddInputParameter("@FK_Divisions", divs[i]);
                 // The query keeps balances at or below zero; negative ones are listed as invalid
                 // below but never closed.
@@ -801,7 +801,7 @@ namespace HQ.ActionSys
                     {
                         // completed
                         upd.Reset(cmdUpd);
-                        upd.AddInputParameter("@Status", Employee.EDeductionStatus.eCompleted);
+                        upd.AddInputParameter("@Status", (int)Employee.EDedStatus.eComplete);
                         upd.AddInputParameter("@DedKey", row["DedKey"]);
                         upd.Exec();
                         act = "Marked as completed";

@@ -933,7 +933,7 @@ WHERE testanswers.Failure=@FailureCode AND testtypes.UseSDN=@UseSDN";
 				TouchActiveItemByBadge(mConnMgr, badgeKey);
 			}
 			// Record event
-			Employee.RecordEvent(empKey, mConnMgr, (failResult ? Employee.EEvents.eTestFail : Employee.EEvents.eTestPass), msg, testResultKey, PrimaryKey.EOwner.eTestResult);
+			Employee.RecordEvent(empKey, mConnMgr, (failResult ? Employee.EEvents.eTestFailed : Employee.EEvents.eTestPassed), msg, testResultKey, PrimaryKey.EOwner.eTestResult);
 
 			logger.Debug($"Test result set to {results0["Descr"]}");
 		}
