@@ -96,7 +96,7 @@ namespace HQ.CallCenter
 				return;
 			}
 			// Get site to filter on
-			PickSite ps = new PickSite(inConnMgr, true, null);
+			PickSite ps = new PickSite(inConnMgr, true, (PrimaryKey)null);
 			if ((ps.ShowDialog() == DialogResult.Cancel))
 			{
 				return;
