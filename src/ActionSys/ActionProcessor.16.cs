@@ -80,7 +80,7 @@ WHERE ActualStart IS NULL AND sch_reportedopenings.HandledBy IS NULL
             // not carry over.
             myQuery.Reset(sql);
             myQuery.AddInputParameter("@Div", inDivKey);
-            myQuery.AddInputParameter("@Cancelled", (int)ActualShift.EState.Cancelled);
+            myQuery.AddInputParameter("@Cancelled", (int)ActualShift.EStatus.eCancelled);
             myQuery.AddInputParameter("@Start", start);
             myQuery.AddInputParameter("@End", end);
             dt = myQuery.Run();
@@ -91,7 +91,7 @@ WHERE ActualStart IS NULL AND sch_reportedopenings.HandledBy IS NULL
                 // This repeats the cancelled-bit test the SQL already applies. Status is read as a
                 // byte here but bound as an int there, so the column must come back as a byte or
                 // the cast throws.
-                if (((byte)row["Status"] & (byte)ActualShift.EState.Cancelled) > 0)
+                if (((byte)row["Status"] & (byte)ActualShift.EStatus.eCancelled) > 0)
                     continue;
                 // Posts flagged to ignore open shifts are dropped here instead of in SQL, so they
                 // still count in the "Found" log above.

@@ -154,10 +154,10 @@ namespace HQ.ActionSys
             Query q = new Query(mConnMgr, cmd, "contracts", false);
             q.AddInputParameter("@FK_Divisions", inDiv);
             q.AddInputParameter("@Pending", (int)Contract.EStatus.ePending); // redundant but precise
-            // One below eComplete, so together with the >@Pending test only statuses strictly
+            // One below eCompleted, so together with the >@Pending test only statuses strictly
             // between pending and complete are selected; this is why an expired contract is closed
             // once and never reported again.
-            q.AddInputParameter("@Status", (int)Contract.EStatus.eComplete - 1);
+            q.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted - 1);
             q.AddInputParameter("@Today", DateTime.Today);
             q.AddInputParameter("@SD", when);
             DataTable table = q.Run();
@@ -232,7 +232,7 @@ namespace HQ.ActionSys
 
                         cmd = "UPDATE contracts SET Status=@Status WHERE " + PrimaryKey.WhereClause;
                         var nq = new NonQuery(mConnMgr, cmd);
-                        nq.AddInputParameter("@Status", Contract.EStatus.eComplete);
+                        nq.AddInputParameter("@Status", Contract.EStatus.eCompleted);
                         nq.AddInputParameter("@PK_Index", row["PK_Index"]);
                         nq.Run();
                         nq.Close();
@@ -362,7 +362,7 @@ namespace HQ.ActionSys
                 q.Reset(cmd);
                 q.AddInputParameter("@BillingID", "");
                 q.AddInputParameter("@FK_Clients", row["PK_Index"]);
-                q.AddInputParameter("@Status", Contract.EStatus.eComplete);  // redundant but precise
+                q.AddInputParameter("@Status", Contract.EStatus.eCompleted);  // redundant but precise
                 DataTable ctab = q.Run();
                 // The single Query object is reused for the nested lookups; q.Reset replaces its
                 // text and parameters, so the outer table must already be fully read, which it is
@@ -427,7 +427,7 @@ namespace HQ.ActionSys
             Query q = new Query(mConnMgr, cmd, "contracts", false);
             q.AddInputParameter("@FK_Divisions", inDiv);
 
-            q.AddInputParameter("@Status", Contract.EStatus.eComplete);
+            q.AddInputParameter("@Status", Contract.EStatus.eCompleted);
             DataTable table = q.Run();
 
             if (table.Rows.Count == 0)

@@ -630,7 +630,7 @@ namespace HQ.ActionSys
                 // preflighted when readied, and each one is now fully processed.
                 string sql = "SELECT invoices.PK_Index FROM invoices INNER JOIN invoice_plans ON invoices.FK_InvoicePlan=invoice_plans.PK_Index WHERE invoices.Status=@Status AND (invoice_plans.Options & @ProcessASAP) = 0";
                 Query q = new Query(mConnMgr, sql, "invoices", false);
-                q.AddInputParameter("@Status", (int)Invoice.EStatus.eReady);
+                q.AddInputParameter("@Status", (int)Invoice.EStatus.Ready);
                 q.AddInputParameter("@ProcessASAP", InvoicePlanSup.OptionValue(InvoicePlanSup.EOptions.ProcessASAP));
                 DataTable dt = q.Run();
                 q.Close();

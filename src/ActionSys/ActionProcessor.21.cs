@@ -847,7 +847,7 @@ namespace HQ.ActionSys
 										+"WHERE Owner=@Owner AND OwnerKey=@OwnerKey";
 			// Contacts are looked up under the scheduling row when there is one, otherwise under
 			// the test series.
-			int			owner	= (exam.SchPolyKey != null) ? (int)PrimaryKey.EOwner.eSchPoly : (int)PrimaryKey.EOwner.eTestSeries;
+			int			owner	= (exam.SchPolyKey != null) ? (int)PrimaryKey.EOwner.eSchPolygraph : (int)PrimaryKey.EOwner.eTestSeries;
 
 			q.Reset(cmd);
 			q.AddInputParameter("@Owner", owner);

@@ -284,7 +284,7 @@ namespace HQ.ActionSys
 		{
 			switch ((Client.EEvents)e.EventCode)
 			{
-				case Client.EEvents.eRegRequest:
+				case Client.EEvents.eRegistrationRequest:
 					return ProcessClientEvent_RegRequest(ui, e, trigger, logger);
 				default:
 					return ProcessClientEvent_Default(ui, e, trigger, logger);

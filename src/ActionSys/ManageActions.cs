@@ -941,7 +941,7 @@ namespace HQ.ActionSys
             PKListItem lvTrig = (PKListItem)lv_Triggers.SelectedItems[0];
 
             List<AccessControl.ACLMap> map = AccessControl.CreateMap(AccessControl.EACLPerms.eAllPermsMask, ActionSysLocalization.s_EventTrigger);
-            AccessControl.AddCustomMap(map, AccessControl.EACLPerms.eActivate, ActionSysLocalization.s_AllowActTrigger);
+            AccessControl.AddCustomMap(map, (AccessControl.EACLPerms)ActionSys.ETriggerACLPerms.eActivate, ActionSysLocalization.s_AllowActTrigger);
             AccessControl.AddCustomMap(map, AccessControl.EACLPerms.eFirstUserPerm, ActionSysLocalization.s_AllowDelTrigger);
             HQ.ACL.EditACLs frm = new HQ.ACL.EditACLs(mConnMgr, lvTrig.Key, PrimaryKey.EOwner.eEventTrigger, map);
             frm.ShowDialog(this);

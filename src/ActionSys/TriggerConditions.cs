@@ -805,7 +805,7 @@ namespace HQ.ActionSys
 				Query sqlQuery = new Query(inConnMgr, sqlStmt, "doctypes", false);
         sqlQuery.AddInputParameter("@ClientStatus", (int)Client.EStatus.eExActive);
 				sqlQuery.AddInputParameter("@Status", (int)Contract.EStatus.eActive);
-				sqlQuery.AddInputParameter("@ContractType", (int)Contract.EContractType.ePoly);
+				sqlQuery.AddInputParameter("@ContractType", (int)Contract.EContractType.ePolygraph);
 				DataTable dt = sqlQuery.Run();
 				sqlQuery.Close();
 				option = new CTriggerOptions(2, ActionSysLocalization.s_Contract, TestValue.EValueTypes.eEnum);
@@ -1255,8 +1255,8 @@ namespace HQ.ActionSys
 				// Equipment choices store Equipment.EBaseTypes numbers, not row keys.
 				// MeetsConditions casts the condition's Index back to that enum.
 				options = new List<TCMap>(7);
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Equipment.EBaseTypes.eBadging, PrimaryKey.EOwner.eUnknown), "Badge Media"));
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Equipment.EBaseTypes.eCellphone, PrimaryKey.EOwner.eUnknown), "Cellphone"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Equipment.EBaseTypes.eBadgeMedia, PrimaryKey.EOwner.eUnknown), "Badge Media"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Equipment.EBaseTypes.eCellPhone, PrimaryKey.EOwner.eUnknown), "Cellphone"));
 				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Equipment.EBaseTypes.eFirearm, PrimaryKey.EOwner.eUnknown), "Firearm"));
 				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Equipment.EBaseTypes.eGeneral, PrimaryKey.EOwner.eUnknown), "General"));
 				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Equipment.EBaseTypes.eRadio, PrimaryKey.EOwner.eUnknown), "Radio"));
@@ -1281,15 +1281,15 @@ namespace HQ.ActionSys
 			case Employee.EEvents.eLeaveEnded:
 			case Employee.EEvents.eLeaveScheduled:
 			case Employee.EEvents.eLeaveStarted:
-				// Leave choices are Leaves.ELeaveTypes numbers, compared with the leaves.Type
+				// Leave choices are Leave.EType numbers, compared with the leaves.Type
 				// column when a trigger is checked.
 				options = new List<TCMap>(7);
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leaves.ELeaveTypes.eJuryDuty, PrimaryKey.EOwner.eUnknown), "Jury Duty"));
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leaves.ELeaveTypes.eMilitaryLeave, PrimaryKey.EOwner.eUnknown), "Military Leave"));
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leaves.ELeaveTypes.ePersonalLeave, PrimaryKey.EOwner.eUnknown), "Personal Leave"));
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leaves.ELeaveTypes.eSickLeave, PrimaryKey.EOwner.eUnknown), "Sick Leave"));
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leaves.ELeaveTypes.eSuspension, PrimaryKey.EOwner.eUnknown), "Suspension"));
-				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leaves.ELeaveTypes.eVacation, PrimaryKey.EOwner.eUnknown), "Vacation"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leave.EType.eJuryDuty, PrimaryKey.EOwner.eUnknown), "Jury Duty"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leave.EType.eMilitaryLeave, PrimaryKey.EOwner.eUnknown), "Military Leave"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leave.EType.ePersonalLeave, PrimaryKey.EOwner.eUnknown), "Personal Leave"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leave.EType.eSickLeave, PrimaryKey.EOwner.eUnknown), "Sick Leave"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leave.EType.eSuspension, PrimaryKey.EOwner.eUnknown), "Suspension"));
+				options.Add(new TCMap(PrimaryKey.EOwner.eUnknown, new PrimaryKey((int)Leave.EType.eVacation, PrimaryKey.EOwner.eUnknown), "Vacation"));
 				break;
 			case Employee.EEvents.eLicenseExpiration:
 				sqlStmt = "SELECT PK_Index, Descr FROM licensetypes WHERE Deprecated=@Deprecated OR PK_Index=@CurValue ORDER BY Descr";
