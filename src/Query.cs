@@ -14,6 +14,7 @@ namespace HQ
     /// </summary>
     public class Query : QueryBase
     {
+        public enum EStatus { Good }    // status of a cached row (actions_msgcache: EmailManager writes Good and reloads Status=0)
         public Query(Connection inConn)
             : base(inConn)
         {
