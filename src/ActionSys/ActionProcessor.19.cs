@@ -154,7 +154,7 @@ namespace HQ.ActionSys
             Query q = new Query(mConnMgr, cmd, "contracts", false);
             q.AddInputParameter("@FK_Divisions", inDiv);
             q.AddInputParameter("@Pending", (int)Contract.EStatus.ePending); // redundant but precise
-            // One below eComplete, so together with the >@Pending test only statuses strictly
+            // One below eCompleted, so together with the >@Pending test only statuses strictly
             // between pending and complete are selected; this is why an expired contract is closed
             // once and never reported again.
             q.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted - 1);
