@@ -837,8 +837,8 @@ namespace HQ
 
 		private void mi_ARPRAnalyzer_Click(object sender, System.EventArgs e)
 		{
-			if (!ShowWindow(typeof(ARPRAnalyzer)))
-				WindowOpened(new ARPRAnalyzer(mConnMgr), null);
+			if (!ShowWindow(typeof(ARPRAnalysis)))
+				WindowOpened(new ARPRAnalysis(mConnMgr), null);
 		}
 
 		private void vehicleManagerToolStripMenuItem_Click(object sender, System.EventArgs e)
