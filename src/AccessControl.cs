@@ -25,6 +25,10 @@ namespace HQ {
       eView                       = eList | 0x00000002,
       eEdit                       = eView | 0x00000004,
       /// <summary>
+      /// Turning an item on or off (event triggers); a bit of its own, not implied by eEdit.
+      /// </summary>
+      eActivate                   = 0x00000008,
+      /// <summary>
       /// Bit positions from 1 &lt;&lt; 10 up to eLastUserPerm are left for per-owner permissions.
       /// AddMap has no label for them, so they must go through AddCustomMap.
       /// </summary>
