@@ -35,6 +35,11 @@ namespace HQ {
       eFirstUserShift             = 10,
       eFirstUserPerm              = (int)1 << (int)eFirstUserShift,
       eLastUserPerm               = (int)0x04000000,
+      /// <summary>
+      /// Employees: changing pay data (PayrollDetails), the per-owner bit after those of
+      /// Employee.EACLPerms (which end at 1 &lt;&lt; 14), with edit rights.
+      /// </summary>
+      ePayrollW                   = (int)0x00008000 | eEdit,
       eViewPerms                  = (int)0x40000000,
       /// <summary>
       /// 0xC0000000 contains the eViewPerms bit 0x40000000. Being able to set permissions therefore
