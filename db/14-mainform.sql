@@ -1,9 +1,9 @@
--- HQ administration and tools: search/test access log, phone country codes, dated entries
--- (Datesupport), the overtime verifier's entries, and the user's country code.
+-- HQ administration and tools: search/test access log, phone country codes, the overtime
+-- verifier's entries, and the user's country code (dates, which Datesupport keeps, is in 07-clients.sql).
 -- MariaDB, run by db/make-db after 00-core.sql. Conventions as in 00-core.sql.
 
 -- UsageLog.RecordSearch/RecordTestView/...: AccessType is UsageLog.EAccessType; ViewLogs reads it.
-CREATE TABLE searchlog (
+CREATE TABLE IF NOT EXISTS searchlog (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
     PK_User BIGINT NULL,
@@ -17,7 +17,7 @@ CREATE TABLE searchlog (
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 -- Data_Access.CountryCode: the country list of phone numbers (SendMessage, phone fields).
-CREATE TABLE phone_codes (
+CREATE TABLE IF NOT EXISTS phone_codes (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
     PK_User BIGINT NULL,
@@ -30,27 +30,10 @@ INSERT phone_codes (Country, Abbrev, CountryCode) VALUES
     ('United States', 'US', '1'), ('Canada', 'CA', '1'), ('Mexico', 'MX', '52');
 
 -- The user's own phone country (CountryCode.CountryCodes joins it to phone_codes).
-ALTER TABLE users ADD COLUMN FK_CountryCode BIGINT NULL;
-
--- DatesSupport: named dates of an item (Owner, OwnerKey); Flags is DatesSupport.EFlags.
-CREATE TABLE dates (
-    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
-    PK_User BIGINT NULL,
-    Owner INT NULL,
-    OwnerKey BIGINT NULL,
-    Name VARCHAR(255) NULL,
-    Descr VARCHAR(255) NULL,
-    CurrentDate DATETIME NULL,
-    UsageCode VARCHAR(100) NULL,
-    EventCode INT NULL,
-    Flags INT NOT NULL DEFAULT 0,
-    BuiltIn TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    KEY (Owner, OwnerKey)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+ALTER TABLE users ADD COLUMN IF NOT EXISTS FK_CountryCode BIGINT NULL;
 
 -- App.OvertimeVerifier: one checked pay stub per employee and pay day.
-CREATE TABLE acct_otverifier (
+CREATE TABLE IF NOT EXISTS acct_otverifier (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
     PK_User BIGINT NULL,

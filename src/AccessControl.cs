@@ -832,6 +832,8 @@ namespace HQ {
       // next save an UPDATE.
       inCacheEntry.mACLKey = lNonQuery.Run(inCacheEntry.mACLKey);
       lNonQuery.Close();
+      // A saved entry has its row now, also when it was the marker of a lookup that found none.
+      inCacheEntry.mFlag_DoNotQuery = false;
     }
 
     private static void DeleteCacheEntry(CACLCacheEntry inCacheEntry) {

@@ -1,0 +1,171 @@
+using System;
+using System.Data;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace HQ.Tests.Administration
+{
+    /// <summary>
+    /// Jobs of File and Tools: a user changes the own password (J12), access-control lists on an
+    /// item (J14), the personal toolbar settings (J21).
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class AdminTests
+    {
+        private readonly TestDatabase mDb;
+
+        public AdminTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        private static T Field<T>(object inForm, string inName)
+        {
+            return (T)inForm.GetType().GetField(inName, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inForm);
+        }
+
+        private static void Click(object inForm, string inHandler)
+        {
+            inForm.GetType().GetMethod(inHandler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(inForm, new object[] { null, EventArgs.Empty });
+        }
+
+        /// <summary>
+        /// A user with a MariaDB account, made as ManageUsers makes one; returns the session after
+        /// login with inPassword.
+        /// </summary>
+        private ConnMgr NewUser(string inLogin, string inPassword)
+        {
+            ConnMgr admin = mDb.AdminSession();
+            NonQuery nq = new NonQuery(admin, "CREATE USER IF NOT EXISTS '" + inLogin + "'@'%' IDENTIFIED BY '" + inPassword + "'");
+            nq.Run();
+            nq.Reset("GRANT ALL PRIVILEGES ON " + admin.Database + ".* TO '" + inLogin + "'@'%'");
+            nq.Run();
+            nq.Reset("INSERT users SET FullName=@FullName, LoginName=@LoginName, Active=@Active, FK_Divisions=@FK_Divisions");
+            nq.AddInputParameter("@FullName", inLogin);
+            nq.AddInputParameter("@LoginName", inLogin);
+            nq.AddInputParameter("@Active", true);
+            nq.AddInputParameter("@FK_Divisions", admin.GetDivision());
+            PrimaryKey key = nq.Run("users");
+            nq.Close();
+
+            ConnMgr connMgr = mDb.NewConnMgr();
+            connMgr.LoginName = inLogin;
+            connMgr.LoginPassword = inPassword;
+            connMgr.UserKey = key;
+            connMgr.UserName = inLogin;
+            connMgr.LoggedIn();
+            return connMgr;
+        }
+
+        private bool CanConnect(string inLogin, string inPassword)
+        {
+            // the same server under another name: connections not taken from the pool of the
+            // sessions opened before
+            ConnMgr connMgr = mDb.NewConnMgr();
+            connMgr.SetDefServer(new Server("by name", "localhost", mDb.LocalServer.Port, mDb.LocalServer.SSL));
+            connMgr.LoginName = inLogin;
+            connMgr.LoginPassword = inPassword;
+            Connection conn = connMgr.Connect(false);
+            bool connected = conn != null && conn.Connected == true;
+            conn?.Close();
+            return connected;
+        }
+
+        [Fact]
+        public void ChangePasswordSetsTheAccountAndTheStoredHash()
+        {
+            string login = "hqtests_pw" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            ConnMgr connMgr = NewUser(login, "old-pw-1");
+
+            using (ChangePassword dialog = new ChangePassword(connMgr))
+            {
+                Field<TextBox>(dialog, "t_Password1").Text = "new-pw-2";
+                Field<TextBox>(dialog, "t_Password2").Text = "new-pw-2";
+                Click(dialog, "b_Save_Click");
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+            }
+
+            Assert.Equal("new-pw-2", connMgr.LoginPassword);
+            Assert.True(CanConnect(login, "new-pw-2"));
+            Assert.False(CanConnect(login, "old-pw-1"));
+            Query q = new Query(mDb.AdminSession(), "SELECT UserPassword FROM users WHERE LoginName=@LoginName", "users");
+            q.AddInputParameter("@LoginName", login);
+            string hash = q.Run().Rows[0]["UserPassword"] as string;
+            q.Close();
+            Assert.True(BCrypt.Net.BCrypt.Verify("new-pw-2", hash));
+        }
+
+        [Fact]
+        public void AccessRightsComeFromTheUserThenTheDivisionThenTheMasterThenTheDefault()
+        {
+            ConnMgr admin = mDb.AdminSession();
+            AccessControl.Init(admin);
+            PrimaryKey item = new PrimaryKey(900000 + new Random().Next(99999), PrimaryKey.EOwner.eUnknown);
+            PrimaryKey.EOwner owner = PrimaryKey.EOwner.eEmployee;
+            AccessControl.EACLPerms none = AccessControl.EACLPerms.eNone;
+
+            Assert.Equal(none, AccessControl.GetPerms(admin.UserKey, item, owner, none));
+            Assert.True(AccessControl.Allow(item, owner, AccessControl.EACLPerms.eEdit));
+
+            AccessControl.SetMasterPerms(item, owner, AccessControl.EACLPerms.eList);
+            Assert.Equal(AccessControl.EACLPerms.eList, AccessControl.GetPerms(admin.UserKey, item, owner, none));
+            Assert.True(AccessControl.Deny(item, owner, AccessControl.EACLPerms.eView));
+
+            AccessControl.SetDivPerms(admin.GetDivision(), item, owner, AccessControl.EACLPerms.eView);
+            Assert.Equal(AccessControl.EACLPerms.eView, AccessControl.GetPerms(admin.UserKey, item, owner, none));
+
+            AccessControl.SetPerms(admin.UserKey, item, owner, AccessControl.EACLPerms.eEdit);
+            Assert.Equal(AccessControl.EACLPerms.eEdit, AccessControl.GetPerms(admin.UserKey, item, owner, none));
+            Assert.True(AccessControl.Allow(item, owner, AccessControl.EACLPerms.eEdit));
+            Assert.True(AccessControl.Deny(item, owner, AccessControl.EACLPerms.eSetPerms));
+
+            // the rows are kept: a new cache reads the same
+            AccessControl.Init(admin);
+            Assert.Equal(AccessControl.EACLPerms.eEdit, AccessControl.GetPerms(admin.UserKey, item, owner, none));
+            AccessControl.Kill();
+        }
+
+        [Fact]
+        public void SettingsDialogStoresTheToolbarChoices()
+        {
+            ConnMgr connMgr = NewUser("hqtests_set" + Guid.NewGuid().ToString("N").Substring(0, 6), "set-pw-1");
+            // after login UpdateToolbar has read the settings (Settings keeps them for the process)
+            Settings.GetSetting(connMgr, Settings.kTBEmployees).Wait();
+            using (EditSettings dialog = new EditSettings(connMgr))
+            {
+                dialog.Show();
+                CheckedListBox list = Field<CheckedListBox>(dialog, "clb_Toolbar");
+                for (int i = 0; i < 200 && !list.Items.Contains(Settings.kShowPatron); i++)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.True(list.Items.Contains(Settings.kShowPatron), "toolbar entries loaded: " + list.Items.Count);
+                int employees = list.Items.IndexOf(Settings.kTBEmployees);
+                int polygraphs = list.Items.IndexOf(Settings.kTBPolygraphs);
+                // shown unless a row says otherwise, hidden unless a row says otherwise
+                Assert.True(list.GetItemChecked(employees));
+                Assert.False(list.GetItemChecked(polygraphs));
+                list.SetItemChecked(employees, false);
+                list.SetItemChecked(polygraphs, true);
+                Click(dialog, "b_OK_Click");
+            }
+
+            DataTable rows = null;
+            for (int i = 0; i < 100; i++)
+            {
+                Query q = new Query(connMgr, "SELECT Setting, Value FROM settings WHERE FK_Users=@FK_Users", "settings");
+                q.AddInputParameter("@FK_Users", connMgr.UserKey);
+                rows = q.Run();
+                q.Close();
+                if (rows.Select("Setting='" + Settings.kTBPolygraphs + "'").Length > 0 && rows.Select("Setting='" + Settings.kTBEmployees + "'").Length > 0)
+                    break;
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(50);
+            }
+            Assert.Equal((long)Settings.EValue.eHide, (long)rows.Select("Setting='" + Settings.kTBEmployees + "'")[0]["Value"]);
+            Assert.Equal((long)Settings.EValue.eShow, (long)rows.Select("Setting='" + Settings.kTBPolygraphs + "'")[0]["Value"]);
+        }
+    }
+}
