@@ -55,6 +55,13 @@ namespace HQ.App
         public string Username { set; get; }
 
         /// <summary>
+        /// The mail server the log is sent through; WindowLogger hands on the application's
+        /// (hq MAIL_SMTPServer).
+        /// </summary>
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public string SMTPServer { set; get; } = "mail.zalravo.com";
+
+        /// <summary>
         /// Callable from any thread. The row is built on the calling thread, and adding it is
         /// passed to AddEntry(PKListItem), which moves onto the UI thread.
         /// </summary>
@@ -169,7 +176,7 @@ namespace HQ.App
 
             try
             {
-                SmtpClient lClient = new SmtpClient("mail.zalravo.com");
+                SmtpClient lClient = new SmtpClient(SMTPServer);
 
                 string lMessage = $"User: {Username ?? "unknown"}\r\n{DateTime.Now}\r\n\r\n{lCSV}";
 

@@ -94,6 +94,7 @@ namespace HQ.App
 				mWindow=new LogWindow(mTitle+" ("+(Username ?? "unknown user")+")");
 				mWindow.FormClosed+=MWindow_FormClosed;
 				mWindow.Username=Username;
+				mWindow.SMTPServer=mSMTPServer;
 				mWindow.Show();
 			}
 			catch
