@@ -292,7 +292,7 @@ namespace HQ
         private System.Windows.Forms.ImageList il_Checklist;
         private Button b_ACOptions;
 
-        public ChecklistEditor(ConnMgr inConnMgr, PrimaryKey.EOwner inItemOwner, PrimaryKey inItemKey) : base()
+        public ChecklistEditor(ConnMgr inConnMgr, PrimaryKey.EOwner inItemOwner, PrimaryKey inItemKey = null) : base()
         {
             InitializeComponent();
 

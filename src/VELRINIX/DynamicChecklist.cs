@@ -651,6 +651,12 @@ public class DynamicChecklist
     /// <param name="inDueDate">    The in due date.</param>
     /// <param name="inComments">   The in comments.</param>
     ///
+    public Task SetDueDate(ConnMgr inConnMgr, DateTime? inDueDate)
+    {
+        // Callers that give no comments keep the item's own.
+        return SetDueDate(inConnMgr, inDueDate, Comments);
+    }
+
     public async Task SetDueDate(ConnMgr inConnMgr, DateTime? inDueDate, string inComments)
     {
         // A null due date clears the stored value. Comments are replaced with inComments in the
