@@ -1,0 +1,884 @@
+-- HQ polygraph, testing, academy and examiner-location tables (what the part's SQL reads and writes).
+-- MariaDB, run by db/make-db after 00-core.sql. Conventions as in 00-core.sql: PK_Index/PK_Modified/
+-- PK_User on every table, keys BIGINT, flags TINYINT UNSIGNED, INT where the code casts (int).
+
+CREATE TABLE IF NOT EXISTS ext_classes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_ExtClassTypes` BIGINT NULL,
+    `Status` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `StartDate` DATETIME NULL,
+    `EndDate` DATETIME NULL,
+    KEY (`FK_ExtClassTypes`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS ext_classmems (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_ExtClasses` BIGINT NULL,
+    `Status` BIGINT NULL,
+    `FK_Badges` BIGINT NULL,
+    KEY (`FK_ExtClasses`),
+    KEY (`FK_Badges`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS ext_classtypes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `Name` VARCHAR(255) NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS loc_alias (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_AliasLoc` BIGINT NULL,
+    `FK_Location` BIGINT NULL,
+    `FO_AliasLoc` INT NULL,
+    KEY (`FK_AliasLoc`),
+    KEY (`FK_Location`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS loc_previous (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Examiner` BIGINT NULL,
+    `FK_Location` BIGINT NULL,
+    `FO_Location` INT NULL,
+    KEY (`FK_Examiner`),
+    KEY (`FK_Location`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS loc_scheduled (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Examiner` BIGINT NULL,
+    `FK_Location` BIGINT NULL,
+    `Comments` MEDIUMTEXT NULL,
+    `End` DATETIME NULL,
+    `FO_Location` INT NULL,
+    `Options` INT NULL,
+    `Start` DATETIME NULL,
+    KEY (`FK_Examiner`),
+    KEY (`FK_Location`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS mytest_defs (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_MyTestElements` BIGINT NULL,
+    `FK_MyTestTypes` BIGINT NULL,
+    `Descr` TEXT NULL,
+    KEY (`FK_MyTestElements`),
+    KEY (`FK_MyTestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS mytest_elements (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `Active` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Category` INT NULL,
+    `Name` VARCHAR(255) NULL,
+    `Synonym` BIGINT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS mytest_types (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_PolyAuths` BIGINT NULL,
+    `FK_PolyAuths0` BIGINT NULL,
+    `FK_PolyAuths1` BIGINT NULL,
+    `Active` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Descr` TEXT NULL,
+    `Scope` INT NULL,
+    KEY (`FK_PolyAuths`),
+    KEY (`FK_PolyAuths0`),
+    KEY (`FK_PolyAuths1`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS mytests (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_MyTestTypes` BIGINT NULL,
+    `FK_Payment` BIGINT NULL,
+    `FK_PolyAuths0` BIGINT NULL,
+    `FK_PolyAuths1` BIGINT NULL,
+    `FK_SchPolygraph` BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `Add_FName` VARCHAR(255) NULL,
+    `Add_LName` VARCHAR(255) NULL,
+    `CreatedDate` DATETIME NULL,
+    `Detail` TEXT NULL,
+    `Examinee` BIGINT NULL,
+    `FKLinkedExam` BIGINT NULL,
+    `Misconduct` TEXT NULL,
+    `NextReminder` DATETIME NULL,
+    `PolyAuthIndex` INT NULL,
+    `R1` VARCHAR(255) NULL,
+    `R2` VARCHAR(255) NULL,
+    `R3` VARCHAR(255) NULL,
+    `R4` VARCHAR(255) NULL,
+    `Reason` TINYINT UNSIGNED NULL,
+    `Relationship` TEXT NULL,
+    `Requestor` BIGINT NULL,
+    `Status` INT NULL,
+    `TimeBar` VARCHAR(255) NULL,
+    KEY (`FK_MyTestTypes`),
+    KEY (`FK_Payment`),
+    KEY (`FK_PolyAuths0`),
+    KEY (`FK_PolyAuths1`),
+    KEY (`FK_SchPolygraph`),
+    KEY (`FK_TestSeries`),
+    KEY (`Examinee`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS poly_assignments (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_User` BIGINT NULL,
+    `Owner` INT NULL,
+    `OwnerKey` BIGINT NULL,
+    KEY (`FK_User`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS poly_auths (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Contracts` BIGINT NULL,
+    `FK_ReqLang` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `AllowAnonymousUser` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `DefSchOptions` INT NULL,
+    `EAC` VARCHAR(255) NULL,
+    `Fee_ClientCancel` DECIMAL(12,2) NULL,
+    `Fee_ClientNoShow` DECIMAL(12,2) NULL,
+    `Fee_ClientPay` FLOAT NULL,
+    `Fee_Copay` FLOAT NULL,
+    `Fee_LateClientCancel` FLOAT NULL,
+    `Fee_NoExam` DECIMAL(12,2) NULL,
+    `Fee_SelfPay` FLOAT NULL,
+    `NewReleaseForm` BIGINT NULL,
+    `Options` INT NULL,
+    `PrefSite` BIGINT NULL,
+    `ReleaseForm` BIGINT NULL,
+    `RestrictExaminerLevel` INT NULL,
+    `Status` INT NULL,
+    KEY (`FK_Contracts`),
+    KEY (`FK_ReqLang`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS poly_conftypes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `Deprecated` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Descr` TEXT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS poly_reports (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Emails` BIGINT NULL,
+    `FK_PolyAuths` BIGINT NULL,
+    KEY (`FK_Emails`),
+    KEY (`FK_PolyAuths`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS sch_polygraph (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Clients` BIGINT NULL,
+    `FK_CountryCode` BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_Payments` BIGINT NULL,
+    `FK_PolyAuths` BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `ALFlags` BIGINT NULL,
+    `Comments` MEDIUMTEXT NULL,
+    `DateTime` DATETIME NULL,
+    `EmailAddr` VARCHAR(255) NULL,
+    `Examiner` VARCHAR(255) NULL,
+    `Fee_Override` FLOAT NULL,
+    `FirstName` VARCHAR(255) NULL,
+    `Lang` TINYINT UNSIGNED NULL,
+    `LastName` VARCHAR(255) NULL,
+    `Location` BIGINT NULL,
+    `OverrideExternalTestID` VARCHAR(255) NULL,
+    `PaymentBy` TINYINT UNSIGNED NULL,
+    `PhoneNum` VARCHAR(255) NULL,
+    `SchByOwner` INT NULL,
+    `SchByOwnerKey` BIGINT NULL,
+    `SchOptions` INT NULL,
+    `Station` VARCHAR(255) NULL,
+    `Status` INT NULL,
+    KEY (`FK_Clients`),
+    KEY (`FK_CountryCode`),
+    KEY (`FK_Employees`),
+    KEY (`FK_Payments`),
+    KEY (`FK_PolyAuths`),
+    KEY (`FK_TestSeries`),
+    KEY (`FK_TestTypes`),
+    KEY (`Location`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testanswerdeps (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_SourceAnswer` BIGINT NULL,
+    KEY (`FK_SourceAnswer`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testanswers (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_RequiredAnswer` BIGINT NULL,
+    `FK_TargetAnswer` BIGINT NULL,
+    `FK_TestQuestions` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `AudioDoc` BIGINT NULL,
+    `Default` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Deprecated` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Descr` TEXT NULL,
+    `Failure` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `InstCode` INT NULL,
+    `Internal` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `MaxScore` FLOAT NULL,
+    `MinScore` FLOAT NULL,
+    KEY (`FK_RequiredAnswer`),
+    KEY (`FK_TargetAnswer`),
+    KEY (`FK_TestQuestions`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testcodes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_BadgeClientAuth` BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_PolyAuth` BIGINT NULL,
+    `Code` VARCHAR(255) NULL,
+    `Exp` DATETIME NULL,
+    KEY (`FK_BadgeClientAuth`),
+    KEY (`FK_Employees`),
+    KEY (`FK_PolyAuth`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testdeps (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `MainTest` BIGINT NULL,
+    `SubTest` BIGINT NULL,
+    KEY (`MainTest`),
+    KEY (`SubTest`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testexaminers (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_Users` BIGINT NULL,
+    `Active` INT NULL,
+    `ExamDurModifier` TEXT NULL,
+    `ExamType` INT NULL,
+    `License` VARCHAR(255) NULL,
+    KEY (`FK_Employees`),
+    KEY (`FK_Users`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testexports (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Clients` BIGINT NULL,
+    `Active` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `BIOptions` INT NULL,
+    `Name` VARCHAR(255) NULL,
+    `Options` INT NULL,
+    `PIOptions` INT NULL,
+    `PolyIOptions` INT NULL,
+    `RandIOptions` INT NULL,
+    `RandomPct` FLOAT NULL,
+    `TestBasis` INT NULL,
+    `TLName` VARCHAR(255) NULL,
+    `TLOptions` INT NULL,
+    KEY (`FK_Clients`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testexports_agg (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestExports` BIGINT NULL,
+    `Fail` VARCHAR(255) NULL,
+    `Name` VARCHAR(255) NULL,
+    `Options` INT NULL,
+    `Pass` VARCHAR(255) NULL,
+    KEY (`FK_TestExports`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testexports_aggmem (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestExportsAgg` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    KEY (`FK_TestExportsAgg`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testexports_ind (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestExports` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `AltName` VARCHAR(255) NULL,
+    `Options` INT NULL,
+    KEY (`FK_TestExports`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testexports_limits (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestExports` BIGINT NULL,
+    `OwnerKey` BIGINT NULL,
+    KEY (`FK_TestExports`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testeyedetect (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestResults` BIGINT NULL,
+    `ED_Finished` VARCHAR(255) NULL,
+    `ED_ScoreR1` VARCHAR(255) NULL,
+    `ED_ScoreR2` VARCHAR(255) NULL,
+    `ED_ScoreR3` VARCHAR(255) NULL,
+    `ED_ScoreR4` VARCHAR(255) NULL,
+    `ED_ScoreReason` VARCHAR(255) NULL,
+    `ED_Started` VARCHAR(255) NULL,
+    `ED_Status` INT NULL,
+    `ED_SubjectID` VARCHAR(255) NULL,
+    `ED_TestKey` VARCHAR(255) NULL,
+    `ED_TestID` VARCHAR(255) NULL,
+    KEY (`FK_TestResults`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testfiles (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `Data` LONGBLOB NULL,
+    `Descr` TEXT NULL,
+    `FileDate` DATETIME NULL,
+    `Filename` VARCHAR(255) NULL,
+    KEY (`FK_TestSeries`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testfringe (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Documents` BIGINT NULL,
+    `FK_KeyValue` BIGINT NULL,
+    `FK_SchPolygraph` BIGINT NULL,
+    `FK_TestFringeTypes` BIGINT NULL,
+    `FK_TestResults` BIGINT NULL,
+    `DocFirstPage` INT NULL,
+    `DocLastPage` INT NULL,
+    `FO_KeyValue` INT NULL,
+    `TextValue` TEXT NULL,
+    KEY (`FK_Documents`),
+    KEY (`FK_KeyValue`),
+    KEY (`FK_SchPolygraph`),
+    KEY (`FK_TestFringeTypes`),
+    KEY (`FK_TestResults`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testfringedefs (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Clients` BIGINT NULL,
+    `FK_TestFringeTypes` BIGINT NULL,
+    `DefTextValue_Client` VARCHAR(255) NULL,
+    KEY (`FK_Clients`),
+    KEY (`FK_TestFringeTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testfringeopts (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Scope` BIGINT NULL,
+    `FK_TestFringeTypes` BIGINT NULL,
+    `Deprecated` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Descr` TEXT NULL,
+    `FO_Scope` INT NULL,
+    KEY (`FK_Scope`),
+    KEY (`FK_TestFringeTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testfringetypes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Clients` BIGINT NULL,
+    `FK_Contracts` BIGINT NULL,
+    `FK_PolyAuths` BIGINT NULL,
+    `FK_Receivable` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `DefTextValue` VARCHAR(255) NULL,
+    `Descr` TEXT NULL,
+    `DocLinkedDateDescr` VARCHAR(255) NULL,
+    `DocLinkedDateName` VARCHAR(255) NULL,
+    `DocLinkedDateUsageCode` INT NULL,
+    `Name` VARCHAR(255) NULL,
+    `Options` BIGINT NULL,
+    `Type` BIGINT NULL,
+    KEY (`FK_Clients`),
+    KEY (`FK_Contracts`),
+    KEY (`FK_PolyAuths`),
+    KEY (`FK_Receivable`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testhistory (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_TestRandTypes` BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `Reason` INT NULL,
+    `TestDate` DATETIME NULL,
+    KEY (`FK_Employees`),
+    KEY (`FK_TestRandTypes`),
+    KEY (`FK_TestSeries`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testlog (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Schedule` BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `LogDate` DATETIME NULL,
+    `Type` INT NULL,
+    KEY (`FK_Schedule`),
+    KEY (`FK_TestSeries`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testquestiondeps (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestAnswers` BIGINT NULL,
+    `FK_TestQuestions` BIGINT NULL,
+    `CheckIf` TINYINT UNSIGNED NULL,
+    `DepQuestion` BIGINT NULL,
+    KEY (`FK_TestAnswers`),
+    KEY (`FK_TestQuestions`),
+    KEY (`DepQuestion`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testquestions (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_RefQuestion` BIGINT NULL,
+    `FK_Replaces` BIGINT NULL,
+    `FK_TestResults` BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `AltOrds` VARCHAR(255) NULL,
+    `AudioDoc` BIGINT NULL,
+    `Charts` INT NULL,
+    `Deprecated` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `DepType` TINYINT UNSIGNED NULL,
+    `ID` VARCHAR(255) NULL,
+    `Ordinal` INT NULL,
+    `Question` TEXT NULL,
+    `Type` TINYINT UNSIGNED NULL,
+    `Unit` VARCHAR(255) NULL,
+    `Units` VARCHAR(255) NULL,
+    `UnitType` INT NULL,
+    KEY (`FK_RefQuestion`),
+    KEY (`FK_Replaces`),
+    KEY (`FK_TestResults`),
+    KEY (`FK_TestSeries`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testrandtypes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_AuthTypes` BIGINT NULL,
+    `FK_Clients` BIGINT NULL,
+    `FK_Contracts` BIGINT NULL,
+    `FK_Divisions` BIGINT NULL,
+    `FK_Groups` BIGINT NULL,
+    `FK_LicenseTypes` BIGINT NULL,
+    `FK_Posts` BIGINT NULL,
+    `FK_Sites` BIGINT NULL,
+    `FK_SkillTypes` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `Active` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `AnnualPct` FLOAT NULL,
+    `AutoRun` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `CumSel` FLOAT NULL,
+    `DOW` TINYINT UNSIGNED NULL,
+    `Field_Requested` BIGINT NULL,
+    `LastRun` DATETIME NULL,
+    `NextDate` DATETIME NULL,
+    `Period` TINYINT UNSIGNED NULL,
+    `UseGroups` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    KEY (`FK_AuthTypes`),
+    KEY (`FK_Clients`),
+    KEY (`FK_Contracts`),
+    KEY (`FK_Divisions`),
+    KEY (`FK_Groups`),
+    KEY (`FK_LicenseTypes`),
+    KEY (`FK_Posts`),
+    KEY (`FK_Sites`),
+    KEY (`FK_SkillTypes`),
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testresponses (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestAnswers` BIGINT NULL,
+    `FK_TestQuestions` BIGINT NULL,
+    `FK_TestResults` BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `ClientInterview` TEXT NULL,
+    `InactiveQuestion` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `InstComments` MEDIUMTEXT NULL,
+    `InstResponseCode` BIGINT NULL,
+    `Posttest` TEXT NULL,
+    `Pretest` TEXT NULL,
+    `Response` TEXT NULL,
+    `Value` INT NULL,
+    KEY (`FK_TestAnswers`),
+    KEY (`FK_TestQuestions`),
+    KEY (`FK_TestResults`),
+    KEY (`FK_TestSeries`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testresults (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_PolyConf` BIGINT NULL,
+    `FK_TestAnswers` BIGINT NULL,
+    `FK_TestRandTypes` BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `Comments` MEDIUMTEXT NULL,
+    `Failed` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `ParentTest` BIGINT NULL,
+    `SubTest` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `TestDate` DATETIME NULL,
+    KEY (`FK_PolyConf`),
+    KEY (`FK_TestAnswers`),
+    KEY (`FK_TestRandTypes`),
+    KEY (`FK_TestSeries`),
+    KEY (`FK_TestTypes`),
+    KEY (`ParentTest`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testseries (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Clients` BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_Examiner` BIGINT NULL,
+    `FK_Payments` BIGINT NULL,
+    `FK_PolyAuths` BIGINT NULL,
+    `FK_TestRandTypes` BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `ALFlags` BIGINT NULL,
+    `CheckCode` INT NULL,
+    `CheckInTime` DATETIME NULL,
+    `Comments` MEDIUMTEXT NULL,
+    `Lang` TINYINT UNSIGNED NULL,
+    `Location` BIGINT NULL,
+    `Locked` BIGINT NULL,
+    `OfficeComments` MEDIUMTEXT NULL,
+    `OverrideExternalTestID` VARCHAR(255) NULL,
+    `PaymentBy` TINYINT UNSIGNED NULL,
+    `Reason` TINYINT UNSIGNED NULL,
+    `ReviewComplete` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `TSExpiration` DATETIME NULL,
+    KEY (`FK_Clients`),
+    KEY (`FK_Employees`),
+    KEY (`FK_Examiner`),
+    KEY (`FK_Payments`),
+    KEY (`FK_PolyAuths`),
+    KEY (`FK_TestRandTypes`),
+    KEY (`FK_TestTypes`),
+    KEY (`Location`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testtypes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Contracts` BIGINT NULL,
+    `FK_Criteria` BIGINT NULL,
+    `FK_TestTypeDef` BIGINT NULL,
+    `AudioDoc` BIGINT NULL,
+    `BaseLang` TINYINT UNSIGNED NULL,
+    `Deprecated` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Descr` TEXT NULL,
+    `Dur_Computer` BIGINT NULL,
+    `Dur_Examiner` BIGINT NULL,
+    `Explanation` TEXT NULL,
+    `ExternalTestID` VARCHAR(255) NULL,
+    `Hint` TEXT NULL,
+    `Name` VARCHAR(255) NULL,
+    `Type` BIGINT NULL,
+    `UseCBSV` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `UseSDN` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Version` VARCHAR(255) NULL,
+    `WebVideo` VARCHAR(255) NULL,
+    `WebVideo1` VARCHAR(255) NULL,
+    KEY (`FK_Contracts`),
+    KEY (`FK_Criteria`),
+    KEY (`FK_TestTypeDef`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS testtypesdef (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `Charts` INT NULL,
+    `Deprecated` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Name` VARCHAR(255) NULL,
+    `Options` INT NULL,
+    `Text_DI` TEXT NULL,
+    `Text_Inc` TEXT NULL,
+    `Text_NDI` TEXT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS tracker_tests (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Clients` BIGINT NULL,
+    `FK_Divisions` BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_Examiners` BIGINT NULL,
+    `FK_Schedule` BIGINT NULL,
+    `FK_Sites` BIGINT NULL,
+    `ALFlags` INT NULL,
+    `AssignedUser` BIGINT NULL,
+    `Lang` INT NULL,
+    `Status` BIGINT NULL,
+    `TestTypeOwner` INT NULL,
+    `TestTypeOwnerKey` BIGINT NULL,
+    `UserRef` VARCHAR(255) NULL,
+    KEY (`FK_Clients`),
+    KEY (`FK_Divisions`),
+    KEY (`FK_Employees`),
+    KEY (`FK_Examiners`),
+    KEY (`FK_Schedule`),
+    KEY (`FK_Sites`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS verifeye_langmap (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestTypes` BIGINT NULL,
+    `ExternalTestID` VARCHAR(255) NULL,
+    `Lang` TINYINT UNSIGNED NULL,
+    KEY (`FK_TestTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS verifeye_people (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `subjectID` VARCHAR(255) NULL,
+    KEY (`FK_Employees`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS verifeye_tests (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `ExamID` VARCHAR(255) NULL,
+    KEY (`FK_TestSeries`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS videos (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_TestSeries` BIGINT NULL,
+    `Expiration` DATETIME NULL,
+    `Format` INT NULL,
+    `Status` BIGINT NULL,
+    KEY (`FK_TestSeries`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS videos_files (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Videos` BIGINT NULL,
+    `FileName` VARCHAR(255) NULL,
+    `OrigFileName` VARCHAR(255) NULL,
+    `Status` INT NULL,
+    KEY (`FK_Videos`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS videos_requests (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_EmpGroupMems` BIGINT NULL,
+    `FK_Videos` BIGINT NULL,
+    `Notified` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `RequestedByKey` BIGINT NULL,
+    `RequestedByOwner` INT NULL,
+    KEY (`FK_EmpGroupMems`),
+    KEY (`FK_Videos`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS aca_classes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_ClassTypes` BIGINT NULL,
+    `FK_Instructors` BIGINT NULL,
+    `FK_Offerings` BIGINT NULL,
+    `BreakDur` DOUBLE NULL,
+    `DOW` INT NULL,
+    `EndDate` DATETIME NULL,
+    `EndTime` TIME NULL,
+    `MaxEnrollment` INT NULL,
+    `MinEnrollment` INT NULL,
+    `Name` VARCHAR(255) NULL,
+    `StartDate` DATETIME NULL,
+    `StartTime` TIME NULL,
+    `Status` BIGINT NULL,
+    `UIBackColor` INT NULL,
+    KEY (`FK_ClassTypes`),
+    KEY (`FK_Instructors`),
+    KEY (`FK_Offerings`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS aca_classtypes (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_LicenseTypes` BIGINT NULL,
+    `Abbrev` VARCHAR(255) NULL,
+    `AppOptions` INT NULL,
+    `Deprecated` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Descr` TEXT NULL,
+    `EmpOptions` INT NULL,
+    `Hours` DOUBLE NULL,
+    `Name` VARCHAR(255) NULL,
+    `UIBackColor` INT NULL,
+    KEY (`FK_LicenseTypes`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS aca_groups (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_EmpGroups` BIGINT NULL,
+    `Classification` BIGINT NULL,
+    `Owner` INT NULL,
+    `OwnerKey` BIGINT NULL,
+    `StudentStatus` BIGINT NULL,
+    KEY (`FK_EmpGroups`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS aca_instructors (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_Offerings` BIGINT NULL,
+    KEY (`FK_Employees`),
+    KEY (`FK_Offerings`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS aca_offerings (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_ClassTypes` BIGINT NULL,
+    `FK_Divisions` BIGINT NULL,
+    `Abbrev` VARCHAR(255) NULL,
+    `AppOptions` INT NULL,
+    `AutoSchedule` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `BreakDur` DOUBLE NULL,
+    `DOW` INT NULL,
+    `EmpOptions` INT NULL,
+    `EndTime` TIME NULL,
+    `MaxEnrollment` INT NULL,
+    `MinEnrollment` INT NULL,
+    `Name` VARCHAR(255) NULL,
+    `StartTime` TIME NULL,
+    KEY (`FK_ClassTypes`),
+    KEY (`FK_Divisions`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS aca_reqs (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `Owner` INT NULL,
+    `OwnerKey` BIGINT NULL,
+    `ReqKey` BIGINT NULL,
+    `ReqType` INT NULL
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS aca_students (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Classes` BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `Comments` MEDIUMTEXT NULL,
+    `DroppedDate` DATETIME NULL,
+    `Status` BIGINT NULL,
+    KEY (`FK_Classes`),
+    KEY (`FK_Employees`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
