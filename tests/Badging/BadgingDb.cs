@@ -13,15 +13,11 @@ namespace HQ.Tests.Badging
     internal static class BadgingDb
     {
         /// <summary>
-        /// The test types the badging and background-check tables refer to live in the polygraph
-        /// part's tables; until those ship, the tests make the little they read.
+        /// A test type (polygraph's table) for the sites and badges to refer to.
         /// </summary>
         public static PrimaryKey TestType(ConnMgr inConnMgr, string inName)
         {
-            NonQuery nq = new NonQuery(inConnMgr, "CREATE TABLE IF NOT EXISTS testtypes (PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY, "
-                + "PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP, PK_User BIGINT NULL, Name VARCHAR(255) NULL)");
-            nq.Exec();
-            nq.Reset("INSERT testtypes SET Name=@Name");
+            NonQuery nq = new NonQuery(inConnMgr, "INSERT testtypes SET Name=@Name");
             nq.AddInputParameter("@Name", inName);
             PrimaryKey key = nq.Run("testtypes");
             nq.Close();
