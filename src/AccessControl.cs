@@ -25,12 +25,21 @@ namespace HQ {
       eView                       = eList | 0x00000002,
       eEdit                       = eView | 0x00000004,
       /// <summary>
+      /// Turning an item on or off (event triggers); a bit of its own, not implied by eEdit.
+      /// </summary>
+      eActivate                   = 0x00000008,
+      /// <summary>
       /// Bit positions from 1 &lt;&lt; 10 up to eLastUserPerm are left for per-owner permissions.
       /// AddMap has no label for them, so they must go through AddCustomMap.
       /// </summary>
       eFirstUserShift             = 10,
       eFirstUserPerm              = (int)1 << (int)eFirstUserShift,
       eLastUserPerm               = (int)0x04000000,
+      /// <summary>
+      /// Employees: changing pay data (PayrollDetails), the per-owner bit after those of
+      /// Employee.EACLPerms (which end at 1 &lt;&lt; 14), with edit rights.
+      /// </summary>
+      ePayrollW                   = (int)0x00008000 | eEdit,
       eViewPerms                  = (int)0x40000000,
       /// <summary>
       /// 0xC0000000 contains the eViewPerms bit 0x40000000. Being able to set permissions therefore
@@ -823,6 +832,8 @@ namespace HQ {
       // next save an UPDATE.
       inCacheEntry.mACLKey = lNonQuery.Run(inCacheEntry.mACLKey);
       lNonQuery.Close();
+      // A saved entry has its row now, also when it was the marker of a lookup that found none.
+      inCacheEntry.mFlag_DoNotQuery = false;
     }
 
     private static void DeleteCacheEntry(CACLCacheEntry inCacheEntry) {
