@@ -5,7 +5,8 @@
 -- Same conventions as 00-core.sql: PK_Index/PK_Modified/PK_User on every table, keys BIGINT,
 -- flags TINYINT UNSIGNED (read as byte), INT where the code casts (int), FLOAT where it casts
 -- (float). Addresses, phone numbers, e-mails, history, notes and call note types are in
--- 07-clients.sql; altdivisions in 00-core.sql; checklists and groups in 06-groups.sql.
+-- 07-clients.sql; altdivisions in 00-core.sql; checklists and groups in 06-groups.sql;
+-- supervisors and gm_active in 08-scheduling.sql.
 
 CREATE TABLE aap_employees (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -269,14 +270,6 @@ CREATE TABLE firearmtypes (
     Descr VARCHAR(255) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
-CREATE TABLE gm_active (
-    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
-    PK_User BIGINT NULL,
-    FK_Employees BIGINT NULL,
-    KEY (FK_Employees)
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
 CREATE TABLE hraltauths (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
@@ -481,26 +474,6 @@ CREATE TABLE ranks (
     PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
     PK_User BIGINT NULL,
     Descr VARCHAR(255) NULL
-) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
-
-CREATE TABLE supervisors (
-    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
-    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
-    PK_User BIGINT NULL,
-    FK_Clients BIGINT NULL,
-    FK_Contracts BIGINT NULL,
-    FK_Divisions BIGINT NULL,
-    FK_Employees BIGINT NULL,
-    FK_Posts BIGINT NULL,
-    FK_Sites BIGINT NULL,
-    AllDivisions TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    Perm_Schedule INT NULL,
-    KEY (FK_Clients),
-    KEY (FK_Contracts),
-    KEY (FK_Divisions),
-    KEY (FK_Employees),
-    KEY (FK_Posts),
-    KEY (FK_Sites)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE titles (
