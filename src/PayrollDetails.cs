@@ -1318,7 +1318,7 @@ namespace HQ
 				string		times	= "";
 				// Only regular and shift-differential entries carry start and end times; each
 				// TimeSpan is added to a zero DateTime just to format it as HH:mm.
-				if (type == Payroll.EAcctEntryType.eRegular ||
+				if (type == Payroll.EAcctEntryType.ePayroll ||
 					type == Payroll.EAcctEntryType.eShiftDiff)
 				{
 					DateTime	tmStart	= new DateTime();
