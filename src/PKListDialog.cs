@@ -98,7 +98,7 @@ namespace HQ
             b_Cancel.Click += new EventHandler(b_Close_Click);
 
             p_Buttons.Dock = DockStyle.Bottom;
-            p_Buttons.Height = 40;
+            p_Buttons.Size = new Size(400, 40);
             p_Buttons.Controls.Add(b_Other);
             p_Buttons.Controls.Add(cb_Other);
             p_Buttons.Controls.Add(b_OK);
