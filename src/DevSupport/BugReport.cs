@@ -11,7 +11,13 @@ namespace HQ.DevSupport
     /// </summary>
     public class Bugs
     {
-        public enum EBugReportEvents { eNone, eBugAdded, eBugAssigned, eBugClosed, eBugOpened , eBugUpdated , eBugHeld, eBugUnassigned };
+        /// <summary>
+        /// The trigger conditions (TriggerConditions) name assignment to a developer and closing as
+        /// eAssignedDeveloperTo and eClosed: the same events as eBugAssigned and eBugClosed. The
+        /// project, module, assigner and priority events have values of their own.
+        /// </summary>
+        public enum EBugReportEvents { eNone, eBugAdded, eBugAssigned, eBugClosed, eBugOpened , eBugUpdated , eBugHeld, eBugUnassigned,
+            eAssignedProject, eAssignedModule, eAssignedDeveloperBy, eReprioritized, eAssignedDeveloperTo = eBugAssigned, eClosed = eBugClosed };
         public enum EBugProjectEvents { eNone, eCreated };
         public enum EBugModuleEvents { eNone, eCreated };
 
