@@ -201,7 +201,7 @@ namespace HQ.Accounting
                 if (Match.Amount == null)
                     continue;
                 PaymentInfo Payment = new PaymentInfo((PrimaryKey.EOwner.eCharge, Match.Key), Match.Comments,PaymentInfo.EPaymentType.eInvoice, Match.Amount.Value, Number,
-                                          "", DateTime.Now);
+                                          "", DateTime.Now, false);
                 Payment.ChargeKey = Match.Key;
                 Payment.Save(mConnMgr, false);
                 // Charges that come from a test series also stamp the payment key on the

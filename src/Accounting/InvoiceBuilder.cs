@@ -886,7 +886,7 @@ namespace HQ.Accounting
       q.AddInputParameter("@Filename", inName);
       q.AddInputParameter("@FileDate", DateTime.Now);
       q.AddInputParameter("@FileData", data);
-      var result = await q.RunAsync();
+      var result = await q.RunAsync("documents");
       q.Close();
       return result;
     }

@@ -226,7 +226,7 @@ public class InvoiceList : Form
         b_ShowPaid.Checked = false;
         mStatusChangeInProgrees = false;
 
-        if (!LoadInvoices(b_ShowVoids.Checked ? Invoice.EStatus.Void : Invoice.EStatus.Unknown))
+        if (!LoadInvoices(b_ShowVoids.Checked ? Invoice.EStatus.Voided : Invoice.EStatus.Unknown))
         {
             mStatusChangeInProgrees = true;
             b_ShowVoids.Checked = !b_ShowVoids.Checked;

@@ -393,8 +393,8 @@ public partial class InvoiceMgr : Form
         q.AddInputParameter("@EndDate", mFilterDateEnd.AddDays(1));
         q.AddInputParameter("@ChargeOwner", (int)PrimaryKey.EOwner.eCharge);
         q.AddInputParameter("@CLStatus", 0);
-        q.AddInputParameter("@RefOwner", (int)PrimaryKey.EOwner.eSeriesBase);
-        q.AddInputParameter("@RefOwner1", (int)PrimaryKey.EOwner.eSchedulePK);
+        q.AddInputParameter("@RefOwner", (int)PrimaryKey.EOwner.eTestSeries);
+        q.AddInputParameter("@RefOwner1", (int)PrimaryKey.EOwner.eSchPolygraph);
         if (contractKey != null)
             q.AddInputParameter("@FK_Contracts", contractKey);
         // @FK_Clients is always added because the contract branch also refers to it, even when
@@ -479,7 +479,7 @@ public partial class InvoiceMgr : Form
         sql += " ORDER BY clients.Name";
 
         Query q = new(mConnMgr, sql, "charges");
-        q.AddInputParameter("@Status", (int)Invoice.EStatus.ePaid);
+        q.AddInputParameter("@Status", (int)Invoice.EStatus.Paid);
         DataTable invoices = await q.RunAsync();
         q.Close();
 
@@ -538,7 +538,7 @@ public partial class InvoiceMgr : Form
 
         Query q = new(mConnMgr, sql, "invoices");
         q.AddInputParameter("@PK_Modified", mInvoiceModDate);
-        q.AddInputParameter("@Status", (int)Invoice.EStatus.ePaid);
+        q.AddInputParameter("@Status", (int)Invoice.EStatus.Paid);
         DataTable invoices1 = q.Run();
         q.Close();
 

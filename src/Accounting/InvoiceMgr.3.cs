@@ -221,7 +221,7 @@ namespace HQ.Accounting
 				return;
 			// The examiner address is found through test series, then examiner, then user.
 			string query = "SELECT Email FROM testseries INNER JOIN testexaminers ON testseries.FK_Examiner=testexaminers.PK_Index INNER JOIN users ON testexaminers.FK_Users=users.PK_Index WHERE " + PrimaryKey.WhereClauseForTable("testseries");
-			QueryBase q = new Query(mConnMgr, query, "testseries");
+			Query q = new Query(mConnMgr, query, "testseries");
 			charge.ReferenceKey.AddWhereParms(q);
 			DataTable table = q.Run();
 			q.Close();
@@ -250,12 +250,12 @@ namespace HQ.Accounting
 				return;
 			if (charge.ReferenceOwner != PrimaryKey.EOwner.eTestSeries)
 				return;
-			// Only contact rows whose Owner is eTestContact are matched. Every email of every
+			// Only contact rows whose Owner is eTestSeries are matched. Every email of every
 			// contact is collected.
 			string query = $"SELECT Address FROM testseries INNER JOIN testcontacts ON testseries.PK_Index=testcontacts.OwnerKey AND testcontacts.Owner=@Owner INNER JOIN emails ON emails.FK_Contacts=testcontacts.FK_Contacts WHERE " + PrimaryKey.WhereClauseForTable("testseries");
-			QueryBase q = new Query(mConnMgr, query, "testseries");
+			Query q = new Query(mConnMgr, query, "testseries");
 			charge.ReferenceKey.AddWhereParms(q);
-			q.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eTestContact);
+			q.AddInputParameter("@Owner", (int)PrimaryKey.EOwner.eTestSeries);
 			DataTable table = q.Run();
 			q.Close();
 			if (table.Rows.Count == 0)
@@ -313,10 +313,10 @@ namespace HQ.Accounting
 				switch (charge.ReferenceOwner)
 				{
 					case PrimaryKey.EOwner.eTestSeries:
-						charge.EmployeeKey = Query.QuickQuery(mConnMgr, charge.ReferenceKey, "testseries", "FK_Employees");
+						charge.EmployeeKey = Query.QuickQuery(mConnMgr, charge.ReferenceKey, "testseries", "FK_Employees", (PrimaryKey)null);
 						break;
 					case PrimaryKey.EOwner.eBadge:
-						charge.EmployeeKey = Query.QuickQuery(mConnMgr, charge.ReferenceKey, "badges", "FK_Employees");
+						charge.EmployeeKey = Query.QuickQuery(mConnMgr, charge.ReferenceKey, "badges", "FK_Employees", (PrimaryKey)null);
 						break;
 				}
 			}
@@ -348,7 +348,7 @@ namespace HQ.Accounting
                 // Every other entry starts checked.
                 if (item.DocKey == null && item.ChargeOptionType == ChargeOption.EChargeOptionType.DocumentFromFringe)
                     continue;
-                PKListItem<DocItem> i = new PKListItem<DocItem>(item.Key, item.SubItems[1].Text, item.SubItems[2].Text);
+                PKListItem<DocItem> i = new PKListItem<DocItem>(item.Key, new string[] { item.SubItems[1].Text, item.SubItems[2].Text });
                 i.Data = item;
                 i.Checked = true;
                 d.AddRow(i);
@@ -401,7 +401,7 @@ namespace HQ.Accounting
 				switch (mSelectedCharge.ReferenceOwner)
 				{
 					case PrimaryKey.EOwner.eTestSeries:
-						ref_key = Query.QuickQuery(mConnMgr, "FK_TestSeries", ref_key, "testresults", "PK_Index");
+						ref_key = Query.QuickQuery(mConnMgr, "FK_TestSeries", ref_key, "testresults", "PK_Index", (PrimaryKey)null);
 						if (ref_key != null)
 							where_ref = " AND testfringe.FK_TestResults=@RefKey";
 						break;
@@ -412,7 +412,7 @@ namespace HQ.Accounting
 			}
 
 			string query = "SELECT testfringe.PK_Index, FileName, FileData, DocFirstPage, DocLastPage FROM documents LEFT JOIN testfringe ON testfringe.FK_Documents=documents.PK_Index AND testfringe.FK_TestFringeTypes=@FK_TestFringeTypes" + where_ref + " WHERE " + PrimaryKey.WhereClauseForTable("documents");
-			QueryBase q = new Query(mConnMgr, query, "documents");
+			Query q = new Query(mConnMgr, query, "documents");
 			inKey.AddWhereParms(q);
 			q.AddInputParameter("@FK_TestFringeTypes", inFringeTypeKey);
 			// @RefKey is always supplied, even when where_ref is empty and the query does not use
@@ -668,7 +668,7 @@ namespace HQ.Accounting
 				return;
 			}
 			// Charges can only be added to open invoices.
-			if (invoice.Status != Invoice.EStatus.eOpen)
+			if (invoice.Status != Invoice.EStatus.Open)
 			{
 				MessageBox.Show(this, $"{AccountingLocalization.s_AddChargeFail}: {invoice.Number} is {invoice.Status}", AccountingLocalization.s_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return;
@@ -726,7 +726,7 @@ namespace HQ.Accounting
 			Charge charge = SelectedCharge;
 			if (charge == null)
 				return;
-			NotePad.GetNotePad(mConnMgr, PrimaryKey.EOwner.eCharge, charge.Key, Notes.EPerms.eFullControl);
+			NotePad.GetNotePad(mConnMgr, PrimaryKey.EOwner.eCharge, charge.Key, Notes.EPerms.eFullControl, true);
 		}
 		private void l_Checklist_DoubleClick(object sender, EventArgs e)
 		{

@@ -253,9 +253,9 @@ namespace HQ.Accounting
 			Invoice invoice = SelectedInvoice;
 			if(invoice==null) return;
 
-			// Only invoices before the TransferredDay state can be marked paid; the comparison
-			// relies on the states being ordered.
-			if(invoice.Status >= Invoice.EStatus.TransferredDay)
+			// Only invoices before the Paid state can be marked paid; the comparison relies on
+			// the states being ordered.
+			if(invoice.Status >= Invoice.EStatus.Paid)
 			{
 				MessageBox.Show(this, AccountingLocalization.s_InvoiceCompleteErr, AccountingLocalization.s_Error, MessageBoxButtons.OK);
 				return;
@@ -295,8 +295,8 @@ namespace HQ.Accounting
 			Invoice invoice = SelectedInvoice;
 			if(invoice==null)	return;
 
-			// Invoices at TransferredAll or later can no longer be marked sent.
-			if(invoice.Status>=Invoice.EStatus.TransferredAll)
+			// Invoices at Paid or later can no longer be marked sent.
+			if(invoice.Status>=Invoice.EStatus.Paid)
 			{
 				MessageBox.Show(this, AccountingLocalization.s_InvoiceClosed, AccountingLocalization.s_Error, MessageBoxButtons.OK);
 				return;

@@ -98,7 +98,7 @@ namespace HQ.Accounting
         private delegate void UpdateInvoiceTabDelegate();
 
 
-        private async void PopulateClients()
+        private async void cb_Clients_Click(object sender, EventArgs e)
             {
             if (mLoading)
                 return;
@@ -113,7 +113,7 @@ namespace HQ.Accounting
             SanityCheckUI();
             }
 
-        private async void PopulateContracts()
+        private async void cb_Contracts_Click(object sender, EventArgs e)
             {
             PrimaryKey lastContract = null;
 

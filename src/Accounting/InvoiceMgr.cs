@@ -585,7 +585,7 @@ namespace HQ.Accounting
             lQuery.AddInputParameter("@Paid", false);
             lQuery.AddInputParameter("@OpenChargesStart", mFilterDateStart);
             lQuery.AddInputParameter("@OpenChargesEnd", mFilterDateEnd);
-            lQuery.AddInputParameter("@InvoiceStatus", (int)Invoice.EStatus.eVoid);
+            lQuery.AddInputParameter("@InvoiceStatus", (int)Invoice.EStatus.Voided);
 
             lQuery.AddInputParameter("@ContractStatus", Contract.EStatus.eCompleted);
             lQuery.AddInputParameter("@Status", Client.EStatus.eInactive);
@@ -664,9 +664,9 @@ namespace HQ.Accounting
                 Contract.EStatus lStatus = (Contract.EStatus)(int)row["Status"];
                 string lName = row["Name"] as string;
 
-                // Contracts on hold or in active billing are marked with > and < so they stand out
+                // Pending and indefinite contracts are marked with > and < so they stand out
                 // in the list.
-                if (lStatus == Contract.EStatus.eOnHold || lStatus == Contract.EStatus.eActiveBilling)
+                if (lStatus == Contract.EStatus.ePending || lStatus == Contract.EStatus.eIndefinite)
                 {
                     lName = ">" + lName + "<";
                 }
@@ -799,7 +799,7 @@ namespace HQ.Accounting
             NonQuery lNonQuery = new NonQuery(mConnMgr, lSQL);
             lNonQuery.AddInputParameter("@FK_ContactGroups", mContactGroupKey);
             lNonQuery.AddInputParameter("@FK_Contacts", inContactKey);
-            PrimaryKey key = await lNonQuery.RunAsync();
+            PrimaryKey key = await lNonQuery.RunAsync("contactgroup_mems");
             lNonQuery.Close();
             await LoadContact(inContactKey, key);
         }
@@ -812,7 +812,7 @@ namespace HQ.Accounting
             lNonQuery.AddInputParameter("@Name", inName);
             lNonQuery.AddInputParameter("@Owner", inOwner);
             lNonQuery.AddInputParameter("@OwnerKey", inOwnerKey);
-            var key = await lNonQuery.RunAsync();
+            var key = await lNonQuery.RunAsync("contactgroups");
             lNonQuery.Close();
             return key;
         }

@@ -15,5 +15,13 @@ namespace HQ.Accounting
             IgnoreErrors = 1 << 4,
             ProcessASAP = 1 << 5
         }
+
+        /// <summary>
+        /// The stored bit of an option, for SQL that tests invoice_plans.Options.
+        /// </summary>
+        public static int OptionValue(EOptions inOption)
+        {
+            return (int)inOption;
+        }
     }
 }

@@ -135,8 +135,8 @@ public class NewCharge : Form
         // not use it.
         string sqlCmd = "SELECT clients.PK_Index, clients.Name, clients.Prefix, FK_Divisions, " + "divisions.Name AS DivName " + "FROM clients INNER JOIN divisions ON clients.FK_Divisions=divisions.PK_Index " + "WHERE clients.Status=@Status ORDER BY clients.Name";
         Query query = new Query(mConnMgr, sqlCmd, "clients");
-        query.AddInputParameter("@Status", (int)ClientInfo.EStatus.eActive);
-        query.AddInputParameter("@Classification", (int)ClientInfo.EClassification.ePublic);
+        query.AddInputParameter("@Status", (int)Client.EStatus.eActive);
+        query.AddInputParameter("@Classification", (int)Client.EClassification.eClient);
 
         DataTable dt = query.Run();
 

@@ -20,6 +20,9 @@ public class NewPayroll
     {
         eCreatePayroll = 200,
         eClosePayroll = 201,
+        // Timer events of the event server (ActionSys.UsesTimer).
+        eProcessNachaReports = 202,
+        eProcessCompleteButHeldPayrolls = 203,
     }
 
     /// <summary>

@@ -281,7 +281,7 @@ namespace HQ.Accounting
 		    mPayment.IsCopay		= c_Copay.Checked;
             // Only payments still waiting for deposit are reclassified; card, invoice, refund,
             // split and untyped payments never go through a deposit, so they are marked ignored.
-            if (mPayment.DepositStatus == PaymentInfo.EDepositStatus.Waiting)
+            if (mPayment.DepositStatus == PaymentInfo.EDepositStatus.NotDeposited)
             {
                 switch (mPayment.Type)
                 {

@@ -162,7 +162,7 @@ namespace HQ.ActionSys
 			// query loads that single row for its dates.
 			string query = "SELECT MAX(PK_Index) FROM acct_payroll WHERE Status=@Status";
 			Query q = new Query(mConnMgr, query, "acct_payroll", false);
-			q.AddInputParameter("@Status", (int)Payroll.EStatus.eBillingUpdated);
+			q.AddInputParameter("@Status", (int)Payroll.EPayrollStatus.eComplete);
 			DataTable table = q.Run();
 
 			if(table.Rows.Count == 0)

@@ -493,6 +493,7 @@ namespace HQ.Accounting
 			Corrected	= 1 << 1,
 			Withheld	= 1 << 2,
 			Disputed	= 1 << 3,
+			Needs_Correction = 1 << 4,
 
 			DepositRequired = 1 << 10, // New entries are deposit required, not reconciled!
 			Reconciled		= 1 << 11,
