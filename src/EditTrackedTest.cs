@@ -247,17 +247,17 @@ public class EditTrackedTest : Form
 				 + "ORDER BY clients.Name";
 
 		lQuery       = new Query(mConnMgr, lSQL, "clients");
-		lQuery.AddInputParameter("@Status1", (int)Contract.EStatus.eDraft);
-		lQuery.AddInputParameter("@Status2", (int)Contract.EStatus.eApproved);
+		lQuery.AddInputParameter("@Status1", (int)Contract.EStatus.eNormal);
+		lQuery.AddInputParameter("@Status2", (int)Contract.EStatus.eIndefinite);
 		lQuery.AddInputParameter("@FK_Divisions", ((PKListItem)cb_Divisions.SelectedItem).Key);
 
 		if (rb_Badging.Checked)
 		{
-			lQuery.AddInputParameter("@Type", (int)Contract.EType.eBadge);
+			lQuery.AddInputParameter("@Type", (int)Contract.EContractType.eBadging);
 		}
 		else if (rb_Polygraph.Checked)
 		{
-			lQuery.AddInputParameter("@Type", (int)Contract.EType.ePoly);
+			lQuery.AddInputParameter("@Type", (int)Contract.EContractType.ePolygraph);
 		}
 		else
 		{
@@ -461,7 +461,7 @@ public class EditTrackedTest : Form
 			lQuery.AddInputParameter("@Suspended", false);
 			lQuery.AddInputParameter("@FK_Clients", lClientKey);
 			lQuery.AddInputParameter("@FK_Divisions", ((PKListItem)cb_Divisions.SelectedItem).Key);
-			lQuery.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eCanceled);
+			lQuery.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eCompleted);
 
 			lDT = lQuery.Run();
 			lQuery.Close();
@@ -502,7 +502,7 @@ public class EditTrackedTest : Form
 			lQuery.AddInputParameter("@Status", true);
 			lQuery.AddInputParameter("@FK_Clients", lClientKey);
 			lQuery.AddInputParameter("@FK_Divisions", ((PKListItem)cb_Divisions.SelectedItem).Key);
-			lQuery.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eCanceled);
+			lQuery.AddInputParameter("@ContractStatus", (int)Contract.EStatus.eCompleted);
 
 			lDT = lQuery.Run();
 			lQuery.Close();
@@ -817,7 +817,7 @@ public class EditTrackedTest : Form
 
 			// Only the selected site is styled as the start, and every other site of the contract
 			// is styled as bad.
-			lMap.AddAddress(li2.Data.AddressKey, false, li2 == li ? POI.EStyle.eStart : POI.EStyle.eBad);
+			lMap.AddAddress(li2.Data.AddressKey, false, li2 == li ? POI.EStyle.eSiteAddr : POI.EStyle.eContactAddr);
 		}
 
 		// Display

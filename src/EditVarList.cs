@@ -300,9 +300,9 @@ namespace HQ
 
             public override void UpdateItems()
             {
-                // For example, 0.15 shows as 15.00 % for a percentage, while a multiplier shows as
-                // a currency amount. Both formats follow the current culture.
-                string strValue = (Variable.VarComp == Proposal.CVariable.EComp.ePercentage) ? Variable.Value.ToString("P2") : Variable.Value.ToString("C2");
+                // A multiplying variable is a percentage of the cost (0.15 shows as 15.00 %), an
+                // adding one a currency amount. Both formats follow the current culture.
+                string strValue = (Variable.VarComp == Proposal.CVariable.EComp.eMultiplication) ? Variable.Value.ToString("P2") : Variable.Value.ToString("C2");
                 string strCompRate = Variable.CompRate.ToString("C2");
                 // Order must match the column order. The first column is blank and carries only
                 // the icon.

@@ -93,7 +93,7 @@ namespace HQ
             // Percentages are stored as fractions and shown as whole percents, so 0.15 appears as
             // 15.
             decimal value = mVariable.Value;
-            if (mVariable.VarComp == Proposal.CVariable.EComp.ePercentage)
+            if (mVariable.VarComp == Proposal.CVariable.EComp.eMultiplication)
             {
                 value *= 100;
             }
@@ -190,7 +190,7 @@ namespace HQ
             // VarComp was set above, so the scaling follows the type chosen in the dialog: typing
             // 15 as a percentage saves 0.15. decimal.Parse reads the text in the current culture.
             decimal value = decimal.Parse(t_Value.Text);
-            if (mVariable.VarComp == Proposal.CVariable.EComp.ePercentage)
+            if (mVariable.VarComp == Proposal.CVariable.EComp.eMultiplication)
             {
                 value /= 100;
             }

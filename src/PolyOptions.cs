@@ -243,11 +243,11 @@ namespace HQ
 
         private void b_PrefLoc_Click(object sender, System.EventArgs e)
         {
-            // Holding Shift widens the picker to agency and Maga contracts as well as freestanding
-            // and client ones.
+            // Holding Shift widens the picker to the sites of every contract type; otherwise only
+            // polygraph contracts are offered.
             bool useAllSites = HQ.App.Utilities.IsShiftKeyDown();
             PickContractSite dlg = new PickContractSite(mConnMgr, 
-                              useAllSites?(Contract.EContractType.eAGTrueFreestanding | Contract.EContractType.eClient|Contract.EContractType.eAgency|Contract.EContractType.eMaga):(Contract.EContractType.eAGTrueFreestanding | Contract.EContractType.eClient),
+                              useAllSites ? Contract.EContractType.eUnknown : Contract.EContractType.ePolygraph,
                                                         PrimaryKey.EOwner.eSite, false);
 
             if (dlg.ShowDialog(this) == DialogResult.Cancel)

@@ -135,7 +135,7 @@ public partial class EditLocationEntry : Form
 			q.AddInputParameter("@FK_Examiner", mExaminer.ExaminerKey);
 
 		q.AddInputParameter("@SiteStatus", (byte) HQ.Site.EStatus.eActive);
-		q.AddInputParameter("@ContractStatus", (byte) Contract.EContractStatus.eExpired);
+		q.AddInputParameter("@ContractStatus", (byte) Contract.EStatus.eCompleted);
 
 		DataTable dt = q.Run();
 		q.Close();
@@ -416,7 +416,7 @@ public partial class EditLocationEntry : Form
 	{
 		// Home entries, or holding Shift, allow sites from every contract type. Otherwise only
 		// polygraph contracts are offered.
-		Contract.EContractType ct = mIsHome || Utilities.IsShiftKeyDown() ? Contract.eAll : Contract.EContractType.ePolygraph;
+		Contract.EContractType ct = mIsHome || Utilities.IsShiftKeyDown() ? Contract.EContractType.eUnknown : Contract.EContractType.ePolygraph;
 		PickContractSite picker = new(mConnMgr, ct, PrimaryKey.EOwner.eSite, false);
 
 		if (picker.ShowDialog(this) == DialogResult.Cancel)
@@ -750,7 +750,7 @@ public partial class EditLocationEntry : Form
 
 	private void b_Alias_Click(object sender, EventArgs e)
 	{
-		Contract.EContractType ct = mIsHome || Utilities.IsShiftKeyDown() ? Contract.eAll : Contract.EContractType.ePolygraph;
+		Contract.EContractType ct = mIsHome || Utilities.IsShiftKeyDown() ? Contract.EContractType.eUnknown : Contract.EContractType.ePolygraph;
 		PickContractSite picker = new(mConnMgr, ct, PrimaryKey.EOwner.eSite, false);
 
 		if (picker.ShowDialog(this) == DialogResult.Cancel)
