@@ -198,13 +198,13 @@ namespace HQ
 		}
 
 		/// <summary>
-		/// Notes with no priority are ignored entirely; otherwise the RTF note is held and
+		/// Low-priority notes (the ones the tracker writes itself) are ignored entirely; otherwise the RTF note is held and
 		/// converted to plain text on the next UpdateItems.
 		/// </summary>
 		public void UpdateNotes(DataRow inRow)
 		{
 			Notes.EPriority pri = (Notes.EPriority)((byte)inRow["Priority"]);
-			if (pri == Notes.EPriority.eNone)
+			if (pri == Notes.EPriority.eLow)
 				return;
 
 			LastNote = inRow["Note"] as string;
