@@ -252,8 +252,9 @@ namespace HQ
 
 		public static CLang? GetLanguage( ConnMgr inConnMgr, string? inCode, bool inCreateIfNotFound = true )
 		{
-			if (sLanguages == null)
-				GetLanguages(inConnMgr);
+			// Before any server is chosen the database can't be read; the built-in list serves then.
+			if (sLanguages == null && GetLanguages(inConnMgr) == null)
+				GetLanguages(null);
 			foreach (CLang lg in sLanguages!)
 				if (lg.Code == inCode)
 					return lg;
