@@ -106,7 +106,8 @@ namespace HQ
             eDeleted,
             eUpdated,
             eDeprecated,
-            eRestored
+            eRestored,
+            eInventory
         }
 
         #endregion

@@ -52,7 +52,7 @@ namespace HQ
 		private void LoadData(DataRow inRow)
 		{
 			mEqKey = new PrimaryKey(inRow);
-			mReqSN = Query.ExtractBool(inRow, "RequiresSN", inDefault: false);
+			mReqSN = Query.ExtractBool(inRow, "RequiresSN", inValueForNull: false);
 			l_Name.Text = inRow["Descr"] as string;
 			mQuantity = (int)inRow["Quantity"];
 			mAvail = (int)inRow["Available"];

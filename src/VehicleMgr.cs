@@ -804,7 +804,7 @@ namespace HQ
             foreach (DataRow row in dt.Rows)
             {
                 // Fuel entries are hidden unless the Fuel toggle is checked.
-                if (((Equipment.EMaintenanceType)(int)row["MaintType"] == Equipment.EMaintenanceType.eFuel) && !c_ShowFuelEntries.Checked)
+                if (((Equipment.EMaintenanceType)(int)row["MaintType"] == Equipment.EMaintenanceType.eRefuel) && !c_ShowFuelEntries.Checked)
                     continue;
                 // The Odometer column of eq_vehmaint is read as long here, while the vehicle's own
                 // odometer is read as int.
