@@ -1078,7 +1078,9 @@ namespace HQ
 			if (InvokeRequired)
 			{
 				AddEmployeesToListCallback del = AddEmployeesToList;
-				Invoke(del, lvis);
+				// The array goes in as the one argument; passed bare it would be taken as the
+				// argument list itself.
+				Invoke(del, new object[] { lvis });
 				return;
 			}
 
