@@ -87,6 +87,7 @@ namespace HQ.Accounting {
       this.b_Reconcile = new System.Windows.Forms.ToolStripButton();
       this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
       this.b_AcceptAllPayrolls = new System.Windows.Forms.ToolStripButton();
+      this.b_CreatePayroll = new System.Windows.Forms.ToolStripButton();
       this.cm_LineItems = new System.Windows.Forms.ContextMenuStrip(this.components);
       this.mi_MoveTo = new System.Windows.Forms.ToolStripMenuItem();
       this.saveFileDialog1 = new System.Windows.Forms.SaveFileDialog();
@@ -485,7 +486,8 @@ namespace HQ.Accounting {
             this.b_CreateDeposit,
             this.b_Reconcile,
             this.toolStripSeparator2,
-            this.b_AcceptAllPayrolls});
+            this.b_AcceptAllPayrolls,
+            this.b_CreatePayroll});
       this.toolStrip1.Name = "toolStrip1";
       // 
       // cb_Payrolls
@@ -523,6 +525,12 @@ namespace HQ.Accounting {
       resources.ApplyResources(this.b_AcceptAllPayrolls, "b_AcceptAllPayrolls");
       this.b_AcceptAllPayrolls.Name = "b_AcceptAllPayrolls";
       this.b_AcceptAllPayrolls.Click += new System.EventHandler(this.b_AcceptAllPayrolls_Click);
+      // 
+      // b_CreatePayroll
+      // 
+      resources.ApplyResources(this.b_CreatePayroll, "b_CreatePayroll");
+      this.b_CreatePayroll.Name = "b_CreatePayroll";
+      this.b_CreatePayroll.Click += new System.EventHandler(this.b_CreatePayroll_Click);
       // 
       // cm_LineItems
       // 
@@ -604,6 +612,7 @@ namespace HQ.Accounting {
     private System.Windows.Forms.ToolStripButton b_Reconcile;
     private System.Windows.Forms.Button b_AcceptOnePayroll;
     private System.Windows.Forms.ToolStripButton b_AcceptAllPayrolls;
+    private System.Windows.Forms.ToolStripButton b_CreatePayroll;
     private System.Windows.Forms.ColumnHeader ch_Status;
     private System.Windows.Forms.ColumnHeader ch_LINotes;
     private System.Windows.Forms.Button b_OpenOnePayroll;
