@@ -219,6 +219,8 @@ namespace HQ.Accounting
                 UpdateTests.AddInputParameter("@FK_Payments", Payment.PaymentKey);
                 UpdateTests.Run();
                 ChangedCharges.Add(Match.Key);
+                Match.Paid = true;
+                Match.PaymentKey = Payment.PaymentKey;
             }
             if (ChangedCharges.Count > 0)
             {
