@@ -90,6 +90,7 @@ namespace HQ
 			foreach (NACHARecord rec in lv_Details.SelectedItems)
 			{
 				nq.Reset(kSQL);
+				rec.Key.AddWhereParms(nq);
 				nq.AddInputParameter("@Status", EStatus.eCancelled);
 				nq.Run();
 				// The record is dropped from the batch as well as the list, so reselecting the

@@ -37,7 +37,7 @@ namespace HQ.Accounting
         /// </summary>
         public DataTable RunAnalysis(DateTime inStart, DateTime inEnd)
         {
-            string sql = "SELECT users.FullName, COUNT(*) AS Lines," +
+            string sql = "SELECT users.FullName, COUNT(*) AS LineCount," +
                 " SUM(CASE WHEN (payroll_lineitems.Flags & @Currency) <> 0 THEN payroll_lineitems.Value ELSE 0 END) AS AR," +
                 " SUM(payroll_lineitems.Pay) AS PR " +
                 "FROM payroll_lineitems " +
@@ -66,7 +66,7 @@ namespace HQ.Accounting
             {
                 decimal rowAR = row.IsNull("AR") ? 0 : Convert.ToDecimal(row["AR"]);
                 decimal rowPR = row.IsNull("PR") ? 0 : Convert.ToDecimal(row["PR"]);
-                long rowLines = Convert.ToInt64(row["Lines"]);
+                long rowLines = Convert.ToInt64(row["LineCount"]);
                 AddResult(result, row.IsNull("FullName") ? "<unknown>" : row["FullName"] as string, rowLines, rowAR, rowPR);
                 lines += rowLines;
                 ar += rowAR;
