@@ -307,9 +307,10 @@ namespace HQ.Accounting
             Close();
         }
 
-        private static Button MakeButton(string inText, Point inLocation, EventHandler inHandler)
+        private static Button MakeButton(string inName, string inText, Point inLocation, EventHandler inHandler)
         {
             Button b = new Button();
+            b.Name = inName;
             b.Text = inText;
             b.Location = inLocation;
             b.Size = new Size(100, 23);
@@ -358,15 +359,19 @@ namespace HQ.Accounting
             gb_Options.Text = "Options";
             c_PrintInvoice.Location = new Point(10, 18);
             c_PrintInvoice.Size = new Size(120, 20);
+            c_PrintInvoice.Name = "c_PrintInvoice";
             c_PrintInvoice.Text = "Print Invoice";
             c_PrintChargeReport.Location = new Point(140, 18);
             c_PrintChargeReport.Size = new Size(140, 20);
+            c_PrintChargeReport.Name = "c_PrintChargeReport";
             c_PrintChargeReport.Text = "Print Charge Report";
             c_IgnoreErrors.Location = new Point(290, 18);
             c_IgnoreErrors.Size = new Size(120, 20);
+            c_IgnoreErrors.Name = "c_IgnoreErrors";
             c_IgnoreErrors.Text = "Ignore Errors";
             c_ProcessASAP.Location = new Point(420, 18);
             c_ProcessASAP.Size = new Size(130, 20);
+            c_ProcessASAP.Name = "c_ProcessASAP";
             c_ProcessASAP.Text = "Process ASAP";
             gb_Options.Controls.AddRange(new Control[] { c_PrintInvoice, c_PrintChargeReport, c_IgnoreErrors, c_ProcessASAP });
 
@@ -381,12 +386,12 @@ namespace HQ.Accounting
             lv_Charges.Columns.Add("Document", 300);
             lv_Charges.Columns.Add("Options", 100);
             lv_Charges.Name = "lv_Charges";
-            b_AddDetail = MakeButton("Detail Report", new Point(450, 18), b_AddDetail_Click);
-            b_AddFringe = MakeButton("Document...", new Point(450, 42), b_AddFringe_Click);
-            b_ChargeOpts = MakeButton("Options...", new Point(450, 66), b_ChargeOpts_Click);
-            b_Up = MakeButton("Up", new Point(450, 90), b_Up_Click);
-            b_Down = MakeButton("Down", new Point(450, 114), b_Down_Click);
-            b_RemoveCharge = MakeButton("Remove", new Point(450, 138), b_RemoveCharge_Click);
+            b_AddDetail = MakeButton("b_AddDetail", "Detail Report", new Point(450, 18), b_AddDetail_Click);
+            b_AddFringe = MakeButton("b_AddFringe", "Document...", new Point(450, 42), b_AddFringe_Click);
+            b_ChargeOpts = MakeButton("b_ChargeOpts", "Options...", new Point(450, 66), b_ChargeOpts_Click);
+            b_Up = MakeButton("b_Up", "Up", new Point(450, 90), b_Up_Click);
+            b_Down = MakeButton("b_Down", "Down", new Point(450, 114), b_Down_Click);
+            b_RemoveCharge = MakeButton("b_RemoveCharge", "Remove", new Point(450, 138), b_RemoveCharge_Click);
             gb_Charges.Controls.AddRange(new Control[] { lv_Charges, b_AddDetail, b_AddFringe, b_ChargeOpts, b_Up, b_Down, b_RemoveCharge });
 
             gb_Dests.Location = new Point(12, 300);
@@ -400,14 +405,14 @@ namespace HQ.Accounting
             lv_Dests.Columns.Add("Type", 100);
             lv_Dests.Columns.Add("Name", 300);
             lv_Dests.Name = "lv_Dests";
-            b_AddUser = MakeButton("User...", new Point(450, 18), b_AddUser_Click);
-            b_AddContact = MakeButton("Contact...", new Point(450, 42), b_AddContact_Click);
-            b_AddPrinter = MakeButton("Printer...", new Point(450, 66), b_AddPrinter_Click);
-            b_RemoveDest = MakeButton("Remove", new Point(450, 90), b_RemoveDest_Click);
+            b_AddUser = MakeButton("b_AddUser", "User...", new Point(450, 18), b_AddUser_Click);
+            b_AddContact = MakeButton("b_AddContact", "Contact...", new Point(450, 42), b_AddContact_Click);
+            b_AddPrinter = MakeButton("b_AddPrinter", "Printer...", new Point(450, 66), b_AddPrinter_Click);
+            b_RemoveDest = MakeButton("b_RemoveDest", "Remove", new Point(450, 90), b_RemoveDest_Click);
             gb_Dests.Controls.AddRange(new Control[] { lv_Dests, b_AddUser, b_AddContact, b_AddPrinter, b_RemoveDest });
 
-            b_Save = MakeButton("Save", new Point(366, 440), b_Save_Click);
-            b_Cancel = MakeButton("Cancel", new Point(472, 440), null);
+            b_Save = MakeButton("b_Save", "Save", new Point(366, 440), b_Save_Click);
+            b_Cancel = MakeButton("b_Cancel", "Cancel", new Point(472, 440), null);
             b_Cancel.DialogResult = DialogResult.Cancel;
 
             AcceptButton = b_Save;
