@@ -837,7 +837,7 @@ LEFT JOIN badges ON badges.FK_Tests=testseries.PK_Index
 WHERE testanswers.Failure=@FailureCode AND testtypes.UseSDN=@UseSDN";
 			var query = new Query(mConnMgr, sql, "testresults");
 			query.AddInputParameter("@UseSDN", true);
-			query.AddInputParameter("@FailureCode", (int)Tests.ETestAnswers.EResult.eSDNCheckFail);
+			query.AddInputParameter("@FailureCode", (int)Tests.EFailureCode.eFail);
 			var rows = query.Run();
 			query.Close();
 			if (rows.Rows.Count == 0)

@@ -240,7 +240,7 @@ namespace HQ.ActionSys
                       + " AND contacts.Active=@Active";
 
                 qc = new Query(mConnMgr,sql,"poly_reports",false);
-                qc.AddInputParameter("@Owner",(int)PrimaryKey.EOwner.eTestContact);
+                qc.AddInputParameter("@Owner",(int)PrimaryKey.EOwner.eTestSeries);
                 qc.AddInputParameter("@OwnerKey",e.OwnerKey);
                 qc.AddInputParameter("@Active",true);
                 dtc = qc.Run();

@@ -1399,7 +1399,7 @@ namespace HQ.ActionSys
 				Query tests = new Query(inConnMgr, sqlStmt, "testtypes", false);
 				tests.AddInputParameter("@Deprecated", false);
 				tests.AddInputParameter("@CurValue", inCurValue);
-				tests.AddInputParameter("@TestType", (int)Tests.EBasis.ePoly);
+				tests.AddInputParameter("@TestType", (int)Tests.ETestTypes.ePoly);
 				dt = tests.Run();
 				tests.Close();
 				options = new List<TCMap>(dt.Rows.Count);
