@@ -4,7 +4,8 @@
 -- Types follow the code's casts: keys BIGINT, flags TINYINT UNSIGNED (read as byte), INT where it
 -- casts (int) or unboxes an int enum, BIGINT where (long), FLOAT where (float), TIME where (TimeSpan).
 -- sch_acctentry and sch_payrolldata are written by payroll processing (read here by the payroll
--- statistics report); supervisors is shared with the employees part (IF NOT EXISTS).
+-- statistics report); supervisors and sch_availability (an employee's available hours, which the
+-- schedule reads) are shared with the employees part (IF NOT EXISTS).
 
 CREATE TABLE IF NOT EXISTS sch_shifts (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -105,6 +106,7 @@ CREATE TABLE IF NOT EXISTS sch_restrictions (
     `FK_Clients` BIGINT NULL,
     `FK_Contracts` BIGINT NULL,
     `FK_Employees` BIGINT NULL,
+    `FK_Posts` BIGINT NULL,
     `FK_Sites` BIGINT NULL,
     `FK_Users` BIGINT NULL,
     `Comment` MEDIUMTEXT NULL,
@@ -217,6 +219,18 @@ CREATE TABLE IF NOT EXISTS sch_payrolldata (
     `RegularRate` FLOAT NOT NULL DEFAULT 0,
     `RegularWages` FLOAT NOT NULL DEFAULT 0,
     `Week` INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+CREATE TABLE IF NOT EXISTS sch_availability (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `Date` DATETIME NULL,
+    `Start1` FLOAT NULL,
+    `End1` FLOAT NULL,
+    `Start2` FLOAT NULL,
+    `End2` FLOAT NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS supervisors (

@@ -890,6 +890,12 @@ namespace HQ
       // one.
       Employee oldEmployee = mEmployee!;
       Assign( inEmployee );
+      // A shift not stored yet (an open one shown from its schedule) is saved first, so the
+      // history entry has the shift's key.
+      if( mKey == null )
+      {
+        Save( inConnMgr );
+      }
       AddHistoryEntry( inConnMgr, inReason, oldEmployee, inComments );
       if( oldEmployee != null )
       {

@@ -35,7 +35,7 @@ namespace HQ
 			foreach (DataRow row in dt.Rows)
 			{
 				string name = row["LastName"] + ", " + row["FirstName"];
-				string status = Employee.Status(Employee.EClassification.eSchedulingStandIn, (Employee.EStatus)(int)row["Status"]);
+				string status = Employee.Status(Employee.EClassification.eSchedulingStandIn, (Employee.EStatus)(long)row["Status"]);
 				AddRow(row, new string[] { name, status });
 			}
 		}

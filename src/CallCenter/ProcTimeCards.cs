@@ -155,8 +155,7 @@ namespace HQ.CallCenter
                     if (entry.SiteKey != null && entry.PostPIN.Length > 0)
                     {
                         getEmployee.Reset(sqlPost);
-                        // The post query binds the site PIN from the file to FK_Sites.
-                        getEmployee.AddInputParameter("@FK_Sites", entry.SitePIN);
+                        getEmployee.AddInputParameter("@FK_Sites", entry.SiteKey);
                         getEmployee.AddInputParameter("@PIN", entry.PostPIN);
                         emp = getEmployee.Run();
                         if (emp.Rows.Count == 0)

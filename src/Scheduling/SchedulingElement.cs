@@ -198,14 +198,13 @@ namespace HQ.Scheduling
         }
 
         /// <summary>
-        /// This has the same pattern as LoadAllRequirements. Because only Restriction and
-        /// FK_Employees are selected, inFieldName must also appear in the result for
-        /// LoadRestrictions to match rows, otherwise its column lookup fails.
+        /// This has the same pattern as LoadAllRequirements; inFieldName is selected too, since
+        /// LoadRestrictions matches rows on it.
         /// </summary>
         protected static DataTable LoadAllRestrictions(ConnMgr inConnMgr, string inFieldName)
         {
             string SQL;
-            SQL = "SELECT Restriction,FK_Employees " +
+            SQL = "SELECT Restriction,FK_Employees," + inFieldName + " " +
                 "FROM sch_restrictions " +
                 "WHERE " + inFieldName + " IS NOT NULL";
             Query qry = new Query(inConnMgr, SQL, "sch_restrictions", false);
