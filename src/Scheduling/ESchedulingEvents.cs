@@ -19,6 +19,12 @@ namespace HQ.Scheduling
         eVacancyDeleted = 22,
 
         eActualShiftAdded = 30,
-        eActualShiftUpdated = 31
+        eActualShiftUpdated = 31,
+
+        eAppointmentRequested = 40,
+        eAppointmentBooked = 41,
+        eAppointmentReschedule = 42,
+        eAppointmentCancelled = 43,
+        eAppointmentReminder = 44
     }
 }
