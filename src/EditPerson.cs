@@ -2005,7 +2005,7 @@ namespace HQ
 				return ( false, null );
 			}
 
-			HQ.ActionSys.ActionProcessor.SetupOpenAI( mConnMgr ).Wait();
+			await HQ.ActionSys.ActionProcessor.SetupOpenAI( mConnMgr );
 
 			List<string> altFn = null;
 			List<string> altLn = null;
