@@ -111,7 +111,7 @@ namespace HQ.ActionSys
         private TriggerResult[] ProcessEmployeeEvent_Default(IUserInterface ui, Event e, TriggerData trigger, Logger logger)
         {
             string evMsg = Employee.EventMessage((Employee.EEvents)e.EventCode);
-            logger.Debug("Processing Employee Event: " + evMsg, null);
+            logger.Debug("Processing Employee Event: " + evMsg);
             ui.ShowMessage("Processing Employee Event: " + evMsg);
             string sql = "SELECT EmployeeID, SSN, Classification, Status, FirstName, MiddleName, LastName, FK_Divisions, "
                 + "(SELECT COUNT(*) FROM altdivisions WHERE FK_Employees=employees.PK_Index) AS CountAltDivs "
@@ -138,7 +138,7 @@ namespace HQ.ActionSys
                 case ECategories.eWorker:
                     if (cl != Employee.EClassification.eEmployee && cl != Employee.EClassification.eApplicant)
                     {
-                        logger.Debug("Worker classification test failed", null);
+                        logger.Debug("Worker classification test failed");
                         ui.ClearMessage();
                         return null;
                     }
@@ -146,7 +146,7 @@ namespace HQ.ActionSys
                 case ECategories.eApplicant:
                     if (cl != Employee.EClassification.eApplicant)
                     {
-                        logger.Debug("Applicant classification test failed", null);
+                        logger.Debug("Applicant classification test failed");
                         ui.ClearMessage();
                         return null;
                     }
@@ -154,7 +154,7 @@ namespace HQ.ActionSys
                 case ECategories.eEmployee:
                     if (cl != Employee.EClassification.eEmployee)
                     {
-                        logger.Debug("Employee classification test failed", null);
+                        logger.Debug("Employee classification test failed");
                         ui.ClearMessage();
                         return null;
                     }
@@ -169,7 +169,7 @@ namespace HQ.ActionSys
                 ui.ClearMessage();
                 if (!ret)
                 {
-                    logger.Debug("Criteria Failed: " + log.Data, null);
+                    logger.Debug("Criteria Failed: " + log.Data);
                     return null;
                 }
             }
@@ -181,7 +181,7 @@ namespace HQ.ActionSys
                 e.ForeignKey, e.ForeignOwner))
             {
                 ui.ClearMessage();
-                logger.Debug("Conditions test failed", null);
+                logger.Debug("Conditions test failed");
                 return null;
             }
             string[] cols = new string[] { "Employee ID", "Employee Name", "Division", "Comments", "Actions" };
@@ -323,7 +323,7 @@ namespace HQ.ActionSys
                 }
             }
             ui.ClearMessage();
-            logger.Debug("Completed processing event", null);
+            logger.Debug("Completed processing event");
             return new TriggerResult[] { tr };
         }
 
@@ -419,7 +419,7 @@ namespace HQ.ActionSys
         TriggerResult[] ProcessEmployeeEvent_OldStyle(IUserInterface ui, Event e, TriggerData trigger, Logger logger)
         {
             string evMsg = Employee.EventMessage((Employee.EEvents)e.EventCode);
-            logger.Debug("Processing Old Style Employee Event: " + evMsg, null);
+            logger.Debug("Processing Old Style Employee Event: " + evMsg);
             ui.ShowMessage("Processing Old Style Employee Event: " + evMsg);
             string[] cols = new string[] { "Comments", "Actions" };
             TriggerResult tr = new TriggerResult();
@@ -434,7 +434,7 @@ namespace HQ.ActionSys
                     ""};
             tr.Row.ActionsField = tr.Row.Fields.Length - 1;
             ui.ClearMessage();
-            logger.Debug("Completed processing event", null);
+            logger.Debug("Completed processing event");
             return new TriggerResult[] { tr };
         }
 
@@ -448,22 +448,22 @@ namespace HQ.ActionSys
             // scheduled selectors.
             if (e.OwnerKey != null && e.Owner == PrimaryKey.EOwner.eRandomTestType)
             {
-                logger.Debug("Running specific random test", null);
+                logger.Debug("Running specific random test");
                 RandomTests.RunRandomSelector(mConnMgr, e.OwnerKey, null, selections);
             }
             else
             {
-                logger.Debug("Running scheduled random tests", null);
+                logger.Debug("Running scheduled random tests");
                 RandomTests.RunAutoRandomSelector(mConnMgr, selections);
             }
             // Returning null when no pool produced a selection means no empty report is created.
             if (selections.Count == 0)
             {
-                logger.Debug("No random tests found", null);
+                logger.Debug("No random tests found");
                 logger.StopSection();
                 return null;
             }
-            logger.Debug("Found " + selections.Count + " random tests", null);
+            logger.Debug("Found " + selections.Count + " random tests");
 
 
             string[] cols = new string[] { "Employee ID", "Employee Name", "Date Selected", "Actions" };
@@ -473,7 +473,7 @@ namespace HQ.ActionSys
             int i = 0;
             foreach (RandomTests.TestSelection s in selections)
             {
-                logger.Debug("Reporting on Pool " + s.Pool, null);
+                logger.Debug("Reporting on Pool " + s.Pool);
                 TriggerResult tr = new TriggerResult();
                 res[i++] = tr;
                 tr.Rows = new List<TriggerResultRow>(s.Entries.Count);

@@ -33,7 +33,7 @@ namespace HQ.ActionSys
 		private void ClearPPTEmails(string server, string emailAddr, string password, IUserInterface ui, HQ.App.Logger logger)
 		{
 			DateTime expirationDate = DateTime.Today.AddDays(-7);
-			logger.Debug("Will expire emails older than " + expirationDate.ToShortDateString(), null);
+			logger.Debug("Will expire emails older than " + expirationDate.ToShortDateString());
 			using (var imap = new Limilabs.Client.IMAP.Imap())
 			{
 				var crit = Limilabs.Client.IMAP.Expression.And(
@@ -622,7 +622,7 @@ namespace HQ.ActionSys
 		private void ClearAESEmails(string server, string emailAddr, string password, IUserInterface ui, HQ.App.Logger logger)
 		{
 			DateTime expirationDate = DateTime.Today.AddDays(-7);
-			logger.Debug("Will expire emails older than " + expirationDate.ToShortDateString(), null);
+			logger.Debug("Will expire emails older than " + expirationDate.ToShortDateString());
 			using (var imap = new Limilabs.Client.IMAP.Imap())
 			{
 				var crit = Limilabs.Client.IMAP.Expression.SentBefore(expirationDate);

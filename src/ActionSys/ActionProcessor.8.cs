@@ -6,7 +6,7 @@ public partial class ActionProcessor : System.IDisposable
     private TriggerResult ProcessBadgeScheduleEvent(IUserInterface ui, Event e, TriggerData trigger, HQ.App.Logger logger)
     {
         string evtStr = Tests.EventMessage((Tests.ETestEvents)(int)e.EventCode);
-        logger.Debug($"{ActionSysLocalization.s_ProcBadgeSchEvt}: {evtStr}", null);
+        logger.Debug($"{ActionSysLocalization.s_ProcBadgeSchEvt}: {evtStr}");
         ui.ShowMessage($"{ActionSysLocalization.s_ProcBadgeSchEvt}: {evtStr}");
         // prepare query
         string sqlCommand = "SELECT users.FullName, badge_schedule.Status, ApptStart, ApptEnd, BadgeCount, badge_schedule.Task, clients.Name, clients.Prefix " +
@@ -31,7 +31,7 @@ public partial class ActionProcessor : System.IDisposable
         if (!TriggerConditions.MeetsConditions(mConnMgr, (Tests.ETestEvents)(int)e.EventCode, e.OwnerKey, trigger.Cond1Key, trigger.Cond1Owner, trigger.Cond2Key, trigger.Cond2Owner, e.ForeignKey, e.ForeignOwner))
         {
             ui.ClearMessage();
-            logger.Debug(ActionSysLocalization.s_CondFailed, null);
+            logger.Debug(ActionSysLocalization.s_CondFailed);
             return null;
         }
 
@@ -66,7 +66,7 @@ public partial class ActionProcessor : System.IDisposable
         triggerResult.Row.ActionsField = triggerResult.Row.Fields.Length - 1;
 
         ui.ClearMessage();
-        logger.Debug(ActionSysLocalization.s_ProcCompleted, null);
+        logger.Debug(ActionSysLocalization.s_ProcCompleted);
         return triggerResult;
     }
 
@@ -511,7 +511,7 @@ public partial class ActionProcessor : System.IDisposable
         }
         string keyword = parts[0].ToUpper();
 
-        mLogger.Debug($"{ActionSysLocalization.s_CLIReceivedCmd}: '{cmd}'", null);
+        mLogger.Debug($"{ActionSysLocalization.s_CLIReceivedCmd}: '{cmd}'");
         if (keyword.CompareTo("WAKE") == 0)
         {
             Wake();
@@ -692,7 +692,7 @@ public partial class ActionProcessor : System.IDisposable
                         {
                             if (mZeroCount == 20)
                             {
-                                logger.Debug("Starting max sleep cycle due to no events", null);
+                                logger.Debug("Starting max sleep cycle due to no events");
                             }
                             sleepSeconds = 300;
                         }
@@ -742,7 +742,7 @@ public partial class ActionProcessor : System.IDisposable
                 {
                     mZeroCount = 0;
                     ui.ShowMessage(string.Format(jammedMsg, evtCt, mEventsProcessed, mNotificationsSent, logger.Errors > 0 ? $"   {ActionSysLocalization.s_Errors}: {logger.Errors}" : "", mEmailManager.QueuedMessageCount));
-                    logger.Debug($"Found events: {t.Rows.Count}", null);
+                    logger.Debug($"Found events: {t.Rows.Count}");
                     foreach (System.Data.DataRow r in t.Rows)
                     {
                         Event evt = new(r);
@@ -786,7 +786,7 @@ public partial class ActionProcessor : System.IDisposable
                 if (!IsActiveEvent(inEvent))
                 {
                     mWaitingEvents.Enqueue(inEvent);
-                    mLogger.Debug($"{ActionSysLocalization.s_EnqueuedEvent} {inEvent.Key.Index}", null);
+                    mLogger.Debug($"{ActionSysLocalization.s_EnqueuedEvent} {inEvent.Key.Index}");
                     return true;
                 }
             }
@@ -879,7 +879,7 @@ public partial class ActionProcessor : System.IDisposable
                         int count = CountActiveEvents(PrimaryKey.EOwner.eEventReport);
                         if (count >= 3)
                         {
-                            mLogger.Debug(ActionSysLocalization.s_Requeued, null);
+                            mLogger.Debug(ActionSysLocalization.s_Requeued);
                             ret.FireTime = System.DateTime.Now.AddMinutes(5);
                             Complete(new NullUserInterface(), ret, mLogger);
                             return null;

@@ -168,7 +168,7 @@ namespace HQ.ActionSys
                {
                   //Process the event...
                   ui.ShowMessage(ActionSysLocalization.s_ReceivedEvent);
-                  logger.Debug(string.Format(ActionSysLocalization.s_ProcessingEventNote, e.EventCode, e.Owner), null);
+                  logger.Debug(string.Format(ActionSysLocalization.s_ProcessingEventNote, e.EventCode, e.Owner));
                   logger.StartSection();
                   try
                   {
@@ -190,7 +190,7 @@ namespace HQ.ActionSys
                         Complete(ui, e, logger);
                      }
                      logger.StopSection();
-                     logger.Debug(ActionSysLocalization.s_EventComplete, null);
+                     logger.Debug(ActionSysLocalization.s_EventComplete);
                      ui.ClearMessage();
                   }
                   catch (Exception ex)
@@ -319,16 +319,16 @@ namespace HQ.ActionSys
 
          if ((triggerData == null) || (triggerData.Count == 0))
          {
-            logger.Debug(ActionSysLocalization.s_NoTriggers, null);
+            logger.Debug(ActionSysLocalization.s_NoTriggers);
             return;
          }
 
-         logger.Debug($"Found {triggerData.Count} triggers", null);
+         logger.Debug($"Found {triggerData.Count} triggers");
          logger.StartSection();
 
          foreach (TriggerData trigger in triggerData)
          {
-            logger.Debug(ActionSysLocalization.s_ProcessingTrigger + " " + trigger.TriggerName, null);
+            logger.Debug(ActionSysLocalization.s_ProcessingTrigger + " " + trigger.TriggerName);
             TriggerResult res = null;
             TriggerResult[] resArr = null;
 
@@ -416,7 +416,7 @@ namespace HQ.ActionSys
             //No match? Don't even bother...
             if ((res == null) && (resArr == null))
             {
-               logger.Debug(ActionSysLocalization.s_NoResults, null);
+               logger.Debug(ActionSysLocalization.s_NoResults);
                continue;
             }
 
@@ -429,21 +429,21 @@ namespace HQ.ActionSys
                }
 
             //Load data for the trigger if necessary
-            logger.Debug(ActionSysLocalization.s_LoadingActions, null);
+            logger.Debug(ActionSysLocalization.s_LoadingActions);
             trigger.LoadActions(mConnMgr);
             if (trigger.Actions == null)
             {
-               logger.Debug(ActionSysLocalization.s_NoActions, null);
+               logger.Debug(ActionSysLocalization.s_NoActions);
             }
             else
             {
-               logger.Debug("Found " + trigger.Actions.Count + " actions", null);
+               logger.Debug("Found " + trigger.Actions.Count + " actions");
                //Loop through the returned data...
                if (resArr == null)
                {
                   //Single-row triggers:
 
-                  logger.Debug(ActionSysLocalization.s_ActionsSingleRow, null);
+                  logger.Debug(ActionSysLocalization.s_ActionsSingleRow);
 
                   foreach (ActionDetail ad in trigger.Actions)
                   {
@@ -455,7 +455,7 @@ namespace HQ.ActionSys
                {
                   //Multi-row triggers:
 
-                  logger.Debug(ActionSysLocalization.s_ActionsMultiRows, null);
+                  logger.Debug(ActionSysLocalization.s_ActionsMultiRows);
 
                   foreach (TriggerResult res2 in resArr)
                   {
@@ -475,7 +475,7 @@ namespace HQ.ActionSys
          } // End of loop for all triggers
 
          logger.StopSection();
-         logger.Debug(ActionSysLocalization.s_ProcessComplete, null);
+         logger.Debug(ActionSysLocalization.s_ProcessComplete);
       }
 
       /// <summary>
@@ -531,13 +531,13 @@ namespace HQ.ActionSys
             //If we didn't find a match, stop...
             if (!passedDivCheck)
             {
-               logger.Debug(ActionSysLocalization.s_DivMismatch, null);
+               logger.Debug(ActionSysLocalization.s_DivMismatch);
                return;
             }
          }
 
          //No matter how we got here (single/multiple rows, single/multiple divisions), if we got through to making an action we need to take, we need to take one...
-         logger.Debug(ActionSysLocalization.s_ProcessingActions, null);
+         logger.Debug(ActionSysLocalization.s_ProcessingActions);
          logger.StartSection();
 
          #region Pick Row/Rows/Section to Act on
@@ -571,7 +571,7 @@ namespace HQ.ActionSys
          #endregion
 
          #region Handle Notifications
-         logger.Debug(ActionSysLocalization.s_ProcessingNotifications, null);
+         logger.Debug(ActionSysLocalization.s_ProcessingNotifications);
          logger.StartSection();
 
          // Notifications run once per result, after the action has run on all of its rows.
@@ -604,19 +604,19 @@ namespace HQ.ActionSys
             {
                if (!empValid)
                {
-                  logger.Debug($"{ActionSysLocalization.s_NotAnEmployee}: {row.KeyOwner}", null);
+                  logger.Debug($"{ActionSysLocalization.s_NotAnEmployee}: {row.KeyOwner}");
                   return;
                }
                if (a.ItemType != PrimaryKey.EOwner.eGroup)
                {
-                  logger.Debug($"{ActionSysLocalization.s_CannotAddToGroup}: {a.ItemType}", null);
+                  logger.Debug($"{ActionSysLocalization.s_CannotAddToGroup}: {a.ItemType}");
                   return;
                }
 
                PrimaryKey inserted = ProcessAction_AddToGroup(e, row, trigger, a, ui, logger);
                if (inserted == null)
                {
-                  logger.Debug(ActionSysLocalization.s_CouldNotAddToGroup, null);
+                  logger.Debug(ActionSysLocalization.s_CouldNotAddToGroup);
                }
                // The group entry is updated only after a successful insert, and only when a field
                // to set was configured.
