@@ -68,7 +68,11 @@ namespace HQ.AES
 				System.Threading.Thread.Sleep(1000);
 			}
 
+			// Stop ends the processor and its workers (each joined for up to 10 s); the timer thread
+			// may sleep up to 10 minutes before it sees the stop, so the program ends itself.
 			processor.Stop();
+			System.Threading.Thread.Sleep(15000);
+			Environment.Exit(0);
 			return 0;
 		}
 	}

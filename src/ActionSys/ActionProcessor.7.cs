@@ -32,7 +32,7 @@ namespace HQ.ActionSys
             // other owner is logged and ignored.
             if (e.OwnerKey==null || e.Owner!=PrimaryKey.EOwner.eTestSeries)
             {
-                logger.Debug("SendPolygraphReports - Invalid test event",null);
+                logger.Debug("SendPolygraphReports - Invalid test event");
                 return;
             }
             logger.Log($"{ActionSysLocalization.s_ProcingPolyReport} - {e.OwnerKey.Index}",null);
@@ -92,12 +92,12 @@ namespace HQ.ActionSys
                 }
                 if ((exOptions & Contract.EPolyExamOptions.eSendFinalized)!=0 && e.EventCode!=(uint)Tests.ETestEvents.eESFinalizedComplete)
                 {
-                    logger.Debug("Options=eSendFinalized but report is not yet complete - " + examinee,null);
+                    logger.Debug("Options=eSendFinalized but report is not yet complete - " + examinee);
                     return; // send after complete
                 }
                 if ((exOptions & Contract.EPolyExamOptions.eSendReviewed)!=0 && e.EventCode!=(uint)Tests.ETestEvents.eESReviewComplete)
                 {
-                    logger.Debug("Option=eSendReviewed but report is not yet reviewed - " + examinee,null);
+                    logger.Debug("Option=eSendReviewed but report is not yet reviewed - " + examinee);
                     return; // send after reviewed
                 }
             }
@@ -107,17 +107,17 @@ namespace HQ.ActionSys
             // when forced.
             if ((testLocked & Tests.ELockStatus.eCancelled)!=0)
             {
-                logger.Debug(ActionSysLocalization.s_ReportCancelled + " " + examinee,null);
+                logger.Debug(ActionSysLocalization.s_ReportCancelled + " " + examinee);
                 return;
             }
             if ((testLocked & Tests.ELockStatus.eVoided)!=0)
             {
-                logger.Debug(ActionSysLocalization.s_ReportVoided + " " + examinee,null);
+                logger.Debug(ActionSysLocalization.s_ReportVoided + " " + examinee);
                 return;
             }
             if ((testLocked & Tests.ELockStatus.eNoShow)!=0)
             {
-                logger.Debug("Exam is marked No Show: " + examinee,null);
+                logger.Debug("Exam is marked No Show: " + examinee);
                 return;
             }
             PrimaryKey polyKey = new PrimaryKey(dtc.Rows[0], "FK_PolyAuths", PrimaryKey.EOwner.eUnknown);
@@ -442,7 +442,7 @@ namespace HQ.ActionSys
         private TriggerResult ProcessPolygraphScheduledEvent(IUserInterface ui,Event e,TriggerData trigger,HQ.App.Logger logger)
         {
             string eventName = Tests.EventMessage((Tests.ETestEvents)e.EventCode);
-            logger.Debug(ActionSysLocalization.s_ProcingPolyEvent + ": " + eventName,null);
+            logger.Debug(ActionSysLocalization.s_ProcingPolyEvent + ": " + eventName);
             ui.ShowMessage(ActionSysLocalization.s_ProcingPolyEvent + ": " + eventName);
             if (e.OwnerKey==null)
             {
@@ -529,7 +529,7 @@ namespace HQ.ActionSys
                 ui.ClearMessage();
                 if (!passed)
                 {
-                    logger.Debug(ActionSysLocalization.s_CriteriaFailed + ": " + eval.Data,null);
+                    logger.Debug(ActionSysLocalization.s_CriteriaFailed + ": " + eval.Data);
                     return null;
                 }
             }
@@ -542,7 +542,7 @@ namespace HQ.ActionSys
                                                   ))
             {
                 ui.ClearMessage();
-                logger.Debug(ActionSysLocalization.s_CondFailed,null);
+                logger.Debug(ActionSysLocalization.s_CondFailed);
                 return null;
             }
             string[]   row1Cols = new string[] { ActionSysLocalization.s_ColDateTime, 
@@ -734,7 +734,7 @@ namespace HQ.ActionSys
             // The Actions column is always the final field.
             result.Row.ActionsField = (result.Row.Fields.Length-1);
             ui.ClearMessage();
-            logger.Debug(ActionSysLocalization.s_ProcCompleted,null);
+            logger.Debug(ActionSysLocalization.s_ProcCompleted);
             return result;
         }
 
@@ -750,7 +750,7 @@ namespace HQ.ActionSys
                          )
         {
             string eventName = Tests.EventMessage((Tests.ETestEvents)e.EventCode);
-            logger.Debug(ActionSysLocalization.s_ProcingPolyEvent + ": " + eventName,null);
+            logger.Debug(ActionSysLocalization.s_ProcingPolyEvent + ": " + eventName);
             ui.ShowMessage(ActionSysLocalization.s_ProcingPolyEvent + ": " + eventName);
             string sql = "SELECT testresults.TestDate"
                         + ", employees.FirstName"
@@ -797,7 +797,7 @@ namespace HQ.ActionSys
                 ui.ClearMessage();
                 if (!passed)
                 {
-                    logger.Debug(ActionSysLocalization.s_CriteriaFailed + ": " + eval.Data,null);
+                    logger.Debug(ActionSysLocalization.s_CriteriaFailed + ": " + eval.Data);
                     return null;
                 }
             }
@@ -810,7 +810,7 @@ namespace HQ.ActionSys
                                                   ))
             {
                 ui.ClearMessage();
-                logger.Debug(ActionSysLocalization.s_CondFailed,null);
+                logger.Debug(ActionSysLocalization.s_CondFailed);
                 return null;
             }
             string[]   row1Cols = new string[] { "Test Date", 
@@ -854,7 +854,7 @@ namespace HQ.ActionSys
             }
             result.Row.ActionsField = (result.Row.Fields.Length-1);
             ui.ClearMessage();
-            logger.Debug(ActionSysLocalization.s_ProcCompleted,null);
+            logger.Debug(ActionSysLocalization.s_ProcCompleted);
             return result;
         }
 
