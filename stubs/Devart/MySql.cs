@@ -79,6 +79,9 @@ namespace Devart.Data.MySql
             GuidFormat = Inner.MySqlGuidFormat.None,
             ConvertZeroDateTime = true,
             SslMode = Inner.MySqlSslMode.None,
+            // A name the SQL uses but the code never binds reaches the server as a user variable
+            // (NULL), as with the provider; MySqlConnector would refuse the statement.
+            AllowUserVariables = true,
         };
 
         public event MySqlErrorEventHandler Error;
