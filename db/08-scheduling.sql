@@ -3,6 +3,8 @@
 -- Every table: PK_Index (key, read as Int64), PK_Modified (stamped by NonQuery), PK_User (writer).
 -- Types follow the code's casts: keys BIGINT, flags TINYINT UNSIGNED (read as byte), INT where it
 -- casts (int) or unboxes an int enum, BIGINT where (long), FLOAT where (float), TIME where (TimeSpan).
+-- sch_permassignments.Active defaults to 1: the program's own assignment dialogs never set it, and
+-- the dispatch log lists only active ones.
 -- sch_acctentry and sch_payrolldata are written by payroll processing (read here by the payroll
 -- statistics report); supervisors and sch_availability (an employee's available hours, which the
 -- schedule reads) are shared with the employees part (IF NOT EXISTS).
@@ -64,7 +66,7 @@ CREATE TABLE IF NOT EXISTS sch_permassignments (
     `FK_Assignments` BIGINT NULL,
     `FK_Employees` BIGINT NULL,
     `FK_Shifts` BIGINT NULL,
-    `Active` TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    `Active` TINYINT UNSIGNED NOT NULL DEFAULT 1,
     `DOW` INT NOT NULL DEFAULT 0,
     `EndDate` DATETIME NULL,
     `EndTime` TIME NULL,
