@@ -52,7 +52,8 @@ namespace HQ
         {
             eNone=0,
             ePrefTempAssignments=1,
-            eNoTimeClockRequired=2
+            eNoTimeClockRequired=2,
+            eIgnoreOpenShifts=4
         }
 
         protected Post(DataRow inRow, Site inOwner) : base(inRow, "Name", inOwner)

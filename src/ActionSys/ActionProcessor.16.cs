@@ -95,7 +95,7 @@ WHERE ActualStart IS NULL AND sch_reportedopenings.HandledBy IS NULL
                     continue;
                 // Posts flagged to ignore open shifts are dropped here instead of in SQL, so they
                 // still count in the "Found" log above.
-                if (((int)row["PostOptions"] & (int)Post.EPostOptions.eIgnoreOpenShifts) > 0)
+                if (((int)row["PostOptions"] & (int)Post.EOptions.eIgnoreOpenShifts) > 0)
                     continue;
                 OpenPost op = new OpenPost();
                 openList.Add(op);

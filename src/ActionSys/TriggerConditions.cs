@@ -1345,7 +1345,7 @@ namespace HQ.ActionSys
 				sqlStmt = "SELECT contracts.PK_Index, contracts.Name, clients.Name AS ClientName FROM poly_auths INNER JOIN contracts ON poly_auths.FK_Contracts=contracts.PK_Index INNER JOIN clients ON contracts.FK_Clients=clients.PK_Index WHERE clients.Active=@Active OR contracts.Status=@Status OR contracts.PK_Index=@CurValue ORDER BY Name";
 				Query polyBadgeType = new Query(inConnMgr, sqlStmt, "badge_clientauth", false);
 				polyBadgeType.AddInputParameter("@Active", (int)Client.EStatus.eActive);
-				polyBadgeType.AddInputParameter("@Status", (int)Contract.EStatus.eInactive);
+				polyBadgeType.AddInputParameter("@Status", (int)Contract.EStatus.eCompleted);
 				polyBadgeType.AddInputParameter("@CurValue", inCurValue);
 				dt = polyBadgeType.Run();
 				polyBadgeType.Close();
