@@ -86,8 +86,9 @@ namespace HQ
             Protocol = inProtocol;
             Database = ReadMachineSetting("Database", inAppName);
 
-            string address = ReadLocalSetting("ServerAddress");
-            mDefServer = new Server(ServerLocation ?? "", address ?? "", ReadLocalSetting("ServerPort"), ReadLocalSetting("ServerSSL") == "true");
+            // Until a server is picked in the login dialog, the machine's own server is known
+            string address = ReadLocalSetting("ServerAddress") ?? ReadMachineSetting("ServerAddress", null);
+            mDefServer = new Server(ServerLocation ?? "", address ?? "", ReadLocalSetting("ServerPort") ?? ReadMachineSetting("ServerPort", null), ReadLocalSetting("ServerSSL") == "true");
             LoginName = ReadLocalSetting("LoginName");
             long userKey;
             if (long.TryParse(ReadLocalSetting("UserKey"), out userKey))
