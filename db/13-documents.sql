@@ -44,7 +44,8 @@ CREATE TABLE IF NOT EXISTS documents (
     KEY (Owner2, Owner2Key)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Document types by owner category. A signed form is filed under its owner category's "General".
+-- Document types by owner category (0: documents of no record, File > Documents). A signed form
+-- is filed under its owner category's "General"; the document windows need at least one type.
 CREATE TABLE doctypes (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
@@ -54,6 +55,7 @@ CREATE TABLE doctypes (
     Deprecated TINYINT UNSIGNED NOT NULL DEFAULT 0
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
+INSERT doctypes SET Category=0, Descr='General';
 INSERT doctypes SET Category=1, Descr='General';
 INSERT doctypes SET Category=2, Descr='General';
 INSERT doctypes SET Category=8, Descr='General';
