@@ -1,6 +1,6 @@
-// AES.exe - the host program of the event server (ActionSys.ActionProcessor, which names itself
-// "AEMonitor" in its replies). The program that ran it is not in the tree; this is its shortest
-// form: log in through ConnMgr with this machine's settings, run the processor, stop on EXIT.
+// Stand-in for AES.exe, the host program of the event server (ActionSys.ActionProcessor, which
+// names itself "AEMonitor" in its replies). The program that ran it is not in the tree; this is its
+// shortest form: log in through ConnMgr with this machine's settings, run the processor, stop on EXIT.
 using System;
 using System.Data;
 using System.Diagnostics;
