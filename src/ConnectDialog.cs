@@ -326,6 +326,8 @@ namespace HQ
 					//
 					b_Login.Enabled = mEnableLogin;
 					b_ResetPwd.Enabled = mEnableLogin;
+					// The names are there now, also on a first start that had no server yet.
+					cb_Name.Enabled = tb_Password.Enabled = true;
 
 					Server defaultServer = mConnMgr.Server(true);
 					if (defaultServer == null)
