@@ -158,7 +158,8 @@ namespace HQ
 
         /// <summary>
         /// Examiners and the unknown location keep their rows only while something is counted
-        /// for them; the status line gives the totals of the day.
+        /// for them (the examiners' rows show their new counts); the status line gives the totals
+        /// of the day.
         /// </summary>
         private void DoFinalStats(LocStats noloc, int login, int checkin, int open, int inprogress)
         {
@@ -181,6 +182,10 @@ namespace HQ
                 if (examiner.mWaiting + examiner.mInProgress + examiner.mCompleted == 0)
                 {
                     lv_ExaminerStats.Items.Remove(examiner);
+                }
+                else
+                {
+                    examiner.UpdateItems();
                 }
             }
         }
