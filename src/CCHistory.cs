@@ -594,9 +594,11 @@ namespace HQ
 			query.AddInputParameter("@Active", true);
 			DataTable table		= query.Run();
 			query.Close();
-			cb_Divisions.DataSource			= table;
+			// The members are named before the data source, so the selection change that setting
+			// the source raises already has a key for SelectedValue.
 			cb_Divisions.ValueMember		= "PK_Index";
 			cb_Divisions.DisplayMember		= "Name";
+			cb_Divisions.DataSource			= table;
 			// The default selection is the division of the current connection.
 			cb_Divisions.SelectedValue		= mConnMgr.GetDivision().Index;
 		}

@@ -89,9 +89,11 @@ namespace HQ
 			query2.AddInputParameter("@Active", true);
 			System.Data.DataTable dt_Divs = query2.Run();
 			query2.Close();
-			cb_Divisions.DataSource = dt_Divs;
+			// The members are named before the data source, so the selection change that setting
+			// the source raises already has a key for SelectedValue.
 			cb_Divisions.ValueMember = "PK_Index";
 			cb_Divisions.DisplayMember = "Name";
+			cb_Divisions.DataSource = dt_Divs;
 			// Setting SelectedValue fires SelectedIndexChanged, which runs LoadSites for the
 			// starting division.
 			cb_Divisions.SelectedValue = mConnMgr.GetDivision().Index;
