@@ -15,9 +15,10 @@ namespace HQ.Tests
     public class TestDatabase
     {
         public const string kCollection = "HQ database";
-        public const string kApp = "HQTests";
-        public const string kDatabase = "hq_tests";
-        public const string kAdminLogin = "hqtests_admin";
+        // HQ_TEST_DB names another database (and settings and admin account) for a run beside others
+        public static readonly string kDatabase = Environment.GetEnvironmentVariable("HQ_TEST_DB") ?? "hq_tests";
+        public static readonly string kApp = kDatabase == "hq_tests" ? "HQTests" : "HQTests_" + kDatabase;
+        public static readonly string kAdminLogin = kDatabase.Replace("_", "") + "_admin";
         public const string kAdminName = "Test Administrator";
 
         public TestDatabase()
