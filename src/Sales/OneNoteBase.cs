@@ -67,8 +67,9 @@ namespace HQ.Sales
     /// </summary>
     protected void ResizeNote(RichTextBox inBox)
     {
-      int lines = Math.Max(1, inBox.GetLineFromCharIndex(Math.Max(0, inBox.TextLength - 1)) + 1);
-      int height = lines * (inBox.Font.Height + 1) + 6;
+      Size text = TextRenderer.MeasureText(inBox.Text.Length == 0 ? " " : inBox.Text, inBox.Font,
+        new Size(Math.Max(inBox.Width - 8, 20), int.MaxValue), TextFormatFlags.WordBreak);
+      int height = text.Height + inBox.Font.Height / 2 + 8;
       int delta = height - inBox.Height;
       if (delta == 0)
         return;

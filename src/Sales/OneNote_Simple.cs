@@ -51,8 +51,12 @@ namespace HQ.Sales
     {
       try
       {
+        // The compact format shows the words only: RTF is read for its text.
         if (mNote.Text != null && mNote.Text.StartsWith("{"))
+        {
           t_Note.Rtf = mNote.Text;
+          t_Note.Text = t_Note.Text.TrimEnd();
+        }
         else
           t_Note.Text = mNote.Text;
       }
@@ -102,6 +106,7 @@ namespace HQ.Sales
       this.l_Title = new Label();
       this.t_Note = new RichTextBox();
       this.SuspendLayout();
+      this.Size = new Size(383, 36);
       this.l_Title.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
       this.l_Title.ContextMenuStrip = this.contextMenuStrip1;
       this.l_Title.Font = new Font("Microsoft Sans Serif", 8.25F, FontStyle.Bold);
@@ -118,7 +123,6 @@ namespace HQ.Sales
       this.Controls.Add(this.t_Note);
       this.Controls.Add(this.l_Title);
       this.Name = "OneNote_Simple";
-      this.Size = new Size(383, 36);
       this.ResumeLayout(false);
     }
   }

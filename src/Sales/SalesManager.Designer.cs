@@ -74,6 +74,12 @@ namespace HQ.Sales
             return inButton;
         }
 
+        private static void AddBlankImages(ImageList inList, int inCount)
+        {
+            for (int i = 0; i < inCount; i++)
+                inList.Images.Add(new Bitmap(16, 16));
+        }
+
         private void InitializeComponent()
         {
             this.components = new System.ComponentModel.Container();
@@ -278,6 +284,17 @@ namespace HQ.Sales
             this.splitContainer2.SuspendLayout();
             this.SuspendLayout();
 
+            // Containers get their final sizes before their children are added, so the anchors
+            // keep the distances given below when the form is laid out.
+            this.ClientSize = new Size(1000, 640);
+            this.toolStripContainer1.Size = new Size(1000, 640);
+            this.tabControl1.Size = new Size(1000, 615);
+            foreach (TabPage page in new TabPage[] { this.tab_HotList, this.tab_Proposals, this.tab_Clients, this.tab_ContactReports, this.tab_Search })
+                page.Size = new Size(992, 589);
+            this.splitContainer1.Size = new Size(992, 589);
+            this.toolStripContainer2.Size = new Size(992, 589);
+            this.splitContainer2.Size = new Size(992, 540);
+
             // image lists (the button, tab and row images are indexes into these)
             this.il_Tabs.ColorDepth = ColorDepth.Depth32Bit;
             this.il_Tabs.ImageSize = new Size(16, 16);
@@ -289,6 +306,14 @@ namespace HQ.Sales
             this.il_SearchResults.ImageSize = new Size(16, 16);
             this.il_Proposals.ColorDepth = ColorDepth.Depth32Bit;
             this.il_Proposals.ImageSize = new Size(16, 16);
+            // The pictures themselves are not in the tree: blank ones stand at the indexes the code
+            // uses (tabs 0-4, buttons up to 10, contact reports up to 6, search results 0-2,
+            // proposals 0-1), since Mono throws on an index past the end of the list.
+            AddBlankImages(this.il_Tabs, 5);
+            AddBlankImages(this.img_Buttons, 11);
+            AddBlankImages(this.il_ContactReport, 7);
+            AddBlankImages(this.il_SearchResults, 3);
+            AddBlankImages(this.il_Proposals, 2);
 
             // context menus
             this.ms_HLProps.Name = "ms_HLProps";
