@@ -817,7 +817,7 @@ public class EditTrackedTest : Form
 
 			// Only the selected site is styled as the start, and every other site of the contract
 			// is styled as bad.
-			lMap.AddAddress(li2.Data.AddressKey, false, li2 == li ? POI.EStyle.eStart : POI.EStyle.eBad);
+			lMap.AddAddress(li2.Data.AddressKey, false, li2 == li ? POI.EStyle.eSiteAddr : POI.EStyle.eContactAddr);
 		}
 
 		// Display
