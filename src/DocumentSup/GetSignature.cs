@@ -240,7 +240,7 @@ namespace HQ.DocumentSup {
             // option inputs together.
             p_ItemContent.Controls.Clear();
             p_ItemContent.Enabled = true;
-            l_Status.Text = $"Item {mSection.ItemIndex} of {mSection.ItemCount}";
+            l_Status.Text = $"Item {mSection.ItemIndex + 1} of {mSection.ItemCount}";
             SigItem.ItemData data = mCurSigItem.Data;
             // Each kind of input is added independently according to which fields the item data
             // sets.

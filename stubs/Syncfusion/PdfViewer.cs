@@ -5,6 +5,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Syncfusion.Pdf.Parsing;
 using Syncfusion.Windows.PdfViewer;
@@ -177,11 +178,18 @@ namespace Syncfusion.Windows.Forms.PdfViewer
             DocumentLoaded?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Each page box is disposed (which takes it off the panel and ends its window) before its
+        /// picture, so no paint can reach a box whose picture is gone.
+        /// </summary>
         private void ClearPages()
         {
-            foreach (Control c in mPages.Controls)
-                (c as PictureBox)?.Image?.Dispose();
-            mPages.Controls.Clear();
+            foreach (Control c in mPages.Controls.Cast<Control>().ToList())
+            {
+                Image page = (c as PictureBox)?.Image;
+                c.Dispose();
+                page?.Dispose();
+            }
         }
 
         private void ShowPages()
