@@ -122,6 +122,8 @@ CREATE TABLE badge_alflags (
     ForeColor INT NULL,
     BackColor INT NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+-- The polygraph exam window's own flag (Polygraphs.ManageExam reads key 17).
+INSERT INTO badge_alflags SET PK_Index=17, `Index`=17, Name='Checklist Incomplete', Scope=2, IsError=1;
 
 -- Reasons offered when a badge is reprinted (entered by hand).
 CREATE TABLE badge_reprintopts (

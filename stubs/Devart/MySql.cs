@@ -79,6 +79,7 @@ namespace Devart.Data.MySql
             GuidFormat = Inner.MySqlGuidFormat.None,
             ConvertZeroDateTime = true,
             SslMode = Inner.MySqlSslMode.None,
+            AllowUserVariables = true,
         };
 
         public event MySqlErrorEventHandler Error;

@@ -148,8 +148,10 @@ namespace HQ.PolyChartRunner
         private void ChartView_SizeChanged(object? sender, EventArgs e)
         {
             ResizeTraces();
-            // Resizing sets the scroll range to the control width.
-            mScrollBar!.Maximum = Width;
+            // Resizing sets the scroll range to the control width. Under Mono the font scaling at
+            // the end of InitializeComponent resizes the view before the scroll bar is made.
+            if (mScrollBar != null)
+                mScrollBar.Maximum = Width;
             Invalidate();
         }
 
