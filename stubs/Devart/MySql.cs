@@ -2,7 +2,8 @@
 // that no registry serves. Only the members HQ calls (src/Connection_MySQL.cs, src/Query.cs); each
 // hands on to the served MySqlConnector, which talks to MySQL/MariaDB. Values come back as the code
 // casts them: TINYINT is not read as bool, CHAR(36) is not read as Guid. Connection-string keys that
-// MySqlConnector does not know (Devart's "License Key") are ignored.
+// MySqlConnector does not know (Devart's "License Key") are ignored. The Async methods of
+// connection and command complete before they return, as those of the ADO.NET base classes do.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -231,29 +232,12 @@ namespace Devart.Data.MySql
             Run(() => mInner.Open());
         }
 
-        public override async Task OpenAsync(CancellationToken inCancel)
-        {
-            if (mInner.State != ConnectionState.Closed)
-            {
-                return;
-            }
-            mInner.ConnectionString = mBuilder.ConnectionString;
-            try
-            {
-                await mInner.OpenAsync(inCancel).ConfigureAwait(false);
-            }
-            catch (Inner.MySqlException e)
-            {
-                throw Wrap(e);
-            }
-        }
-
         /// <summary>
         /// Starts opening in the background.
         /// </summary>
         public IAsyncResult BeginOpen(AsyncCallback inCallback, object inState)
         {
-            Task task = OpenAsync();
+            Task task = Task.Run(() => Open());
             if (inCallback != null)
             {
                 task.ContinueWith(t => inCallback(t));
@@ -454,33 +438,7 @@ namespace Devart.Data.MySql
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior inBehavior)
         {
             Bind();
-            return mConnection.Run(() => mInner.ExecuteReader(inBehavior));
-        }
-
-        public override async Task<int> ExecuteNonQueryAsync(CancellationToken inCancel)
-        {
-            Bind();
-            try
-            {
-                return await mInner.ExecuteNonQueryAsync(inCancel).ConfigureAwait(false);
-            }
-            catch (Inner.MySqlException e)
-            {
-                throw mConnection.Wrap(e);
-            }
-        }
-
-        protected override async Task<DbDataReader> ExecuteDbDataReaderAsync(CommandBehavior inBehavior, CancellationToken inCancel)
-        {
-            Bind();
-            try
-            {
-                return await mInner.ExecuteReaderAsync(inBehavior, inCancel).ConfigureAwait(false);
-            }
-            catch (Inner.MySqlException e)
-            {
-                throw mConnection.Wrap(e);
-            }
+            return mConnection.Run(() => new WideningReader(mInner.ExecuteReader(inBehavior)));
         }
 
         /// <summary>
@@ -633,6 +591,104 @@ namespace Devart.Data.MySql
             mList[IndexOf(inName)] = (MySqlParameter)inValue;
         }
     }
+
+    /// <summary>
+    /// The reader of a command. MySQL reports a computed integer (a literal such as 0 AS DocCount,
+    /// a sub-select's count) as BIGINT and the provider reads it as Int64, as the code casts it;
+    /// MariaDB reports such a column as INT, so a column of no table that comes as Int32 is read
+    /// as Int64 here. Everything else passes through.
+    /// </summary>
+    internal class WideningReader : DbDataReader
+    {
+        private readonly Inner.MySqlDataReader mInner;
+        private bool[] mWiden;
+
+        public WideningReader(Inner.MySqlDataReader inInner)
+        {
+            mInner = inInner;
+            FindWidened();
+        }
+
+        private void FindWidened()
+        {
+            mWiden = new bool[mInner.FieldCount];
+            if (mInner.FieldCount == 0)
+            {
+                return;
+            }
+            var columns = mInner.GetColumnSchema();
+            for (int i = 0; i < columns.Count; i++)
+            {
+                mWiden[i] = columns[i].DataType == typeof(int) && string.IsNullOrEmpty(columns[i].BaseTableName);
+            }
+        }
+
+        public override object this[int inOrdinal] { get { return GetValue(inOrdinal); } }
+        public override object this[string inName] { get { return GetValue(GetOrdinal(inName)); } }
+        public override int Depth { get { return mInner.Depth; } }
+        public override int FieldCount { get { return mInner.FieldCount; } }
+        public override bool HasRows { get { return mInner.HasRows; } }
+        public override bool IsClosed { get { return mInner.IsClosed; } }
+        public override int RecordsAffected { get { return mInner.RecordsAffected; } }
+
+        public override bool Read() { return mInner.Read(); }
+        public override void Close() { mInner.Close(); }
+        public override DataTable GetSchemaTable() { return mInner.GetSchemaTable(); }
+        public override IEnumerator GetEnumerator() { return new DbEnumerator(this, true); }
+
+        public override bool NextResult()
+        {
+            bool more = mInner.NextResult();
+            FindWidened();
+            return more;
+        }
+
+        public override Type GetFieldType(int inOrdinal) { return mWiden[inOrdinal] ? typeof(long) : mInner.GetFieldType(inOrdinal); }
+        public override string GetDataTypeName(int inOrdinal) { return mWiden[inOrdinal] ? "BIGINT" : mInner.GetDataTypeName(inOrdinal); }
+        public override object GetValue(int inOrdinal)
+        {
+            object value = mInner.GetValue(inOrdinal);
+            return mWiden[inOrdinal] && value is int ? (object)(long)(int)value : value;
+        }
+
+        public override int GetValues(object[] inValues)
+        {
+            int count = Math.Min(inValues.Length, FieldCount);
+            for (int i = 0; i < count; i++)
+            {
+                inValues[i] = GetValue(i);
+            }
+            return count;
+        }
+
+        public override string GetName(int inOrdinal) { return mInner.GetName(inOrdinal); }
+        public override int GetOrdinal(string inName) { return mInner.GetOrdinal(inName); }
+        public override bool IsDBNull(int inOrdinal) { return mInner.IsDBNull(inOrdinal); }
+        public override bool GetBoolean(int inOrdinal) { return mInner.GetBoolean(inOrdinal); }
+        public override byte GetByte(int inOrdinal) { return mInner.GetByte(inOrdinal); }
+        public override long GetBytes(int inOrdinal, long inOffset, byte[] inBuffer, int inBufferOffset, int inLength) { return mInner.GetBytes(inOrdinal, inOffset, inBuffer, inBufferOffset, inLength); }
+        public override char GetChar(int inOrdinal) { return mInner.GetChar(inOrdinal); }
+        public override long GetChars(int inOrdinal, long inOffset, char[] inBuffer, int inBufferOffset, int inLength) { return mInner.GetChars(inOrdinal, inOffset, inBuffer, inBufferOffset, inLength); }
+        public override DateTime GetDateTime(int inOrdinal) { return mInner.GetDateTime(inOrdinal); }
+        public override decimal GetDecimal(int inOrdinal) { return mInner.GetDecimal(inOrdinal); }
+        public override double GetDouble(int inOrdinal) { return mInner.GetDouble(inOrdinal); }
+        public override float GetFloat(int inOrdinal) { return mInner.GetFloat(inOrdinal); }
+        public override Guid GetGuid(int inOrdinal) { return mInner.GetGuid(inOrdinal); }
+        public override short GetInt16(int inOrdinal) { return mInner.GetInt16(inOrdinal); }
+        public override int GetInt32(int inOrdinal) { return mInner.GetInt32(inOrdinal); }
+        public override long GetInt64(int inOrdinal) { return mInner.GetInt64(inOrdinal); }
+        public override string GetString(int inOrdinal) { return mInner.GetString(inOrdinal); }
+
+        protected override void Dispose(bool inDisposing)
+        {
+            if (inDisposing)
+            {
+                mInner.Dispose();
+            }
+            base.Dispose(inDisposing);
+        }
+    }
+
 
     public class MySqlDataAdapter : DbDataAdapter
     {

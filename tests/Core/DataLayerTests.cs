@@ -76,7 +76,7 @@ namespace HQ.Tests.Core
             ConnMgr connMgr = mDb.AdminSession();
             Query q = new Query(connMgr, "SELECT COUNT(*) FROM users", "users");
             Assert.True(q.ExecScalar() >= 1);
-            q.Reset("SELECT Active, PK_Modified, FK_Divisions FROM users WHERE " + PrimaryKey.WhereClause);
+            q.Reset("SELECT Active, PK_Modified, FK_Divisions, 0 AS DocCount FROM users WHERE " + PrimaryKey.WhereClause);
             mDb.AdminKey.AddWhereParms(q);
             DataRow row = q.Run().Rows[0];
             q.Close();
@@ -84,6 +84,7 @@ namespace HQ.Tests.Core
             Assert.IsType<byte>(row["Active"]);
             Assert.True(Query.ExtractBool(row, "Active"));
             Assert.IsType<DateTime>(row["PK_Modified"]);
+            Assert.IsType<long>(row["DocCount"]);
             Assert.Equal(connMgr.GetDivision(), new PrimaryKey(row, "FK_Divisions"));
         }
 
