@@ -303,7 +303,7 @@ CREATE TABLE reportheader (
     LogoHeight FLOAT NOT NULL DEFAULT 0
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
--- Patron kiosk: the nine request buttons (Index 1-9) for a user or everyone, the visitor screen's
+-- Patron kiosk: the nine request buttons (Index 0-8 for Shift+F1..F9) for a user or everyone, the visitor screen's
 -- messages, and staff start/stop requests for a day (Command: PatronController.EPatronCmds).
 CREATE TABLE patron_notifications (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,

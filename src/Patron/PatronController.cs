@@ -262,8 +262,8 @@ namespace HQ.Patron
                         num = num[1..];
                         al = true;
                     }
-                    // if they have a number
-                    if (num.All(c => Char.IsNumber(c)))
+                    // if they have a number (an empty slot has none)
+                    if (num.Length > 0 && num.All(c => Char.IsNumber(c)))
                     {
                         // Setup person record
                         PatronPerson pp = new PatronPerson();
@@ -292,7 +292,7 @@ namespace HQ.Patron
                         " FROM phonenums" +
                         " INNER JOIN employees ON phonenums.FK_Employees=employees.PK_Index" +
                         " LEFT JOIN users ON users.FK_Employees=employees.PK_Index" +
-                        " WHERE users.Active=@Active AND phonenums.Number IN (" + sb.ToString() + ")";
+                        " WHERE users.Active=@Active AND phonenums.Number IN (" + (sb.Length > 0 ? sb.ToString() : "NULL") + ")";
             Query q = new Query(mConnMgr, cmd, "phonenums");
             q.AddInputParameter("@Active", true);
             DataTable dt = q.Run();
@@ -442,7 +442,8 @@ namespace HQ.Patron
                 }
             }
 
-            return $"({sb.ToString()})";
+            // With no employee among the people the list is (NULL), which matches no row.
+            return sb.Length > 0 ? $"({sb.ToString()})" : "(NULL)";
         }
 
         /// <summary>
