@@ -1,6 +1,6 @@
-// AES.exe - the host program of the event server (ActionSys.ActionProcessor, which names itself
-// "AEMonitor" in its replies). The program that ran it is not in the tree; this is its shortest
-// form: log in through ConnMgr with this machine's settings, run the processor, stop on EXIT.
+// Stand-in for AES.exe, the host program of the event server (ActionSys.ActionProcessor, which
+// names itself "AEMonitor" in its replies). The program that ran it is not in the tree; this is its
+// shortest form: log in through ConnMgr with this machine's settings, run the processor, stop on EXIT.
 using System;
 using System.Data;
 using System.Diagnostics;
@@ -68,7 +68,11 @@ namespace HQ.AES
 				System.Threading.Thread.Sleep(1000);
 			}
 
+			// Stop ends the processor and its workers (each joined for up to 10 s); the timer thread
+			// may sleep up to 10 minutes before it sees the stop, so the program ends itself.
 			processor.Stop();
+			System.Threading.Thread.Sleep(15000);
+			Environment.Exit(0);
 			return 0;
 		}
 	}
