@@ -7,6 +7,9 @@ namespace HQ.Tests.Employees
     /// J35 (availability): one day of the Availability window, which saves a day only when it
     /// changed and writes its ranges as hours (9:30 = 9.5).
     /// </summary>
+    // makes controls: run with the other window tests, never beside them (two threads with windows at once
+    // hang Mono's Windows Forms)
+    [Collection(TestDatabase.kCollection)]
     public class AvailabilityRangeTests
     {
         private static DataRow Row(object inStart1, object inEnd1, object inStart2, object inEnd2)

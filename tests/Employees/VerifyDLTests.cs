@@ -8,6 +8,9 @@ namespace HQ.Tests.Employees
     /// J52 (Verify DL) and the licence swipe EditPerson and VerifyEmployee read: a Texas card's
     /// three tracks.
     /// </summary>
+    // shows the dialog: run with the other window tests, never beside them (two threads with windows at once
+    // hang Mono's Windows Forms)
+    [Collection(TestDatabase.kCollection)]
     public class VerifyDLTests
     {
         private static string Swipe(string inExpiry)

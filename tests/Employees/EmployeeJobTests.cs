@@ -1,0 +1,135 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace HQ.Tests.Employees
+{
+    /// <summary>
+    /// J23, J24, J30 through the windows as MainForm opens them, on the test database.
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class EmployeeJobTests
+    {
+        private readonly TestDatabase mDb;
+
+        public EmployeeJobTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        private static T Find<T>(Control inParent, string inName) where T : Control
+        {
+            return (T)inParent.Controls.Find(inName, true).First();
+        }
+
+        /// <summary>
+        /// Shows the form, runs inAct on its thread once it is up, then closes it.
+        /// </summary>
+        private static void Run(Form inForm, Action inAct)
+        {
+            inForm.Shown += (s, e) => inForm.BeginInvoke(new MethodInvoker(() =>
+            {
+                inAct();
+                if (!inForm.IsDisposed)
+                    inForm.Close();
+            }));
+            inForm.ShowDialog();
+        }
+
+        private static DataTable Select(ConnMgr inConnMgr, string inSql, PrimaryKey inKey)
+        {
+            Query q = new Query(inConnMgr, inSql, "employees");
+            q.AddInputParameter("@Key", inKey);
+            DataTable t = q.Run();
+            q.Close();
+            return t;
+        }
+
+        private PrimaryKey AddApplicant(ConnMgr inConnMgr, string inLastName)
+        {
+            EditEmployee edit = new EditEmployee(Employee.EClassification.eApplicant, inConnMgr, null);
+            Run(edit, () =>
+            {
+                Find<TextBox>(edit, "tb_LName").Text = inLastName;
+                Find<TextBox>(edit, "tb_FName").Text = "Robin";
+                Find<TextBox>(edit, "tb_POB").Text = "Austin TX";
+                // as the SSN box shows it once the user leaves it
+                string ssn = (100000000 + DateTime.Now.Ticks % 800000000).ToString();
+                Find<TextBox>(edit, "tb_SSN").Text = ssn.Substring(0, 3) + "-" + ssn.Substring(3, 2) + "-" + ssn.Substring(5);
+                Find<ComboBox>(edit, "cb_Gender").SelectedIndex = 1;
+                Find<ComboBox>(edit, "cb_Race").SelectedIndex = 0;
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+            Query q = new Query(inConnMgr, "SELECT PK_Index FROM employees WHERE LastName=@LastName", "employees");
+            q.AddInputParameter("@LastName", inLastName);
+            DataTable t = q.Run();
+            q.Close();
+            return new PrimaryKey(Assert.Single(t.Rows.Cast<DataRow>()));
+        }
+
+        [Fact]
+        public void AddApplicant_SavesThePersonAsAnApplyingApplicantWithHistory()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Applicantone");
+
+            DataRow row = Select(connMgr, "SELECT * FROM employees WHERE PK_Index=@Key", key).Rows[0];
+            Assert.Equal((long)Employee.EClassification.eApplicant, (long)row["Classification"]);
+            Assert.Equal((long)Employee.EStatus.eSetup, (long)row["Status"]);
+            Assert.Equal("F", row["Gender"] as string);
+            Assert.False(row.IsNull("AppDate"));
+            Assert.Equal("Austin TX", row["POB"] as string);
+
+            DataTable history = Select(connMgr, "SELECT Descr FROM history WHERE FK_Employees=@Key", key);
+            Assert.Contains(history.Rows.Cast<DataRow>(), r => (r["Descr"] as string) == "New Applicant");
+        }
+
+        [Fact]
+        public void ScheduleLeave_WritesThePendingLeaveWithItsEventAndHistory()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Leavetaker");
+
+            EditLeave edit = new EditLeave(connMgr, key);
+            Run(edit, () =>
+            {
+                edit.LeaveType = Leave.EType.eSickLeave;
+                edit.Comments = "flu";
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+
+            DataRow leave = Assert.Single(Select(connMgr, "SELECT * FROM leaves WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal((int)Leave.EType.eSickLeave, (int)leave["Type"]);
+            Assert.Equal(Leave.EStatus.ePending, (Leave.EStatus)(int)leave["Status"]);
+            Assert.Equal("flu", leave["Comments"] as string);
+
+            DataRow evt = Assert.Single(Select(connMgr, "SELECT * FROM actions_events WHERE OwnerKey=@Key AND Event=" + (int)Employee.EEvents.eLeaveScheduled, key).Rows.Cast<DataRow>());
+            Assert.Equal((long)leave["PK_Index"], Convert.ToInt64(evt["ForeignKey"]));
+            Assert.Contains(Select(connMgr, "SELECT Descr FROM history WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>(),
+                r => (r["Descr"] as string).StartsWith("Scheduled " + Leave.TypeName(Leave.EType.eSickLeave)));
+        }
+
+        [Fact]
+        public void EmployeeList_ShowsThePeopleTheQueryFinds()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            AccessControl.Init(connMgr);
+            AddApplicant(connMgr, "Listedperson");
+
+            EmployeeList list = new EmployeeList(connMgr, null);
+            ListView lv = Find<ListView>(list, "lv_Employees");
+            Run(list, () =>
+            {
+                DateTime until = DateTime.Now.AddSeconds(20);
+                while (DateTime.Now < until && !lv.Items.Cast<ListViewItem>().Any(i => i.Text == "Listedperson"))
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(100);
+                }
+            });
+            Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "Listedperson");
+        }
+    }
+}
