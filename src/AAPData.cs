@@ -203,7 +203,7 @@ namespace HQ
             }
 
             // Set the ethnicity of the employee
-            PrimaryKey lEtKey = new PrimaryKey((long)(int)lTable.Rows[0]["Race"], PrimaryKey.EOwner.eUnknown);
+            PrimaryKey lEtKey = new PrimaryKey(Convert.ToInt64(lTable.Rows[0]["Race"]), PrimaryKey.EOwner.eUnknown);
             foreach (SCheckBoxMap lMap in mCBMap)
             {
                 if (lMap.mType == Employee.EAAPType.eRace && lMap.mTypeKey == lEtKey)

@@ -749,7 +749,7 @@ namespace HQ
 
 			if (row.IsNull("Race") == false)
 			{
-				long raceKey = (int) row[ "Race" ];
+				long raceKey = Convert.ToInt64(row[ "Race" ]);
 				foreach (PKListItem item in cb_Race.Items)
 				{
 					if (item.Key == raceKey)

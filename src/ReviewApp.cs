@@ -258,7 +258,7 @@ namespace HQ
 
 			if (!tableData.IsNull("Race"))
 			{
-				PrimaryKey		raceKey = new PrimaryKey((long)(int)tableData["Race"],PrimaryKey.EOwner.eUnknown);
+				PrimaryKey		raceKey = new PrimaryKey(Convert.ToInt64(tableData["Race"]),PrimaryKey.EOwner.eUnknown);
 
 				foreach (PKListItem raceItem in this.cb_Race.Items)
 				{

@@ -499,7 +499,7 @@ public class EthnicDiversity : Form
 	            // A missing race falls back to key 1 and a missing EEO category to key 9, so those
 	            // people are counted only if a race column or category row with that key is on the
 	            // grid.
-	            PrimaryKey  colKey = row.IsNull("Race") ? race_null : new PrimaryKey((long) (int) row["Race"],PrimaryKey.EOwner.eUnknown);
+	            PrimaryKey  colKey = row.IsNull("Race") ? race_null : new PrimaryKey(Convert.ToInt64(row["Race"]),PrimaryKey.EOwner.eUnknown);
 	            RowMap  foundRow = null;
 	            PrimaryKey  rowKey = row.IsNull("FK_EEOCategory") ? eeo_null : new PrimaryKey(row, "FK_EEOCategory", PrimaryKey.EOwner.eUnknown);
 	            foreach (ColMap map in mRaces)
