@@ -781,7 +781,8 @@ CREATE TABLE empfringetypes (
 
 -- Lists the program reads but has no window to edit. Race: the EEO race/ethnicity categories
 -- (an employee cannot be saved without one); EEO-1 job categories for titles; the title the
--- code names (Security Officer) and one rank so Rank and Title has something to offer.
+-- code names (Security Officer) and one rank so Rank and Title has something to offer; the
+-- reasons Schedule Interview offers (empinterviewtypes has no editor either).
 INSERT race (Descr, SortOrder) VALUES ('Hispanic or Latino','1'), ('White','2'), ('Black or African American','3'),
     ('Native Hawaiian or Other Pacific Islander','4'), ('Asian','5'), ('American Indian or Alaska Native','6'),
     ('Two or More Races','7');
@@ -791,3 +792,5 @@ INSERT eeocategories (Descr, SortOrder) VALUES ('Executive/Senior Level Official
     ('Laborers and Helpers','9'), ('Service Workers','10');
 INSERT titles (Descr, FK_EEOCategory, CanSchedule, EmpDefault) VALUES ('Security Officer', 10, 1, 1);
 INSERT ranks (Descr) VALUES ('Officer');
+INSERT empinterviewtypes (Descr) VALUES ('First interview'), ('Second interview'), ('Reference check'),
+    ('Rehire review');
