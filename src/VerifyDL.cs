@@ -91,27 +91,36 @@ namespace HQ
 
 		private void b_Verify_Click(object sender, EventArgs e)
 		{
-			string[] fields = ParseScanData(t_Scan.Text.Trim());
+			bool expired;
+			l_Result.Text = Describe(t_Scan.Text.Trim(), DateTime.Today, out expired);
+			l_Result.ForeColor = expired ? Color.Red : Color.DarkGreen;
+			t_Scan.SelectAll();
+		}
+
+		/// <summary>
+		/// What the window shows for a swipe on a given day: holder, address, licence number and
+		/// expiry (EXPIRED once past), birth date and age; an unreadable swipe says so and counts
+		/// as expired (shown in red).
+		/// </summary>
+		public static string Describe(string inSwipe, DateTime inToday, out bool outExpired)
+		{
+			string[] fields = ParseScanData(inSwipe);
 			if (fields == null)
 			{
-				l_Result.ForeColor = Color.Red;
-				l_Result.Text = "The scan is not a readable driver licence.";
-				return;
+				outExpired = true;
+				return "The scan is not a readable driver licence.";
 			}
 			DateTime dob = new DateTime(int.Parse(fields[10].Substring(0, 4)), int.Parse(fields[10].Substring(4, 2)), int.Parse(fields[10].Substring(6, 2)));
 			// A licence is good through the last day of its expiration month.
 			DateTime expires = new DateTime(2000 + int.Parse(fields[8].Substring(0, 2)), int.Parse(fields[8].Substring(2, 2)), 1).AddMonths(1).AddDays(-1);
-			int age = DateTime.Today.Year - dob.Year;
-			if (DateTime.Today < dob.AddYears(age))
+			int age = inToday.Year - dob.Year;
+			if (inToday < dob.AddYears(age))
 				age--;
-			bool expired = expires < DateTime.Today;
-
-			l_Result.ForeColor = expired ? Color.Red : Color.DarkGreen;
-			l_Result.Text = string.Format("{0}, {1} {2}\r\n{3}\r\n{4}, {5} {6}\r\nLicence {7} ({8}) expires {9}{10}\r\nBorn {11} (age {12})",
+			outExpired = expires < inToday;
+			return string.Format("{0}, {1} {2}\r\n{3}\r\n{4}, {5} {6}\r\nLicence {7} ({8}) expires {9}{10}\r\nBorn {11} (age {12})",
 				fields[0], fields[1], fields[2], fields[3], fields[4], fields[5], fields[6],
-				fields[7], fields[5], expires.ToShortDateString(), expired ? " - EXPIRED" : "",
+				fields[7], fields[5], expires.ToShortDateString(), outExpired ? " - EXPIRED" : "",
 				dob.ToShortDateString(), age);
-			t_Scan.SelectAll();
 		}
 
 		private void InitializeComponent()

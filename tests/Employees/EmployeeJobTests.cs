@@ -25,17 +25,23 @@ namespace HQ.Tests.Employees
         }
 
         /// <summary>
-        /// Shows the form, runs inAct on its thread once it is up, then closes it.
+        /// Shows the form (not modal: nothing here waits on a dialog), runs inAct once it is up,
+        /// then closes it.
         /// </summary>
         private static void Run(Form inForm, Action inAct)
         {
-            inForm.Shown += (s, e) => inForm.BeginInvoke(new MethodInvoker(() =>
+            inForm.Show();
+            Application.DoEvents();
+            try
             {
                 inAct();
+            }
+            finally
+            {
                 if (!inForm.IsDisposed)
                     inForm.Close();
-            }));
-            inForm.ShowDialog();
+                Application.DoEvents();
+            }
         }
 
         private static DataTable Select(ConnMgr inConnMgr, string inSql, PrimaryKey inKey)

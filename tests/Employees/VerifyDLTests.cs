@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using Xunit;
 
 namespace HQ.Tests.Employees
@@ -8,9 +7,7 @@ namespace HQ.Tests.Employees
     /// J52 (Verify DL) and the licence swipe EditPerson and VerifyEmployee read: a Texas card's
     /// three tracks.
     /// </summary>
-    // shows the dialog: run with the other window tests, never beside them (two threads with windows at once
-    // hang Mono's Windows Forms)
-    [Collection(TestDatabase.kCollection)]
+    // no window: the text comes from VerifyDL.Describe, which the window shows as it is
     public class VerifyDLTests
     {
         private static string Swipe(string inExpiry)
@@ -22,17 +19,10 @@ namespace HQ.Tests.Employees
 
         private static string Verify(string inSwipe)
         {
-            using (VerifyDL dlg = new VerifyDL())
-            {
-                ((TextBox)dlg.Controls.Find("t_Scan", false)[0]).Text = inSwipe;
-                dlg.Shown += (s, e) => dlg.BeginInvoke(new MethodInvoker(() =>
-                {
-                    ((Button)dlg.Controls.Find("b_Verify", false)[0]).PerformClick();
-                    dlg.Close();
-                }));
-                dlg.ShowDialog();
-                return dlg.Controls.Find("l_Result", false)[0].Text;
-            }
+            bool expired;
+            string text = VerifyDL.Describe(inSwipe, DateTime.Today, out expired);
+            Assert.Equal(expired, text.Contains("EXPIRED") || text.Contains("not a readable"));
+            return text;
         }
 
         [Fact]
