@@ -608,7 +608,7 @@ CREATE TABLE lm_emps (
     CheckReceived DATETIME NULL,
     CheckRequested DATETIME NULL,
     DateAdded DATETIME NULL,
-    FeeTotal FLOAT NULL,
+    FeeTotal FLOAT NOT NULL DEFAULT 0,
     FingerprintsOnly TINYINT UNSIGNED NOT NULL DEFAULT 0,
     LicExp DATETIME NULL,
     LicExpCat INT NOT NULL DEFAULT 0,
