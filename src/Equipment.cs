@@ -276,6 +276,9 @@ namespace HQ
 
                 case EEvents.eRestored:
                     return "Restored";
+
+                case EEvents.eInventory:
+                    return "Inventory";
             }
 
             return "Unknown";
