@@ -179,7 +179,9 @@ namespace HQ
             PrimaryKey user = inConnMgr.UserKey;
             List<PrimaryKey> divs = inConnMgr.GetAllDivisionsForEmployee(inItemOwner == PrimaryKey.EOwner.eEmployee ?
                 inItemKey : inConnMgr.GetLinkedEmployeeKeyForUser());
-            string divstr = PrimaryKey.BuildList(divs);
+            // With no divisions (a user linked to no employee) the list is (NULL): "IN ()" is not
+            // valid SQL, and IN (NULL) matches no division, so only undivided templates load.
+            string divstr = divs.Count > 0 ? PrimaryKey.BuildList(divs) : "(NULL)";
 
             string q = "SELECT checklist_templates.* FROM checklist_templates LEFT JOIN checklist_templatedeps ON checklist_templatedeps.DepTemplate=checklist_templates.PK_Index " +
                 "WHERE Deprecated=@Deprecated " +
@@ -239,7 +241,7 @@ namespace HQ
                     if (examiner != null)
                     {
                         divs = inConnMgr.GetAllDivisionsForEmployee(examiner);
-                        divstr = PrimaryKey.BuildList(divs);
+                        divstr = divs.Count > 0 ? PrimaryKey.BuildList(divs) : "(NULL)";
                         TemplateLoadItem.Add(loaditems, PrimaryKey.EOwner.eTestExaminer, examiner);
                     }
                     TemplateLoadItem.Add(loaditems, PrimaryKey.EOwner.eClient, new PrimaryKey(dr["FK_Clients"]));
