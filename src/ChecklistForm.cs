@@ -156,9 +156,10 @@ namespace HQ
             if (inTitle != null)
                 Text = inTitle;
             mControl = new ChecklistUserControl(inConnMgr, inItemOwner, inItemKey);
-            mControl.Location = new Point(0, 0);
-            mControl.Size = new Size(sc_Checklist.Panel1.Width, sc_Checklist.Panel1.Height);
-            mControl.Anchor = AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right | AnchorStyles.Bottom;
+            // The checklist fills the first panel. The split's panels get their sizes only when it
+            // lays out (under Mono after this constructor), so a size copied from the panel here
+            // was 0 x 0 and the anchored list stayed invisible; docking follows the panel.
+            mControl.Dock = DockStyle.Fill;
             sc_Checklist.Panel1.Controls.Add(mControl);
 
             if (inControllingForm != null)
