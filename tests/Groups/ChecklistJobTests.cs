@@ -1,0 +1,122 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Xunit;
+
+namespace HQ.Tests.Groups
+{
+    /// <summary>
+    /// J70-J71: a checklist template designed in ChecklistEditor for a group's checklist field, and
+    /// a member's checklist worked in ChecklistForm. The session's user is linked to no employee,
+    /// as the first user make-db creates.
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class ChecklistJobTests
+    {
+        private readonly TestDatabase mDb;
+
+        public ChecklistJobTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        /// <summary>
+        /// Runs inWork inside a message loop, as a click handler runs in the program, and gives
+        /// back what it returned.
+        /// </summary>
+        private static T InUI<T>(Func<Task<T>> inWork)
+        {
+            T result = default(T);
+            Exception error = null;
+            using (Form host = new Form())
+            {
+                host.Shown += async (s, e) =>
+                {
+                    try
+                    {
+                        result = await inWork();
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ex;
+                    }
+                    host.Close();
+                };
+                Application.Run(host);
+            }
+            if (error != null)
+            {
+                throw new Exception("in the message loop: " + error.Message, error);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The Checklist Editor of a group field: Add Top, name the item, Save.
+        /// </summary>
+        private static void DefineItem(ConnMgr inConnMgr, PrimaryKey inField, string inName)
+        {
+            using (ChecklistEditor editor = new ChecklistEditor(inConnMgr, PrimaryKey.EOwner.eGroupField, inField))
+            {
+                GroupsData.Click(editor, "b_AddTop");
+                GroupsData.Find<TextBox>(editor, "t_Name").Text = inName;
+                GroupsData.Find<Button>(editor, "b_Save").PerformClick();
+            }
+        }
+
+        private static PrimaryKey ChecklistField(ConnMgr inConnMgr, out PrimaryKey outGroup)
+        {
+            outGroup = HQ.Groups.CreateGroup(inConnMgr, "Onboarding " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "Ops");
+            return HQ.Groups.CreateCustomField(inConnMgr, "Onboard", HQ.Groups.EFieldType.eChecklist, 0, 100, outGroup, null);
+        }
+
+        [Fact]
+        public void Editor_SavesTheFieldsTemplate()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey field = ChecklistField(connMgr, out PrimaryKey group);
+
+            DefineItem(connMgr, field, "Collect ID");
+
+            DataRow[] rows = GroupsData.Rows(connMgr, "SELECT * FROM checklist_templates WHERE FO_Owner=@O AND FK_Owner=@K",
+                "@O", (int)PrimaryKey.EOwner.eGroupField, "@K", field);
+            Assert.Single(rows);
+            Assert.Equal("Collect ID", rows[0]["Name"]);
+            // "Due immediately" has no period.
+            Assert.True(rows[0].IsNull("DuePeriod"));
+        }
+
+        [Fact]
+        public void MembersChecklist_ShowsTheTemplateAndCompletingItFillsTheField()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey field = ChecklistField(connMgr, out PrimaryKey group);
+            DefineItem(connMgr, field, "Collect ID");
+            PrimaryKey member = HQ.Groups.AddGroupMem(connMgr, group, GroupsData.NewEmployee(connMgr, "Bob", "Baker", Employee.EStatus.eActive));
+            PrimaryKey memberField = HQ.Groups.SetCustomField(connMgr, field, member, "");
+
+            string[] shown = InUI(async () =>
+            {
+                ChecklistForm form = await ChecklistForm.GetChecklist(connMgr, null, PrimaryKey.EOwner.eGroupMemField, memberField, true, new Point(0, 0));
+                ListView list = GroupsData.Find<ListView>(form, "lv_Checklist");
+                string[] texts = list.Items.Cast<ListViewItem>().SelectMany(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>()).Select(s => s.Text).ToArray();
+                list.Items[0].Selected = true;
+                await form.ChecklistMgr.MarkComplete();
+                form.Close();
+                return texts;
+            });
+
+            Assert.Contains("Collect ID", shown);
+            DataRow[] items = GroupsData.Rows(connMgr, "SELECT * FROM checklist WHERE FO_Item=@O AND FK_Item=@K",
+                "@O", (int)PrimaryKey.EOwner.eGroupMemField, "@K", memberField);
+            Assert.Single(items);
+            Assert.Equal((int)DynamicChecklist.EStatus.eComplete, Convert.ToInt32(items[0]["Status"]));
+            Assert.False(items[0].IsNull("DateCompleted"));
+            // With nothing left open the member's field reads Complete.
+            Assert.Equal("Complete", HQ.Groups.GetFieldValue(connMgr, field, member, (string)null));
+        }
+    }
+}
