@@ -58,6 +58,16 @@ namespace HQ.Tests.Administration
             return connMgr;
         }
 
+        /// <summary>
+        /// The MariaDB account a test made is a server-wide one: it goes again at the end.
+        /// </summary>
+        private void DropAccount(string inLogin)
+        {
+            NonQuery nq = new NonQuery(mDb.AdminSession(), "DROP USER IF EXISTS '" + inLogin + "'@'%'");
+            nq.Run();
+            nq.Close();
+        }
+
         private bool CanConnect(string inLogin, string inPassword)
         {
             // the same server under another name: connections not taken from the pool of the
@@ -77,6 +87,8 @@ namespace HQ.Tests.Administration
         {
             string login = "hqtests_pw" + Guid.NewGuid().ToString("N").Substring(0, 6);
             ConnMgr connMgr = NewUser(login, "old-pw-1");
+            try
+            {
 
             using (ChangePassword dialog = new ChangePassword(connMgr))
             {
@@ -94,6 +106,11 @@ namespace HQ.Tests.Administration
             string hash = q.Run().Rows[0]["UserPassword"] as string;
             q.Close();
             Assert.True(BCrypt.Net.BCrypt.Verify("new-pw-2", hash));
+            }
+            finally
+            {
+                DropAccount(login);
+            }
         }
 
         [Fact]
@@ -129,7 +146,9 @@ namespace HQ.Tests.Administration
         [Fact]
         public void SettingsDialogStoresTheToolbarChoices()
         {
-            ConnMgr connMgr = NewUser("hqtests_set" + Guid.NewGuid().ToString("N").Substring(0, 6), "set-pw-1");
+            string login = "hqtests_set" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            ConnMgr connMgr = NewUser(login, "set-pw-1");
+            DropAccount(login);
             // after login UpdateToolbar has read the settings (Settings keeps them for the process)
             Settings.GetSetting(connMgr, Settings.kTBEmployees).Wait();
             using (EditSettings dialog = new EditSettings(connMgr))
