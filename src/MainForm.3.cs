@@ -191,6 +191,7 @@ namespace HQ
         b_TimeClock.Enabled = true; /* allow use in lieu of credentials */
         b_TimeClock.Visible = ( ( await Settings.GetSetting( mConnMgr, "TB TIMECLOCK" ) ) == Settings.EValue.eShow );
         mi_EmpDeductions.Enabled = mConnMgr.Allows( Permissions.kAccounting );
+        mi_ARPRAnalysis.Enabled = mConnMgr.Allows( Permissions.kAccounting );
         mi_ProcessTWCFile.Enabled = mConnMgr.Allows( Permissions.kAccounting );
         mi_DirectDepositConverter.Enabled = mConnMgr.Allows( Permissions.kAccounting );
         payrollStatisticsReportToolStripMenuItem.Enabled = mConnMgr.Allows( Permissions.kAccounting );

@@ -152,6 +152,7 @@ namespace HQ
             this.accountingToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.payrollStatisticsReportToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.mi_EmpDeductions = new System.Windows.Forms.ToolStripMenuItem();
+            this.mi_ARPRAnalysis = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItem7 = new System.Windows.Forms.ToolStripSeparator();
             this.mi_EditCharges = new System.Windows.Forms.ToolStripMenuItem();
             this.mi_ChargeReport = new System.Windows.Forms.ToolStripMenuItem();
@@ -1117,6 +1118,7 @@ namespace HQ
             this.accountingToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.payrollStatisticsReportToolStripMenuItem,
             this.mi_EmpDeductions,
+            this.mi_ARPRAnalysis,
             this.toolStripMenuItem7,
             this.mi_EditCharges,
             this.mi_ChargeReport,
@@ -1139,6 +1141,12 @@ namespace HQ
             this.mi_EmpDeductions.Name = "mi_EmpDeductions";
             resources.ApplyResources(this.mi_EmpDeductions, "mi_EmpDeductions");
             this.mi_EmpDeductions.Click += new System.EventHandler(this.mi_EmpDeductions_Click);
+            // 
+            // mi_ARPRAnalysis
+            // 
+            this.mi_ARPRAnalysis.Name = "mi_ARPRAnalysis";
+            resources.ApplyResources(this.mi_ARPRAnalysis, "mi_ARPRAnalysis");
+            this.mi_ARPRAnalysis.Click += new System.EventHandler(this.mi_ARPRAnalysis_Click);
             // 
             // toolStripMenuItem7
             // 

@@ -13,6 +13,9 @@ namespace HQ
     /// </summary>
     public partial class MainForm : Form
     {
+        // Utilities > Accounting > AR/PR Analysis: its handler (MainForm.5) had no menu item.
+        private ToolStripMenuItem mi_ARPRAnalysis;
+
         #region Show windows
 
         protected void ShowBadgingWindow()

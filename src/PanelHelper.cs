@@ -77,7 +77,20 @@ namespace HQ
 			inPanel.AutoScrollPosition = new System.Drawing.Point(0, 0);
 			inPanel.Controls.Add(inControl);
 			inPanel.Controls.SetChildIndex(inControl, inIndex < 0 ? inPanel.Controls.Count - 1 : inIndex);
-			ReorderControls(inPanel);
+			if (inPanel.Visible)
+			{
+				ReorderControls(inPanel);
+			}
+			else
+			{
+				// Before the panel is shown every control reports Visible false, so all are stacked.
+				int yLoc = 0;
+				foreach (Control control in inPanel.Controls)
+				{
+					control.Top = yLoc;
+					yLoc += control.Height;
+				}
+			}
 			inPanel.AutoScrollPosition = new System.Drawing.Point(-scroll.X, -scroll.Y);
 			if (inFocus)
 			{
