@@ -1159,7 +1159,12 @@ namespace HQ
             else if (html.Contains("{Body}"))
                 combineEmails = false;
 
-            SmtpClient smtpClient = new SmtpClient(inConnMgr.GetServerValue("MAIL_SMTPServer", "smtp.mailhost.example"));
+            // The port comes from MAIL_SMTPPort as in EmailManager (25 when it is missing or not a
+            // number).
+            int smtpPort;
+            if (!int.TryParse(inConnMgr.GetServerValue("MAIL_SMTPPort", "25"), out smtpPort))
+                smtpPort = 25;
+            SmtpClient smtpClient = new SmtpClient(inConnMgr.GetServerValue("MAIL_SMTPServer", "smtp.mailhost.example"), smtpPort);
             smtpClient.Credentials = new NetworkCredential(inConnMgr.GetServerValue("MAIL_Username", "mailer@mailhost.example"), inConnMgr.GetServerValue("MAIL_Password", "<password>"));
             // The shared message is addressed to the sender, with recipients only in BCC so they
             // cannot see each other.

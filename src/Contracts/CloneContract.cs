@@ -1321,6 +1321,11 @@ namespace HQ.Contracts
         {
             LOG("Cloning permanent assignments");
 
+            // Permanent assignments hang off shifts (and their assignments); with no shifts cloned
+            // there are none to copy, and the WHERE clause below would be empty.
+            if (mShifts == null || mShifts.Count == 0)
+                return true;
+
             string sql = "SELECT sch_permassignments.* FROM sch_permassignments WHERE ";
             sql += CreateSQL(mShifts, "FK_Shifts", "");
             sql += CreateSQL(mAssignments, "FK_Assignments", " OR ");
@@ -1490,6 +1495,15 @@ namespace HQ.Contracts
                 // then get a null FK_PayRates from GetNewKey.
                 m.mNew = CreateOnePayRate(r, nq);
                 payrate_map.Add(m);
+            }
+
+            // With no pay rates there is nothing under them to copy (and an empty key list would
+            // leave the WHERE clauses below empty).
+            if (payrate_map.Count == 0)
+            {
+                q.Close();
+                nq.Close();
+                return true;
             }
 
             // Benefits, vacations, holidays and shift differentials are copied under the new pay

@@ -32,14 +32,13 @@ namespace HQ.Tests.Clients
         {
             ConnMgr connMgr = mDb.AdminSession();
             string name = "Guard services " + Guid.NewGuid().ToString("N").Substring(0, 6);
-            using (DefineNAICSGroups groups = new DefineNAICSGroups(connMgr))
+            // Add Group opens EditNAICSGroup for a new group (null key); Save writes it
+            using (EditNAICSGroup edit = new EditNAICSGroup(connMgr, null))
             {
-                groups.Show();
-                ClientsData.Answering<EditNAICSGroup>(edit =>
-                {
-                    ClientsData.Find<TextBox>(edit, "t_Name").Text = name;
-                    ClientsData.Find<Button>(edit, "b_Save").PerformClick();
-                }, () => ClientsData.Find<Button>(groups, "b_AddGroup").PerformClick());
+                edit.Show();
+                ClientsData.Find<TextBox>(edit, "t_Name").Text = name;
+                ClientsData.Click(edit, "b_Save");
+                Assert.Equal(DialogResult.OK, edit.DialogResult);
             }
 
             DataRow row = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM naics WHERE Name=@Name", "@Name", name));

@@ -1,0 +1,233 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace HQ.Tests.Clients
+{
+    /// <summary>
+    /// The client, contract, site and post jobs as the user does them from the client window:
+    /// J75 add a client and its contact (EditClient, EditContact); J76 add a contract of a type
+    /// (NewContractType -> GeneralContract with SecurityContract); J77 its site and post (EditSite,
+    /// EditPost); J83 a new contract based on an old one (NewContractType "based on" ->
+    /// CloneContract). The dialogs the windows open modal are opened here modeless, with what the
+    /// window hands them.
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class ClientJobTests : IDisposable
+    {
+        private readonly TestDatabase mDb;
+        private readonly ClientsData.UnexpectedBoxes mBoxes = new ClientsData.UnexpectedBoxes();
+
+        public ClientJobTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        public void Dispose()
+        {
+            mBoxes.Dispose();
+        }
+
+        private static string Tag()
+        {
+            return Guid.NewGuid().ToString("N").Substring(0, 6);
+        }
+
+        [Fact]
+        public void J75_NewClient_ThenItsContact_SavesTheClientItsContactAndTheLink()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string name = "Acme Storage " + Tag();
+
+            using (EditClient edit = new EditClient(connMgr, null, Client.EClassification.eClient))
+            {
+                edit.Show();
+                ClientsData.Find<TextBox>(edit, "tb_Name").Text = name;
+                ClientsData.Find<TextBox>(edit, "t_Prefix").Text = "AS";
+                ClientsData.Click(edit, "b_Save");
+            }
+            PrimaryKey saved = new PrimaryKey(Assert.Single(ClientsData.Rows(connMgr, "SELECT PK_Index FROM clients WHERE Name=@Name", "@Name", name)), PrimaryKey.EOwner.eClient);
+
+            // Add Contact on the saved client opens EditContact for the client itself
+            using (EditContact dlg = new EditContact(connMgr, PrimaryKey.EOwner.eClient, saved))
+            {
+                dlg.Show();
+                ClientsData.Find<TextBox>(dlg, "tb_FName").Text = "Rita";
+                ClientsData.Find<TextBox>(dlg, "tb_LName").Text = "Ames";
+                ClientsData.Find<TextBox>(dlg, "tb_Title").Text = "Facilities";
+                ClientsData.Click(dlg, "b_Save");
+            }
+
+            // the client window lists the contact
+            using (EditClient again = new EditClient(saved, connMgr, null))
+            {
+                again.Show();
+                ListView contacts = ClientsData.Find<ListView>(again, "lv_Contacts");
+                ClientsData.WaitUntil(() => contacts.Items.Cast<ListViewItem>().Any(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text.Contains("Ames"))));
+            }
+
+            DataRow client = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM clients WHERE Name=@Name", "@Name", name));
+            Assert.Equal("AS", client["Prefix"]);
+            Assert.Equal(200L /* Client.EStatus.eActive */, Convert.ToInt64(client["Status"]));
+            Assert.Equal(0L /* Client.EClassification.eClient */, Convert.ToInt64(client["Classification"]));
+            Assert.Equal(connMgr.GetDivision().Index, Convert.ToInt64(client["FK_Divisions"]));
+            PrimaryKey clientKey = new PrimaryKey(client, PrimaryKey.EOwner.eClient);
+
+            DataRow contact = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contacts WHERE FK_Clients=@C", "@C", clientKey));
+            Assert.Equal("Rita", contact["FName"]);
+            Assert.Equal("Facilities", contact["Title"]);
+            DataRow link = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contact_links WHERE FK_Contacts=@K", "@K", contact["PK_Index"]));
+            Assert.Equal(clientKey.Index, Convert.ToInt64(link["FK_LinkLoc"]));
+            Assert.Equal((long)PrimaryKey.EOwner.eClient, Convert.ToInt64(link["FO_LinkLoc"]));
+
+            Assert.NotEmpty(ClientsData.Rows(connMgr, "SELECT * FROM history WHERE FK_Clients=@C", "@C", clientKey));
+        }
+
+        [Fact]
+        public void J76_J77_SecurityContract_FromTheClient_WithASiteAndAPost()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey client = ClientsData.NewClient(connMgr, "Contract Client " + tag);
+
+            // Add Contract: the type of contract (NewContractType), then the contract window of
+            // that type (GeneralContract.NewContractForm, as EditClient.DoAddContract opens it)
+            Contract.EContractType type;
+            using (NewContractType dlg = new NewContractType(connMgr, client))
+            {
+                dlg.Show();
+                ClientsData.Click(dlg, "rb_Type0");   // Security
+                Assert.False(dlg.IsBasedOn);
+                type = dlg.ContractType;
+                ClientsData.Click(dlg, "b_Create");
+            }
+            Assert.Equal(Contract.EContractType.eSecurity, type);
+
+            GeneralContract contract = GeneralContract.NewContractForm(connMgr, client, type, null);
+            try
+            {
+                ClientsData.Find<TextBox>(contract, "t_Name").Text = "Guard Services " + tag;
+                ClientsData.Find<TextBox>(contract, "t_MaxHours").Text = "160";
+
+                // Add Site saves the new contract first and opens EditSite
+                ClientsData.Click(contract, "b_AddSite");
+                PrimaryKey contractKey = contract.ContractKey;
+                Assert.NotNull(contractKey);
+                PrimaryKey siteKey;
+                using (EditSite site = Application.OpenForms.OfType<EditSite>().Last(f => f.SiteKey == null))
+                {
+                    ClientsData.Find<TextBox>(site, "t_Name").Text = "North Gate " + tag;
+                    ClientsData.Click(site, "b_Save");
+                    siteKey = site.SiteKey;
+                }
+                Assert.NotNull(siteKey);
+
+                // Add Post on the site opens EditPost for it
+                using (EditPost post = new EditPost(connMgr, siteKey, contractKey, DateTime.Today))
+                {
+                    post.Show();
+                    ClientsData.Find<TextBox>(post, "t_Name").Text = "Gate Officer";
+                    ClientsData.Find<TextBox>(post, "t_PIN").Text = "07";
+                    ClientsData.Click(post, "b_Save");
+                }
+
+                // the contract window lists the saved site
+                ListView sites = ClientsData.Find<ListView>(contract, "lv_Sites");
+                ClientsData.WaitUntil(() => sites.Items.Cast<ListViewItem>().Any(i => i.Text == "North Gate " + tag));
+
+                ClientsData.Click(contract, "b_Save");
+                Assert.Equal(DialogResult.OK, contract.DialogResult);
+
+                DataRow c = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contracts WHERE PK_Index=@K", "@K", contractKey));
+                Assert.Equal("Guard Services " + tag, c["Name"]);
+                Assert.Equal(client.Index, Convert.ToInt64(c["FK_Clients"]));
+                Assert.Equal(0L /* EContractType.eSecurity */, Convert.ToInt64(c["ContractType"]));
+                Assert.Equal(-1L /* EStatus.ePending, the first status */, Convert.ToInt64(c["Status"]));
+                Assert.Equal(160L, Convert.ToInt64(c["MaxHours"]));
+                Assert.Contains(ClientsData.Rows(connMgr, "SELECT Descr FROM history WHERE FK_Clients=@C", "@C", client),
+                    r => (string)r["Descr"] == "Contract Created");
+
+                DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", contractKey));
+                Assert.Equal("North Gate " + tag, s["Name"]);
+                Assert.Equal(1L /* Site.EStatus.eActive */, Convert.ToInt64(s["Status"]));
+                DataRow p = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM posts WHERE FK_Sites=@S", "@S", s["PK_Index"]));
+                Assert.Equal("Gate Officer", p["Name"]);
+                Assert.Equal("07", p["PIN"]);
+            }
+            finally
+            {
+                foreach (Form f in Application.OpenForms.OfType<GeneralContract>().Cast<Form>().Concat(Application.OpenForms.OfType<EditSite>()).ToList())
+                    f.Close();
+            }
+
+            // the client window (opened again) lists the contract
+            using (EditClient again = new EditClient(client, connMgr, null))
+            {
+                again.Show();
+                ListView contracts = ClientsData.Find<ListView>(again, "lv_Contracts");
+                ClientsData.WaitUntil(() => contracts.Items.Count > 0);
+                Assert.Contains(contracts.Items.Cast<ListViewItem>(), i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text == "Guard Services " + tag));
+            }
+        }
+
+        [Fact]
+        public void J83_NewContractBasedOnAnOld_ClonesItWithItsSitesAndPosts()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey client = ClientsData.NewClient(connMgr, "Clone Client " + tag);
+            PrimaryKey oldContract = ClientsData.Insert(connMgr, "contracts", "FK_Clients", client, "Name", "Year One " + tag,
+                "Status", 0, "ContractType", 0, "StartDate", DateTime.Today.AddYears(-1), "EndDate", DateTime.Today.AddDays(10),
+                "FK_Divisions", connMgr.GetDivision());
+            PrimaryKey site = ClientsData.NewSite(connMgr, oldContract, "Main Lobby");
+            ClientsData.Insert(connMgr, "posts", "FK_Sites", site, "Name", "Lobby Desk", "PIN", "01",
+                "StartDate", DateTime.Today.AddYears(-1));
+            PrimaryKey newContract = null;
+
+            // Add Contract, based on the old one (NewContractType), opens CloneContract on it
+            PrimaryKey basedOn;
+            using (NewContractType dlg = new NewContractType(connMgr, client))
+            {
+                dlg.Show();
+                ClientsData.Click(dlg, "rb_Type0");
+                ClientsData.Find<CheckBox>(dlg, "c_BasedOn").Checked = true;
+                ClientsData.Find<ComboBox>(dlg, "cb_BasedOn").SelectedValue = oldContract.Index;
+                Assert.True(dlg.IsBasedOn);
+                basedOn = dlg.BasedOn;
+                ClientsData.Click(dlg, "b_Create");
+            }
+            Assert.Equal(oldContract.Index, basedOn.Index);
+
+            using (HQ.Contracts.CloneContract clone = new HQ.Contracts.CloneContract(connMgr, basedOn))
+            {
+                clone.Show();
+                ClientsData.Find<TextBox>(clone, "t_Descr").Text = "Year Two " + tag;
+                ClientsData.Find<CheckBox>(clone, "c_ActiveSites").Checked = true;
+                ClientsData.Find<CheckBox>(clone, "c_Posts").Checked = true;
+                ClientsData.Click(clone, "b_Clone");
+                // the clone runs on a thread and closes the window when done
+                ClientsData.WaitUntil(() => clone.DialogResult == DialogResult.OK, 60);
+                newContract = clone.ContractKey;
+            }
+            Assert.NotNull(newContract);
+
+            // the new contract opens in its window (GeneralContract.CloneContract)
+            GeneralContract opened = GeneralContract.OpenContractForm(connMgr, newContract, null);
+            Assert.Equal("Year Two " + tag, opened.ContractName);
+            opened.Close();
+
+            DataRow c = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contracts WHERE PK_Index=@K", "@K", newContract));
+            Assert.Equal(client.Index, Convert.ToInt64(c["FK_Clients"]));
+            Assert.Equal(DateTime.Today.AddDays(11), ((DateTime)c["StartDate"]).Date);   // the day after the old one ends
+            DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", newContract));
+            Assert.Equal("Main Lobby", s["Name"]);
+            Assert.NotEqual(site.Index, Convert.ToInt64(s["PK_Index"]));
+            DataRow p = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM posts WHERE FK_Sites=@S", "@S", s["PK_Index"]));
+            Assert.Equal("Lobby Desk", p["Name"]);
+            // the old contract keeps its own
+            Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", oldContract));
+        }
+    }
+}
