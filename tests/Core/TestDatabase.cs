@@ -4,6 +4,9 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
+// Mono's Windows Forms hangs when windows of two test threads are open at once: one class at a time
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace HQ.Tests
 {
     /// <summary>
