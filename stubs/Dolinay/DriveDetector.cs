@@ -1,6 +1,6 @@
 // Stand-in for the Dolinay DriveDetector (outside code: USB drive arrival and removal notices
-// taken from the Windows WM_DEVICECHANGE message). It sits beside the delegate that
-// DriveDetector.cs already holds, which names these types. Under Mono on Linux no window gets
+// taken from the Windows WM_DEVICECHANGE message). It is built into HQ (src/HQ.csproj) beside the delegate that
+// src/Dolinay/DriveDetector.cs already holds, which names these types. Under Mono on Linux no window gets
 // device-change messages, so this detector reports no drives: its events are never raised.
 using System;
 using System.Windows.Forms;
