@@ -100,10 +100,14 @@ namespace HQ.Tests.Documents
                 try
                 {
                     Task save = (Task)Call(dlg, "DoActualSave");
-                    while (!save.IsCompleted)
+                    // a save that never completes fails the test instead of holding the run
+                    DateTime deadline = DateTime.Now.AddMinutes(1);
+                    while (!save.IsCompleted && DateTime.Now < deadline)
                     {
                         Application.DoEvents();
+                        Thread.Sleep(1);
                     }
+                    Assert.True(save.IsCompleted, "the save did not complete");
                     save.GetAwaiter().GetResult();
                 }
                 finally

@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using HQ.Reports;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -26,34 +27,11 @@ namespace HQ.Tests.Documents
         }
 
         /// <summary>
-        /// One connection: answers the ping, then hands each later command (type name, JSON) to
-        /// inHandle, which may answer through the writer.
+        /// Serves one connection at the address the local settings name: answers the ping, then
+        /// hands each later command (type name, JSON) to inHandle, which may answer through the
+        /// writer; meanwhile runs inRun. A server fault fails the test (the socket is closed, so
+        /// the client stops waiting).
         /// </summary>
-        private static Thread Serve(TcpListener inListener, Action<string, JObject, TCPWriter> inHandle, int inCommands)
-        {
-            Thread t = new Thread(() =>
-            {
-                using (TcpClient client = inListener.AcceptTcpClient())
-                {
-                    NetworkStream stream = client.GetStream();
-                    TCPReader reader = new TCPReader(stream, client);
-                    TCPWriter writer = new TCPWriter(stream);
-                    string type = reader.ReadString();
-                    JObject ping = reader.ReadJObject();
-                    Assert.Equal("HQ.Reports.PingCommand", type);
-                    writer.Write(type);
-                    writer.Write(ping);
-                    for (int i = 0; i < inCommands; i++)
-                    {
-                        inHandle(reader.ReadString(), reader.ReadJObject(), writer);
-                    }
-                }
-            });
-            t.IsBackground = true;
-            t.Start();
-            return t;
-        }
-
         private static void WithServer(ConnMgr inConnMgr, Action<string, JObject, TCPWriter> inHandle, int inCommands, Action inRun)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -61,11 +39,42 @@ namespace HQ.Tests.Documents
             ReportClient.Shutdown();
             inConnMgr.SaveLocalSetting("REPORT_SERVER_IP", "127.0.0.1");
             inConnMgr.SaveLocalSetting("REPORT_SERVER_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+            Exception error = null;
+            Thread server = new Thread(() =>
+            {
+                try
+                {
+                    using (TcpClient client = listener.AcceptTcpClient())
+                    {
+                        NetworkStream stream = client.GetStream();
+                        TCPReader reader = new TCPReader(stream, client);
+                        TCPWriter writer = new TCPWriter(stream);
+                        string type = reader.ReadString();
+                        JObject ping = reader.ReadJObject();
+                        Assert.Equal("HQ.Reports.PingCommand", type);
+                        writer.Write(type);
+                        writer.Write(ping);
+                        for (int i = 0; i < inCommands; i++)
+                        {
+                            inHandle(reader.ReadString(), reader.ReadJObject(), writer);
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    error = ex;
+                }
+            });
+            server.IsBackground = true;
             try
             {
-                Thread server = Serve(listener, inHandle, inCommands);
+                server.Start();
                 inRun();
-                Assert.True(server.Join(10000));
+                Assert.True(server.Join(10000), "the server got no report");
+                if (error != null)
+                {
+                    throw error;
+                }
             }
             finally
             {
@@ -119,9 +128,11 @@ namespace HQ.Tests.Documents
                 writer.Write(new JObject { ["mCommandID"] = json["mCommandID"], ["mBuffer"] = Convert.ToBase64String(pdf) });
             }, 1, () =>
             {
-                Stream s = new ReportProxy("HQ.CSList", Rows(), connMgr).ExportToStream(ReportProxy.EFormat.ePDF);
+                // ExportToStream waits on this task; a lost answer fails here instead of holding the run
+                Task<Stream> export = new ReportProxy("HQ.CSList", Rows(), connMgr).BeginExportToStream(ReportProxy.EFormat.ePDF);
+                Assert.True(export.Wait(10000), "no stream came back");
                 MemoryStream ms = new MemoryStream();
-                s.CopyTo(ms);
+                export.Result.CopyTo(ms);
                 Assert.Equal(pdf, ms.ToArray());
             });
         }
