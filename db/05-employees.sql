@@ -795,7 +795,8 @@ CREATE TABLE empfringetypes (
 -- Lists the program reads but has no window to edit. Race: the EEO race/ethnicity categories
 -- (an employee cannot be saved without one); EEO-1 job categories for titles; the title the
 -- code names (Security Officer) and one rank so Rank and Title has something to offer; the
--- reasons Schedule Interview offers (empinterviewtypes has no editor either).
+-- reasons Schedule Interview offers (empinterviewtypes has no editor either); the veteran (Type 1)
+-- and disability (Type 2) categories AAP Data offers as check boxes (aaptypes has no editor).
 INSERT race (Descr, SortOrder) VALUES ('Hispanic or Latino','1'), ('White','2'), ('Black or African American','3'),
     ('Native Hawaiian or Other Pacific Islander','4'), ('Asian','5'), ('American Indian or Alaska Native','6'),
     ('Two or More Races','7');
@@ -807,3 +808,6 @@ INSERT titles (Descr, FK_EEOCategory, CanSchedule, EmpDefault) VALUES ('Security
 INSERT ranks (Descr) VALUES ('Officer');
 INSERT empinterviewtypes (Descr) VALUES ('First interview'), ('Second interview'), ('Reference check'),
     ('Rehire review');
+INSERT aaptypes (Type, Descr) VALUES (1, 'Protected veteran'), (1, 'Disabled veteran'),
+    (1, 'Recently separated veteran'), (1, 'Not a protected veteran'),
+    (2, 'Has a disability'), (2, 'No disability'), (2, 'Declined to answer');
