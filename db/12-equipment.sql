@@ -196,3 +196,23 @@ CREATE TABLE eq_vehreport (
     FixedBy BIGINT NULL,
     KEY (FK_VehMaint)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- Tracked dates of an owner (Owner is a PrimaryKey.EOwner number; the Vehicle Manager's dates,
+-- contract and badge dates; DatesSupport and ContractDates read and write it). 07-clients.sql and
+-- 14-mainform.sql each leave it to the other, so it stands here (IF NOT EXISTS: one copy whichever
+-- file makes it first).
+CREATE TABLE IF NOT EXISTS dates (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    Owner INT NOT NULL DEFAULT 0,
+    OwnerKey BIGINT NULL,
+    Name VARCHAR(255) NULL,
+    Descr VARCHAR(255) NULL,
+    CurrentDate DATETIME NULL,
+    UsageCode VARCHAR(50) NULL,
+    EventCode INT NOT NULL DEFAULT 0,
+    Flags INT NOT NULL DEFAULT 0,
+    BuiltIn TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    KEY (Owner, OwnerKey)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
