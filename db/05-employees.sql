@@ -113,7 +113,7 @@ CREATE TABLE counselstmts (
     Administrator BIGINT NULL,
     Appointment DATETIME NULL,
     Closed TINYINT UNSIGNED NOT NULL DEFAULT 0,
-    EmpAgrees TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    EmpAgrees TINYINT UNSIGNED NULL,
     FieldAction INT NULL,
     FieldActionDate DATETIME NULL,
     Hidden TINYINT UNSIGNED NOT NULL DEFAULT 0,
@@ -191,9 +191,9 @@ CREATE TABLE employees (
     DOB DATETIME NULL,
     EligibleForRehire TINYINT UNSIGNED NULL,
     EmployeeID VARCHAR(255) NULL,
-    EmployeeType INT NULL,
+    EmployeeType INT NOT NULL DEFAULT 0,
     ExamFloor FLOAT NULL,
-    ExamHold SMALLINT NULL,
+    ExamHold SMALLINT NOT NULL DEFAULT 0,
     ExamRate FLOAT NULL,
     ExamReserve FLOAT NULL,
     FirstName VARCHAR(255) NULL,
@@ -206,9 +206,9 @@ CREATE TABLE employees (
     PIN VARCHAR(255) NULL,
     POB VARCHAR(255) NULL,
     Rating FLOAT NOT NULL DEFAULT 0,
-    Salary TINYINT UNSIGNED NULL,
+    Salary TINYINT UNSIGNED NOT NULL DEFAULT 0,
     SalaryRate FLOAT NULL,
-    SalaryType TINYINT UNSIGNED NULL,
+    SalaryType TINYINT UNSIGNED NOT NULL DEFAULT 0,
     SchOptions INT NULL,
     SSN VARCHAR(255) NULL,
     Status BIGINT NOT NULL DEFAULT 0,
@@ -257,7 +257,7 @@ CREATE TABLE firearms (
     FK_FirearmCalibers BIGINT NULL,
     FK_FirearmTypes BIGINT NULL,
     Descr VARCHAR(255) NULL,
-    SerialNum INT NULL,
+    SerialNum VARCHAR(255) NULL,
     KEY (FK_Employees),
     KEY (FK_FirearmCalibers),
     KEY (FK_FirearmTypes)
@@ -274,7 +274,7 @@ CREATE TABLE hraltauths (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
     PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
     PK_User BIGINT NULL,
-    Action INT NULL,
+    Action TINYINT UNSIGNED NULL,
     Name VARCHAR(255) NULL,
     Owner INT NULL,
     OwnerKey BIGINT NULL
@@ -608,7 +608,7 @@ CREATE TABLE lm_emps (
     CheckReceived DATETIME NULL,
     CheckRequested DATETIME NULL,
     DateAdded DATETIME NULL,
-    FeeTotal FLOAT NULL,
+    FeeTotal FLOAT NOT NULL DEFAULT 0,
     FingerprintsOnly TINYINT UNSIGNED NOT NULL DEFAULT 0,
     LicExp DATETIME NULL,
     LicExpCat INT NOT NULL DEFAULT 0,
@@ -757,7 +757,7 @@ CREATE TABLE empfringes (
     FK_EmpFringeTypes BIGINT NULL,
     FK_Employees BIGINT NULL,
     Owner INT NULL,
-    Value_Bool TINYINT UNSIGNED NOT NULL DEFAULT 0,
+    Value_Bool TINYINT UNSIGNED NULL,
     Value_DateTime DATETIME NULL,
     Value_Number DECIMAL(12,2) NULL,
     Value_Ref BIGINT NULL,
@@ -781,7 +781,8 @@ CREATE TABLE empfringetypes (
 
 -- Lists the program reads but has no window to edit. Race: the EEO race/ethnicity categories
 -- (an employee cannot be saved without one); EEO-1 job categories for titles; the title the
--- code names (Security Officer) and one rank so Rank and Title has something to offer.
+-- code names (Security Officer) and one rank so Rank and Title has something to offer; the
+-- reasons Schedule Interview offers (empinterviewtypes has no editor either).
 INSERT race (Descr, SortOrder) VALUES ('Hispanic or Latino','1'), ('White','2'), ('Black or African American','3'),
     ('Native Hawaiian or Other Pacific Islander','4'), ('Asian','5'), ('American Indian or Alaska Native','6'),
     ('Two or More Races','7');
@@ -791,3 +792,5 @@ INSERT eeocategories (Descr, SortOrder) VALUES ('Executive/Senior Level Official
     ('Laborers and Helpers','9'), ('Service Workers','10');
 INSERT titles (Descr, FK_EEOCategory, CanSchedule, EmpDefault) VALUES ('Security Officer', 10, 1, 1);
 INSERT ranks (Descr) VALUES ('Officer');
+INSERT empinterviewtypes (Descr) VALUES ('First interview'), ('Second interview'), ('Reference check'),
+    ('Rehire review');
