@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -29,29 +30,23 @@ namespace HQ.Tests.Groups
         /// </summary>
         private static T InUI<T>(Func<Task<T>> inWork)
         {
-            T result = default(T);
-            Exception error = null;
-            using (Form host = new Form())
+            SynchronizationContext previous = SynchronizationContext.Current;
+            // the awaits continue on this thread's message queue, which the loop below pumps
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            try
             {
-                host.Shown += async (s, e) =>
+                Task<T> work = inWork();
+                while (!work.IsCompleted)
                 {
-                    try
-                    {
-                        result = await inWork();
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                    }
-                    host.Close();
-                };
-                Application.Run(host);
+                    Application.DoEvents();
+                    Thread.Sleep(1);
+                }
+                return work.GetAwaiter().GetResult();
             }
-            if (error != null)
+            finally
             {
-                throw new Exception("in the message loop: " + error.Message, error);
+                SynchronizationContext.SetSynchronizationContext(previous);
             }
-            return result;
         }
 
         /// <summary>
