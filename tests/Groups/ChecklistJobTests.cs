@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
 using System.Drawing;
 using System.Linq;
@@ -31,13 +32,20 @@ namespace HQ.Tests.Groups
         private static T InUI<T>(Func<Task<T>> inWork)
         {
             SynchronizationContext previous = SynchronizationContext.Current;
-            // the awaits continue on this thread's message queue, which the loop below pumps
-            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+            // The awaits continue on this thread through the loop below. Not Mono's
+            // WindowsFormsSynchronizationContext: it posts to one control made on the first thread
+            // that touched it, in a full run another test's thread, which nobody pumps (a hang);
+            // and a form made inside the work would put it back in place of ours (AutoInstall).
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            LoopContext context = new LoopContext();
+            SynchronizationContext.SetSynchronizationContext(context);
             try
             {
                 Task<T> work = inWork();
                 while (!work.IsCompleted)
                 {
+                    context.RunPosted();
                     Application.DoEvents();
                     Thread.Sleep(1);
                 }
@@ -46,6 +54,25 @@ namespace HQ.Tests.Groups
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(previous);
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
+            }
+        }
+
+        private sealed class LoopContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> mPosted = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                mPosted.Enqueue(() => d(state));
+            }
+
+            public void RunPosted()
+            {
+                while (mPosted.TryDequeue(out Action a))
+                {
+                    a();
+                }
             }
         }
 

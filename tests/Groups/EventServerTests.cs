@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Data;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using HQ.ActionSys;
 using Xunit;
@@ -13,7 +16,7 @@ using Xunit;
 namespace HQ.Tests.Groups
 {
     /// <summary>
-    /// J186, J188, J189, J194: a trigger and its e-mail action made in Define Trigger and Define
+    /// J186, J188, J189, J194 (and J190, J195 below): a trigger and its e-mail action made in Define Trigger and Define
     /// Action, a phantom added to a group, and the event server (ActionProcessor, as the AES runs
     /// it) answering its command port, processing the event and mailing the user through an SMTP
     /// listener on this machine. Every host the server may call is pointed at this machine.
@@ -81,66 +84,171 @@ namespace HQ.Tests.Groups
             }
         }
 
+        /// <summary>
+        /// The event server as the AES runs it, with every host it may call pointed at this
+        /// machine and mail going to inSmtp; inWork runs while it is up (command port, SMS port).
+        /// </summary>
+        private void WithServer(ConnMgr inConnMgr, SmtpListener inSmtp, Action<int, int> inWork)
+        {
+            int cliPort = GroupsData.FreePort();
+            int smsPort = GroupsData.FreePort();
+            const string nowhere = "http://127.0.0.1:9/";
+            Action restore = GroupsData.SetServerValues(inConnMgr, new Dictionary<string, string>
+            {
+                { "MAIL_SMTPServer", "127.0.0.1" }, { "MAIL_SMTPPort", inSmtp.Port.ToString() },
+                { "MAIL_Username", "aes@hq.test" }, { "MAIL_Password", "local" },
+                { "AES Server Port", cliPort.ToString() }, { "AES SMS Port", smsPort.ToString() },
+                { "MAIL_SMTPServer_HP", "127.0.0.1" }, { "EyeDetect_URL", nowhere + "eyedetect?{0}{1}" },
+                { "VerifEye_URL", nowhere }, { "SMS_URL", nowhere }, { "SMS_URL_DIDWW", nowhere },
+                { "SDN_SDNFile", "ftp://127.0.0.1:9/sdn.csv" }, { "SDN_AliasFile", "ftp://127.0.0.1:9/alt.csv" },
+                { "SDN_AddressFile", "ftp://127.0.0.1:9/add.csv" }, { "DenaliServer", "127.0.0.1" },
+            });
+            try
+            {
+                ActionProcessor server = new ActionProcessor(mDb.AdminSession(), new App.TraceLogger(), new RalleVia.NullUserInterface());
+                server.PauseTimers();   // the timed reports and checks are other jobs
+                server.Start();
+                // a thread still busy with another test's event must not keep the run from ending
+                foreach (FieldInfo f in typeof(ActionProcessor).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+                {
+                    foreach (Thread t in (f.GetValue(server) as Thread[]) ?? new[] { f.GetValue(server) as Thread })
+                    {
+                        if (t != null)
+                        {
+                            t.IsBackground = true;
+                        }
+                    }
+                }
+                try
+                {
+                    Thread.Sleep(1000);
+                    inWork(cliPort, smsPort);
+                }
+                finally
+                {
+                    StopAndWait(server);
+                }
+            }
+            finally
+            {
+                restore();
+            }
+        }
+
         [Fact]
         public void PhantomAdded_TriggerMailsTheUser_AndTheCommandPortAnswers()
         {
             ConnMgr connMgr = mDb.AdminSession();
             using (SmtpListener smtp = new SmtpListener())
             {
-                int cliPort = GroupsData.FreePort();
-                const string nowhere = "http://127.0.0.1:9/";
-                Action restore = GroupsData.SetServerValues(connMgr, new Dictionary<string, string>
+                NonQuery nq = new NonQuery(connMgr, "UPDATE users SET Email=@Email WHERE " + PrimaryKey.WhereClause);
+                nq.AddInputParameter("@Email", "admin@hq.test");
+                connMgr.UserKey.AddWhereParms(nq);
+                nq.Run();
+                nq.Close();
+                if (!connMgr.CheckPermission(Permissions.kReceiveEvents, connMgr.UserKey))
                 {
-                    { "MAIL_SMTPServer", "127.0.0.1" }, { "MAIL_SMTPPort", smtp.Port.ToString() },
-                    { "MAIL_Username", "aes@hq.test" }, { "MAIL_Password", "local" },
-                    { "AES Server Port", cliPort.ToString() }, { "AES SMS Port", GroupsData.FreePort().ToString() },
-                    { "MAIL_SMTPServer_HP", "127.0.0.1" }, { "EyeDetect_URL", nowhere + "eyedetect?{0}{1}" },
-                    { "VerifEye_URL", nowhere }, { "SMS_URL", nowhere }, { "SMS_URL_DIDWW", nowhere },
-                    { "SDN_SDNFile", "ftp://127.0.0.1:9/sdn.csv" }, { "SDN_AliasFile", "ftp://127.0.0.1:9/alt.csv" },
-                    { "SDN_AddressFile", "ftp://127.0.0.1:9/add.csv" }, { "DenaliServer", "127.0.0.1" },
-                });
-                try
-                {
-                    NonQuery nq = new NonQuery(connMgr, "UPDATE users SET Email=@Email WHERE " + PrimaryKey.WhereClause);
-                    nq.AddInputParameter("@Email", "admin@hq.test");
-                    connMgr.UserKey.AddWhereParms(nq);
-                    nq.Run();
-                    nq.Close();
-                    if (!connMgr.CheckPermission(Permissions.kReceiveEvents, connMgr.UserKey))
-                    {
-                        GroupsData.Insert(connMgr, "permissions", "FK_Users", connMgr.UserKey, "Name", Permissions.kReceiveEvents, "Type", 1);
-                    }
-
-                    DefineTriggerWithMail(connMgr, "Phantom notice " + Guid.NewGuid().ToString("N").Substring(0, 6));
-                    PrimaryKey group = HQ.Groups.CreateGroup(connMgr, "Visitors " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "");
-                    HQ.Groups.AddGroupMem(connMgr, group, null);
-
-                    ActionProcessor server = new ActionProcessor(mDb.AdminSession(), new App.TraceLogger(), new RalleVia.NullUserInterface());
-                    server.PauseTimers();   // the timed reports and checks are other jobs
-                    server.Start();
-                    try
-                    {
-                        Thread.Sleep(1000);
-                        Assert.Equal("Not Supported", Command(cliPort, "STATUS"));
-                        Assert.Equal("Done", Command(cliPort, "WAKE"));
-                        Assert.True(smtp.WaitFor(1, 60), "no mail arrived");
-                    }
-                    finally
-                    {
-                        StopAndWait(server);
-                    }
-
-                    lock (smtp.Messages)
-                    {
-                        Assert.Contains(smtp.Messages, m => m.Contains("Subject: AEMonitor - Phantom Added To Group"));
-                        Assert.Contains("admin@hq.test", smtp.Recipients);
-                    }
+                    GroupsData.Insert(connMgr, "permissions", "FK_Users", connMgr.UserKey, "Name", Permissions.kReceiveEvents, "Type", 1);
                 }
-                finally
+
+                DefineTriggerWithMail(connMgr, "Phantom notice " + Guid.NewGuid().ToString("N").Substring(0, 6));
+                PrimaryKey group = HQ.Groups.CreateGroup(connMgr, "Visitors " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "");
+                HQ.Groups.AddGroupMem(connMgr, group, null);
+
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
                 {
-                    restore();
+                    Assert.Equal("Not Supported", Command(cliPort, "STATUS"));
+                    Assert.Equal("Done", Command(cliPort, "WAKE"));
+                    Assert.True(smtp.WaitFor(1, 60), "no mail arrived");
+                });
+
+                lock (smtp.Messages)
+                {
+                    Assert.Contains(smtp.Messages, m => m.Contains("Subject: AEMonitor - Phantom Added To Group"));
+                    Assert.Contains("admin@hq.test", smtp.Recipients);
                 }
             }
+        }
+
+        /// <summary>
+        /// J190: an unlock request for a door sends the controller named in actions_doors the
+        /// base64 line "UNLOCK code employee".
+        /// </summary>
+        [Fact]
+        public void UnlockRequest_SendsTheDoorControllerItsCommand()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            TcpListener controller = new TcpListener(IPAddress.Loopback, 0);
+            controller.Start();
+            try
+            {
+                PrimaryKey door = GroupsData.Insert(connMgr, "actions_doors", "Descr", "Back door", "DoorCode", "D7",
+                    "DoorControllerAddress", "127.0.0.1", "DoorControllerPort", ((IPEndPoint)controller.LocalEndpoint).Port.ToString());
+                PrimaryKey emp = GroupsData.NewEmployee(connMgr, "Dora", "Door", Employee.EStatus.eActive);
+                Event unlock = new Event(HQ.EntryControl.EntryControlPoint.EDoorEvents.eUnlockRequest, door);
+                unlock.SetForeignKey(emp, PrimaryKey.EOwner.eEmployee);
+                unlock.Save(connMgr);
+
+                string line = null;
+                using (SmtpListener smtp = new SmtpListener())
+                {
+                    WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                    {
+                        Command(cliPort, "WAKE");
+                        Task<TcpClient> accept = controller.AcceptTcpClientAsync();
+                        Assert.True(accept.Wait(30000), "the controller got no call");
+                        using (TcpClient client = accept.Result)
+                        {
+                            client.GetStream().ReadTimeout = 10000;
+                            line = new StreamReader(client.GetStream(), Encoding.ASCII).ReadLine();
+                        }
+                    });
+                }
+                Assert.Equal("UNLOCK D7 " + emp.Index, Encoding.ASCII.GetString(Convert.FromBase64String(line)));
+            }
+            finally
+            {
+                controller.Stop();
+            }
+        }
+
+        /// <summary>
+        /// J195: a text from an employee's phone posted to the SMS port is answered 200, noted on
+        /// the employee and forwarded by mail.
+        /// </summary>
+        [Fact]
+        public void InboundSMS_IsNotedOnTheEmployeeAndForwarded()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey emp = GroupsData.NewEmployee(connMgr, "Sam", "Sender", Employee.EStatus.eActive);
+            DataRow mexico = GroupsData.Rows(connMgr, "SELECT PK_Index FROM phone_codes WHERE CountryCode='52'")[0];
+            string number = "55" + new Random().Next(10000000, 99999999);
+            GroupsData.Insert(connMgr, "phonenums", "FK_Employees", emp, "Number", number, "FK_CountryCode", new PrimaryKey(mexico));
+
+            string answer = null;
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    string json = "{\"id\":\"" + Guid.NewGuid().ToString("N") + "\",\"from\":\"52" + number + "\",\"to\":\"15550000000\",\"body\":\"Running late\"}";
+                    using (TcpClient client = new TcpClient("127.0.0.1", smsPort))
+                    {
+                        NetworkStream stream = client.GetStream();
+                        stream.ReadTimeout = 10000;
+                        byte[] bytes = Encoding.UTF8.GetBytes("POST /sms HTTP/1.1\r\nContent-Type: application/json\r\nContent-Length: " + json.Length + "\r\n\r\n" + json);
+                        stream.Write(bytes, 0, bytes.Length);
+                        answer = new StreamReader(stream, Encoding.ASCII).ReadLine();
+                    }
+                    Assert.True(smtp.WaitFor(1, 60), "no mail arrived");
+                });
+                lock (smtp.Messages)
+                {
+                    Assert.Contains(smtp.Messages, m => m.Contains("Sam Sender") && m.Contains("Running late"));
+                }
+            }
+            Assert.Equal("HTTP/1.1 200 OK", answer);
+            Assert.Single(GroupsData.Rows(connMgr, "SELECT * FROM notes WHERE Owner=@O AND OwnerKey=@K AND Note LIKE '%Running late%'",
+                "@O", (int)PrimaryKey.EOwner.eEmployee, "@K", emp));
         }
     }
 }
