@@ -43,13 +43,50 @@ namespace HQ.Tests.Groups
             }
         }
 
+        /// <summary>
+        /// DefineTrigger with its options list in reach, as Options' EditTriggerOptions edits it.
+        /// </summary>
+        private sealed class TriggerWindow : DefineTrigger
+        {
+            public TriggerWindow(ConnMgr inConnMgr, ActionSys.ActionSys.ECategories inCategory, uint inEvent, PrimaryKey.EOwner inOwner)
+                : base(inConnMgr, inCategory, inEvent, inOwner)
+            {
+            }
+
+            /// <summary>
+            /// Options: in EditTriggerOptions the user types inText into the option inID, Save.
+            /// </summary>
+            public void SetOptions(Dictionary<int, string> inTexts)
+            {
+                using (EditTriggerOptions edit = new EditTriggerOptions(mOptions))
+                {
+                    edit.Show();
+                    foreach (KeyValuePair<int, string> kv in inTexts)
+                    {
+                        string name = mOptions.First(o => o.ID == kv.Key).Name;
+                        EditTriggerValue row = edit.Controls.Find("p_Options", true)[0].Controls.OfType<EditTriggerValue>()
+                            .First(v => GroupsData.Find<Label>(v, "l_Name").Text == name);
+                        GroupsData.Find<TextBox>(row, "t_Value").Text = kv.Value;
+                    }
+                    GroupsData.Find<Button>(edit, "b_Save").PerformClick();
+                }
+            }
+        }
+
         private static PrimaryKey DefineTriggerWithMail(ConnMgr inConnMgr, string inName)
         {
-            using (DefineTrigger trigger = new DefineTrigger(inConnMgr, ActionSys.ActionSys.ECategories.eGeneral,
-                (uint)ActionSys.ActionSys.EGeneralEvents.ePhantomAddedToGroup, PrimaryKey.EOwner.eGroupMember))
+            return DefineTriggerWithMail(inConnMgr, inName, ActionSys.ActionSys.ECategories.eGeneral,
+                (uint)ActionSys.ActionSys.EGeneralEvents.ePhantomAddedToGroup, PrimaryKey.EOwner.eGroupMember, null);
+        }
+
+        private static PrimaryKey DefineTriggerWithMail(ConnMgr inConnMgr, string inName, ActionSys.ActionSys.ECategories inCategory,
+            uint inEvent, PrimaryKey.EOwner inOwner, Action<TriggerWindow> inOptions)
+        {
+            using (TriggerWindow trigger = new TriggerWindow(inConnMgr, inCategory, inEvent, inOwner))
             {
                 trigger.Show();
                 GroupsData.Find<TextBox>(trigger, "t_Name").Text = inName;
+                inOptions?.Invoke(trigger);
                 GroupsData.Find<Button>(trigger, "b_Save").PerformClick();
             }
             PrimaryKey key = new PrimaryKey(GroupsData.Rows(inConnMgr, "SELECT PK_Index FROM actions_triggers WHERE TriggerName=@N", "@N", inName)[0]);
@@ -135,22 +172,49 @@ namespace HQ.Tests.Groups
             }
         }
 
+        /// <summary>
+        /// Waits (up to a minute) for a mail that inMatch accepts; the server may send others first.
+        /// </summary>
+        private static bool MailArrives(SmtpListener inSmtp, Func<string, bool> inMatch)
+        {
+            DateTime end = DateTime.Now.AddSeconds(60);
+            while (DateTime.Now < end)
+            {
+                lock (inSmtp.Messages)
+                {
+                    if (inSmtp.Messages.Any(inMatch))
+                    {
+                        return true;
+                    }
+                }
+                Thread.Sleep(200);
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The user has an address and the RECEIVE EVENTS permission, so notify actions mail it.
+        /// </summary>
+        private static void ReceivesMail(ConnMgr inConnMgr)
+        {
+            NonQuery nq = new NonQuery(inConnMgr, "UPDATE users SET Email=@Email WHERE " + PrimaryKey.WhereClause);
+            nq.AddInputParameter("@Email", "admin@hq.test");
+            inConnMgr.UserKey.AddWhereParms(nq);
+            nq.Run();
+            nq.Close();
+            if (!inConnMgr.CheckPermission(Permissions.kReceiveEvents, inConnMgr.UserKey))
+            {
+                GroupsData.Insert(inConnMgr, "permissions", "FK_Users", inConnMgr.UserKey, "Name", Permissions.kReceiveEvents, "Type", 1);
+            }
+        }
+
         [Fact]
         public void PhantomAdded_TriggerMailsTheUser_AndTheCommandPortAnswers()
         {
             ConnMgr connMgr = mDb.AdminSession();
             using (SmtpListener smtp = new SmtpListener())
             {
-                NonQuery nq = new NonQuery(connMgr, "UPDATE users SET Email=@Email WHERE " + PrimaryKey.WhereClause);
-                nq.AddInputParameter("@Email", "admin@hq.test");
-                connMgr.UserKey.AddWhereParms(nq);
-                nq.Run();
-                nq.Close();
-                if (!connMgr.CheckPermission(Permissions.kReceiveEvents, connMgr.UserKey))
-                {
-                    GroupsData.Insert(connMgr, "permissions", "FK_Users", connMgr.UserKey, "Name", Permissions.kReceiveEvents, "Type", 1);
-                }
-
+                ReceivesMail(connMgr);
                 DefineTriggerWithMail(connMgr, "Phantom notice " + Guid.NewGuid().ToString("N").Substring(0, 6));
                 PrimaryKey group = HQ.Groups.CreateGroup(connMgr, "Visitors " + Guid.NewGuid().ToString("N").Substring(0, 6), "", "");
                 HQ.Groups.AddGroupMem(connMgr, group, null);
@@ -159,12 +223,10 @@ namespace HQ.Tests.Groups
                 {
                     Assert.Equal("Not Supported", Command(cliPort, "STATUS"));
                     Assert.Equal("Done", Command(cliPort, "WAKE"));
-                    Assert.True(smtp.WaitFor(1, 60), "no mail arrived");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Subject: AEMonitor - Phantom Added To Group")), "no phantom notice");
                 });
-
                 lock (smtp.Messages)
                 {
-                    Assert.Contains(smtp.Messages, m => m.Contains("Subject: AEMonitor - Phantom Added To Group"));
                     Assert.Contains("admin@hq.test", smtp.Recipients);
                 }
             }
@@ -239,16 +301,49 @@ namespace HQ.Tests.Groups
                         stream.Write(bytes, 0, bytes.Length);
                         answer = new StreamReader(stream, Encoding.ASCII).ReadLine();
                     }
-                    Assert.True(smtp.WaitFor(1, 60), "no mail arrived");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Sam Sender") && m.Contains("Running late")), "the text was not forwarded");
                 });
-                lock (smtp.Messages)
-                {
-                    Assert.Contains(smtp.Messages, m => m.Contains("Sam Sender") && m.Contains("Running late"));
-                }
             }
             Assert.Equal("HTTP/1.1 200 OK", answer);
             Assert.Single(GroupsData.Rows(connMgr, "SELECT * FROM notes WHERE Owner=@O AND OwnerKey=@K AND Note LIKE '%Running late%'",
                 "@O", (int)PrimaryKey.EOwner.eEmployee, "@K", emp));
+        }
+
+        /// <summary>
+        /// J191 (and J187's Run Now): a timed internal report, user-defined SQL with its options
+        /// set, run now; the server runs the SQL and mails the user the rows.
+        /// </summary>
+        [Fact]
+        public void UserDefinedSQLReport_RunNow_MailsTheRows()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            string tag = "Q" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            GroupsData.NewEmployee(connMgr, "Quinn" + tag, "Report", Employee.EStatus.eActive);
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eUserDefinedSQL;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Staff list " + tag, ActionSys.ActionSys.ECategories.eInternalReports,
+                report, PrimaryKey.EOwner.eEventReport, t =>
+                {
+                    t.SetOptions(new Dictionary<int, string>
+                    {
+                        { (int)USQLOptions.USQLOptionIDs.eSection1, "Staff" },
+                        { (int)USQLOptions.USQLOptionIDs.eSection1SQL, "SELECT FirstName FROM employees WHERE FirstName LIKE '%@TAG'" },
+                        { (int)USQLOptions.USQLOptionIDs.eSection1Subs, "@TAG=" + tag },
+                    });
+                });
+            // what Run Now queues (DefineTrigger.b_RunNow_Click, after its question)
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Quinn" + tag)), "the report's rows were not mailed");
+                });
+            }
         }
     }
 }
