@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Data;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -125,7 +126,7 @@ namespace HQ.Tests.Groups
         /// The event server as the AES runs it, with every host it may call pointed at this
         /// machine and mail going to inSmtp; inWork runs while it is up (command port, SMS port).
         /// </summary>
-        private void WithServer(ConnMgr inConnMgr, SmtpListener inSmtp, Action<int, int> inWork)
+        private void WithServer(ConnMgr inConnMgr, SmtpListener inSmtp, Action<int, int> inWork, bool inTimers = false)
         {
             int cliPort = GroupsData.FreePort();
             int smsPort = GroupsData.FreePort();
@@ -143,7 +144,10 @@ namespace HQ.Tests.Groups
             try
             {
                 ActionProcessor server = new ActionProcessor(mDb.AdminSession(), new App.TraceLogger(), new RalleVia.NullUserInterface());
-                server.PauseTimers();   // the timed reports and checks are other jobs
+                if (!inTimers)
+                {
+                    server.PauseTimers();   // the timed reports and checks are other jobs
+                }
                 server.Start();
                 // a thread still busy with another test's event must not keep the run from ending
                 foreach (FieldInfo f in typeof(ActionProcessor).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
@@ -343,6 +347,50 @@ namespace HQ.Tests.Groups
                     Command(cliPort, "WAKE");
                     Assert.True(MailArrives(smtp, m => m.Contains("Quinn" + tag)), "the report's rows were not mailed");
                 });
+            }
+        }
+
+        /// <summary>
+        /// J192: with its timers on, the server runs one round of the other timers (expirations,
+        /// SDN, replicas, mail boxes, EyeDetect/VerifEye, reminders, mailing lists) to its end;
+        /// the hosts they call are this machine's closed ports, and each failure is only logged.
+        /// </summary>
+        [Fact]
+        public void OtherTimers_RunARoundToItsEnd()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            StringWriter log = new StringWriter();
+            TextWriterTraceListener listener = new TextWriterTraceListener(log);
+            System.Diagnostics.Trace.Listeners.Add(listener);
+            try
+            {
+                using (SmtpListener smtp = new SmtpListener())
+                {
+                    WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                    {
+                        DateTime end = DateTime.Now.AddSeconds(120);
+                        while (!Logged(log, listener, "Comp Other Timers") && DateTime.Now < end)
+                        {
+                            Thread.Sleep(500);
+                        }
+                    }, true);
+                }
+            }
+            finally
+            {
+                System.Diagnostics.Trace.Listeners.Remove(listener);
+            }
+            string text = log.ToString();
+            Assert.Contains("Checking SDN", text);
+            Assert.Contains("Comp Other Timers", text);
+        }
+
+        private static bool Logged(StringWriter inLog, TraceListener inListener, string inText)
+        {
+            lock (inLog)
+            {
+                inListener.Flush();
+                return inLog.ToString().Contains(inText);
             }
         }
     }
