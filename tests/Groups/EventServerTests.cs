@@ -126,12 +126,13 @@ namespace HQ.Tests.Groups
         /// The event server as the AES runs it, with every host it may call pointed at this
         /// machine and mail going to inSmtp; inWork runs while it is up (command port, SMS port).
         /// </summary>
-        private void WithServer(ConnMgr inConnMgr, SmtpListener inSmtp, Action<int, int> inWork, bool inTimers = false)
+        private void WithServer(ConnMgr inConnMgr, SmtpListener inSmtp, Action<int, int> inWork, bool inTimers = false,
+            Dictionary<string, string> inValues = null)
         {
             int cliPort = GroupsData.FreePort();
             int smsPort = GroupsData.FreePort();
             const string nowhere = "http://127.0.0.1:9/";
-            Action restore = GroupsData.SetServerValues(inConnMgr, new Dictionary<string, string>
+            Dictionary<string, string> values = new Dictionary<string, string>
             {
                 { "MAIL_SMTPServer", "127.0.0.1" }, { "MAIL_SMTPPort", inSmtp.Port.ToString() },
                 { "MAIL_Username", "aes@hq.test" }, { "MAIL_Password", "local" },
@@ -140,7 +141,12 @@ namespace HQ.Tests.Groups
                 { "VerifEye_URL", nowhere }, { "SMS_URL", nowhere }, { "SMS_URL_DIDWW", nowhere },
                 { "SDN_SDNFile", "ftp://127.0.0.1:9/sdn.csv" }, { "SDN_AliasFile", "ftp://127.0.0.1:9/alt.csv" },
                 { "SDN_AddressFile", "ftp://127.0.0.1:9/add.csv" }, { "DenaliServer", "127.0.0.1" },
-            });
+            };
+            foreach (KeyValuePair<string, string> kv in inValues ?? new Dictionary<string, string>())
+            {
+                values[kv.Key] = kv.Value;
+            }
+            Action restore = GroupsData.SetServerValues(inConnMgr, values);
             try
             {
                 ActionProcessor server = new ActionProcessor(mDb.AdminSession(), new App.TraceLogger(), new RalleVia.NullUserInterface());
@@ -383,6 +389,51 @@ namespace HQ.Tests.Groups
             string text = log.ToString();
             Assert.Contains("Checking SDN", text);
             Assert.Contains("Comp Other Timers", text);
+        }
+
+        /// <summary>
+        /// J193: the SDN update report, run now, downloads the person, alias and address lists
+        /// (a setting points them at files on this machine) and syncs them into the sdn tables.
+        /// </summary>
+        [Fact]
+        public void SDNUpdate_RunNow_LoadsTheThreeLists()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            int ent = new Random().Next(100000, 999999);
+            string dir = Path.Combine(Path.GetTempPath(), "hq-sdn-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "sdn.csv"), ent + ",\"VORTAN, Ilsebet\",\"individual\",\"SDGT\",-0- ,-0- ,-0- ,-0- ,-0- ,-0- ,-0- ,-0- \r\n");
+            File.WriteAllText(Path.Combine(dir, "alt.csv"), ent + ",1,\"aka\",\"VORTANE, Ilse\",-0- \r\n");
+            File.WriteAllText(Path.Combine(dir, "add.csv"), ent + ",1,\"1 Main St\",\"Springfield\",\"Freedonia\",-0- \r\n");
+            Dictionary<string, string> lists = new Dictionary<string, string>
+            {
+                { "SDN_SDNFile", new Uri(Path.Combine(dir, "sdn.csv")).AbsoluteUri },
+                { "SDN_AliasFile", new Uri(Path.Combine(dir, "alt.csv")).AbsoluteUri },
+                { "SDN_AddressFile", new Uri(Path.Combine(dir, "add.csv")).AbsoluteUri },
+            };
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eUpdateSDNDatabase;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "SDN update " + ent, ActionSys.ActionSys.ECategories.eInternalReports,
+                report, PrimaryKey.EOwner.eEventReport, null);
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    DateTime end = DateTime.Now.AddSeconds(60);
+                    while (GroupsData.Rows(connMgr, "SELECT * FROM sdn_addresses WHERE OFAC_EntNum=@E", "@E", ent).Length == 0 && DateTime.Now < end)
+                    {
+                        Thread.Sleep(500);
+                    }
+                }, false, lists);
+            }
+            Directory.Delete(dir, true);
+            Assert.Equal("VORTAN, Ilsebet", GroupsData.Rows(connMgr, "SELECT Name FROM sdn_persons WHERE OFAC_EntNum=@E", "@E", ent).Single()["Name"]);
+            Assert.Equal("VORTANE, Ilse", GroupsData.Rows(connMgr, "SELECT Name FROM sdn_aliases WHERE OFAC_EntNum=@E AND OFAC_AltNum=1", "@E", ent).Single()["Name"]);
+            Assert.Equal("Springfield", GroupsData.Rows(connMgr, "SELECT City FROM sdn_addresses WHERE OFAC_EntNum=@E", "@E", ent).Single()["City"]);
         }
 
         private static bool Logged(StringWriter inLog, TraceListener inListener, string inText)
