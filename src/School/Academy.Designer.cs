@@ -307,7 +307,7 @@ public partial class Academy
             this.mi_CloseClass,
             this.mi_CompleteClass,
             this.mi_CancelClass});
-            this.academyToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Insert;
+            this.academyToolStripMenuItem.MergeAction = System.Windows.Forms.MergeAction.Replace;
             this.academyToolStripMenuItem.MergeIndex = 47;
             this.academyToolStripMenuItem.Name = "academyToolStripMenuItem";
             xResources.ApplyResources((System.Object)this.mi_DefineClasses, "mi_DefineClasses");
