@@ -186,5 +186,36 @@ namespace HQ.Tests.Administration
             Assert.Equal((long)Settings.EValue.eHide, (long)rows.Select("Setting='" + Settings.kTBEmployees + "'")[0]["Value"]);
             Assert.Equal((long)Settings.EValue.eShow, (long)rows.Select("Setting='" + Settings.kTBPolygraphs + "'")[0]["Value"]);
         }
+
+        [Fact]
+        public void NewUserSavedGetsItsAccountRowAndPermissions()
+        {
+            // what Manage Users > New User hands to the list (the name dialog is modal), then Save
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            string login = "hqtn" + tag;
+            ManageUsers form = new ManageUsers(mDb.AdminSession());
+            Type userType = typeof(ManageUsers).GetNestedType("User", BindingFlags.NonPublic);
+            Type permType = typeof(ManageUsers).GetNestedType("SPerm", BindingFlags.NonPublic);
+            object user = Activator.CreateInstance(userType, "HQTN" + tag + " Clerk", "new-pw-13", "clerk@example.test", true, null);
+            userType.GetMethod("Add").Invoke(user, new[] { Activator.CreateInstance(permType, Permissions.kLogin, Permissions.EPermType.eAllow, true) });
+            Field<System.Collections.ArrayList>(form, "mUsers").Add(user);
+            try
+            {
+                Click(form, "b_Save_Click");
+                Assert.True(CanConnect(login, "new-pw-13"));
+
+                Query q = new Query(mDb.AdminSession(), "SELECT users.FullName, permissions.Name FROM users INNER JOIN permissions ON permissions.FK_Users=users.PK_Index WHERE users.LoginName=@LoginName", "users");
+                q.AddInputParameter("@LoginName", login);
+                DataTable rows = q.Run();
+                q.Close();
+                Assert.Equal(1, rows.Rows.Count);
+                Assert.Equal(Permissions.kLogin, rows.Rows[0]["Name"]);
+            }
+            finally
+            {
+                form.Dispose();
+                DropAccount(login);
+            }
+        }
     }
 }
