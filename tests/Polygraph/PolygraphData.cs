@@ -1,0 +1,149 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace HQ.Tests.Polygraph
+{
+    /// <summary>
+    /// Rows the polygraph jobs start from (a client with a polygraph contract, a test type with two
+    /// questions, an authorization, the administrator as examiner, an examinee) and small reads.
+    /// </summary>
+    internal class PolygraphData
+    {
+        public PrimaryKey Client, Contract, TestType, PolyAuth, Examiner, Examinee;
+
+        /// <summary>
+        /// A value of an enum nested in HQ.Tests (the class's name is hidden here by the namespace
+        /// HQ.Tests of the test project).
+        /// </summary>
+        public static long TestsEnum(string inEnum, string inMember)
+        {
+            return Convert.ToInt64(Enum.Parse(typeof(ScheduledPolygraph).Assembly.GetType("HQ.Tests+" + inEnum), inMember));
+        }
+
+        public static PrimaryKey Insert(ConnMgr inConnMgr, string inTable, params object[] inColumnsAndValues)
+        {
+            string sql = "INSERT " + inTable + " SET ";
+            for (int i = 0; i < inColumnsAndValues.Length; i += 2)
+            {
+                sql += (i > 0 ? ", " : "") + inColumnsAndValues[i] + "=@" + inColumnsAndValues[i];
+            }
+            NonQuery nq = new NonQuery(inConnMgr, sql);
+            for (int i = 0; i < inColumnsAndValues.Length; i += 2)
+            {
+                AddParm(nq, "@" + inColumnsAndValues[i], inColumnsAndValues[i + 1]);
+            }
+            PrimaryKey key = nq.Run((PrimaryKey)null);
+            nq.Close();
+            return key;
+        }
+
+        private static void AddParm(QueryBase inQuery, string inName, object inValue)
+        {
+            if (inValue is PrimaryKey key)
+                inQuery.AddInputParameter(inName, key);
+            else
+                inQuery.AddInputParameter(inName, inValue);
+        }
+
+        public static DataRow[] Rows(ConnMgr inConnMgr, string inSQL, params object[] inNamesAndValues)
+        {
+            Query q = new Query(inConnMgr, inSQL, "rows", false);
+            for (int i = 0; i < inNamesAndValues.Length; i += 2)
+            {
+                AddParm(q, (string)inNamesAndValues[i], inNamesAndValues[i + 1]);
+            }
+            DataTable dt = q.Run();
+            q.Close();
+            return dt.Rows.Cast<DataRow>().ToArray();
+        }
+
+        public static DataRow Row(ConnMgr inConnMgr, string inTable, PrimaryKey inKey)
+        {
+            return Rows(inConnMgr, "SELECT * FROM " + inTable + " WHERE PK_Index=@K", "@K", inKey).Single();
+        }
+
+        /// <summary>
+        /// The administrator is made the (only active) examiner of polygraphs once per database.
+        /// </summary>
+        public static PolygraphData Make(ConnMgr inConnMgr, string inName)
+        {
+            PolygraphData d = new PolygraphData();
+            PrimaryKey div = inConnMgr.GetDivision();
+            d.Client = Insert(inConnMgr, "clients", "Name", inName + " Client", "FK_Divisions", div, "Status", 200, "Active", 1);
+            d.Contract = Insert(inConnMgr, "contracts", "FK_Clients", d.Client, "FK_Divisions", div, "Name", inName + " Polygraph",
+                "Status", 0, "ContractType", 1, "StartDate", DateTime.Today.AddDays(-30));
+            PrimaryKey def = Insert(inConnMgr, "testtypesdef", "Name", inName, "Charts", 3);
+            d.TestType = Insert(inConnMgr, "testtypes", "Name", inName + " Exam", "Type", TestsEnum("ETestTypes", "ePolygraph"),
+                "FK_TestTypeDef", def, "Version", "1", "FK_Contracts", d.Contract);
+            Insert(inConnMgr, "testquestions", "FK_TestTypes", d.TestType, "ID", "R1", "Question", "Did you steal from a past employer?",
+                "Type", 21, "Ordinal", 1);
+            Insert(inConnMgr, "testquestions", "FK_TestTypes", d.TestType, "ID", "C1", "Question", "Have you ever lied to a friend?",
+                "Type", 20, "Ordinal", 2);
+            d.PolyAuth = Insert(inConnMgr, "poly_auths", "FK_Contracts", d.Contract, "FK_TestTypes", d.TestType);
+            DataRow[] ex = Rows(inConnMgr, "SELECT PK_Index FROM testexaminers WHERE FK_Users=@U", "@U", inConnMgr.UserKey);
+            d.Examiner = ex.Length > 0 ? new PrimaryKey(ex[0])
+                : Insert(inConnMgr, "testexaminers", "FK_Users", inConnMgr.UserKey, "Active", 1, "ExamType", TestsEnum("ETestTypes", "ePolygraph"), "License", "PE-1");
+            d.Examinee = NewEmployee(inConnMgr, "Dana", inName);
+            return d;
+        }
+
+        public static PrimaryKey NewEmployee(ConnMgr inConnMgr, string inFirst, string inLast)
+        {
+            return Insert(inConnMgr, "employees", "FirstName", inFirst, "LastName", inLast, "Status", (long)Employee.EStatus.eActive,
+                "Classification", 200L, "EmployeeType", 0, "Salary", 0, "MaxHours", 40L, "Rating", 3f,
+                "HireDate", DateTime.Today.AddYears(-1), "FK_Divisions", inConnMgr.GetDivision());
+        }
+
+        /// <summary>
+        /// An exam (test series) of the examinee, with its results row, checked in when asked.
+        /// </summary>
+        public PrimaryKey NewExam(ConnMgr inConnMgr, bool inCheckedIn = false)
+        {
+            PrimaryKey series = Insert(inConnMgr, "testseries", "FK_Clients", Client, "FK_Employees", Examinee, "FK_Examiner", Examiner,
+                "FK_PolyAuths", PolyAuth, "FK_TestTypes", TestType, "PaymentBy", 0,
+                "Locked", inCheckedIn ? TestsEnum("ELockStatus", "eCheckedIn") : 0L,
+                "CheckInTime", inCheckedIn ? (object)DateTime.Now : null);
+            Insert(inConnMgr, "testresults", "FK_TestSeries", series, "FK_TestTypes", TestType, "TestDate", DateTime.Now);
+            return series;
+        }
+
+        /// <summary>
+        /// Pumps this thread's messages until inDone holds or inSeconds pass (work marshalled to the
+        /// window by its update thread runs here).
+        /// </summary>
+        public static bool PumpUntil(Func<bool> inDone, int inSeconds = 30)
+        {
+            DateTime end = DateTime.Now.AddSeconds(inSeconds);
+            while (!inDone())
+            {
+                if (DateTime.Now > end)
+                    return false;
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return true;
+        }
+
+        public static T Find<T>(Control inForm, string inName) where T : Control
+        {
+            return (T)inForm.Controls.Find(inName, true)[0];
+        }
+
+        public static object Call(object inTarget, string inMethod, params object[] inArgs)
+        {
+            System.Reflection.MethodInfo m = inTarget.GetType().GetMethod(inMethod,
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+            try
+            {
+                return m.Invoke(inTarget, inArgs);
+            }
+            catch (System.Reflection.TargetInvocationException e)
+            {
+                throw e.InnerException;
+            }
+        }
+    }
+}
