@@ -6,8 +6,9 @@
 -- sch_permassignments.Active defaults to 1: the program's own assignment dialogs never set it, and
 -- the dispatch log lists only active ones.
 -- sch_acctentry and sch_payrolldata are written by payroll processing (read here by the payroll
--- statistics report); supervisors and sch_availability (an employee's available hours, which the
--- schedule reads) are shared with the employees part (IF NOT EXISTS).
+-- statistics report), sch_emphistory read by payroll details; supervisors, gm_active and
+-- sch_availability (an employee's available hours, which the schedule reads) stand here only, with
+-- every column the employees part reads too.
 
 CREATE TABLE IF NOT EXISTS sch_shifts (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
@@ -221,6 +222,25 @@ CREATE TABLE IF NOT EXISTS sch_payrolldata (
     `RegularRate` FLOAT NOT NULL DEFAULT 0,
     `RegularWages` FLOAT NOT NULL DEFAULT 0,
     `Week` INT NOT NULL DEFAULT 0
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
+-- A guard's time on an assignment (first and last day, weekly hours, leave earned), which the
+-- payroll details list and the importers' normalising merge read.
+CREATE TABLE IF NOT EXISTS sch_emphistory (
+    PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+    PK_Modified TIMESTAMP NOT NULL DEFAULT CURRENT_TIMESTAMP ON UPDATE CURRENT_TIMESTAMP,
+    PK_User BIGINT NULL,
+    `FK_Assignments` BIGINT NULL,
+    `FK_Contracts` BIGINT NULL,
+    `FK_Employees` BIGINT NULL,
+    `FK_Posts` BIGINT NULL,
+    `FK_Shifts` BIGINT NULL,
+    `FK_Sites` BIGINT NULL,
+    `FirstAssignment` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    `LastAssignment` DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    `Hours_Week` DECIMAL(8,2) NULL,
+    `SickLeave` DECIMAL(10,2) NULL,
+    `Vacation` DECIMAL(10,2) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS sch_availability (
