@@ -246,7 +246,7 @@ namespace HQ
 				// HasAltDivision comes from the joined row, so the extra query runs only for
 				// employees that have alternate divisions; only divisions in the given list are
 				// added.
-				if ((int)lDR["HasAltDivision"] != 0)
+				if (Convert.ToInt64(lDR["HasAltDivision"]) != 0)
 				{
 					lQuery.Reset(s);
 					lQuery.AddInputParameter("@FK_Employees", lNew.Key);

@@ -132,7 +132,7 @@ namespace HQ.Tests.Scheduling
                 bar.Items["b_LockPost"].PerformClick();
             }
             DataRow masterLock = data.Rows("SELECT PK_Index, Status FROM sch_masterlock WHERE StartDate=@Start AND FK_Users=@User", "@Start", sunday, "@User", data.ConnMgr.UserKey).Single();
-            Assert.Equal(Payroll.EMasterLockStatus.eOpen, (Payroll.EMasterLockStatus)(int)masterLock["Status"]);
+            Assert.Equal(HQ.Payroll.EMasterLockStatus.eOpen, (HQ.Payroll.EMasterLockStatus)(int)masterLock["Status"]);
             Assert.Equal(HQ.Post.EStatus.eLocked, data.LoadWeek(sunday).Status(sunday));
         }
 
