@@ -11,8 +11,8 @@ namespace HQ.Tests.Clients
     /// J75 add a client and its contact (EditClient, EditContact); J76 add a contract of a type
     /// (NewContractType -> GeneralContract with SecurityContract); J77 its site and post (EditSite,
     /// EditPost); J83 a new contract based on an old one (NewContractType "based on" ->
-    /// CloneContract). The dialogs the windows open modal are opened here modeless, with what the
-    /// window hands them.
+    /// CloneContract); J78 a contract shift (EditShift, EditShifts). The dialogs the windows open
+    /// modal are opened here modeless, with what the window hands them.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
     public class ClientJobTests : IDisposable
@@ -228,6 +228,36 @@ namespace HQ.Tests.Clients
             Assert.Equal("Lobby Desk", p["Name"]);
             // the old contract keeps its own
             Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", oldContract));
+        }
+
+        [Fact]
+        public void J78_ContractShift_FromDefineShifts_IsSavedForWeekdaysAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string name = "Day " + Tag();
+            PrimaryKey contract = ClientsData.NewContract(connMgr, ClientsData.NewClient(connMgr, "Shift Client " + Tag()), "Shifts 2026");
+
+            // Define Shifts (SecurityContract) opens EditShifts for the contract; its Add opens
+            // EditShift for a new shift of that owner
+            using (EditShift shift = new EditShift(connMgr, PrimaryKey.EOwner.eContract, contract))
+            {
+                shift.Show();
+                ClientsData.Find<TextBox>(shift, "t_Name").Text = name;
+                ClientsData.Click(shift, "b_Weekdays");
+                ClientsData.Click(shift, "b_Save");
+            }
+
+            DataRow row = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sch_shifts WHERE Name=@N", "@N", name));
+            Assert.Equal(contract.Index, Convert.ToInt64(row["FK_Contracts"]));
+            Assert.True(row.IsNull("FK_Sites") && row.IsNull("FK_Posts"));
+            Assert.Equal(62L /* Monday to Friday */, Convert.ToInt64(row["DOW"]));
+
+            using (EditShifts shifts = new EditShifts(connMgr, PrimaryKey.EOwner.eContract, contract))
+            {
+                shifts.Show();
+                ListView lv = ClientsData.Find<ListView>(shifts, "lv_Shifts");
+                ClientsData.WaitUntil(() => lv.Items.Cast<ListViewItem>().Any(i => i.Text == name));
+            }
         }
     }
 }
