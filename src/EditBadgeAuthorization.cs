@@ -186,7 +186,7 @@ namespace HQ
 			
 			Query q = new Query( mConnMgr, query, "contacts", false );
 			mClientKey.AddWhereParms( q, "@FK_Clients" );
-			mContractKey.AddWhereParms( q, "@FK_Contracts" );
+			q.AddInputParameter( "@FK_Contracts", mContractKey );
 			DataTable t = q.Run();
 			q.Close();
 
@@ -283,7 +283,7 @@ namespace HQ
 			
 			Query q = new Query( mConnMgr, query, "contacts", false );
 			mClientKey.AddWhereParms( q, "@FK_Clients" );
-			mContractKey.AddWhereParms( q, "@FK_Contracts" );
+			q.AddInputParameter( "@FK_Contracts", mContractKey );
 			DataTable t = q.Run();
 			q.Close();
 

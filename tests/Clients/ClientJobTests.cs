@@ -11,7 +11,8 @@ namespace HQ.Tests.Clients
     /// J75 add a client and its contact (EditClient, EditContact); J76 add a contract of a type
     /// (NewContractType -> GeneralContract with SecurityContract); J77 its site and post (EditSite,
     /// EditPost); J83 a new contract based on an old one (NewContractType "based on" ->
-    /// CloneContract); J78 a contract shift (EditShift, EditShifts). The dialogs the windows open
+    /// CloneContract); J78 a contract shift (EditShift, EditShifts); J85 a client's badge authorization
+    /// (EditBadgeAuthorization, BadgeAuthorizations). The dialogs the windows open
     /// modal are opened here modeless, with what the window hands them.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
@@ -257,6 +258,37 @@ namespace HQ.Tests.Clients
                 shifts.Show();
                 ListView lv = ClientsData.Find<ListView>(shifts, "lv_Shifts");
                 ClientsData.WaitUntil(() => lv.Items.Cast<ListViewItem>().Any(i => i.Text == name));
+            }
+        }
+
+        [Fact]
+        public void J85_BadgeAuthorization_OfAClient_IsSavedAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey client = ClientsData.NewClient(connMgr, "Badge Client " + tag);
+            PrimaryKey badgeType = ClientsData.Insert(connMgr, "badgetypes", "Descr", "Port access " + tag, "Active", true);
+
+            // Badge Authorizations (ClientList) > Add opens EditBadgeAuthorization for the client
+            using (EditBadgeAuthorization edit = new EditBadgeAuthorization(connMgr, client, null, null))
+            {
+                edit.Show();
+                ClientsData.Find<ComboBox>(edit, "cb_BadgeType").SelectedValue = badgeType.Index;
+                ClientsData.Find<TextBox>(edit, "t_Exp").Text = "2";
+                ClientsData.Find<ComboBox>(edit, "cb_ExpUnits").SelectedIndex = 3;   // years
+                ClientsData.Click(edit, "b_Save");
+            }
+
+            DataRow auth = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM badge_clientauth WHERE FK_Clients=@C", "@C", client));
+            Assert.Equal(badgeType.Index, Convert.ToInt64(auth["FK_BadgeTypes"]));
+            Assert.Equal(2L, Convert.ToInt64(auth["ExpDur"]));
+            Assert.Equal(3L, Convert.ToInt64(auth["ExpUnits"]));
+
+            using (BadgeAuthorizations list = new BadgeAuthorizations(connMgr, client))
+            {
+                list.Show();
+                ListView lv = ClientsData.Find<ListView>(list, "lv_BadgeTypes");
+                ClientsData.WaitUntil(() => lv.Items.Cast<ListViewItem>().Any(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text == "Port access " + tag)));
             }
         }
     }
