@@ -1017,7 +1017,7 @@ namespace HQ
 
 		private void b_AddSite_Click(object sender, EventArgs e)
 		{
-			if ((mContractKey == null) && (DoSave() == false))
+			if ((mContractKey == null) && (mWindow.DoSave() == false))
 			{
 				return;
 			}
