@@ -12,7 +12,7 @@ namespace HQ.Tests.Clients
     /// (NewContractType -> GeneralContract with SecurityContract); J77 its site and post (EditSite,
     /// EditPost); J83 a new contract based on an old one (NewContractType "based on" ->
     /// CloneContract); J78 a contract shift (EditShift, EditShifts); J85 a client's badge authorization
-    /// (EditBadgeAuthorization, BadgeAuthorizations). The dialogs the windows open
+    /// (EditBadgeAuthorization, BadgeAuthorizations); J81 a polygraph contract's office site. The dialogs the windows open
     /// modal are opened here modeless, with what the window hands them.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
@@ -289,6 +289,37 @@ namespace HQ.Tests.Clients
                 list.Show();
                 ListView lv = ClientsData.Find<ListView>(list, "lv_BadgeTypes");
                 ClientsData.WaitUntil(() => lv.Items.Cast<ListViewItem>().Any(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text == "Port access " + tag)));
+            }
+        }
+
+        [Fact]
+        public void J81_PolygraphContract_AddSite_SavesTheNewContractFirst_ThenItsOfficeSite()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey client = ClientsData.NewClient(connMgr, "Poly Client " + tag);
+
+            GeneralContract contract = GeneralContract.NewContractForm(connMgr, client, Contract.EContractType.ePolygraph, null);
+            try
+            {
+                ClientsData.Find<TextBox>(contract, "t_Name").Text = "Exams " + tag;
+                ClientsData.Click(contract, "b_AddSite");
+
+                DataRow c = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contracts WHERE FK_Clients=@C", "@C", client));
+                Assert.Equal("Exams " + tag, c["Name"]);
+                Assert.Equal(1L /* EContractType.ePolygraph */, Convert.ToInt64(c["ContractType"]));
+                Assert.Equal(contract.ContractKey.Index, Convert.ToInt64(c["PK_Index"]));
+
+                EditOfficeSite site = Application.OpenForms.OfType<EditOfficeSite>().Last();
+                ClientsData.Find<TextBox>(site, "t_Name").Text = "Exam Office " + tag;
+                ClientsData.Click(site, "b_Save");
+                DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", contract.ContractKey));
+                Assert.Equal("Exam Office " + tag, s["Name"]);
+            }
+            finally
+            {
+                foreach (Form f in Application.OpenForms.OfType<GeneralContract>().Cast<Form>().Concat(Application.OpenForms.OfType<EditOfficeSite>()).ToList())
+                    f.Close();
             }
         }
     }
