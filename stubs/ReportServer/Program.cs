@@ -40,12 +40,47 @@ namespace ReportServer
             Directory.CreateDirectory(sOutputFolder);
 
             TcpListener listener = new TcpListener(IPAddress.Loopback, port);
-            listener.Start();
+            // The client reuses a running server by its process name, which Mono does not report
+            // (every managed process is "mono-sgen"), so it starts another one. While a server
+            // already holds the port, this one waits, alive, so the client connects to that one;
+            // it takes the port over when the other goes, or ends with the program that started it.
+            int parent = ParentId();
+            while (true)
+            {
+                try
+                {
+                    listener.Start();
+                    break;
+                }
+                catch (SocketException ex) when (ex.SocketErrorCode == SocketError.AddressAlreadyInUse)
+                {
+                    if (parent > 1 && !Directory.Exists("/proc/" + parent))
+                        return 0;
+                    Thread.Sleep(1000);
+                }
+            }
             Log($"listening on 127.0.0.1:{port}, reports go to {sOutputFolder}");
             while (true)
             {
                 TcpClient client = listener.AcceptTcpClient();
                 new Thread(() => Serve(client)) { IsBackground = true }.Start();
+            }
+        }
+
+        /// <summary>
+        /// The process that started this one (Linux /proc), or 0 where that can't be read.
+        /// </summary>
+        private static int ParentId()
+        {
+            try
+            {
+                string stat = File.ReadAllText("/proc/self/stat");
+                // pid (name) state ppid ...; the name may hold spaces and parentheses
+                return int.Parse(stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1]);
+            }
+            catch (Exception)
+            {
+                return 0;
             }
         }
 
