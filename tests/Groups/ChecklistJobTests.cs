@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -29,29 +31,49 @@ namespace HQ.Tests.Groups
         /// </summary>
         private static T InUI<T>(Func<Task<T>> inWork)
         {
-            T result = default(T);
-            Exception error = null;
-            using (Form host = new Form())
+            SynchronizationContext previous = SynchronizationContext.Current;
+            bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+            // The awaits continue on this thread through the loop below. Not Mono's
+            // WindowsFormsSynchronizationContext: it posts to one control made on the first thread
+            // that touched it, in a full run another test's thread, which nobody pumps (a hang);
+            // and a form made inside the work would put it back in place of ours (AutoInstall).
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            LoopContext context = new LoopContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
             {
-                host.Shown += async (s, e) =>
+                Task<T> work = inWork();
+                while (!work.IsCompleted)
                 {
-                    try
-                    {
-                        result = await inWork();
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                    }
-                    host.Close();
-                };
-                Application.Run(host);
+                    context.RunPosted();
+                    Application.DoEvents();
+                    Thread.Sleep(1);
+                }
+                return work.GetAwaiter().GetResult();
             }
-            if (error != null)
+            finally
             {
-                throw new Exception("in the message loop: " + error.Message, error);
+                SynchronizationContext.SetSynchronizationContext(previous);
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
             }
-            return result;
+        }
+
+        private sealed class LoopContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> mPosted = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                mPosted.Enqueue(() => d(state));
+            }
+
+            public void RunPosted()
+            {
+                while (mPosted.TryDequeue(out Action a))
+                {
+                    a();
+                }
+            }
         }
 
         /// <summary>
