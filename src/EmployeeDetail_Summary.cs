@@ -613,7 +613,7 @@ namespace HQ
             foreach (string column in new[] { "Division", "Employees", "On Leave", "Contractors", "Applicants" })
                 dlg.AddColumn(column, column == "Division" ? 200 : 80);
             foreach (DataRow row in table.Rows)
-                dlg.AddRow(row, Array.ConvertAll(columns, c => Convert.ToString(row[c])));
+                dlg.AddRow(new PKListItem(Array.ConvertAll(columns, c => Convert.ToString(row[c]))));
             dlg.ShowDialog();
         }
 
