@@ -8,7 +8,7 @@ using Xunit;
 namespace HQ.Tests.Employees
 {
     /// <summary>
-    /// J23, J24, J28, J29/J31, J30, J57 through the windows as MainForm opens them (or the method
+    /// J23, J24, J28, J29/J31, J30, J36, J41, J44, J45, J57 through the windows as MainForm opens them (or the method
     /// the window's handler calls), on the test database.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
@@ -224,6 +224,87 @@ namespace HQ.Tests.Employees
             Assert.False(lm.IsNull("PSB50"));
             DataRow evt = Assert.Single(Select(connMgr, "SELECT * FROM actions_events WHERE OwnerKey=@Key AND Event=" + (int)Employee.EEvents.ePSB50Prepared_NonComm, key).Rows.Cast<DataRow>());
             Assert.Equal(info.LMKey.Index, Convert.ToInt64(evt["ForeignKey"]));
+        }
+
+        private static PrimaryKey Insert(ConnMgr inConnMgr, string inSql, PrimaryKey inKey)
+        {
+            NonQuery nq = new NonQuery(inConnMgr, inSql);
+            nq.AddInputParameter("@Key", inKey);
+            PrimaryKey key = nq.Run((PrimaryKey)null);
+            nq.Close();
+            return key;
+        }
+
+        [Fact]
+        public void Authorizations_ListWhatThePersonHolds()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Authholder");
+            PrimaryKey type = Insert(connMgr, "INSERT authtypes SET Descr='Guard card check', ExpRequired=0", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT authorizations SET FK_Employees=@Key, FK_AuthTypes=@Type, Permission=1, Date=NOW()");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Type", type);
+            nq.Run();
+            nq.Close();
+
+            EmpAuthorizations auths = new EmpAuthorizations(connMgr, key);
+            ListView lv = Find<ListView>(auths, "lv_Auths");
+            Run(auths, () => Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "Guard card check"));
+        }
+
+        [Fact]
+        public void Receive_RecordsTheItemReceivedFromThePerson()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Receivedfrom");
+            PrimaryKey item = Insert(connMgr, "INSERT receivables SET Descr='Signed handbook receipt', Deprecated=0", null);
+
+            Receive receive = new Receive(key, connMgr);
+            Run(receive, () =>
+            {
+                ListView lv = Find<ListView>(receive, "lv_Items");
+                lv.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>()
+                    .Any(s => s.Text == "Signed handbook receipt")).Selected = true;
+                Find<Button>(receive, "b_Save").PerformClick();
+            });
+
+            DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM received WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal(item.Index, Convert.ToInt64(row["FK_Receivables"]));
+        }
+
+        [Fact]
+        public void AAPData_SavesTheTickedVeteranAndDisabilityCategories()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Aapperson");
+
+            AAPData aap = new AAPData(connMgr, key);
+            Run(aap, () =>
+            {
+                CheckBox[] boxes = aap.Controls.OfType<CheckBox>().ToArray();
+                // the person's race (saved with the applicant) is ticked, so saving asks nothing
+                Assert.Single(boxes, b => b.Checked);
+                boxes.First(b => b.Text == "Protected veteran").Checked = true;
+                boxes.First(b => b.Text == "No disability").Checked = true;
+                Find<Button>(aap, "b_Save").PerformClick();
+            });
+
+            DataTable saved = Select(connMgr, "SELECT aaptypes.Descr FROM aap_employees INNER JOIN aaptypes ON aaptypes.PK_Index=aap_employees.FK_AAPTypes WHERE FK_Employees=@Key", key);
+            Assert.Equal(new[] { "No disability", "Protected veteran" }, saved.Rows.Cast<DataRow>().Select(r => r["Descr"] as string).OrderBy(d => d));
+        }
+
+        [Fact]
+        public void PayrollDetails_OpensOnThePersonsPayrollRecord()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Payrollperson");
+
+            PayrollDetails details = new PayrollDetails(connMgr, key);
+            Run(details, () =>
+            {
+                Assert.Equal("Payrollperson", Find<Label>(details, "l_LastName").Text);
+                Assert.Equal("Hourly", Find<ComboBox>(details, "cb_PayrollType").Text);
+            });
         }
 
         [Fact]
