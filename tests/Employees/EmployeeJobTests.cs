@@ -121,6 +121,27 @@ namespace HQ.Tests.Employees
         }
 
         [Fact]
+        public void EditEmployee_LicencePanelLoadsALicenceOfATypeAsDefineLicensesMakesIt()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Licenceholder");
+            // the columns Define Licenses writes for a new type, no more
+            PrimaryKey type = Insert(connMgr, "INSERT licensetypes SET Descr='Level III Armed', Num1Descr=NULL, Num2Descr=NULL, ReportExp=1, SupercededBy=NULL", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT licenses SET FK_Employees=@Key, FK_LicenseTypes=@Type, Num1='B77', Valid=1");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Type", type);
+            nq.Run();
+            nq.Close();
+
+            DataRow row = Select(connMgr, "SELECT * FROM licenses WHERE FK_Employees=@Key", key).Rows[0];
+            using (LicenseListControl licence = new LicenseListControl(row, connMgr, true))
+            {
+                Assert.Equal("Level III Armed", Find<ComboBox>(licence, "cb_Type").Text);
+                Assert.Equal("B77", licence.Num1);
+            }
+        }
+
+        [Fact]
         public void ValidateForSave_RefusesATakenSSNAndAnEmployeeWithoutNumber()
         {
             ConnMgr connMgr = mDb.AdminSession();
