@@ -8,7 +8,7 @@ using Xunit;
 namespace HQ.Tests.Employees
 {
     /// <summary>
-    /// J23, J24, J28, J29/J31, J30, J36, J41, J44, J45, J57 through the windows as MainForm opens them (or the method
+    /// J23, J24, J28, J29/J31, J30, J36, J41, J44, J45, J57, J65 through the windows as MainForm opens them (or the method
     /// the window's handler calls), on the test database.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
@@ -326,6 +326,25 @@ namespace HQ.Tests.Employees
                 Assert.Equal("Payrollperson", Find<Label>(details, "l_LastName").Text);
                 Assert.Equal("Hourly", Find<ComboBox>(details, "cb_PayrollType").Text);
             });
+        }
+
+        [Fact]
+        public void AppDataAnalysis_ListsTheEmployersApplicantsGave()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Formerguard");
+            PrimaryKey job = Insert(connMgr, "INSERT app_jobtypes SET Descr='Patrol officer', IsSecurity=1", null);
+            PrimaryKey biz = Insert(connMgr, "INSERT app_biztypes SET Descr='Warehouse', IsSecurity=0", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT app_jobhistory SET FK_Employees=@Key, FK_JobTypes=@Job, FK_BizTypes=@Biz, Employer='Dockside Storage', StartDate=NOW() - INTERVAL 30 DAY");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Job", job);
+            nq.AddInputParameter("@Biz", biz);
+            nq.Run();
+            nq.Close();
+
+            HQ.Sales.AppHistoryAnal analysis = new HQ.Sales.AppHistoryAnal(connMgr, null);
+            ListView lv = Find<ListView>(analysis, "lv_Companies");
+            Run(analysis, () => Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "Dockside Storage"));
         }
 
         [Fact]
