@@ -94,5 +94,33 @@ namespace HQ.Tests.Equipment
             Assert.Equal(12300, (int)row["Odometer"]);
             Assert.Equal(12300, (int)row["LastFuelOdo"]);
         }
+            [Fact]
+        public void J161_MaintenanceEntry_FixingAnOpenProblemReportRecordsTheEntryAndClosesTheReport()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey vehicle = NewVehicle(connMgr, PayrollData.Unique("M"));
+            PrimaryKey reported = PayrollData.Insert(connMgr, "eq_vehmaint", "FK_EqVehicles", vehicle, "MaintType", (int)HQ.Equipment.EMaintenanceType.eRepair,
+                "ActionDate", DateTime.Today.AddDays(-2), "Summary", "Problem report");
+            PrimaryKey report = PayrollData.Insert(connMgr, "eq_vehreport", "FK_VehMaint", reported, "Descr", "Wipers streak");
+
+            using (VehicleEntry dlg = new VehicleEntry(connMgr, vehicle, connMgr.GetDivision()))
+            {
+                dlg.Show();
+                PayrollData.Find<ListView>(dlg, "lv_Vehicles").Items.Cast<PKListItem>().Single(i => i.Key == vehicle).Selected = true;
+                PayrollData.Find<ListView>(dlg, "lv_Actions").Items.Cast<ListViewItem>().Single(i => i.Text == "Report: Wipers streak").Checked = true;
+                Assert.Equal("Fixed Wipers streak", PayrollData.Find<TextBox>(dlg, "t_Summary").Text);
+                PayrollData.Find<TextBox>(dlg, "t_Odometer").Text = "12500";
+                PayrollData.Find<TextBox>(dlg, "t_Amount").Text = "60.00";
+                PayrollData.Find<Button>(dlg, "b_Save").PerformClick();
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+            }
+
+            DataRow entry = PayrollData.Rows(connMgr, "SELECT * FROM eq_vehmaint WHERE FK_EqVehicles=@K AND PK_Index<>@R", "@K", vehicle, "@R", reported).Single();
+            Assert.Equal("Fixed Wipers streak", entry["Summary"] as string);
+            Assert.Equal(12500L, (long)entry["Odometer"]);
+            Assert.Equal(60.0, (double)entry["Amount"]);
+            Assert.Equal(new PrimaryKey(entry), new PrimaryKey(PayrollData.Row(connMgr, "eq_vehreport", report), "FixedBy"));
+            Assert.Equal(12500, (int)PayrollData.Row(connMgr, "eq_vehicles", vehicle)["Odometer"]);
+        }
     }
 }
