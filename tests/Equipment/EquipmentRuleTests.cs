@@ -100,5 +100,38 @@ namespace HQ.Tests.Equipment
             Assert.Equal(2, (int)row["Available"]);
             Assert.Empty(PayrollData.Rows(connMgr, "SELECT * FROM eq_history WHERE FK_Equipment=@K", "@K", type));
         }
+            [Fact]
+        public void Dispose_TickedSerialsAndCheckOutsAndPlainUnitsLeaveTheStock_ACheckedOutUnitOnlyTheQuantity()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string descr = PayrollData.Unique("Camera");
+            PrimaryKey type = EquipmentJobTests.NewType(connMgr, descr, HQ.Equipment.EBaseTypes.eGeneral, true, 4, 3);
+            PrimaryKey free = PayrollData.Insert(connMgr, "serialnumbers", "SerialNumber", "C-FREE", "FK_Equipment", type);
+            PrimaryKey lent = PayrollData.Insert(connMgr, "serialnumbers", "SerialNumber", "C-LENT", "FK_Equipment", type);
+            PrimaryKey client = PayrollData.NewClient(connMgr, PayrollData.Unique("Eq Client"));
+            PrimaryKey checkout = PayrollData.Insert(connMgr, "eq_checkout", "FK_Equipment", type, "FK_SerialNumbers", lent, "FK_Clients", client, "Quantity", 1, "Date", DateTime.Today);
+
+            using (Dispose_EquipmentX dlg = new Dispose_EquipmentX(connMgr, type))
+            {
+                dlg.Show();
+                ListView items = PayrollData.Find<ListView>(dlg, "lb_Items");
+                Assert.Equal(2, items.Items.Count);
+                foreach (ListViewItem item in items.Items)
+                    item.Checked = true;
+                PayrollData.Find<TextBox>(dlg, "tb_QuantityToDispose").Text = "1";
+                PayrollData.Find<Button>(dlg, "b_Dispose").PerformClick();
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+                Assert.Equal(1, dlg.Quantity);
+                Assert.Equal(1, dlg.Available);
+            }
+
+            DataRow row = PayrollData.Row(connMgr, "equipment", type);
+            Assert.Equal(1, (int)row["Quantity"]);
+            Assert.Equal(1, (int)row["Available"]);
+            Assert.Empty(PayrollData.Rows(connMgr, "SELECT * FROM serialnumbers WHERE FK_Equipment=@K", "@K", type));
+            Assert.Empty(PayrollData.Rows(connMgr, "SELECT * FROM eq_checkout WHERE PK_Index=@K", "@K", checkout));
+            Assert.Equal(new[] { 1, 1, 1 }, PayrollData.Rows(connMgr, "SELECT Quantity FROM eq_history WHERE FK_Equipment=@K AND Event=@E ORDER BY PK_Index",
+                "@K", type, "@E", (int)HQ.Equipment.EEvents.eDisposed).Select(r => Convert.ToInt32(r["Quantity"])).ToArray());
+        }
     }
 }
