@@ -112,6 +112,37 @@ namespace HQ.Tests.Equipment
         }
 
         [Fact]
+        public void J157_Transfer_MovesTheTickedSerialsAndTheirCheckOutsToTheOtherTypeWithTheCounts()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey from = NewType(connMgr, PayrollData.Unique("Old radio"), HQ.Equipment.EBaseTypes.eRadio, true, 3, 2);
+            PrimaryKey to = NewType(connMgr, PayrollData.Unique("New radio"), HQ.Equipment.EBaseTypes.eRadio, true, 0, 0);
+            PrimaryKey free = PayrollData.Insert(connMgr, "serialnumbers", "SerialNumber", "R-FREE", "FK_Equipment", from);
+            PrimaryKey lent = PayrollData.Insert(connMgr, "serialnumbers", "SerialNumber", "R-LENT", "FK_Equipment", from);
+            PayrollData.Insert(connMgr, "serialnumbers", "SerialNumber", "R-STAYS", "FK_Equipment", from);
+            PrimaryKey client = PayrollData.NewClient(connMgr, PayrollData.Unique("Eq Client"));
+            PrimaryKey checkout = PayrollData.Insert(connMgr, "eq_checkout", "FK_Equipment", from, "FK_SerialNumbers", lent, "FK_Clients", client, "Quantity", 1, "Date", DateTime.Today);
+
+            using (EqTransfer dlg = new EqTransfer(connMgr, connMgr.GetDivision(), from))
+            {
+                dlg.Show();
+                ComboBox target = PayrollData.Find<ComboBox>(dlg, "cb_To");
+                target.SelectedItem = target.Items.Cast<PKListItem>().Single(i => i.Key == to);
+                foreach (ListViewItem item in PayrollData.Find<ListView>(dlg, "lv_Items").Items)
+                    item.Checked = item.Text != "R-STAYS";
+                PayrollData.Find<Button>(dlg, "b_Transfer").PerformClick();
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+            }
+
+            DataRow fromRow = PayrollData.Row(connMgr, "equipment", from);
+            DataRow toRow = PayrollData.Row(connMgr, "equipment", to);
+            Assert.Equal(new[] { 1, 1, 2, 1 }, new[] { (int)fromRow["Quantity"], (int)fromRow["Available"], (int)toRow["Quantity"], (int)toRow["Available"] });
+            Assert.Equal(to, new PrimaryKey(PayrollData.Row(connMgr, "serialnumbers", free), "FK_Equipment"));
+            Assert.Equal(to, new PrimaryKey(PayrollData.Row(connMgr, "serialnumbers", lent), "FK_Equipment"));
+            Assert.Equal(to, new PrimaryKey(PayrollData.Row(connMgr, "eq_checkout", checkout), "FK_Equipment"));
+        }
+
+        [Fact]
         public void J158_Reconcile_SetsQuantityFromTheCountedItemsPlusCheckedOutLessDamaged()
         {
             ConnMgr connMgr = mDb.AdminSession();
