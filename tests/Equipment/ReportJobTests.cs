@@ -132,5 +132,32 @@ namespace HQ.Tests.Equipment
             Assert.Equal("VIN-" + unit, (string)out_["VIN"]);
             Assert.Equal("<unassigned>", (string)rows.Single(r => (string)r["UnitID"] == spare)["Location"]);
         }
+            [Fact]
+        public void J163_VehiclePMReport_ListsWhatIsDueAndTheOpenProblemReports()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string due = PayrollData.Unique("D");
+            PrimaryKey dueVehicle = VehicleJobTests.NewVehicle(connMgr, due);
+            NonQuery update = new NonQuery(connMgr, "UPDATE eq_vehicles SET Inspection=@I, LastOilOdo=11900, LastOilDate=@O WHERE " + PrimaryKey.WhereClause);
+            dueVehicle.AddWhereParms(update);
+            update.AddInputParameter("@I", DateTime.Today.AddDays(-3));
+            update.AddInputParameter("@O", DateTime.Today.AddMonths(-1));
+            update.Run();
+            update.Close();
+            PrimaryKey entry = PayrollData.Insert(connMgr, "eq_vehmaint", "FK_EqVehicles", dueVehicle, "MaintType", 0, "ActionDate", DateTime.Today, "Summary", "Problem");
+            PayrollData.Insert(connMgr, "eq_vehreport", "FK_VehMaint", entry, "Descr", "Brake light out " + due);
+
+            JObject report = CaptureReport(connMgr, () => HQ.Equipment.PrintVehiclePMReport(connMgr));
+
+            JObject subreports = (JObject)report["mSubReports"];
+            Func<string, JObject[]> rows = name => ((JArray)subreports[name]["mDT"]).Cast<JObject>().ToArray();
+            // inspection past: listed; oil changed a month ago 100 miles back and registration a year out: not listed
+            Assert.Contains(rows("InspectionsReport"), r => (string)r["UnitID"] == due);
+            Assert.DoesNotContain(rows("OilChangeReport"), r => (string)r["UnitID"] == due);
+            Assert.DoesNotContain(rows("RegistrationsReport"), r => (string)r["UnitID"] == due);
+            JObject problem = rows("ProblemReport").Single(r => ((string)r["Descr"]).EndsWith(due));
+            Assert.Equal("<unassigned>", (string)problem["Location"]);
+            Assert.Equal("Normal", (string)problem["StatusDescr"]);
+        }
     }
 }
