@@ -392,6 +392,57 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J195 out: "patron stop" texted by an employee who is a user is recorded for the day and
+        /// confirmed by SMS to the employee's cell, posted to the provider (SMS_URL, here a
+        /// listener on this machine).
+        /// </summary>
+        [Fact]
+        public void PatronStopText_IsRecordedAndConfirmedBySMS()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey emp = GroupsData.NewEmployee(connMgr, "Pat", "Ron", Employee.EStatus.eActive);
+            GroupsData.Insert(connMgr, "users", "LoginName", "patron" + emp.Index, "FK_Employees", emp);
+            DataRow mexico = GroupsData.Rows(connMgr, "SELECT PK_Index FROM phone_codes WHERE CountryCode='52'")[0];
+            string number = "55" + new Random().Next(10000000, 99999999);
+            GroupsData.Insert(connMgr, "phonenums", "FK_Employees", emp, "Descr", "Cell", "Number", number, "Valid", 1,
+                "FK_CountryCode", new PrimaryKey(mexico));
+
+            int providerPort = GroupsData.FreePort();
+            HttpListener provider = new HttpListener();
+            provider.Prefixes.Add("http://127.0.0.1:" + providerPort + "/");
+            provider.Start();
+            string posted = null;
+            try
+            {
+                using (SmtpListener smtp = new SmtpListener())
+                {
+                    WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                    {
+                        string json = "{\"id\":\"" + Guid.NewGuid().ToString("N") + "\",\"from\":\"52" + number + "\",\"to\":\"15550000000\",\"body\":\"patron stop\"}";
+                        using (TcpClient client = new TcpClient("127.0.0.1", smsPort))
+                        {
+                            byte[] bytes = Encoding.UTF8.GetBytes("POST /sms HTTP/1.1\r\nContent-Length: " + json.Length + "\r\n\r\n" + json);
+                            client.GetStream().Write(bytes, 0, bytes.Length);
+                        }
+                        Task<HttpListenerContext> call = provider.GetContextAsync();
+                        Assert.True(call.Wait(30000), "no SMS was sent to the provider");
+                        posted = new StreamReader(call.Result.Request.InputStream).ReadToEnd();
+                        call.Result.Response.StatusCode = 201;
+                        call.Result.Response.Close();
+                    }, false, new Dictionary<string, string> { { "SMS_URL", "http://127.0.0.1:" + providerPort + "/messages" } });
+                }
+            }
+            finally
+            {
+                provider.Close();
+            }
+            Assert.Contains("Accepted Patron Stop", posted);
+            Assert.Contains("\"to\":\"1" + number + "\"", posted);
+            Assert.Equal((int)RalleVia.SMSManager.EPatronCmds.Stop, Convert.ToInt32(GroupsData.Rows(connMgr,
+                "SELECT Command FROM patron_cmds WHERE FK_Employees=@E", "@E", emp).Single()["Command"]));
+        }
+
+        /// <summary>
         /// J193: the SDN update report, run now, downloads the person, alias and address lists
         /// (a setting points them at files on this machine) and syncs them into the sdn tables.
         /// </summary>
