@@ -443,6 +443,39 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J196: a root mailing list that is due is sent by the server's timers to its contacts, and
+        /// its run is recorded.
+        /// </summary>
+        [Fact]
+        public void DueMailingList_IsSentByTheTimers()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            PrimaryKey client = GroupsData.Insert(connMgr, "clients", "Name", "List client " + tag, "Status", 200L, "Classification", 0L,
+                "FK_Divisions", connMgr.GetDivision(), "Active", 1);
+            PrimaryKey contact = GroupsData.Insert(connMgr, "contacts", "FK_Clients", client, "FName", "Lena", "LName", "List", "Active", true);
+            GroupsData.Insert(connMgr, "emails", "FK_Contacts", contact, "Address", "lena." + tag + "@client.example", "Descr", "Work");
+            // a list as Mailing Lists saves it: specific contacts, sent one time, due yesterday
+            PrimaryKey list = GroupsData.Insert(connMgr, "maillist", "Name", "Digest " + tag, "Subject", "Digest " + tag,
+                "From", "office@hq.example", "HTML", "<p>Dear {FirstName},</p>", "Active", 1, "Source", 0x100000L | 0x8L,
+                "Repeat", 0xA /* one time */, "NextRun", DateTime.Now.AddDays(-1));
+            GroupsData.Insert(connMgr, "maillist_items", "FK_MailList", list, "Owner", (int)PrimaryKey.EOwner.eContact, "OwnerKey", contact);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Assert.True(MailArrives(smtp, m => m.Contains("Digest " + tag)), "the list was not sent");
+                }, true);
+                lock (smtp.Messages)
+                {
+                    Assert.Contains("lena." + tag + "@client.example", smtp.Recipients);
+                }
+            }
+            Assert.False(GroupsData.Rows(connMgr, "SELECT LastRun FROM maillist WHERE PK_Index=@L", "@L", list).Single().IsNull("LastRun"));
+        }
+
+        /// <summary>
         /// J193: the SDN update report, run now, downloads the person, alias and address lists
         /// (a setting points them at files on this machine) and syncs them into the sdn tables.
         /// </summary>

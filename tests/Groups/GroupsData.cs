@@ -19,7 +19,7 @@ namespace HQ.Tests.Groups
             string sql = "INSERT " + inTable + " SET ";
             for (int i = 0; i < inColumnsAndValues.Length; i += 2)
             {
-                sql += (i > 0 ? ", " : "") + inColumnsAndValues[i] + "=@" + inColumnsAndValues[i];
+                sql += (i > 0 ? ", " : "") + "`" + inColumnsAndValues[i] + "`=@" + inColumnsAndValues[i];
             }
             NonQuery nq = new NonQuery(inConnMgr, sql);
             for (int i = 0; i < inColumnsAndValues.Length; i += 2)
