@@ -140,5 +140,39 @@ namespace HQ.Tests.Groups
             // With nothing left open the member's field reads Complete.
             Assert.Equal("Complete", HQ.Groups.GetFieldValue(connMgr, field, member, (string)null));
         }
+
+        /// <summary>
+        /// The member's checklist field tells the last step while items are open; once none is
+        /// open it reads Failed if any item failed (the status MarkFailed sets after its reason).
+        /// </summary>
+        [Fact]
+        public void MembersField_ShowsTheLastStepWhileOpen_ThenFailedIfAnyFailed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey field = ChecklistField(connMgr, out PrimaryKey group);
+            foreach (string item in new[] { "Collect ID", "Badge photo", "Sign policy" })
+            {
+                DefineItem(connMgr, field, item);
+            }
+            PrimaryKey member = HQ.Groups.AddGroupMem(connMgr, group, GroupsData.NewEmployee(connMgr, "Fay", "Field", Employee.EStatus.eActive));
+            PrimaryKey memberField = HQ.Groups.SetCustomField(connMgr, field, member, "");
+
+            string whileOpen = InUI(async () =>
+            {
+                ChecklistForm form = await ChecklistForm.GetChecklist(connMgr, null, PrimaryKey.EOwner.eGroupMemField, memberField, true, new Point(0, 0));
+                ListView list = GroupsData.Find<ListView>(form, "lv_Checklist");
+                DynamicChecklistItem Item(string inName) => list.Items.OfType<DynamicChecklistItem>().Single(i => i.Checklist.Name == inName);
+
+                await form.ChecklistMgr.MarkComplete(Item("Collect ID"));
+                string value = HQ.Groups.GetFieldValue(connMgr, field, member, (string)null);
+                await Item("Badge photo").Checklist.SetStatus(connMgr, DynamicChecklist.EStatus.eFailed, "no photo taken");
+                await form.ChecklistMgr.MarkComplete(Item("Sign policy"));
+                form.Close();
+                return value;
+            });
+
+            Assert.Equal("Complete: Collect ID", whileOpen);
+            Assert.Equal("Failed", HQ.Groups.GetFieldValue(connMgr, field, member, (string)null));
+        }
     }
 }
