@@ -476,6 +476,44 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J189 (checklist automation, J70's auto-complete rules): an employee event whose rule
+        /// names a checklist template completes the open items of that template.
+        /// </summary>
+        [Fact]
+        public void EmployeeEvent_CompletesTheChecklistItemsItsRuleNames()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey emp = GroupsData.NewEmployee(connMgr, "Ari", "Auto", Employee.EStatus.eActive);
+            PrimaryKey template = GroupsData.Insert(connMgr, "checklist_templates", "Name", "Drug screen",
+                "FO_Owner", (int)PrimaryKey.EOwner.eEmployee, "FK_Owner", emp);
+            PrimaryKey item = GroupsData.Insert(connMgr, "checklist", "FK_CLTemplate", template, "FO_Item", (int)PrimaryKey.EOwner.eEmployee,
+                "FK_Item", emp, "Status", (int)DynamicChecklist.EStatus.eIncomplete, "DateAdded", DateTime.Now);
+            // the rule as ChecklistAutoCompleteOptions saves it
+            GroupsData.Insert(connMgr, "checklist_autocomplete", "FK_ChecklistTemplate", template, "Target", (int)PrimaryKey.EOwner.eEmployee,
+                "EventCode", (int)Employee.EEvents.eOther, "DetailType", (int)PrimaryKey.EOwner.eEmployee, "DetailKey", emp,
+                "NewStatus", (int)DynamicChecklist.EStatus.eComplete);
+            Event e = new Event(Employee.EEvents.eOther, emp);
+            e.SetForeignKey(emp, PrimaryKey.EOwner.eEmployee);
+            e.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    DateTime end = DateTime.Now.AddSeconds(60);
+                    while (Convert.ToInt32(GroupsData.Rows(connMgr, "SELECT Status FROM checklist WHERE PK_Index=@K", "@K", item)[0]["Status"])
+                        == (int)DynamicChecklist.EStatus.eIncomplete && DateTime.Now < end)
+                    {
+                        Thread.Sleep(500);
+                    }
+                });
+            }
+            Assert.Equal((int)DynamicChecklist.EStatus.eComplete,
+                Convert.ToInt32(GroupsData.Rows(connMgr, "SELECT Status FROM checklist WHERE PK_Index=@K", "@K", item)[0]["Status"]));
+        }
+
+        /// <summary>
         /// J193: the SDN update report, run now, downloads the person, alias and address lists
         /// (a setting points them at files on this machine) and syncs them into the sdn tables.
         /// </summary>
