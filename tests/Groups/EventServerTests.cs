@@ -392,6 +392,128 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J195 out: "patron stop" texted by an employee who is a user is recorded for the day and
+        /// confirmed by SMS to the employee's cell, posted to the provider (SMS_URL, here a
+        /// listener on this machine).
+        /// </summary>
+        [Fact]
+        public void PatronStopText_IsRecordedAndConfirmedBySMS()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey emp = GroupsData.NewEmployee(connMgr, "Pat", "Ron", Employee.EStatus.eActive);
+            GroupsData.Insert(connMgr, "users", "LoginName", "patron" + emp.Index, "FK_Employees", emp);
+            DataRow mexico = GroupsData.Rows(connMgr, "SELECT PK_Index FROM phone_codes WHERE CountryCode='52'")[0];
+            string number = "55" + new Random().Next(10000000, 99999999);
+            GroupsData.Insert(connMgr, "phonenums", "FK_Employees", emp, "Descr", "Cell", "Number", number, "Valid", 1,
+                "FK_CountryCode", new PrimaryKey(mexico));
+
+            int providerPort = GroupsData.FreePort();
+            HttpListener provider = new HttpListener();
+            provider.Prefixes.Add("http://127.0.0.1:" + providerPort + "/");
+            provider.Start();
+            string posted = null;
+            try
+            {
+                using (SmtpListener smtp = new SmtpListener())
+                {
+                    WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                    {
+                        string json = "{\"id\":\"" + Guid.NewGuid().ToString("N") + "\",\"from\":\"52" + number + "\",\"to\":\"15550000000\",\"body\":\"patron stop\"}";
+                        using (TcpClient client = new TcpClient("127.0.0.1", smsPort))
+                        {
+                            byte[] bytes = Encoding.UTF8.GetBytes("POST /sms HTTP/1.1\r\nContent-Length: " + json.Length + "\r\n\r\n" + json);
+                            client.GetStream().Write(bytes, 0, bytes.Length);
+                        }
+                        Task<HttpListenerContext> call = provider.GetContextAsync();
+                        Assert.True(call.Wait(30000), "no SMS was sent to the provider");
+                        posted = new StreamReader(call.Result.Request.InputStream).ReadToEnd();
+                        call.Result.Response.StatusCode = 201;
+                        call.Result.Response.Close();
+                    }, false, new Dictionary<string, string> { { "SMS_URL", "http://127.0.0.1:" + providerPort + "/messages" } });
+                }
+            }
+            finally
+            {
+                provider.Close();
+            }
+            Assert.Contains("Accepted Patron Stop", posted);
+            Assert.Contains("\"to\":\"1" + number + "\"", posted);
+            Assert.Equal((int)RalleVia.SMSManager.EPatronCmds.Stop, Convert.ToInt32(GroupsData.Rows(connMgr,
+                "SELECT Command FROM patron_cmds WHERE FK_Employees=@E", "@E", emp).Single()["Command"]));
+        }
+
+        /// <summary>
+        /// J196: a root mailing list that is due is sent by the server's timers to its contacts, and
+        /// its run is recorded.
+        /// </summary>
+        [Fact]
+        public void DueMailingList_IsSentByTheTimers()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 6);
+            PrimaryKey client = GroupsData.Insert(connMgr, "clients", "Name", "List client " + tag, "Status", 200L, "Classification", 0L,
+                "FK_Divisions", connMgr.GetDivision(), "Active", 1);
+            PrimaryKey contact = GroupsData.Insert(connMgr, "contacts", "FK_Clients", client, "FName", "Lena", "LName", "List", "Active", true);
+            GroupsData.Insert(connMgr, "emails", "FK_Contacts", contact, "Address", "lena." + tag + "@client.example", "Descr", "Work");
+            // a list as Mailing Lists saves it: specific contacts, sent one time, due yesterday
+            PrimaryKey list = GroupsData.Insert(connMgr, "maillist", "Name", "Digest " + tag, "Subject", "Digest " + tag,
+                "From", "office@hq.example", "HTML", "<p>Dear {FirstName},</p>", "Active", 1, "Source", 0x100000L | 0x8L,
+                "Repeat", 0xA /* one time */, "NextRun", DateTime.Now.AddDays(-1));
+            GroupsData.Insert(connMgr, "maillist_items", "FK_MailList", list, "Owner", (int)PrimaryKey.EOwner.eContact, "OwnerKey", contact);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Assert.True(MailArrives(smtp, m => m.Contains("Digest " + tag)), "the list was not sent");
+                }, true);
+                lock (smtp.Messages)
+                {
+                    Assert.Contains("lena." + tag + "@client.example", smtp.Recipients);
+                }
+            }
+            Assert.False(GroupsData.Rows(connMgr, "SELECT LastRun FROM maillist WHERE PK_Index=@L", "@L", list).Single().IsNull("LastRun"));
+        }
+
+        /// <summary>
+        /// J189 (checklist automation, J70's auto-complete rules): an employee event whose rule
+        /// names a checklist template completes the open items of that template.
+        /// </summary>
+        [Fact]
+        public void EmployeeEvent_CompletesTheChecklistItemsItsRuleNames()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey emp = GroupsData.NewEmployee(connMgr, "Ari", "Auto", Employee.EStatus.eActive);
+            PrimaryKey template = GroupsData.Insert(connMgr, "checklist_templates", "Name", "Drug screen",
+                "FO_Owner", (int)PrimaryKey.EOwner.eEmployee, "FK_Owner", emp);
+            PrimaryKey item = GroupsData.Insert(connMgr, "checklist", "FK_CLTemplate", template, "FO_Item", (int)PrimaryKey.EOwner.eEmployee,
+                "FK_Item", emp, "Status", (int)DynamicChecklist.EStatus.eIncomplete, "DateAdded", DateTime.Now);
+            // the rule as ChecklistAutoCompleteOptions saves it
+            GroupsData.Insert(connMgr, "checklist_autocomplete", "FK_ChecklistTemplate", template, "Target", (int)PrimaryKey.EOwner.eEmployee,
+                "EventCode", (int)Employee.EEvents.eOther, "DetailType", (int)PrimaryKey.EOwner.eEmployee, "DetailKey", emp,
+                "NewStatus", (int)DynamicChecklist.EStatus.eComplete);
+            Event e = new Event(Employee.EEvents.eOther, emp);
+            e.SetForeignKey(emp, PrimaryKey.EOwner.eEmployee);
+            e.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    DateTime end = DateTime.Now.AddSeconds(60);
+                    while (Convert.ToInt32(GroupsData.Rows(connMgr, "SELECT Status FROM checklist WHERE PK_Index=@K", "@K", item)[0]["Status"])
+                        == (int)DynamicChecklist.EStatus.eIncomplete && DateTime.Now < end)
+                    {
+                        Thread.Sleep(500);
+                    }
+                });
+            }
+            Assert.Equal((int)DynamicChecklist.EStatus.eComplete,
+                Convert.ToInt32(GroupsData.Rows(connMgr, "SELECT Status FROM checklist WHERE PK_Index=@K", "@K", item)[0]["Status"]));
+        }
+
+        /// <summary>
         /// J193: the SDN update report, run now, downloads the person, alias and address lists
         /// (a setting points them at files on this machine) and syncs them into the sdn tables.
         /// </summary>
