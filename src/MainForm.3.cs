@@ -270,6 +270,7 @@ namespace HQ
         mi_ManageUsers.Enabled = ( mConnMgr.Allows( Permissions.kManageUsers ) && !mConnMgr.ReadOnly );
         mi_EventActions.Enabled = mConnMgr.Allows( Permissions.kManageEvents );
         mi_Password.Enabled = ( mConnMgr.Allows( Permissions.kPassword ) && !mConnMgr.ReadOnly );
+        mi_ConfigMFA.Enabled = mi_Password.Enabled;
         mi_DefDivisions.Enabled = mConnMgr.Allows( Permissions.kDefine_Divisions );
         mi_DefTestSuites.Enabled = mConnMgr.Allows( Permissions.kDefine_TestSuites );
         mi_ServerSettings.Enabled = mConnMgr.Allows( Permissions.kManageServerSettings );

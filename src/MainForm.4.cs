@@ -43,6 +43,7 @@ namespace HQ
             this.toolStripSeparator4 = new System.Windows.Forms.ToolStripSeparator();
             this.mi_Settings = new System.Windows.Forms.ToolStripMenuItem();
             this.mi_Password = new System.Windows.Forms.ToolStripMenuItem();
+            this.mi_ConfigMFA = new System.Windows.Forms.ToolStripMenuItem();
 
             this.toolStripSeparator6 = new System.Windows.Forms.ToolStripSeparator();
             this.mi_ServerSettings = new System.Windows.Forms.ToolStripMenuItem();
@@ -332,6 +333,7 @@ namespace HQ
             this.toolStripSeparator4,
             this.mi_Settings,
             this.mi_Password,
+            this.mi_ConfigMFA,
             this.toolStripSeparator6,
             this.mi_ServerSettings,
             this.mi_ManageUsers,
@@ -370,6 +372,12 @@ namespace HQ
             resources.ApplyResources(this.mi_Password, "mi_Password");
             this.mi_Password.Name = "mi_Password";
             this.mi_Password.Click += new System.EventHandler(this.mi_Password_Click);
+            // 
+            // mi_ConfigMFA
+            // 
+            resources.ApplyResources(this.mi_ConfigMFA, "mi_ConfigMFA");
+            this.mi_ConfigMFA.Name = "mi_ConfigMFA";
+            this.mi_ConfigMFA.Click += new System.EventHandler(this.mi_ConfigMFA_Click);
             // 
             // toolStripSeparator6
             // 

@@ -139,6 +139,16 @@ namespace HQ
             dlg.ShowDialog(this);
         }
 
+        /// <summary>
+        /// File > Authenticator: the signed-in user enrols, replaces or removes the authenticator
+        /// that login asks for (App.ConfigMFA had no opener).
+        /// </summary>
+        private void mi_ConfigMFA_Click(object sender, EventArgs e)
+        {
+            using (App.ConfigMFA dlg = new App.ConfigMFA(mConnMgr, mConnMgr.UserKey))
+                dlg.ShowDialog(this);
+        }
+
         private void mi_ServerSettings_Click(object sender, EventArgs e)
         {
             if (!mConnMgr.Allows(Permissions.kManageServerSettings))

@@ -353,6 +353,7 @@ namespace HQ
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator4;
 		private System.Windows.Forms.ToolStripMenuItem mi_Settings;
 		private System.Windows.Forms.ToolStripMenuItem mi_Password;
+		private System.Windows.Forms.ToolStripMenuItem mi_ConfigMFA;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator6;
 		private System.Windows.Forms.ToolStripMenuItem mi_ServerSettings;
 		private System.Windows.Forms.ToolStripMenuItem mi_ManageUsers;
