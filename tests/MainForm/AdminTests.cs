@@ -217,5 +217,35 @@ namespace HQ.Tests.Administration
                 DropAccount(login);
             }
         }
+
+        [Fact]
+        public void AuthenticatorSavedIsStoredForTheSignedInUser()
+        {
+            string login = "hqtests_mfa" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            ConnMgr connMgr = NewUser(login, "mfa-pw-5");
+            DropAccount(login);
+            using (App.ConfigMFA dialog = new App.ConfigMFA(connMgr, connMgr.UserKey))
+            {
+                dialog.Show();
+                Assert.NotNull(Field<PictureBox>(dialog, "pb_QRCode").Image);
+                Click(dialog, "b_Save_Click");
+                DataTable rows = null;
+                for (int i = 0; i < 100; i++)
+                {
+                    Query q = new Query(connMgr, "SELECT Code, Device FROM user_mfa WHERE FK_Users=@FK_Users", "user_mfa");
+                    q.AddInputParameter("@FK_Users", connMgr.UserKey);
+                    rows = q.Run();
+                    q.Close();
+                    if (rows.Rows.Count > 0)
+                        break;
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(50);
+                }
+                Assert.Equal(1, rows.Rows.Count);
+                // the secret the QR code carries; not bound to this device unless the box is ticked
+                Assert.Equal(32, ((string)rows.Rows[0]["Code"]).Length);
+                Assert.True(rows.Rows[0].IsNull("Device"));
+            }
+        }
     }
 }
