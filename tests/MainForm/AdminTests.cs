@@ -247,5 +247,31 @@ namespace HQ.Tests.Administration
                 Assert.True(rows.Rows[0].IsNull("Device"));
             }
         }
+
+        [Fact]
+        public void PasswordSetForAnotherUserInManageUsersLogsIn()
+        {
+            string login = "hqtests_mu" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            NewUser(login, "old-pw-13");
+            try
+            {
+                // Manage Users > select the user > Password (the dialog hands over the new one) > Save
+                using (ManageUsers form = new ManageUsers(mDb.AdminSession()))
+                {
+                    foreach (object user in Field<System.Collections.ArrayList>(form, "mUsers"))
+                    {
+                        if ((string)user.GetType().GetProperty("LoginName").GetValue(user) == login)
+                            user.GetType().GetProperty("NewPassword").SetValue(user, "new-pw-13");
+                    }
+                    Click(form, "b_Save_Click");
+                }
+                Assert.True(CanConnect(login, "new-pw-13"));
+                Assert.False(CanConnect(login, "old-pw-13"));
+            }
+            finally
+            {
+                DropAccount(login);
+            }
+        }
     }
 }
