@@ -221,9 +221,10 @@ namespace HQ
 			mTests = new List<TrackedTest>();
 
 			// Blocks the constructor until the checklist manager is built, since later code uses
-			// mChecklistMgr without a null check.
-			mChecklistMgr = DynamicChecklistMgr.CreateDynamicChecklistMgr(
-				mConnMgr, lv_Checklist, this, mNotesMgr, PrimaryKey.EOwner.eTrackedTest, null).GetAwaiter().GetResult();
+			// mChecklistMgr without a null check. It is built on a pool thread: its queries'
+			// continuations would otherwise wait for this (blocked) UI thread.
+			mChecklistMgr = System.Threading.Tasks.Task.Run(() => DynamicChecklistMgr.CreateDynamicChecklistMgr(
+				mConnMgr, lv_Checklist, this, mNotesMgr, PrimaryKey.EOwner.eTrackedTest, null)).GetAwaiter().GetResult();
 
 			Division.LoadDivisions(
 				mConnMgr,

@@ -79,7 +79,7 @@ namespace HQ.Tests.Polygraph
                 ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
                 Func<string[]> rows = () => tests.Items.Cast<ListViewItem>()
                     .Select(i => string.Join("|", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text))).ToArray();
-                Assert.True(PolygraphData.PumpUntil(() => rows().Count(r => r.Contains("Board") || r.Contains("Booked")) >= 2),
+                Assert.True(PolygraphData.PumpUntil(() => rows().Count(r => r.Contains("Board") || r.Contains("Booked")) >= 2, 30, board),
                     "board rows: " + string.Join(" / ", rows()));
                 string all = string.Join(" / ", rows());
                 Assert.True(rows().Any(r => r.Contains("Booked") && r.Contains("Scheduled")), all);
@@ -89,6 +89,42 @@ namespace HQ.Tests.Polygraph
             {
                 board.Close();
             }
+        }
+        /// <summary>
+        /// J124: Create Test on a booking (silently, as the check-in does) makes the exam: a test
+        /// series for the examinee under the authorization, its results row, and the booking's link.
+        /// </summary>
+        [Fact]
+        public void CreatingTheTestMakesTheSeriesAndLinksTheBooking()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Create");
+            ScheduledPolygraph p = Booking(connMgr, d, DateTime.Today.AddHours(10));
+            ScheduleOnePolygraph.DoSave(connMgr, p);
+
+            PolygraphWindow board = new PolygraphWindow(connMgr, null);
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<ScheduledPolygraph> shown = () => tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == p.Key);
+                Assert.True(PolygraphData.PumpUntil(() => shown() != null, 30, board));
+                PolygraphData.Call(board, "CreateTest", shown(), true);
+            }
+            finally
+            {
+                board.Close();
+            }
+
+            DataRow booking = PolygraphData.Row(connMgr, "sch_polygraph", p.Key);
+            Assert.False(booking.IsNull("FK_TestSeries"));
+            PrimaryKey series = new PrimaryKey(booking, "FK_TestSeries");
+            DataRow row = PolygraphData.Row(connMgr, "testseries", series);
+            Assert.Equal(d.Examinee.Index, (long)row["FK_Employees"]);
+            Assert.Equal(d.PolyAuth.Index, (long)row["FK_PolyAuths"]);
+            Assert.Equal(d.Client.Index, (long)row["FK_Clients"]);
+            Assert.Contains(PolygraphData.Rows(connMgr, "SELECT FK_TestTypes FROM testresults WHERE FK_TestSeries=@S", "@S", series),
+                r => (long)r["FK_TestTypes"] == d.TestType.Index);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace HQ.Tests.Polygraph
                 "Type", 21, "Ordinal", 1);
             Insert(inConnMgr, "testquestions", "FK_TestTypes", d.TestType, "ID", "C1", "Question", "Have you ever lied to a friend?",
                 "Type", 20, "Ordinal", 2);
-            d.PolyAuth = Insert(inConnMgr, "poly_auths", "FK_Contracts", d.Contract, "FK_TestTypes", d.TestType);
+            d.PolyAuth = Insert(inConnMgr, "poly_auths", "FK_Contracts", d.Contract, "FK_TestTypes", d.TestType, "Status", 1);
             DataRow[] ex = Rows(inConnMgr, "SELECT PK_Index FROM testexaminers WHERE FK_Users=@U", "@U", inConnMgr.UserKey);
             d.Examiner = ex.Length > 0 ? new PrimaryKey(ex[0])
                 : Insert(inConnMgr, "testexaminers", "FK_Users", inConnMgr.UserKey, "Active", 1, "ExamType", TestsEnum("ETestTypes", "ePolygraph"), "License", "PE-1");
@@ -114,17 +114,33 @@ namespace HQ.Tests.Polygraph
         /// Pumps this thread's messages until inDone holds or inSeconds pass (work marshalled to the
         /// window by its update thread runs here).
         /// </summary>
-        public static bool PumpUntil(Func<bool> inDone, int inSeconds = 30)
+        public static bool PumpUntil(Func<bool> inDone, int inSeconds = 30, Form inWindow = null)
         {
             DateTime end = DateTime.Now.AddSeconds(inSeconds);
             while (!inDone())
             {
                 if (DateTime.Now > end)
                     return false;
+                if (inWindow != null)
+                    Background(inWindow);
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
             return true;
+        }
+
+        /// <summary>
+        /// The window's worker threads end with the test run even if one stops on its fatal-error
+        /// message box (a failing test must not keep the runner waiting).
+        /// </summary>
+        private static void Background(Form inWindow)
+        {
+            foreach (System.Reflection.FieldInfo f in inWindow.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+            {
+                if (f.FieldType.Name == "VALMEMEXThread" && f.GetValue(inWindow) is object t
+                    && t.GetType().GetProperty("Thread").GetValue(t) is Thread thread && thread.IsAlive)
+                    thread.IsBackground = true;
+            }
         }
 
         public static T Find<T>(Control inForm, string inName) where T : Control

@@ -1,0 +1,67 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace HQ.Tests.Polygraph
+{
+    /// <summary>
+    /// J142: Poly Tracker. New Test (EditTrackedTest) saves a tracked test assigned to the user with
+    /// its first note, and the tracker window lists it.
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class TrackerJobTests
+    {
+        private readonly TestDatabase mDb;
+
+        public TrackerJobTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        private static void Select(ComboBox inBox, PrimaryKey inKey)
+        {
+            inBox.SelectedItem = inBox.Items.Cast<PKListItem>().Single(i => i.Key == inKey);
+        }
+        [Fact]
+        public void ANewTrackedTestIsSavedAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Tracked");
+
+            EditTrackedTest dlg = new EditTrackedTest(connMgr, null, connMgr.GetDivision());
+            dlg.Show();
+            // the person the Person button picks
+            typeof(EditTrackedTest).GetField("mPersonKey", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(dlg, d.Examinee);
+            Select(PolygraphData.Find<ComboBox>(dlg, "cb_Divisions"), connMgr.GetDivision());
+            PolygraphData.Find<RadioButton>(dlg, "rb_Polygraph").Checked = true;
+            Select(PolygraphData.Find<ComboBox>(dlg, "cb_Client"), d.Client);
+            Select(PolygraphData.Find<ComboBox>(dlg, "cb_TestType"), d.PolyAuth);
+            PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+            Assert.True(PolygraphData.PumpUntil(() => dlg.DialogResult == DialogResult.OK, 20));
+
+            DataRow row = PolygraphData.Rows(connMgr, "SELECT * FROM tracker_tests WHERE FK_Employees=@E", "@E", d.Examinee).Single();
+            Assert.Equal(d.PolyAuth.Index, (long)row["TestTypeOwnerKey"]);
+            Assert.Equal((long)PrimaryKey.EOwner.ePolyAuth, Convert.ToInt64(row["TestTypeOwner"]));
+            Assert.Equal(connMgr.UserKey.Index, (long)row["AssignedUser"]);
+            Assert.Contains(PolygraphData.Rows(connMgr, "SELECT * FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eTrackedTest, "@K", new PrimaryKey(row)), n => (n["Note"] as string) == "Began tracking test");
+
+            TestTracker tracker = new TestTracker(connMgr);
+            try
+            {
+                tracker.Show();
+                ListView tests = PolygraphData.Find<ListView>(tracker, "lv_Tests");
+                Assert.True(PolygraphData.PumpUntil(() => tests.Items.Cast<ListViewItem>().Any(i => i.Text.Contains("Tracked")
+                    || i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(s => s.Text.Contains("Tracked"))), 30, tracker),
+                    "tracker rows: " + tests.Items.Count);
+            }
+            finally
+            {
+                tracker.Close();
+            }
+        }
+    }
+}
