@@ -793,6 +793,7 @@ CREATE TABLE IF NOT EXISTS aca_classes (
     `MaxEnrollment` INT NULL,
     `MinEnrollment` INT NOT NULL DEFAULT 0,
     `Name` VARCHAR(255) NULL,
+    `Notes` MEDIUMTEXT NULL,
     `StartDate` DATETIME NULL,
     `StartTime` TIME NULL,
     `Status` BIGINT NOT NULL DEFAULT 0,

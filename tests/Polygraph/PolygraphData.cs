@@ -148,6 +148,11 @@ namespace HQ.Tests.Polygraph
             return (T)inForm.Controls.Find(inName, true)[0];
         }
 
+        public static object Field(object inTarget, string inField)
+        {
+            return inTarget.GetType().GetField(inField, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(inTarget);
+        }
+
         public static object Call(object inTarget, string inMethod, params object[] inArgs)
         {
             System.Reflection.MethodInfo m = inTarget.GetType().GetMethod(inMethod,
