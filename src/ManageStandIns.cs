@@ -5,7 +5,8 @@ namespace HQ
 	/// <summary>
 	/// Lists the scheduling stand-ins (people of classification eSchedulingStandIn) of the user's
 	/// divisions. "Add Stand-In" enters a new one; OK or a double click opens the selected one in
-	/// EditPerson, and the list comes back until the dialog is closed with Cancel.
+	/// EditPerson, and the list comes back until the dialog is closed with Cancel or OK with
+	/// nothing selected.
 	/// </summary>
 	public class ManageStandIns : PKListDialog
 	{
@@ -48,12 +49,9 @@ namespace HQ
 
 		public new DialogResult ShowDialog(IWin32Window inOwner)
 		{
-			while (base.ShowDialog(inOwner) == DialogResult.OK)
+			while (base.ShowDialog(inOwner) == DialogResult.OK && Selection != null)
 			{
-				if (Selection != null)
-				{
-					new EditPerson(mConnMgr, Selection).ShowDialog(inOwner);
-				}
+				new EditPerson(mConnMgr, Selection).ShowDialog(inOwner);
 				LoadStandIns();
 			}
 			return DialogResult.Cancel;
