@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
@@ -48,7 +47,7 @@ namespace HQ.Tests.Clients
             PrimaryKey bob = NewContactWithEmail(connMgr, client, "Bob", "Ray", "bob." + tag + "@client.example");
             NewContactWithEmail(connMgr, client, "Cy", "Left", "cy." + tag + "@client.example");
 
-            using (SmtpSink smtp = new SmtpSink())
+            using (SmtpListener smtp = new SmtpListener())
             {
                 connMgr.SetServerValue("MAIL_SMTPServer", "127.0.0.1");
                 connMgr.SetServerValue("MAIL_SMTPPort", smtp.Port.ToString());
@@ -108,14 +107,16 @@ namespace HQ.Tests.Clients
                         .Invoke(null, new object[] { connMgr, listed.Key, null });
                 }
 
-                List<SmtpSink.Message> sent = smtp.WaitFor(2);
-                Assert.Equal(2, sent.Count);
-                SmtpSink.Message toAnn = Assert.Single(sent, m => m.To.Contains("ann." + tag + "@client.example"));
-                SmtpSink.Message toBob = Assert.Single(sent, m => m.To.Contains("bob." + tag + "@client.example"));
-                Assert.Equal("office@hq.example", toAnn.From);
+                Assert.True(smtp.WaitFor(2, 10));
+                Assert.Equal(2, smtp.Messages.Count);
+                Assert.Contains("ann." + tag + "@client.example", smtp.Recipients);
+                Assert.Contains("bob." + tag + "@client.example", smtp.Recipients);
+                string toAnn = Assert.Single(smtp.Messages, m => m.Contains("ann." + tag + "@client.example"));
+                string toBob = Assert.Single(smtp.Messages, m => m.Contains("bob." + tag + "@client.example"));
+                Assert.Contains("office@hq.example", toAnn);
                 Assert.Contains("Ann Lee", Body(toAnn));
                 Assert.Contains("Bob Ray", Body(toBob));
-                Assert.Contains("News " + tag, toAnn.Data);
+                Assert.Contains("News " + tag, toAnn);
 
                 DataRow[] sends = ClientsData.Rows(connMgr, "SELECT SentCount, LastSent FROM maillist_items WHERE FK_MailList=@L", "@L", list);
                 Assert.All(sends, r => { Assert.Equal(1L, Convert.ToInt64(r["SentCount"])); Assert.False(r.IsNull("LastSent")); });
@@ -127,9 +128,9 @@ namespace HQ.Tests.Clients
         /// <summary>
         /// The message body as sent (quoted-printable or base64 bodies decoded).
         /// </summary>
-        private static string Body(SmtpSink.Message inMessage)
+        private static string Body(string inMessage)
         {
-            string data = inMessage.Data;
+            string data = inMessage.Replace("\r\n", "\n");
             int blank = data.IndexOf("\n\n");
             string head = blank >= 0 ? data.Substring(0, blank) : "";
             string body = blank >= 0 ? data.Substring(blank + 2) : data;
