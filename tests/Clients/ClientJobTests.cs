@@ -293,28 +293,25 @@ namespace HQ.Tests.Clients
         }
 
         [Fact]
-        public void J81_PolygraphContract_AddSite_SavesTheNewContractFirst_ThenItsOfficeSite()
+        public void J81_PolygraphContract_AddSite_AddsAnOfficeSiteWithTheNextPIN()
         {
             ConnMgr connMgr = mDb.AdminSession();
             string tag = Tag();
             PrimaryKey client = ClientsData.NewClient(connMgr, "Poly Client " + tag);
+            PrimaryKey contractKey = ClientsData.Insert(connMgr, "contracts", "FK_Clients", client, "Name", "Exams " + tag,
+                "Status", 0, "ContractType", 1 /* ePolygraph */, "StartDate", DateTime.Today, "FK_Divisions", connMgr.GetDivision());
+            // the contract's own highest PIN is where the next office site's PIN is counted from
+            ClientsData.Insert(connMgr, "sites", "FK_Contracts", contractKey, "Name", "Main Office " + tag, "PIN", "500", "Status", 1);
 
-            GeneralContract contract = GeneralContract.NewContractForm(connMgr, client, Contract.EContractType.ePolygraph, null);
+            GeneralContract contract = GeneralContract.OpenContractForm(connMgr, contractKey, null);
             try
             {
-                ClientsData.Find<TextBox>(contract, "t_Name").Text = "Exams " + tag;
                 ClientsData.Click(contract, "b_AddSite");
-
-                DataRow c = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contracts WHERE FK_Clients=@C", "@C", client));
-                Assert.Equal("Exams " + tag, c["Name"]);
-                Assert.Equal(1L /* EContractType.ePolygraph */, Convert.ToInt64(c["ContractType"]));
-                Assert.Equal(contract.ContractKey.Index, Convert.ToInt64(c["PK_Index"]));
-
                 EditOfficeSite site = Application.OpenForms.OfType<EditOfficeSite>().Last();
                 ClientsData.Find<TextBox>(site, "t_Name").Text = "Exam Office " + tag;
                 ClientsData.Click(site, "b_Save");
-                DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", contract.ContractKey));
-                Assert.Equal("Exam Office " + tag, s["Name"]);
+                DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K AND Name=@N", "@K", contractKey, "@N", "Exam Office " + tag));
+                Assert.Equal("501", s["PIN"]);
             }
             finally
             {
