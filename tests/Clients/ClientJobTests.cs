@@ -12,7 +12,7 @@ namespace HQ.Tests.Clients
     /// (NewContractType -> GeneralContract with SecurityContract); J77 its site and post (EditSite,
     /// EditPost); J83 a new contract based on an old one (NewContractType "based on" ->
     /// CloneContract); J78 a contract shift (EditShift, EditShifts); J85 a client's badge authorization
-    /// (EditBadgeAuthorization, BadgeAuthorizations); J81 a polygraph contract's office site. The dialogs the windows open
+    /// (EditBadgeAuthorization, BadgeAuthorizations); J81 a polygraph contract's office site; J84 a cleared-applicants position. The dialogs the windows open
     /// modal are opened here modeless, with what the window hands them.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
@@ -318,6 +318,28 @@ namespace HQ.Tests.Clients
                 foreach (Form f in Application.OpenForms.OfType<GeneralContract>().Cast<Form>().Concat(Application.OpenForms.OfType<EditOfficeSite>()).ToList())
                     f.Close();
             }
+        }
+
+        [Fact]
+        public void J84_ClearedApplicantsPosition_IsSavedUnderTheContract()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey contract = ClientsData.Insert(connMgr, "contracts", "FK_Clients", ClientsData.NewClient(connMgr, "CA Client " + tag),
+                "Name", "Cleared " + tag, "Status", 0, "ContractType", 200 /* eClearedApplicants */, "StartDate", DateTime.Today);
+
+            // Add Position (CAContract, codes question answered No) opens CAEditPosition for the contract
+            using (HQ.Contracts.CAEditPosition edit = new HQ.Contracts.CAEditPosition(connMgr, contract, new System.Collections.Generic.List<HQ.Contracts.NAICS>(), true))
+            {
+                edit.Show();
+                ClientsData.Find<TextBox>(edit, "t_Position").Text = "Screener " + tag;
+                ClientsData.Find<TextBox>(edit, "t_Descr").Text = "Checkpoint screening";
+                ClientsData.Click(edit, "b_Save");
+            }
+
+            DataRow pos = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM ca_positions WHERE FK_Contracts=@K", "@K", contract));
+            Assert.Equal("Screener " + tag, pos["Name"]);
+            Assert.Equal("Checkpoint screening", pos["Description"]);
         }
     }
 }
