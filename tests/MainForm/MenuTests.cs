@@ -45,15 +45,18 @@ namespace HQ.Tests.Administration
 
             GeneralContract contract = GeneralContract.NewContractForm(connMgr, client, Contract.EContractType.eVendor, null);
             School.Academy academy = new School.Academy(connMgr, null);
+            HR.AppProgress appManager = new HR.AppProgress(connMgr, null);
             try
             {
                 Assert.True(ItemsInSlot(contract, "contractToolStripMenuItem") > 0);
                 Assert.True(ItemsInSlot(academy, "academyToolStripMenuItem") > 0);
+                Assert.True(ItemsInSlot(appManager, "hRToolStripMenuItem") > 0);
             }
             finally
             {
                 contract.Close();
                 academy.Dispose();
+                appManager.Dispose();
             }
         }
     }
