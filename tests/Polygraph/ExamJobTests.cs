@@ -126,5 +126,82 @@ namespace HQ.Tests.Polygraph
             Assert.Contains(PolygraphData.Rows(connMgr, "SELECT FK_TestTypes FROM testresults WHERE FK_TestSeries=@S", "@S", series),
                 r => (long)r["FK_TestTypes"] == d.TestType.Index);
         }
+
+        /// <summary>
+        /// J140: Chart Runner on the board's exam opens with a chart per chart of the exam's
+        /// definition and the exam's questions.
+        /// </summary>
+        [Fact]
+        public void ChartRunnerOpensWithTheExamsChartsAndQuestions()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Charts");
+            PrimaryKey series = d.NewExam(connMgr, true);
+
+            PolygraphWindow board = new PolygraphWindow(connMgr, null);
+            Form runner = null;
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<PolygraphDetail.TestItem> exam = () => tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == series);
+                Assert.True(PolygraphData.PumpUntil(() => exam() != null, 30, board));
+                exam().Selected = true;
+                PolygraphData.Call(board, "mi_ChartRunner_Click", null, EventArgs.Empty);
+                runner = Application.OpenForms.OfType<HQ.PolyChartRunner.ChartRunner>().Single();
+
+                ToolStripComboBox charts = (ToolStripComboBox)PolygraphData.Field(runner, "cb_Chart");
+                Assert.Equal(new[] { "Chart 1", "Chart 2", "Chart 3" }, charts.Items.Cast<object>().Select(o => o.ToString()).ToArray());
+                string[] questions = PolygraphData.Find<ListView>(runner, "lv_Questions").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
+                Assert.Contains(questions, q => q.Contains("steal from a past employer"));
+                Assert.Contains(questions, q => q.Contains("lied to a friend"));
+            }
+            finally
+            {
+                runner?.Close();
+                board.Close();
+            }
+        }
+
+        /// <summary>
+        /// J126: Begin Exam on the board's exam opens the exam window on the first relevant
+        /// question; the examiner's call and comment are recorded as the question's response.
+        /// </summary>
+        [Fact]
+        public void TheExamRecordsTheExaminersCallOnARelevantQuestion()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Result");
+            PrimaryKey series = d.NewExam(connMgr, true);
+
+            PolygraphWindow board = new PolygraphWindow(connMgr, null);
+            PolygraphExam exam = null;
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<PolygraphDetail.TestItem> item = () => tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == series);
+                Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, board));
+                item().Selected = true;
+                PolygraphData.Call(board, "DoExam");
+                exam = item().PolygraphExam;
+                Assert.Contains("steal from a past employer", PolygraphData.Find<Label>(exam, "l_Question").Text);
+
+                PolygraphData.Find<ListView>(exam, "lv_Result").Items[3].Selected = true;
+                PolygraphData.Find<TextBox>(exam, "t_Comments").Text = "Reaction on every chart";
+                PolygraphData.Call(exam, "SaveCurrentQuestion");
+            }
+            finally
+            {
+                // (closing asks whether to leave the unfinished exam)
+                exam?.Dispose();
+                board.Close();
+            }
+
+            DataRow response = PolygraphData.Rows(connMgr, "SELECT testresponses.* FROM testresponses INNER JOIN testquestions ON testquestions.PK_Index=FK_TestQuestions"
+                + " WHERE testresponses.FK_TestSeries=@S AND testquestions.ID='R1'", "@S", series).Single();
+            Assert.Equal(PolygraphData.TestsEnum("EInstCode", "eDeceptive"), Convert.ToInt64(response["InstResponseCode"]));
+            Assert.Equal("Reaction on every chart", response["InstComments"]);
+        }
     }
 }
