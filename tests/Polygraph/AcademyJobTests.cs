@@ -97,9 +97,35 @@ namespace HQ.Tests.Polygraph
                     .Single(i => (PrimaryKey)Data(i, "EmployeeKey") == person);
                 item.Selected = true;
                 PolygraphData.Call(academy, "UpdateStudentStatus", HQ.School.School.EStudentStatus.ePassed);
+                Application.DoEvents();
                 academy.Close();
             }
             Assert.Equal((long)HQ.School.School.EStudentStatus.ePassed, Convert.ToInt64(PolygraphData.Row(connMgr, "aca_students", new PrimaryKey(student))["Status"]));
+        }
+
+        /// <summary>
+        /// J174: Define Classes > Add: the class type is saved with its hours, and the Define
+        /// Classes window lists it.
+        /// </summary>
+        [Fact]
+        public void ADefinedClassTypeIsSavedAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            EditClassType dlg = new EditClassType(connMgr, null);
+            dlg.Show();
+            PolygraphData.Find<TextBox>(dlg, "t_Name").Text = "Firearms Refresher";
+            PolygraphData.Find<TextBox>(dlg, "t_Abbrev").Text = "FR";
+            PolygraphData.Find<TextBox>(dlg, "t_Hours").Text = "6.5";
+            PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+            Assert.Equal(DialogResult.OK, dlg.DialogResult);
+
+            DataRow row = PolygraphData.Rows(connMgr, "SELECT * FROM aca_classtypes WHERE Name='Firearms Refresher'").Single();
+            Assert.Equal(6.5, Convert.ToDouble(row["Hours"]));
+            Assert.Equal("FR", row["Abbrev"]);
+            using (DefineClasses define = new DefineClasses(connMgr))
+            {
+                Assert.Contains(PolygraphData.Find<ListView>(define, "lv_ClassTypes").Items.Cast<PKListItem>(), i => i.Key == new PrimaryKey(row));
+            }
         }
     }
 }

@@ -49,14 +49,14 @@ namespace HQ.Tests.Polygraph
 
         /// <summary>
         /// Define Random Test's Run Selector for a set quantity of a weekly division pool: two of
-        /// the pool's three schedulable employees are named in the division's selection event,
+        /// the pool's three schedulable employees (the only ones with a schedulable title) are named in the division's selection event,
         /// and the next run falls on the pool's weekday a week on.
         /// </summary>
         [Fact]
         public void ARandomDrawTakesTheQuantityFromThePool()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            PrimaryKey div = PolygraphData.Insert(connMgr, "divisions", "Name", "Random Pool Division");
+            PrimaryKey div = connMgr.GetDivision();
             PrimaryKey title = PolygraphData.Insert(connMgr, "titles", "Descr", "Officer", "CanSchedule", 1);
             string[] pool = { "Ames", "Byrd", "Cole" };
             foreach (string name in pool)

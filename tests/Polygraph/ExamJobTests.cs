@@ -108,7 +108,7 @@ namespace HQ.Tests.Polygraph
                 board.Show();
                 ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
                 Func<ScheduledPolygraph> shown = () => tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == p.Key);
-                Assert.True(PolygraphData.PumpUntil(() => shown() != null, 30, board));
+                Assert.True(PolygraphData.PumpUntil(() => shown() != null, 30, board), "known " + ((System.Collections.ICollection)PolygraphData.Field(board, "mKnownScheduledPolys")).Count + " cur " + PolygraphData.Field(board, "mCurDate") + " thread " + PolygraphData.Field(PolygraphData.Field(board, "mUpdateThread"), "mRunning"));
                 PolygraphData.Call(board, "CreateTest", shown(), true);
             }
             finally
