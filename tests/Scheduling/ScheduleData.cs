@@ -15,7 +15,12 @@ namespace HQ.Tests.Scheduling
     {
         public ConnMgr ConnMgr;
         public PrimaryKey DivisionKey, ClientKey, ContractKey, SiteKey, PostKey, ShiftKey, AssignmentKey;
+        public readonly string SitePIN = (sNextSitePIN++).ToString();
         public ArrayList Divisions, Employees;
+
+        // site PINs are three digits (EditOfficeSite numbers new sites after the highest); these
+        // stay above the ones the program gives out from 100
+        private static int sNextSitePIN = 900;
 
         public ScheduleData(ConnMgr inConnMgr, string inName, TimeSpan inStart, TimeSpan inEnd, HQ.Shift.EDOW inDOW, DateTime inFrom)
         {
@@ -25,7 +30,7 @@ namespace HQ.Tests.Scheduling
                 "FK_Divisions", DivisionKey, "Active", 1);
             ContractKey = ClientsData.Insert(inConnMgr, "contracts", "FK_Clients", ClientKey, "Name", inName + " Guards",
                 "Status", 0, "ContractType", 0, "StartDate", inFrom);
-            SiteKey = ClientsData.Insert(inConnMgr, "sites", "FK_Contracts", ContractKey, "Name", inName + " HQ", "PIN", inName,
+            SiteKey = ClientsData.Insert(inConnMgr, "sites", "FK_Contracts", ContractKey, "Name", inName + " HQ", "PIN", SitePIN,
                 "Status", 1, "StartDate_", inFrom);
             PostKey = ClientsData.Insert(inConnMgr, "posts", "FK_Sites", SiteKey, "Name", "Front Gate", "PIN", "11", "StartDate", inFrom);
             ShiftKey = ClientsData.Insert(inConnMgr, "sch_shifts", "FK_Posts", PostKey, "Name", "Day", "StartDate", inFrom,
