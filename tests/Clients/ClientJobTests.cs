@@ -11,8 +11,9 @@ namespace HQ.Tests.Clients
     /// J75 add a client and its contact (EditClient, EditContact); J76 add a contract of a type
     /// (NewContractType -> GeneralContract with SecurityContract); J77 its site and post (EditSite,
     /// EditPost); J83 a new contract based on an old one (NewContractType "based on" ->
-    /// CloneContract). The dialogs the windows open modal are opened here modeless, with what the
-    /// window hands them.
+    /// CloneContract); J78 a contract shift (EditShift, EditShifts); J85 a client's badge authorization
+    /// (EditBadgeAuthorization, BadgeAuthorizations); J81 a polygraph contract's office site. The dialogs the windows open
+    /// modal are opened here modeless, with what the window hands them.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
     public class ClientJobTests : IDisposable
@@ -228,6 +229,98 @@ namespace HQ.Tests.Clients
             Assert.Equal("Lobby Desk", p["Name"]);
             // the old contract keeps its own
             Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", oldContract));
+        }
+
+        [Fact]
+        public void J78_ContractShift_FromDefineShifts_IsSavedForWeekdaysAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string name = "Day " + Tag();
+            PrimaryKey contract = ClientsData.NewContract(connMgr, ClientsData.NewClient(connMgr, "Shift Client " + Tag()), "Shifts 2026");
+
+            // Define Shifts (SecurityContract) opens EditShifts for the contract; its Add opens
+            // EditShift for a new shift of that owner
+            using (EditShift shift = new EditShift(connMgr, PrimaryKey.EOwner.eContract, contract))
+            {
+                shift.Show();
+                ClientsData.Find<TextBox>(shift, "t_Name").Text = name;
+                ClientsData.Click(shift, "b_Weekdays");
+                ClientsData.Click(shift, "b_Save");
+            }
+
+            DataRow row = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sch_shifts WHERE Name=@N", "@N", name));
+            Assert.Equal(contract.Index, Convert.ToInt64(row["FK_Contracts"]));
+            Assert.True(row.IsNull("FK_Sites") && row.IsNull("FK_Posts"));
+            Assert.Equal(62L /* Monday to Friday */, Convert.ToInt64(row["DOW"]));
+
+            using (EditShifts shifts = new EditShifts(connMgr, PrimaryKey.EOwner.eContract, contract))
+            {
+                shifts.Show();
+                ListView lv = ClientsData.Find<ListView>(shifts, "lv_Shifts");
+                ClientsData.WaitUntil(() => lv.Items.Cast<ListViewItem>().Any(i => i.Text == name));
+            }
+        }
+
+        [Fact]
+        public void J85_BadgeAuthorization_OfAClient_IsSavedAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey client = ClientsData.NewClient(connMgr, "Badge Client " + tag);
+            PrimaryKey badgeType = ClientsData.Insert(connMgr, "badgetypes", "Descr", "Port access " + tag, "Active", true);
+
+            // Badge Authorizations (ClientList) > Add opens EditBadgeAuthorization for the client
+            using (EditBadgeAuthorization edit = new EditBadgeAuthorization(connMgr, client, null, null))
+            {
+                edit.Show();
+                ClientsData.Find<ComboBox>(edit, "cb_BadgeType").SelectedValue = badgeType.Index;
+                ClientsData.Find<TextBox>(edit, "t_Exp").Text = "2";
+                ClientsData.Find<ComboBox>(edit, "cb_ExpUnits").SelectedIndex = 3;   // years
+                ClientsData.Click(edit, "b_Save");
+            }
+
+            DataRow auth = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM badge_clientauth WHERE FK_Clients=@C", "@C", client));
+            Assert.Equal(badgeType.Index, Convert.ToInt64(auth["FK_BadgeTypes"]));
+            Assert.Equal(2L, Convert.ToInt64(auth["ExpDur"]));
+            Assert.Equal(3L, Convert.ToInt64(auth["ExpUnits"]));
+
+            using (BadgeAuthorizations list = new BadgeAuthorizations(connMgr, client))
+            {
+                list.Show();
+                ListView lv = ClientsData.Find<ListView>(list, "lv_BadgeTypes");
+                ClientsData.WaitUntil(() => lv.Items.Cast<ListViewItem>().Any(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(x => x.Text == "Port access " + tag)));
+            }
+        }
+
+        [Fact]
+        public void J81_PolygraphContract_AddSite_SavesTheNewContractFirst_ThenItsOfficeSite()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey client = ClientsData.NewClient(connMgr, "Poly Client " + tag);
+
+            GeneralContract contract = GeneralContract.NewContractForm(connMgr, client, Contract.EContractType.ePolygraph, null);
+            try
+            {
+                ClientsData.Find<TextBox>(contract, "t_Name").Text = "Exams " + tag;
+                ClientsData.Click(contract, "b_AddSite");
+
+                DataRow c = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contracts WHERE FK_Clients=@C", "@C", client));
+                Assert.Equal("Exams " + tag, c["Name"]);
+                Assert.Equal(1L /* EContractType.ePolygraph */, Convert.ToInt64(c["ContractType"]));
+                Assert.Equal(contract.ContractKey.Index, Convert.ToInt64(c["PK_Index"]));
+
+                EditOfficeSite site = Application.OpenForms.OfType<EditOfficeSite>().Last();
+                ClientsData.Find<TextBox>(site, "t_Name").Text = "Exam Office " + tag;
+                ClientsData.Click(site, "b_Save");
+                DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", contract.ContractKey));
+                Assert.Equal("Exam Office " + tag, s["Name"]);
+            }
+            finally
+            {
+                foreach (Form f in Application.OpenForms.OfType<GeneralContract>().Cast<Form>().Concat(Application.OpenForms.OfType<EditOfficeSite>()).ToList())
+                    f.Close();
+            }
         }
     }
 }
