@@ -16,6 +16,8 @@ namespace HQ.Tests.Scheduling
         public ConnMgr ConnMgr;
         public PrimaryKey DivisionKey, ClientKey, ContractKey, SiteKey, PostKey, ShiftKey, AssignmentKey;
         public ArrayList Divisions, Employees;
+        /// <summary>The site's PIN: three digits, as EditSite/EditOfficeSite number sites, and free.</summary>
+        public string SitePIN;
 
         public ScheduleData(ConnMgr inConnMgr, string inName, TimeSpan inStart, TimeSpan inEnd, HQ.Shift.EDOW inDOW, DateTime inFrom)
         {
@@ -25,7 +27,9 @@ namespace HQ.Tests.Scheduling
                 "FK_Divisions", DivisionKey, "Active", 1);
             ContractKey = ClientsData.Insert(inConnMgr, "contracts", "FK_Clients", ClientKey, "Name", inName + " Guards",
                 "Status", 0, "ContractType", 0, "StartDate", inFrom);
-            SiteKey = ClientsData.Insert(inConnMgr, "sites", "FK_Contracts", ContractKey, "Name", inName + " HQ", "PIN", inName,
+            var used = ClientsData.Rows(inConnMgr, "SELECT PIN FROM sites WHERE PIN IS NOT NULL").Select(r => r["PIN"] as string);
+            SitePIN = Enumerable.Range(101, 899).Select(n => n.ToString("D3")).First(p => !used.Contains(p));
+            SiteKey = ClientsData.Insert(inConnMgr, "sites", "FK_Contracts", ContractKey, "Name", inName + " HQ", "PIN", SitePIN,
                 "Status", 1, "StartDate_", inFrom);
             PostKey = ClientsData.Insert(inConnMgr, "posts", "FK_Sites", SiteKey, "Name", "Front Gate", "PIN", "11", "StartDate", inFrom);
             ShiftKey = ClientsData.Insert(inConnMgr, "sch_shifts", "FK_Posts", PostKey, "Name", "Day", "StartDate", inFrom,

@@ -121,8 +121,8 @@ namespace HQ.Tests.Scheduling
             string file = Path.GetTempFileName();
             File.WriteAllLines(file, new[]
             {
-                line("TC1\t1\t8004\tCard Co\t11\t06/07/2021 07:55"),
-                "TC2\t2\t8004\tCard Co\t11\t06/07/2021 16:05\t1",
+                line("TC1\t1\t8004\t" + data.SitePIN + "\t11\t06/07/2021 07:55"),
+                "TC2\t2\t8004\t" + data.SitePIN + "\t11\t06/07/2021 16:05\t1",
             });
 
             using (var form = new CallCenter.ProcTimeCards(data.ConnMgr))
