@@ -15,12 +15,9 @@ namespace HQ.Tests.Scheduling
     {
         public ConnMgr ConnMgr;
         public PrimaryKey DivisionKey, ClientKey, ContractKey, SiteKey, PostKey, ShiftKey, AssignmentKey;
-        public readonly string SitePIN = (sNextSitePIN++).ToString();
         public ArrayList Divisions, Employees;
-
-        // site PINs are three digits (EditOfficeSite numbers new sites after the highest); these
-        // stay above the ones the program gives out from 100
-        private static int sNextSitePIN = 900;
+        /// <summary>The site's PIN: three digits, as EditSite/EditOfficeSite number sites, and free.</summary>
+        public string SitePIN;
 
         public ScheduleData(ConnMgr inConnMgr, string inName, TimeSpan inStart, TimeSpan inEnd, HQ.Shift.EDOW inDOW, DateTime inFrom)
         {
@@ -30,6 +27,8 @@ namespace HQ.Tests.Scheduling
                 "FK_Divisions", DivisionKey, "Active", 1);
             ContractKey = ClientsData.Insert(inConnMgr, "contracts", "FK_Clients", ClientKey, "Name", inName + " Guards",
                 "Status", 0, "ContractType", 0, "StartDate", inFrom);
+            var used = ClientsData.Rows(inConnMgr, "SELECT PIN FROM sites WHERE PIN IS NOT NULL").Select(r => r["PIN"] as string);
+            SitePIN = Enumerable.Range(101, 899).Select(n => n.ToString("D3")).First(p => !used.Contains(p));
             SiteKey = ClientsData.Insert(inConnMgr, "sites", "FK_Contracts", ContractKey, "Name", inName + " HQ", "PIN", SitePIN,
                 "Status", 1, "StartDate_", inFrom);
             PostKey = ClientsData.Insert(inConnMgr, "posts", "FK_Sites", SiteKey, "Name", "Front Gate", "PIN", "11", "StartDate", inFrom);
