@@ -392,5 +392,80 @@ namespace HQ.Tests.Employees
             });
             Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "Listedperson");
         }
+
+        [Fact]
+        public void CheckOutAndIn_MoveTheItemToThePersonAndBack()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Gearholder");
+            PrimaryKey item = Insert(connMgr, "INSERT equipment (FK_Divisions, Descr, Quantity, Available) SELECT FK_Divisions, 'Flashlight', 5, 5 FROM employees WHERE PK_Index=@Key", key);
+
+            CheckOut_Equipment checkOut = new CheckOut_Equipment(connMgr, PrimaryKey.EOwner.eEmployee, key);
+            Run(checkOut, () =>
+            {
+                Find<ListView>(checkOut, "lv_Items").Items.Cast<ListViewItem>().First(i => i.Text == "Flashlight").Selected = true;
+                Find<TextBox>(checkOut, "tb_Quantity").Text = "2";
+                Find<CheckBox>(checkOut, "c_Print").Checked = false;
+                Find<Button>(checkOut, "b_Save").PerformClick();
+            });
+            DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM eq_checkout WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal(2, Convert.ToInt32(row["Quantity"]));
+            Assert.Equal(3, Convert.ToInt32(Select(connMgr, "SELECT Available FROM equipment WHERE PK_Index=@Key", item).Rows[0][0]));
+            Assert.Contains(Select(connMgr, "SELECT Descr FROM history WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>(),
+                r => (r["Descr"] as string) == "Checked-out Flashlight");
+
+            CheckIn_Equipment checkIn = new CheckIn_Equipment(connMgr, PrimaryKey.EOwner.eEmployee, key);
+            Run(checkIn, () =>
+            {
+                Find<CheckedListBox>(checkIn, "lv_Items").SetItemChecked(0, true);
+                Find<Button>(checkIn, "b_Save").PerformClick();
+            });
+            Assert.Empty(Select(connMgr, "SELECT * FROM eq_checkout WHERE FK_Employees=@Key", key).Rows);
+            Assert.Equal(5, Convert.ToInt32(Select(connMgr, "SELECT Available FROM equipment WHERE PK_Index=@Key", item).Rows[0][0]));
+        }
+
+        [Fact]
+        public void EmploymentChecklist_SavesTheTickedItemsAndMarksTheChecklistComplete()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Checklisted");
+            PrimaryKey item = Insert(connMgr, "INSERT chk_items SET Title='I-9 form', Optional=0, Deprecated=0", null);
+
+            EmploymentChecklist checklist = EmploymentChecklist.Open(connMgr, key);
+            Run(checklist, () =>
+            {
+                foreach (Control control in Find<Panel>(checklist, "p_Items").Controls)
+                    Find<CheckBox>(control, "cb_Title").Checked = true;
+                Find<Button>(checklist, "b_Save").PerformClick();
+            });
+
+            DataRow value = Assert.Single(Select(connMgr, "SELECT * FROM chk_values WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal(item.Index, Convert.ToInt64(value["FK_ChkItems"]));
+            Assert.Equal(1, Convert.ToInt32(Select(connMgr, "SELECT Chk_Complete FROM employees WHERE PK_Index=@Key", key).Rows[0][0]));
+            Assert.Single(Select(connMgr, "SELECT * FROM actions_events WHERE OwnerKey=@Key AND Event=" + (int)Employee.EEvents.eHireRequest, key).Rows);
+        }
+
+        [Fact]
+        public void Credentials_SavesTheCardAndListsIt()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            AccessControl.Init(connMgr);
+            PrimaryKey key = AddApplicant(connMgr, "Cardholder");
+
+            HQ.EntryControl.EditCredential edit = new HQ.EntryControl.EditCredential(connMgr, key, PrimaryKey.EOwner.eEmployee);
+            Run(edit, () =>
+            {
+                Find<TextBox>(edit, "t_BadgeCode").Text = "40417";
+                Find<TextBox>(edit, "t_SiteCode").Text = "12";
+                Find<CheckBox>(edit, "c_Active").Checked = true;
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+            DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM credentials WHERE Owner=" + (int)PrimaryKey.EOwner.eEmployee + " AND OwnerKey=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal("12", row["CardSiteCode"] as string);
+
+            HQ.EntryControl.EditCredentials list = new HQ.EntryControl.EditCredentials(connMgr, key, PrimaryKey.EOwner.eEmployee);
+            ListView lv = Find<ListView>(list, "lv_Creds");
+            Run(list, () => Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "40417" && i.SubItems[3].Text == "Active"));
+        }
     }
 }
