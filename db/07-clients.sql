@@ -626,7 +626,7 @@ CREATE TABLE IF NOT EXISTS emails (
     `FK_Employees` BIGINT NULL,
     `Address` VARCHAR(255) NULL,
     `Descr` VARCHAR(255) NULL,
-    `Options` BIGINT NULL DEFAULT 0,
+    `Options` INT NULL DEFAULT 0,
     `Password` VARCHAR(255) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

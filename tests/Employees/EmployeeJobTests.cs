@@ -41,7 +41,12 @@ namespace HQ.Tests.Employees
             finally
             {
                 if (!inForm.IsDisposed)
+                {
+                    // as Cancel does: unsaved changes would otherwise ask in a message box
+                    if (inForm is EditEmployee)
+                        typeof(EditEmployee).GetField("mCancel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(inForm, true);
                     inForm.Close();
+                }
                 Application.DoEvents();
             }
         }
@@ -466,6 +471,60 @@ namespace HQ.Tests.Employees
             HQ.EntryControl.EditCredentials list = new HQ.EntryControl.EditCredentials(connMgr, key, PrimaryKey.EOwner.eEmployee);
             ListView lv = Find<ListView>(list, "lv_Creds");
             Run(list, () => Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "40417" && i.SubItems[3].Text == "Active"));
+        }
+
+        [Fact]
+        public void AssignPINAndTOPSEmail_AreSavedWithThePersonAndTheEmailLoadsBack()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Pinholder");
+
+            EditEmployee edit = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
+            string pin = null;
+            Run(edit, () =>
+            {
+                Find<Button>(edit, "b_AssignPIN").PerformClick();
+                pin = Find<TextBox>(edit, "tb_PIN").Text;
+                Find<TabControl>(edit, "tabControl1").SelectedTab = Find<TabPage>(edit, "tp_Email");
+                Find<Button>(edit, "b_AddTOPSEmail").PerformClick();
+                edit.ValidateChildren(); // as leaving the new address for the Save button does
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+
+            Assert.False(string.IsNullOrEmpty(pin));
+            Assert.Equal(pin, Select(connMgr, "SELECT PIN FROM employees WHERE PK_Index=@Key", key).Rows[0][0] as string);
+            DataRow email = Assert.Single(Select(connMgr, "SELECT * FROM emails WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.StartsWith("robin.pinholder@", email["Address"] as string);
+            // as EditEmployee's load makes it (an Options column the cast refuses left the person unloadable)
+            EmailListControl loaded = new EmailListControl(email, connMgr);
+            Assert.Equal(email["Address"] as string, Find<TextBox>(loaded, "tb_Address").Text);
+        }
+
+        [Fact]
+        public void Photo_PickedFileIsStoredAndShownWhenThePersonOpens()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Photographed");
+            byte[] png;
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(40, 50))
+            using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                png = stream.ToArray();
+            }
+
+            EditEmployee edit = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
+            Run(edit, () =>
+            {
+                // what b_Photo's file pick leaves behind (SelectNewPhoto)
+                typeof(EditEmployee).GetField("mNewPhotoData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(edit, png);
+                typeof(EditEmployee).GetField("mNewPhotoExt", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(edit, ".png");
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+            Assert.Single(Select(connMgr, "SELECT * FROM empphotos WHERE FK_Employees=@Key", key).Rows);
+
+            EditEmployee reopened = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
+            Run(reopened, () => Assert.NotNull(Find<PictureBox>(reopened, "pic_Photo").Image));
         }
     }
 }
