@@ -526,5 +526,31 @@ namespace HQ.Tests.Employees
             EditEmployee reopened = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
             Run(reopened, () => Assert.NotNull(Find<PictureBox>(reopened, "pic_Photo").Image));
         }
+
+        [Fact]
+        public void EmployeeTest_NewTestSavesTheSeriesWithItsResult()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Testtaker");
+            PrimaryKey type = Insert(connMgr, "INSERT testtypes SET Name='Urine screen', Type=1, Deprecated=0", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT testanswers (FK_TestTypes, Descr, Failure) VALUES (@Type, 'Clean', 0), (@Type, 'Dirty', 1)");
+            nq.AddInputParameter("@Type", type);
+            nq.Run();
+            nq.Close();
+
+            EditTest test = EditTest.GetTestWindowForNewTest(connMgr, key);
+            Run(test, () =>
+            {
+                ComboBox types = Find<ComboBox>(test, "cb_TestTypes");
+                types.SelectedItem = types.Items.Cast<object>().First(i => i.ToString() == "Urine screen");
+                Find<ComboBox>(test, "cb_Results").SelectedItem = "Dirty";
+                Find<Button>(test, "b_Save").PerformClick();
+            });
+
+            DataRow series = Assert.Single(Select(connMgr, "SELECT * FROM testseries WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            DataRow result = Assert.Single(Select(connMgr, "SELECT * FROM testresults WHERE FK_TestSeries=@Key", new PrimaryKey(series)).Rows.Cast<DataRow>());
+            Assert.Equal(type.Index, Convert.ToInt64(result["FK_TestTypes"]));
+            Assert.Equal(1, Convert.ToInt32(result["Failed"]));
+        }
     }
 }
