@@ -1,13 +1,15 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
 namespace HQ.Tests.Employees
 {
     /// <summary>
-    /// J23, J24, J30 through the windows as MainForm opens them, on the test database.
+    /// J23, J24, J28, J29/J31, J30, J36, J41, J44, J45, J57, J65 through the windows as MainForm opens them (or the method
+    /// the window's handler calls), on the test database.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
     public class EmployeeJobTests
@@ -90,6 +92,259 @@ namespace HQ.Tests.Employees
 
             DataTable history = Select(connMgr, "SELECT Descr FROM history WHERE FK_Employees=@Key", key);
             Assert.Contains(history.Rows.Cast<DataRow>(), r => (r["Descr"] as string) == "New Applicant");
+        }
+
+        private static string Validate(EditEmployee inEdit)
+        {
+            return (string)typeof(EditEmployee).GetMethod("ValidateForSave", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(inEdit, new object[] { false });
+        }
+
+        [Fact]
+        public void EditEmployee_OpensTheStoredPersonAndSavesTheChange()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Editedperson");
+
+            EditEmployee edit = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
+            Run(edit, () =>
+            {
+                Assert.Equal("Editedperson", Find<TextBox>(edit, "tb_LName").Text);
+                Find<TextBox>(edit, "tb_POB").Text = "El Paso TX";
+                Assert.Null(Validate(edit));
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+
+            DataRow row = Select(connMgr, "SELECT * FROM employees WHERE PK_Index=@Key", key).Rows[0];
+            Assert.Equal("El Paso TX", row["POB"] as string);
+            Assert.Equal((long)Employee.EClassification.eApplicant, (long)row["Classification"]);
+        }
+
+        [Fact]
+        public void EditEmployee_LicencePanelLoadsALicenceOfATypeAsDefineLicensesMakesIt()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Licenceholder");
+            // the columns Define Licenses writes for a new type, no more
+            PrimaryKey type = Insert(connMgr, "INSERT licensetypes SET Descr='Level III Armed', Num1Descr=NULL, Num2Descr=NULL, ReportExp=1, SupercededBy=NULL", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT licenses SET FK_Employees=@Key, FK_LicenseTypes=@Type, Num1='B77', Valid=1");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Type", type);
+            nq.Run();
+            nq.Close();
+
+            DataRow row = Select(connMgr, "SELECT * FROM licenses WHERE FK_Employees=@Key", key).Rows[0];
+            using (LicenseListControl licence = new LicenseListControl(row, connMgr, true))
+            {
+                Assert.Equal("Level III Armed", Find<ComboBox>(licence, "cb_Type").Text);
+                Assert.Equal("B77", licence.Num1);
+            }
+        }
+
+        [Fact]
+        public void ValidateForSave_RefusesATakenSSNAndAnEmployeeWithoutNumber()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Ssnholder");
+            string ssn = (string)Select(connMgr, "SELECT SSN FROM employees WHERE PK_Index=@Key", key).Rows[0]["SSN"];
+
+            EditEmployee edit = new EditEmployee(Employee.EClassification.eEmployee, connMgr, null);
+            try
+            {
+                Find<TextBox>(edit, "tb_LName").Text = "Second";
+                Find<TextBox>(edit, "tb_FName").Text = "Robin";
+                Find<TextBox>(edit, "tb_POB").Text = "Austin TX";
+                Find<TextBox>(edit, "tb_SSN").Text = ssn;
+                Find<TextBox>(edit, "tb_EmpNum").Text = "";
+                Find<ComboBox>(edit, "cb_Gender").SelectedIndex = 0;
+                Find<ComboBox>(edit, "cb_Race").SelectedIndex = 0;
+                string err = Validate(edit);
+                Assert.Contains("SSN must be unique", err);
+                Assert.Contains("Employee Number must be set", err);
+                Assert.DoesNotContain("name must be set", err);
+            }
+            finally
+            {
+                edit.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ReviewApp_MarksAnApplicationWithoutAddressPhoneOrEmailAsHavingErrors()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Reviewedperson");
+
+            ReviewApp review = ReviewApp.ShowReviewAppWindow(connMgr, key, null);
+            Run(review, () => Assert.Equal(0, Find<Button>(review, "b_CheckForErrors").ImageIndex));
+
+            foreach (string sql in new[] {
+                "INSERT INTO addresses SET FK_Employees=@Key, Address='1 Main St', City='Austin'",
+                "INSERT INTO phonenums SET FK_Employees=@Key, Number='5125550100', Valid=1",
+                "INSERT INTO emails SET FK_Employees=@Key, Address='robin@example.com'" })
+            {
+                NonQuery nq = new NonQuery(connMgr, sql);
+                nq.AddInputParameter("@Key", key);
+                nq.Run();
+                nq.Close();
+            }
+            review = ReviewApp.ShowReviewAppWindow(connMgr, key, null);
+            Run(review, () => Assert.Equal(1, Find<Button>(review, "b_CheckForErrors").ImageIndex));
+        }
+
+        [Fact]
+        public void HireAndTerminate_TurnAwayWhoIsAlreadyInThatState()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Statusperson");
+            Employee.EStatus status;
+            DateTime date;
+            bool rehire;
+
+            // an applicant is hired, never terminated
+            Assert.False(Employee.Terminate(connMgr, key, out status, out date, out rehire));
+
+            NonQuery nq = new NonQuery(connMgr, "UPDATE employees SET Classification=@Class, Status=@Status WHERE PK_Index=@Key");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Class", (int)Employee.EClassification.eEmployee);
+            nq.AddInputParameter("@Status", (int)Employee.EStatus.eActive);
+            nq.Run();
+            nq.Close();
+            Employee.EClassification classification;
+            Assert.False(Employee.Hire(connMgr, key, out status, out classification, out date));
+
+            nq = new NonQuery(connMgr, "UPDATE employees SET Status=@Status WHERE PK_Index=@Key");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Status", (int)Employee.EStatus.eInactive);
+            nq.Run();
+            nq.Close();
+            Assert.False(Employee.Terminate(connMgr, key, out status, out date, out rehire));
+
+            DataRow row = Select(connMgr, "SELECT * FROM employees WHERE PK_Index=@Key", key).Rows[0];
+            Assert.True(row.IsNull("HireDate"));
+            Assert.True(row.IsNull("TermDate"));
+        }
+
+        [Fact]
+        public void LicenseManager_AddsThePersonAndCompletesThePSB50()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Licensee");
+
+            LicenseManagerSys.EmpInfo info = LicenseManagerSys.AddEmployee(connMgr, key, connMgr.GetDivision(), true);
+            DataRow lm = Assert.Single(Select(connMgr, "SELECT * FROM lm_emps WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal((long)LicenseManagerSys.EEmpStatus.eSetup, Convert.ToInt64(lm["Status"]));
+            Assert.Single(Select(connMgr, "SELECT * FROM actions_events WHERE OwnerKey=@Key AND Event=" + (int)Employee.EEvents.eLMEmployeeAdded, key).Rows.Cast<DataRow>());
+
+            info.LicenseTypeKey = new PrimaryKey((long)LicenseManagerSys.ELicenseTypeKeys.eNonCommLicense);
+            LicenseManagerSys.Save(connMgr, info);
+            LicenseManagerSys.CompletePSB50(connMgr, info.LMKey);
+
+            lm = Select(connMgr, "SELECT * FROM lm_emps WHERE FK_Employees=@Key", key).Rows[0];
+            Assert.Equal((long)LicenseManagerSys.EEmpStatus.eComplete, Convert.ToInt64(lm["Status"]));
+            Assert.False(lm.IsNull("PSB50"));
+            DataRow evt = Assert.Single(Select(connMgr, "SELECT * FROM actions_events WHERE OwnerKey=@Key AND Event=" + (int)Employee.EEvents.ePSB50Prepared_NonComm, key).Rows.Cast<DataRow>());
+            Assert.Equal(info.LMKey.Index, Convert.ToInt64(evt["ForeignKey"]));
+        }
+
+        private static PrimaryKey Insert(ConnMgr inConnMgr, string inSql, PrimaryKey inKey)
+        {
+            NonQuery nq = new NonQuery(inConnMgr, inSql);
+            nq.AddInputParameter("@Key", inKey);
+            PrimaryKey key = nq.Run((PrimaryKey)null);
+            nq.Close();
+            return key;
+        }
+
+        [Fact]
+        public void Authorizations_ListWhatThePersonHolds()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Authholder");
+            PrimaryKey type = Insert(connMgr, "INSERT authtypes SET Descr='Guard card check', ExpRequired=0", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT authorizations SET FK_Employees=@Key, FK_AuthTypes=@Type, Permission=1, Date=NOW()");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Type", type);
+            nq.Run();
+            nq.Close();
+
+            EmpAuthorizations auths = new EmpAuthorizations(connMgr, key);
+            ListView lv = Find<ListView>(auths, "lv_Auths");
+            Run(auths, () => Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "Guard card check"));
+        }
+
+        [Fact]
+        public void Receive_RecordsTheItemReceivedFromThePerson()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Receivedfrom");
+            PrimaryKey item = Insert(connMgr, "INSERT receivables SET Descr='Signed handbook receipt', Deprecated=0", null);
+
+            Receive receive = new Receive(key, connMgr);
+            Run(receive, () =>
+            {
+                ListView lv = Find<ListView>(receive, "lv_Items");
+                lv.Items.Cast<ListViewItem>().First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>()
+                    .Any(s => s.Text == "Signed handbook receipt")).Selected = true;
+                Find<Button>(receive, "b_Save").PerformClick();
+            });
+
+            DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM received WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal(item.Index, Convert.ToInt64(row["FK_Receivables"]));
+        }
+
+        [Fact]
+        public void AAPData_SavesTheTickedVeteranAndDisabilityCategories()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Aapperson");
+
+            AAPData aap = new AAPData(connMgr, key);
+            Run(aap, () =>
+            {
+                CheckBox[] boxes = aap.Controls.OfType<CheckBox>().ToArray();
+                // the person's race (saved with the applicant) is ticked, so saving asks nothing
+                Assert.Single(boxes, b => b.Checked);
+                boxes.First(b => b.Text == "Protected veteran").Checked = true;
+                boxes.First(b => b.Text == "No disability").Checked = true;
+                Find<Button>(aap, "b_Save").PerformClick();
+            });
+
+            DataTable saved = Select(connMgr, "SELECT aaptypes.Descr FROM aap_employees INNER JOIN aaptypes ON aaptypes.PK_Index=aap_employees.FK_AAPTypes WHERE FK_Employees=@Key", key);
+            Assert.Equal(new[] { "No disability", "Protected veteran" }, saved.Rows.Cast<DataRow>().Select(r => r["Descr"] as string).OrderBy(d => d));
+        }
+
+        [Fact]
+        public void PayrollDetails_OpensOnThePersonsPayrollRecord()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Payrollperson");
+
+            PayrollDetails details = new PayrollDetails(connMgr, key);
+            Run(details, () =>
+            {
+                Assert.Equal("Payrollperson", Find<Label>(details, "l_LastName").Text);
+                Assert.Equal("Hourly", Find<ComboBox>(details, "cb_PayrollType").Text);
+            });
+        }
+
+        [Fact]
+        public void AppDataAnalysis_ListsTheEmployersApplicantsGave()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Formerguard");
+            PrimaryKey job = Insert(connMgr, "INSERT app_jobtypes SET Descr='Patrol officer', IsSecurity=1", null);
+            PrimaryKey biz = Insert(connMgr, "INSERT app_biztypes SET Descr='Warehouse', IsSecurity=0", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT app_jobhistory SET FK_Employees=@Key, FK_JobTypes=@Job, FK_BizTypes=@Biz, Employer='Dockside Storage', StartDate=NOW() - INTERVAL 30 DAY");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Job", job);
+            nq.AddInputParameter("@Biz", biz);
+            nq.Run();
+            nq.Close();
+
+            HQ.Sales.AppHistoryAnal analysis = new HQ.Sales.AppHistoryAnal(connMgr, null);
+            ListView lv = Find<ListView>(analysis, "lv_Companies");
+            Run(analysis, () => Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "Dockside Storage"));
         }
 
         [Fact]

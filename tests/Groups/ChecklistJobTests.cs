@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -29,29 +31,49 @@ namespace HQ.Tests.Groups
         /// </summary>
         private static T InUI<T>(Func<Task<T>> inWork)
         {
-            T result = default(T);
-            Exception error = null;
-            using (Form host = new Form())
+            SynchronizationContext previous = SynchronizationContext.Current;
+            bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+            // The awaits continue on this thread through the loop below. Not Mono's
+            // WindowsFormsSynchronizationContext: it posts to one control made on the first thread
+            // that touched it, in a full run another test's thread, which nobody pumps (a hang);
+            // and a form made inside the work would put it back in place of ours (AutoInstall).
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            LoopContext context = new LoopContext();
+            SynchronizationContext.SetSynchronizationContext(context);
+            try
             {
-                host.Shown += async (s, e) =>
+                Task<T> work = inWork();
+                while (!work.IsCompleted)
                 {
-                    try
-                    {
-                        result = await inWork();
-                    }
-                    catch (Exception ex)
-                    {
-                        error = ex;
-                    }
-                    host.Close();
-                };
-                Application.Run(host);
+                    context.RunPosted();
+                    Application.DoEvents();
+                    Thread.Sleep(1);
+                }
+                return work.GetAwaiter().GetResult();
             }
-            if (error != null)
+            finally
             {
-                throw new Exception("in the message loop: " + error.Message, error);
+                SynchronizationContext.SetSynchronizationContext(previous);
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
             }
-            return result;
+        }
+
+        private sealed class LoopContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> mPosted = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                mPosted.Enqueue(() => d(state));
+            }
+
+            public void RunPosted()
+            {
+                while (mPosted.TryDequeue(out Action a))
+                {
+                    a();
+                }
+            }
         }
 
         /// <summary>
@@ -117,6 +139,40 @@ namespace HQ.Tests.Groups
             Assert.False(items[0].IsNull("DateCompleted"));
             // With nothing left open the member's field reads Complete.
             Assert.Equal("Complete", HQ.Groups.GetFieldValue(connMgr, field, member, (string)null));
+        }
+
+        /// <summary>
+        /// The member's checklist field tells the last step while items are open; once none is
+        /// open it reads Failed if any item failed (the status MarkFailed sets after its reason).
+        /// </summary>
+        [Fact]
+        public void MembersField_ShowsTheLastStepWhileOpen_ThenFailedIfAnyFailed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey field = ChecklistField(connMgr, out PrimaryKey group);
+            foreach (string item in new[] { "Collect ID", "Badge photo", "Sign policy" })
+            {
+                DefineItem(connMgr, field, item);
+            }
+            PrimaryKey member = HQ.Groups.AddGroupMem(connMgr, group, GroupsData.NewEmployee(connMgr, "Fay", "Field", Employee.EStatus.eActive));
+            PrimaryKey memberField = HQ.Groups.SetCustomField(connMgr, field, member, "");
+
+            string whileOpen = InUI(async () =>
+            {
+                ChecklistForm form = await ChecklistForm.GetChecklist(connMgr, null, PrimaryKey.EOwner.eGroupMemField, memberField, true, new Point(0, 0));
+                ListView list = GroupsData.Find<ListView>(form, "lv_Checklist");
+                DynamicChecklistItem Item(string inName) => list.Items.OfType<DynamicChecklistItem>().Single(i => i.Checklist.Name == inName);
+
+                await form.ChecklistMgr.MarkComplete(Item("Collect ID"));
+                string value = HQ.Groups.GetFieldValue(connMgr, field, member, (string)null);
+                await Item("Badge photo").Checklist.SetStatus(connMgr, DynamicChecklist.EStatus.eFailed, "no photo taken");
+                await form.ChecklistMgr.MarkComplete(Item("Sign policy"));
+                form.Close();
+                return value;
+            });
+
+            Assert.Equal("Complete: Collect ID", whileOpen);
+            Assert.Equal("Failed", HQ.Groups.GetFieldValue(connMgr, field, member, (string)null));
         }
     }
 }
