@@ -24,12 +24,12 @@ namespace HQ.Tests.Polygraph
         {
             inBox.SelectedItem = inBox.Items.Cast<PKListItem>().Single(i => i.Key == inKey);
         }
-        [Fact]
-        public void ANewTrackedTestIsSavedAndListed()
-        {
-            ConnMgr connMgr = mDb.AdminSession();
-            PolygraphData d = PolygraphData.Make(connMgr, "Tracked");
 
+        /// <summary>
+        /// Poly Tracker > New Test: the person, division, client and authorization picked, Save.
+        /// </summary>
+        private static void NewTrackedTest(ConnMgr connMgr, PolygraphData d)
+        {
             EditTrackedTest dlg = new EditTrackedTest(connMgr, null, connMgr.GetDivision());
             dlg.Show();
             // the person the Person button picks
@@ -39,8 +39,29 @@ namespace HQ.Tests.Polygraph
             PolygraphData.Find<RadioButton>(dlg, "rb_Polygraph").Checked = true;
             Select(PolygraphData.Find<ComboBox>(dlg, "cb_Client"), d.Client);
             Select(PolygraphData.Find<ComboBox>(dlg, "cb_TestType"), d.PolyAuth);
+            Assert.True(PolygraphData.Find<Button>(dlg, "b_Save").Enabled, "Save is off");
             PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
-            Assert.True(PolygraphData.PumpUntil(() => dlg.DialogResult == DialogResult.OK, 20));
+            Assert.True(PolygraphData.PumpUntil(() => dlg.DialogResult == DialogResult.OK, 20), "not saved; rows: "
+                + PolygraphData.Rows(connMgr, "SELECT * FROM tracker_tests WHERE FK_Employees=@E", "@E", d.Examinee).Length);
+        }
+
+        [Fact]
+        public void ANewTrackedTestIsSavedAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Tracked");
+
+            // Save is an async handler: its awaits come back through the UI thread's context
+            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            try
+            {
+                NewTrackedTest(connMgr, d);
+            }
+            finally
+            {
+                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
+            }
 
             DataRow row = PolygraphData.Rows(connMgr, "SELECT * FROM tracker_tests WHERE FK_Employees=@E", "@E", d.Examinee).Single();
             Assert.Equal(d.PolyAuth.Index, (long)row["TestTypeOwnerKey"]);
