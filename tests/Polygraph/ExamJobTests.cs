@@ -203,5 +203,49 @@ namespace HQ.Tests.Polygraph
             Assert.Equal(PolygraphData.TestsEnum("EInstCode", "eDeceptive"), Convert.ToInt64(response["InstResponseCode"]));
             Assert.Equal("Reaction on every chart", response["InstComments"]);
         }
+
+        /// <summary>
+        /// J127: Finalize opens the review of the board's exam; with a conclusion picked, Save
+        /// stores it on the results row, marks the exam complete and records the completion event.
+        /// </summary>
+        [Fact]
+        public void FinalizingStoresTheConclusionAndCompletesTheExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Final");
+            PrimaryKey nsr = PolygraphData.Insert(connMgr, "testanswers", "FK_TestTypes", d.TestType, "Descr", "No Significant Response",
+                "InstCode", PolygraphData.TestsEnum("EInstCode", "eNoInstCode"));
+            PrimaryKey series = d.NewExam(connMgr, true);
+
+            PolygraphWindow board = new PolygraphWindow(connMgr, null);
+            PolygraphReview review = null;
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<PolygraphDetail.TestItem> item = () => tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == series);
+                Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, board));
+                // what Finalize does before it shows the review (modeless here)
+                PolygraphData.Call(board, "LoadQuestions", item(), false);
+                review = new PolygraphReview(connMgr, item());
+                review.Show();
+                ListViewItem conclusion = PolygraphData.Find<ListView>(review, "lv_Results").Items.Cast<PKListItem>().Single(i => i.Key == nsr);
+                Assert.True(string.IsNullOrEmpty(conclusion.ToolTipText), conclusion.ToolTipText);
+                conclusion.Selected = true;
+                PolygraphData.Find<Button>(review, "b_Save").PerformClick();
+                Assert.Equal(DialogResult.OK, review.DialogResult);
+            }
+            finally
+            {
+                review?.Dispose();
+                board.Close();
+            }
+
+            DataRow result = PolygraphData.Rows(connMgr, "SELECT * FROM testresults WHERE FK_TestSeries=@S", "@S", series).Single();
+            Assert.Equal(nsr.Index, (long)result["FK_TestAnswers"]);
+            Assert.NotEqual(0L, Convert.ToInt64(PolygraphData.Row(connMgr, "testseries", series)["Locked"]) & PolygraphData.TestsEnum("ELockStatus", "eComplete"));
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphCompleted"), "@S", series));
+        }
     }
 }

@@ -47,7 +47,9 @@ namespace HQ.Tests.Polygraph
 
             LocationInfo reserved = Task.Run(() => LocationInfo.Reservations(connMgr, DateTime.Today, DateTime.Today.AddDays(7))).Result
                 .Single(l => l.Name == "Exam Room Reserve");
-            Assert.Equal(site.Index, reserved.Key.Index);
+            Assert.Equal(new PrimaryKey(row).Index, reserved.Key.Index);
+            Assert.Equal(site.Index, reserved.OwnerKey.Index);
+            Assert.Equal("Held for the client's hiring day", reserved.Comments);
         }
     }
 }
