@@ -34,22 +34,26 @@ namespace HQ.Tests.Polygraph
                 id.Save(idFile);
             }
 
-            CheckInForTest dlg = new CheckInForTest(connMgr, series, d.Examinee, d.Examiner, null, true);
-            try
+            // the dialog loads and saves through async handlers: their awaits come back through the loop
+            PolygraphData.InLoop(() =>
             {
-                dlg.Show();
-                Assert.True(PolygraphData.PumpUntil(() => PolygraphData.Find<Button>(dlg, "b_Save").Enabled, 20));
-                // what the camera and the ID scanner app hand in
-                PolygraphData.Find<PictureBox>(dlg, "pb_Photo").Image = new Bitmap(30, 40);
-                typeof(CheckInForTest).GetField("mIDFile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(dlg, idFile);
-                PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
-                Assert.True(PolygraphData.PumpUntil(() => dlg.DialogResult == DialogResult.OK, 20));
-            }
-            finally
-            {
-                dlg.Dispose();
-                File.Delete(idFile);
-            }
+                CheckInForTest dlg = new CheckInForTest(connMgr, series, d.Examinee, d.Examiner, null, true);
+                try
+                {
+                    dlg.Show();
+                    Assert.True(PolygraphData.PumpUntil(() => PolygraphData.Find<Button>(dlg, "b_Save").Enabled, 20));
+                    // what the camera and the ID scanner app hand in
+                    PolygraphData.Find<PictureBox>(dlg, "pb_Photo").Image = new Bitmap(30, 40);
+                    typeof(CheckInForTest).GetField("mIDFile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(dlg, idFile);
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                    Assert.True(PolygraphData.PumpUntil(() => dlg.DialogResult == DialogResult.OK, 20));
+                }
+                finally
+                {
+                    dlg.Dispose();
+                    File.Delete(idFile);
+                }
+            });
 
             DataRow row = PolygraphData.Row(connMgr, "testseries", series);
             Assert.NotEqual(0L, Convert.ToInt64(row["Locked"]) & PolygraphData.TestsEnum("ELockStatus", "eCheckedIn"));

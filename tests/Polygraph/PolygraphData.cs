@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Data;
 using System.Linq;
 using System.Threading;
@@ -123,10 +124,52 @@ namespace HQ.Tests.Polygraph
                     return false;
                 if (inWindow != null)
                     Background(inWindow);
+                (SynchronizationContext.Current as LoopContext)?.RunPosted();
                 Application.DoEvents();
                 Thread.Sleep(10);
             }
             return true;
+        }
+
+        /// <summary>
+        /// Runs inBody with this thread's own synchronization context, which PumpUntil drains, so
+        /// the awaits of async handlers come back here as in the program's message loop (Mono's
+        /// WindowsFormsSynchronizationContext posts to a control of whichever thread made it
+        /// first, in a full run another test's; AutoInstall is off so a new form keeps ours).
+        /// </summary>
+        public static void InLoop(Action inBody)
+        {
+            SynchronizationContext previous = SynchronizationContext.Current;
+            bool autoInstall = WindowsFormsSynchronizationContext.AutoInstall;
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            SynchronizationContext.SetSynchronizationContext(new LoopContext());
+            try
+            {
+                inBody();
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+                WindowsFormsSynchronizationContext.AutoInstall = autoInstall;
+            }
+        }
+
+        private sealed class LoopContext : SynchronizationContext
+        {
+            private readonly ConcurrentQueue<Action> mPosted = new ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                mPosted.Enqueue(() => d(state));
+            }
+
+            public void RunPosted()
+            {
+                while (mPosted.TryDequeue(out Action a))
+                {
+                    a();
+                }
+            }
         }
 
         /// <summary>

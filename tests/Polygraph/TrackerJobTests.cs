@@ -51,17 +51,8 @@ namespace HQ.Tests.Polygraph
             ConnMgr connMgr = mDb.AdminSession();
             PolygraphData d = PolygraphData.Make(connMgr, "Tracked");
 
-            // Save is an async handler: its awaits come back through the UI thread's context
-            System.Threading.SynchronizationContext previous = System.Threading.SynchronizationContext.Current;
-            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            try
-            {
-                NewTrackedTest(connMgr, d);
-            }
-            finally
-            {
-                System.Threading.SynchronizationContext.SetSynchronizationContext(previous);
-            }
+            // Save is an async handler: its awaits come back through the loop's context
+            PolygraphData.InLoop(() => NewTrackedTest(connMgr, d));
 
             DataRow row = PolygraphData.Rows(connMgr, "SELECT * FROM tracker_tests WHERE FK_Employees=@E", "@E", d.Examinee).Single();
             Assert.Equal(d.PolyAuth.Index, (long)row["TestTypeOwnerKey"]);
