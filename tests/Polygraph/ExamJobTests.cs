@@ -247,5 +247,54 @@ namespace HQ.Tests.Polygraph
             Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
                 "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphCompleted"), "@S", series));
         }
+
+        /// <summary>
+        /// J135: Take Offline's export (the work it runs after the file is chosen) packages the
+        /// exam into the chosen file, stamps the exam with the package's check code and files the
+        /// package with the person's documents.
+        /// </summary>
+        [Fact]
+        public void OfflineExportPackagesTheExamAndFilesIt()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Offline");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            string package = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "poly-offline-" + Guid.NewGuid().ToString("N") + ".hqpea");
+
+            PolygraphWindow board = new PolygraphWindow(connMgr, null);
+            string result;
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<PolygraphDetail.TestItem> item = () => tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == series);
+                Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, board));
+                PolygraphData.Call(board, "LoadQuestions", item(), false);
+                ((SaveFileDialog)PolygraphData.Field(board, "sfd_Offline")).FileName = package;
+                Type settingsType = typeof(PolygraphWindow).GetNestedType("OfflineExportSettings", System.Reflection.BindingFlags.NonPublic);
+                object settings = Activator.CreateInstance(settingsType, true);
+                settingsType.GetField("lvi").SetValue(settings, item());
+                typeof(PolygraphWindow).GetMethod("DoExport", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic,
+                    null, new[] { typeof(object) }, null).Invoke(board, new[] { settings });
+                result = (string)settingsType.GetField("resultMsg").GetValue(settings);
+            }
+            finally
+            {
+                board.Close();
+            }
+
+            try
+            {
+                Assert.True(new System.IO.FileInfo(package).Length > 0);
+                Assert.Equal("The test has been exported and marked offline.  This file may now be sent to the examiner or the examiner can access it within HQ.", result);
+                Assert.NotEqual(0L, Convert.ToInt64(PolygraphData.Row(connMgr, "testseries", series)["CheckCode"]));
+                Assert.Single(PolygraphData.Rows(connMgr, "SELECT PK_Index FROM documents WHERE Owner=@O AND OwnerKey=@E",
+                    "@O", (int)PrimaryKey.EOwner.eEmployee, "@E", d.Examinee));
+            }
+            finally
+            {
+                System.IO.File.Delete(package);
+            }
+        }
     }
 }
