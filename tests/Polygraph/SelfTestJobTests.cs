@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using HQ.Polygraphs;
+using Xunit;
+
+namespace HQ.Tests.Polygraph
+{
+    /// <summary>
+    /// J139: the online self-administered tests ("MyTest"). Polygraphs > AllaNor lists a requested
+    /// test with its status, examinee and relationship, requestor, scope, test and unpaid mark.
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class SelfTestJobTests
+    {
+        private readonly TestDatabase mDb;
+
+        public SelfTestJobTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        [Fact]
+        public void ARequestedSelfTestIsListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "MyTest");
+            PrimaryKey requestor = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Rita", "LName", "Requestor", "Active", 1);
+            PrimaryKey spouse = PolygraphData.Insert(connMgr, "mytest_elements", "Name", "Spouse", "Active", 1);
+            PrimaryKey fidelity = PolygraphData.Insert(connMgr, "mytest_elements", "Name", "Fidelity", "Active", 1);
+            PrimaryKey year = PolygraphData.Insert(connMgr, "mytest_elements", "Name", "Past year", "Active", 1);
+            PrimaryKey type = PolygraphData.Insert(connMgr, "mytest_types", "FK_PolyAuths0", d.PolyAuth, "Scope", 10 /* relationships */, "Active", 1);
+            PolygraphData.Insert(connMgr, "mytests", "FK_MyTestTypes", type, "Examinee", d.Examinee, "Requestor", requestor,
+                "Relationship", spouse, "Reason", fidelity, "TimeBar", year, "Status", (byte)20 /* ready */, "CreatedDate", DateTime.Now);
+
+            using (AllaNor window = new AllaNor(connMgr))
+            {
+                string[] row = PolygraphData.Find<ListView>(window, "lv_Tests").Items.Cast<ListViewItem>()
+                    .Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray())
+                    .Single(r => r[2].StartsWith("MyTest, Dana"));
+                Assert.Equal(new[] { "Ready", "MyTest, Dana (Spouse)", "Requestor, Rita", "Relationships (Fidelity - Past year)", "MyTest Exam" },
+                    row.Skip(1).Take(5).ToArray());
+            }
+        }
+    }
+}
