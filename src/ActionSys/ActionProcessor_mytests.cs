@@ -555,7 +555,7 @@ namespace HQ.ActionSys
                 result.Row.Fields = new string[]
                 {
                     ((DateTime)results_data["DateTime"]).ToShortDateString(),
-                    ((ETestStatus)(int)results_data["Status"]).ToString(),
+                    ((ETestStatus)Convert.ToInt32(results_data["Status"])).ToString(),
                     $"{results_data["FName"]} {results_data["LName"]}",
                     $"{results_data["FirstName"]} {results_data["LastName"]}",
                     results_data["Relationship"] as string,
@@ -689,7 +689,7 @@ namespace HQ.ActionSys
 
                 // Status 90 and above is treated as final, so a late series event never moves a
                 // request back to Completed.
-                int status = (int)data.Rows[0]["Status"];
+                int status = Convert.ToInt32(data.Rows[0]["Status"]);
                 // Events don't have the authority to modify state backwards
                 if (status >= 90)
                     return;
