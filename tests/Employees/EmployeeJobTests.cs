@@ -552,5 +552,43 @@ namespace HQ.Tests.Employees
             Assert.Equal(type.Index, Convert.ToInt64(result["FK_TestTypes"]));
             Assert.Equal(1, Convert.ToInt32(result["Failed"]));
         }
+
+        [Fact]
+        public void Schedule_ListsThePersonsAssignedShiftsOfThePeriod()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Scheduledguard");
+            DateTime start = DateTime.Today.AddDays(2).AddHours(8);
+            NonQuery nq = new NonQuery(connMgr, "INSERT sch_actualshifts (FK_Employees, ScheduledStart, ScheduledEnd, Status) VALUES (@Key, @Start, @End, 1), (@Key, @Start, @End, 0)");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Start", start);
+            nq.AddInputParameter("@End", start.AddHours(8));
+            nq.Run();
+            nq.Close();
+
+            EmpSchedule schedule = new EmpSchedule(connMgr, key);
+            ListView lv = Find<ListView>(schedule, "lv_Shifts");
+            // only the shift with the assigned flag is the person's
+            Run(schedule, () => Assert.Equal(start.ToShortDateString(), Assert.Single(lv.Items.Cast<ListViewItem>()).Text));
+        }
+
+        [Fact]
+        public void EquipmentReport_SendsThePersonsCheckedOutItems()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Reportedholder");
+            PrimaryKey item = Insert(connMgr, "INSERT equipment (FK_Divisions, Descr, Quantity, Available) SELECT FK_Divisions, 'Body camera', 3, 2 FROM employees WHERE PK_Index=@Key", key);
+            NonQuery nq = new NonQuery(connMgr, "INSERT eq_checkout SET FK_Equipment=@Item, FK_Employees=@Key, Quantity=1, Date=CURDATE()");
+            nq.AddInputParameter("@Item", item);
+            nq.AddInputParameter("@Key", key);
+            nq.Run();
+            nq.Close();
+
+            Newtonsoft.Json.Linq.JObject report = HQ.Tests.Equipment.ReportJobTests.CaptureReport(connMgr,
+                () => HQ.Equipment.CheckoutReport(connMgr, key, PrimaryKey.EOwner.eEmployee, true));
+
+            Assert.EndsWith(".EQ_Checkout", (string)report["mReportName"]);
+            Assert.Equal("Body camera", (string)Assert.Single(((Newtonsoft.Json.Linq.JArray)report["mDT"]).Cast<Newtonsoft.Json.Linq.JObject>())["Descr"]);
+        }
     }
 }

@@ -42,7 +42,7 @@ namespace HQ.Tests.Equipment
         /// Runs inReport with the report server's address pointed at a listener here and gives
         /// back the report it was sent.
         /// </summary>
-        private static JObject CaptureReport(ConnMgr inConnMgr, Action inReport)
+        internal static JObject CaptureReport(ConnMgr inConnMgr, Action inReport)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
