@@ -188,19 +188,19 @@ public partial class ActionProcessor : System.IDisposable
         mCLIProcessor.Start();
 
         // start event processor
-        mProcessor = new System.Threading.Thread(RunProcessor);
+        mProcessor = new System.Threading.Thread(() => Interruptible(RunProcessor));
         mProcessor.Name = "Processor";
         mProcessor.Start();
 
         // start timers
-        mTimerProcessor = new System.Threading.Thread(RunTimers);
+        mTimerProcessor = new System.Threading.Thread(() => Interruptible(RunTimers));
         mTimerProcessor.Name = "Timers";
         mTimerProcessor.Start();
 
         // start worker threads
         for (int i = 0; i < 4; i++)
         {
-            mWorkers[i] = new System.Threading.Thread(RunWorker);
+            mWorkers[i] = new System.Threading.Thread(() => Interruptible(RunWorker));
             mWorkers[i].Name = $"Worker {i}";
             mWorkers[i].Start();
         }
@@ -545,6 +545,22 @@ public partial class ActionProcessor : System.IDisposable
 
 
     #region Run Processes
+    /// <summary>
+    /// Stop and DoStopAll interrupt the server's threads to cut their sleeps short. A thread busy
+    /// elsewhere at that moment gets the interrupt at its next lock, join or log line outside the
+    /// guarded sleeps (often in its closing lines); that ends the thread, not the whole process.
+    /// </summary>
+    private static void Interruptible(System.Action inRun)
+    {
+        try
+        {
+            inRun();
+        }
+        catch (System.Threading.ThreadInterruptedException)
+        {
+        }
+    }
+
     private void DoStopAll()
     {
         // stop timer thread

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
@@ -77,6 +78,23 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// Waits until the window's watcher has done its first read. That read goes over every row
+        /// the window has just loaded and sets each item from it, so a click before it ends can be
+        /// set back by a row read before the click (no user clicks that quickly). The watcher makes
+        /// its wait handle when it first waits, after that read.
+        /// </summary>
+        private static async Task WatcherDone(ChecklistForm inForm)
+        {
+            object watcher = inForm.ChecklistMgr.GetType().GetField("mCLThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(inForm.ChecklistMgr);
+            FieldInfo handle = watcher.GetType().GetField("mSemaphore", BindingFlags.NonPublic | BindingFlags.Instance);
+            DateTime end = DateTime.Now.AddSeconds(30);
+            while (handle.GetValue(watcher) == null && DateTime.Now < end)
+            {
+                await Task.Delay(20);
+            }
+        }
+
+        /// <summary>
         /// The Checklist Editor of a group field: Add Top, name the item, Save.
         /// </summary>
         private static void DefineItem(ConnMgr inConnMgr, PrimaryKey inField, string inName)
@@ -123,6 +141,7 @@ namespace HQ.Tests.Groups
             string[] shown = InUI(async () =>
             {
                 ChecklistForm form = await ChecklistForm.GetChecklist(connMgr, null, PrimaryKey.EOwner.eGroupMemField, memberField, true, new Point(0, 0));
+                await WatcherDone(form);
                 ListView list = GroupsData.Find<ListView>(form, "lv_Checklist");
                 string[] texts = list.Items.Cast<ListViewItem>().SelectMany(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>()).Select(s => s.Text).ToArray();
                 list.Items[0].Selected = true;
@@ -160,6 +179,7 @@ namespace HQ.Tests.Groups
             string whileOpen = InUI(async () =>
             {
                 ChecklistForm form = await ChecklistForm.GetChecklist(connMgr, null, PrimaryKey.EOwner.eGroupMemField, memberField, true, new Point(0, 0));
+                await WatcherDone(form);
                 ListView list = GroupsData.Find<ListView>(form, "lv_Checklist");
                 DynamicChecklistItem Item(string inName) => list.Items.OfType<DynamicChecklistItem>().Single(i => i.Checklist.Name == inName);
 

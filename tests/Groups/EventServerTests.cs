@@ -111,14 +111,30 @@ namespace HQ.Tests.Groups
             return key;
         }
 
-        private static void StopAndWait(ActionProcessor inProcessor)
+        /// <summary>
+        /// The event server with its timers paused from the start (PauseTimers before Start finds
+        /// no timer thread yet and does nothing).
+        /// </summary>
+        private sealed class TimersPaused : ActionProcessor
+        {
+            public TimersPaused(ConnMgr inConnMgr) : base(inConnMgr, new App.TraceLogger(), new RalleVia.NullUserInterface())
+            {
+                mTimerPaused = true;
+            }
+        }
+
+        /// <summary>
+        /// Stops the server as the AES does (Stop; its processor then stops the timers and workers)
+        /// and waits for all its threads to end, so none runs on into the next test.
+        /// </summary>
+        private static void StopAndWait(ActionProcessor inProcessor, List<Thread> inThreads)
         {
             inProcessor.Stop();
-            FieldInfo timers = typeof(ActionProcessor).GetField("mTimerProcessor", BindingFlags.NonPublic | BindingFlags.Instance);
-            DateTime end = DateTime.Now.AddSeconds(30);
-            while (timers.GetValue(inProcessor) != null && DateTime.Now < end)
+            DateTime end = DateTime.Now.AddSeconds(90);
+            foreach (Thread t in inThreads)
             {
-                Thread.Sleep(200);
+                TimeSpan left = end - DateTime.Now;
+                t.Join(left > TimeSpan.Zero ? left : TimeSpan.Zero);
             }
         }
 
@@ -149,20 +165,21 @@ namespace HQ.Tests.Groups
             Action restore = GroupsData.SetServerValues(inConnMgr, values);
             try
             {
-                ActionProcessor server = new ActionProcessor(mDb.AdminSession(), new App.TraceLogger(), new RalleVia.NullUserInterface());
-                if (!inTimers)
-                {
-                    server.PauseTimers();   // the timed reports and checks are other jobs
-                }
+                // the timed reports and checks are other jobs
+                ActionProcessor server = inTimers
+                    ? new ActionProcessor(mDb.AdminSession(), new App.TraceLogger(), new RalleVia.NullUserInterface())
+                    : new TimersPaused(mDb.AdminSession());
                 server.Start();
-                // a thread still busy with another test's event must not keep the run from ending
+                List<Thread> threads = new List<Thread>();
                 foreach (FieldInfo f in typeof(ActionProcessor).GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
                 {
                     foreach (Thread t in (f.GetValue(server) as Thread[]) ?? new[] { f.GetValue(server) as Thread })
                     {
                         if (t != null)
                         {
+                            // one still busy after the wait below must not keep the run from ending
                             t.IsBackground = true;
+                            threads.Add(t);
                         }
                     }
                 }
@@ -173,7 +190,7 @@ namespace HQ.Tests.Groups
                 }
                 finally
                 {
-                    StopAndWait(server);
+                    StopAndWait(server, threads);
                 }
             }
             finally
