@@ -375,7 +375,7 @@ namespace HQ.Tests.Groups
                     WithServer(connMgr, smtp, (cliPort, smsPort) =>
                     {
                         DateTime end = DateTime.Now.AddSeconds(120);
-                        while (!Logged(log, listener, "Comp Other Timers") && DateTime.Now < end)
+                        while (!Logged(log, listener, "Other timers completed") && DateTime.Now < end)
                         {
                             Thread.Sleep(500);
                         }
@@ -388,7 +388,7 @@ namespace HQ.Tests.Groups
             }
             string text = log.ToString();
             Assert.Contains("Checking SDN", text);
-            Assert.Contains("Comp Other Timers", text);
+            Assert.Contains("Other timers completed", text);
         }
 
         /// <summary>
