@@ -12,7 +12,7 @@ namespace HQ.Tests.Clients
     /// (NewContractType -> GeneralContract with SecurityContract); J77 its site and post (EditSite,
     /// EditPost); J83 a new contract based on an old one (NewContractType "based on" ->
     /// CloneContract); J78 a contract shift (EditShift, EditShifts); J85 a client's badge authorization
-    /// (EditBadgeAuthorization, BadgeAuthorizations); J81 a polygraph contract's office site. The dialogs the windows open
+    /// (EditBadgeAuthorization, BadgeAuthorizations); J81 a polygraph contract's office site; J84 a cleared-applicants position. The dialogs the windows open
     /// modal are opened here modeless, with what the window hands them.
     /// </summary>
     [Collection(TestDatabase.kCollection)]
@@ -293,34 +293,53 @@ namespace HQ.Tests.Clients
         }
 
         [Fact]
-        public void J81_PolygraphContract_AddSite_SavesTheNewContractFirst_ThenItsOfficeSite()
+        public void J81_PolygraphContract_AddSite_AddsAnOfficeSiteWithTheNextPIN()
         {
             ConnMgr connMgr = mDb.AdminSession();
             string tag = Tag();
             PrimaryKey client = ClientsData.NewClient(connMgr, "Poly Client " + tag);
+            PrimaryKey contractKey = ClientsData.Insert(connMgr, "contracts", "FK_Clients", client, "Name", "Exams " + tag,
+                "Status", 0, "ContractType", 1 /* ePolygraph */, "StartDate", DateTime.Today, "FK_Divisions", connMgr.GetDivision());
+            // the contract's own highest PIN is where the next office site's PIN is counted from
+            ClientsData.Insert(connMgr, "sites", "FK_Contracts", contractKey, "Name", "Main Office " + tag, "PIN", "500", "Status", 1);
 
-            GeneralContract contract = GeneralContract.NewContractForm(connMgr, client, Contract.EContractType.ePolygraph, null);
+            GeneralContract contract = GeneralContract.OpenContractForm(connMgr, contractKey, null);
             try
             {
-                ClientsData.Find<TextBox>(contract, "t_Name").Text = "Exams " + tag;
                 ClientsData.Click(contract, "b_AddSite");
-
-                DataRow c = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM contracts WHERE FK_Clients=@C", "@C", client));
-                Assert.Equal("Exams " + tag, c["Name"]);
-                Assert.Equal(1L /* EContractType.ePolygraph */, Convert.ToInt64(c["ContractType"]));
-                Assert.Equal(contract.ContractKey.Index, Convert.ToInt64(c["PK_Index"]));
-
                 EditOfficeSite site = Application.OpenForms.OfType<EditOfficeSite>().Last();
                 ClientsData.Find<TextBox>(site, "t_Name").Text = "Exam Office " + tag;
                 ClientsData.Click(site, "b_Save");
-                DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K", "@K", contract.ContractKey));
-                Assert.Equal("Exam Office " + tag, s["Name"]);
+                DataRow s = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM sites WHERE FK_Contracts=@K AND Name=@N", "@K", contractKey, "@N", "Exam Office " + tag));
+                Assert.Equal("501", s["PIN"]);
             }
             finally
             {
                 foreach (Form f in Application.OpenForms.OfType<GeneralContract>().Cast<Form>().Concat(Application.OpenForms.OfType<EditOfficeSite>()).ToList())
                     f.Close();
             }
+        }
+
+        [Fact]
+        public void J84_ClearedApplicantsPosition_IsSavedUnderTheContract()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey contract = ClientsData.Insert(connMgr, "contracts", "FK_Clients", ClientsData.NewClient(connMgr, "CA Client " + tag),
+                "Name", "Cleared " + tag, "Status", 0, "ContractType", 200 /* eClearedApplicants */, "StartDate", DateTime.Today);
+
+            // Add Position (CAContract, codes question answered No) opens CAEditPosition for the contract
+            using (HQ.Contracts.CAEditPosition edit = new HQ.Contracts.CAEditPosition(connMgr, contract, new System.Collections.Generic.List<HQ.Contracts.NAICS>(), true))
+            {
+                edit.Show();
+                ClientsData.Find<TextBox>(edit, "t_Position").Text = "Screener " + tag;
+                ClientsData.Find<TextBox>(edit, "t_Descr").Text = "Checkpoint screening";
+                ClientsData.Click(edit, "b_Save");
+            }
+
+            DataRow pos = Assert.Single(ClientsData.Rows(connMgr, "SELECT * FROM ca_positions WHERE FK_Contracts=@K", "@K", contract));
+            Assert.Equal("Screener " + tag, pos["Name"]);
+            Assert.Equal("Checkpoint screening", pos["Description"]);
         }
     }
 }

@@ -41,7 +41,12 @@ namespace HQ.Tests.Employees
             finally
             {
                 if (!inForm.IsDisposed)
+                {
+                    // as Cancel does: unsaved changes would otherwise ask in a message box
+                    if (inForm is EditEmployee)
+                        typeof(EditEmployee).GetField("mCancel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(inForm, true);
                     inForm.Close();
+                }
                 Application.DoEvents();
             }
         }
@@ -391,6 +396,161 @@ namespace HQ.Tests.Employees
                 }
             });
             Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "Listedperson");
+        }
+
+        [Fact]
+        public void CheckOutAndIn_MoveTheItemToThePersonAndBack()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Gearholder");
+            PrimaryKey item = Insert(connMgr, "INSERT equipment (FK_Divisions, Descr, Quantity, Available) SELECT FK_Divisions, 'Flashlight', 5, 5 FROM employees WHERE PK_Index=@Key", key);
+
+            CheckOut_Equipment checkOut = new CheckOut_Equipment(connMgr, PrimaryKey.EOwner.eEmployee, key);
+            Run(checkOut, () =>
+            {
+                Find<ListView>(checkOut, "lv_Items").Items.Cast<ListViewItem>().First(i => i.Text == "Flashlight").Selected = true;
+                Find<TextBox>(checkOut, "tb_Quantity").Text = "2";
+                Find<CheckBox>(checkOut, "c_Print").Checked = false;
+                Find<Button>(checkOut, "b_Save").PerformClick();
+            });
+            DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM eq_checkout WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal(2, Convert.ToInt32(row["Quantity"]));
+            Assert.Equal(3, Convert.ToInt32(Select(connMgr, "SELECT Available FROM equipment WHERE PK_Index=@Key", item).Rows[0][0]));
+            Assert.Contains(Select(connMgr, "SELECT Descr FROM history WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>(),
+                r => (r["Descr"] as string) == "Checked-out Flashlight");
+
+            CheckIn_Equipment checkIn = new CheckIn_Equipment(connMgr, PrimaryKey.EOwner.eEmployee, key);
+            Run(checkIn, () =>
+            {
+                Find<CheckedListBox>(checkIn, "lv_Items").SetItemChecked(0, true);
+                Find<Button>(checkIn, "b_Save").PerformClick();
+            });
+            Assert.Empty(Select(connMgr, "SELECT * FROM eq_checkout WHERE FK_Employees=@Key", key).Rows);
+            Assert.Equal(5, Convert.ToInt32(Select(connMgr, "SELECT Available FROM equipment WHERE PK_Index=@Key", item).Rows[0][0]));
+        }
+
+        [Fact]
+        public void EmploymentChecklist_SavesTheTickedItemsAndMarksTheChecklistComplete()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Checklisted");
+            PrimaryKey item = Insert(connMgr, "INSERT chk_items SET Title='I-9 form', Optional=0, Deprecated=0", null);
+
+            EmploymentChecklist checklist = EmploymentChecklist.Open(connMgr, key);
+            Run(checklist, () =>
+            {
+                foreach (Control control in Find<Panel>(checklist, "p_Items").Controls)
+                    Find<CheckBox>(control, "cb_Title").Checked = true;
+                Find<Button>(checklist, "b_Save").PerformClick();
+            });
+
+            DataRow value = Assert.Single(Select(connMgr, "SELECT * FROM chk_values WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal(item.Index, Convert.ToInt64(value["FK_ChkItems"]));
+            Assert.Equal(1, Convert.ToInt32(Select(connMgr, "SELECT Chk_Complete FROM employees WHERE PK_Index=@Key", key).Rows[0][0]));
+            Assert.Single(Select(connMgr, "SELECT * FROM actions_events WHERE OwnerKey=@Key AND Event=" + (int)Employee.EEvents.eHireRequest, key).Rows);
+        }
+
+        [Fact]
+        public void Credentials_SavesTheCardAndListsIt()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            AccessControl.Init(connMgr);
+            PrimaryKey key = AddApplicant(connMgr, "Cardholder");
+
+            HQ.EntryControl.EditCredential edit = new HQ.EntryControl.EditCredential(connMgr, key, PrimaryKey.EOwner.eEmployee);
+            Run(edit, () =>
+            {
+                Find<TextBox>(edit, "t_BadgeCode").Text = "40417";
+                Find<TextBox>(edit, "t_SiteCode").Text = "12";
+                Find<CheckBox>(edit, "c_Active").Checked = true;
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+            DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM credentials WHERE Owner=" + (int)PrimaryKey.EOwner.eEmployee + " AND OwnerKey=@Key", key).Rows.Cast<DataRow>());
+            Assert.Equal("12", row["CardSiteCode"] as string);
+
+            HQ.EntryControl.EditCredentials list = new HQ.EntryControl.EditCredentials(connMgr, key, PrimaryKey.EOwner.eEmployee);
+            ListView lv = Find<ListView>(list, "lv_Creds");
+            Run(list, () => Assert.Contains(lv.Items.Cast<ListViewItem>(), i => i.Text == "40417" && i.SubItems[3].Text == "Active"));
+        }
+
+        [Fact]
+        public void AssignPINAndTOPSEmail_AreSavedWithThePersonAndTheEmailLoadsBack()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Pinholder");
+
+            EditEmployee edit = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
+            string pin = null;
+            Run(edit, () =>
+            {
+                Find<Button>(edit, "b_AssignPIN").PerformClick();
+                pin = Find<TextBox>(edit, "tb_PIN").Text;
+                Find<TabControl>(edit, "tabControl1").SelectedTab = Find<TabPage>(edit, "tp_Email");
+                Find<Button>(edit, "b_AddTOPSEmail").PerformClick();
+                edit.ValidateChildren(); // as leaving the new address for the Save button does
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+
+            Assert.False(string.IsNullOrEmpty(pin));
+            Assert.Equal(pin, Select(connMgr, "SELECT PIN FROM employees WHERE PK_Index=@Key", key).Rows[0][0] as string);
+            DataRow email = Assert.Single(Select(connMgr, "SELECT * FROM emails WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            Assert.StartsWith("robin.pinholder@", email["Address"] as string);
+            // as EditEmployee's load makes it (an Options column the cast refuses left the person unloadable)
+            EmailListControl loaded = new EmailListControl(email, connMgr);
+            Assert.Equal(email["Address"] as string, Find<TextBox>(loaded, "tb_Address").Text);
+        }
+
+        [Fact]
+        public void Photo_PickedFileIsStoredAndShownWhenThePersonOpens()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Photographed");
+            byte[] png;
+            using (System.Drawing.Bitmap bitmap = new System.Drawing.Bitmap(40, 50))
+            using (System.IO.MemoryStream stream = new System.IO.MemoryStream())
+            {
+                bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                png = stream.ToArray();
+            }
+
+            EditEmployee edit = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
+            Run(edit, () =>
+            {
+                // what b_Photo's file pick leaves behind (SelectNewPhoto)
+                typeof(EditEmployee).GetField("mNewPhotoData", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(edit, png);
+                typeof(EditEmployee).GetField("mNewPhotoExt", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(edit, ".png");
+                Find<Button>(edit, "b_Save").PerformClick();
+            });
+            Assert.Single(Select(connMgr, "SELECT * FROM empphotos WHERE FK_Employees=@Key", key).Rows);
+
+            EditEmployee reopened = (EditEmployee)EditEmployee.GetWindow(key, connMgr, null);
+            Run(reopened, () => Assert.NotNull(Find<PictureBox>(reopened, "pic_Photo").Image));
+        }
+
+        [Fact]
+        public void EmployeeTest_NewTestSavesTheSeriesWithItsResult()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Testtaker");
+            PrimaryKey type = Insert(connMgr, "INSERT testtypes SET Name='Urine screen', Type=1, Deprecated=0", null);
+            NonQuery nq = new NonQuery(connMgr, "INSERT testanswers (FK_TestTypes, Descr, Failure) VALUES (@Type, 'Clean', 0), (@Type, 'Dirty', 1)");
+            nq.AddInputParameter("@Type", type);
+            nq.Run();
+            nq.Close();
+
+            EditTest test = EditTest.GetTestWindowForNewTest(connMgr, key);
+            Run(test, () =>
+            {
+                ComboBox types = Find<ComboBox>(test, "cb_TestTypes");
+                types.SelectedItem = types.Items.Cast<object>().First(i => i.ToString() == "Urine screen");
+                Find<ComboBox>(test, "cb_Results").SelectedItem = "Dirty";
+                Find<Button>(test, "b_Save").PerformClick();
+            });
+
+            DataRow series = Assert.Single(Select(connMgr, "SELECT * FROM testseries WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+            DataRow result = Assert.Single(Select(connMgr, "SELECT * FROM testresults WHERE FK_TestSeries=@Key", new PrimaryKey(series)).Rows.Cast<DataRow>());
+            Assert.Equal(type.Index, Convert.ToInt64(result["FK_TestTypes"]));
+            Assert.Equal(1, Convert.ToInt32(result["Failed"]));
         }
     }
 }
