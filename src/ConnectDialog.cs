@@ -235,10 +235,10 @@ namespace HQ
 				if (CurVerStr == null)
 					return (false, false, null);
 
-				string instVer = inConnMgr.ReadMachineSetting("INSTALLED_VERSION", "Report Server");
+				string instVer = inConnMgr.ReadMachineSetting("INSTALLED_VERSION", null);
 				if (instVer == null)
 				{
-					instVer = inConnMgr.ReadLocalSetting("INSTALLED_VERSION", "Report Server");
+					instVer = inConnMgr.ReadLocalSetting("INSTALLED_VERSION", null);
 
 					// If we don't know the version, install this one.
 					if (instVer == null)
