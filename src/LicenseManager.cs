@@ -1497,6 +1497,7 @@ namespace HQ
 			{
 				components.Dispose();
 			}
+			mTOPSTimer?.Dispose();
 			base.Dispose(disposing);
 		}
 
