@@ -265,6 +265,7 @@ CREATE TABLE IF NOT EXISTS callnotes_types (
     `Deprecated` TINYINT UNSIGNED NULL DEFAULT 0,
     `Descr` VARCHAR(255) NULL
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+INSERT callnotes_types (Descr) VALUES ('Left message'), ('Spoke with the person'), ('No answer');
 
 CREATE TABLE IF NOT EXISTS proposals (
     PK_Index BIGINT NOT NULL AUTO_INCREMENT PRIMARY KEY,

@@ -590,5 +590,50 @@ namespace HQ.Tests.Employees
             Assert.EndsWith(".EQ_Checkout", (string)report["mReportName"]);
             Assert.Equal("Body camera", (string)Assert.Single(((Newtonsoft.Json.Linq.JArray)report["mDT"]).Cast<Newtonsoft.Json.Linq.JObject>())["Descr"]);
         }
+
+        [Fact]
+        public void Underutilization_FindsTheLicenceHolderWorkingAShiftThatDoesNotNeedTheLicence()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey key = AddApplicant(connMgr, "Underused");
+            DataRow emp = Select(connMgr, "SELECT FK_Divisions FROM employees WHERE PK_Index=@Key", key).Rows[0];
+            long division = Convert.ToInt64(emp["FK_Divisions"]);
+            PrimaryKey licence = Insert(connMgr, "INSERT licensetypes SET Descr='Personal protection', Deprecated=0", null);
+            NonQuery nq = new NonQuery(connMgr, "UPDATE employees SET Classification=200, Status=200, FK_Titles=(SELECT PK_Index FROM titles WHERE CanSchedule=1 LIMIT 1) WHERE PK_Index=@Key;"
+                + "INSERT licenses SET FK_Employees=@Key, FK_LicenseTypes=@Licence, Valid=1, Exp=DATE_ADD(CURDATE(), INTERVAL 1 YEAR);"
+                + "INSERT clients SET FK_Divisions=@Div, Name='Underused client', Status=200;"
+                + "INSERT contracts SET FK_Clients=LAST_INSERT_ID(), FK_Divisions=@Div, Name='Underused contract', StartDate='2020-01-01';"
+                + "INSERT sites SET FK_Contracts=LAST_INSERT_ID(), FK_Divisions=@Div, Name='Warehouse';"
+                + "INSERT posts SET FK_Sites=LAST_INSERT_ID(), Name='Dock';"
+                + "INSERT sch_shifts SET FK_Posts=LAST_INSERT_ID(), Name='Night', StartDate='2020-01-01';"
+                + "INSERT sch_actualshifts SET FK_Shifts=LAST_INSERT_ID(), FK_Employees=@Key, ScheduledStart=@Start, ScheduledEnd=@Start, Status=1");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Licence", licence);
+            nq.AddInputParameter("@Div", division);
+            DateTime sunday = DateTime.Today.AddDays(-(int)DateTime.Today.DayOfWeek);
+            nq.AddInputParameter("@Start", sunday.AddDays(1).AddHours(20));
+            nq.Run();
+            nq.Close();
+
+            Underutilization search = new Underutilization(connMgr, null);
+            ListView lv = Find<ListView>(search, "lv_Employees");
+            Run(search, () =>
+            {
+                ComboBox divisions = Find<ComboBox>(search, "cb_Division");
+                divisions.SelectedItem = divisions.Items.Cast<PKListItem>().First(i => i.Key.Index == division);
+                ComboBox licences = Find<ComboBox>(search, "cb_License");
+                licences.SelectedItem = licences.Items.Cast<PKListItem>().First(i => i.Key.Index == licence.Index);
+                Find<Button>(search, "b_Search").PerformClick();
+                DateTime until = DateTime.Now.AddSeconds(20);
+                while (DateTime.Now < until && lv.Items.Count == 0)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(100);
+                }
+            });
+            ListViewItem found = Assert.Single(lv.Items.Cast<ListViewItem>());
+            Assert.Equal("Underused", found.Text);
+            Assert.Contains("Warehouse", found.SubItems[4].Text);
+        }
     }
 }
