@@ -679,7 +679,7 @@ namespace HQ
                 set { mComments = value == null ? "" : value; }
             }
 
-            public string FlagText { get; set; }
+            public string FlagText { get; set; } = "";
 
             public bool FlagError { get; set; }
             
