@@ -3610,7 +3610,7 @@ namespace HQ
 
             // employee aliases
             sqlstr = "SELECT Name FROM empaliases WHERE FK_Employees=@FK_Employees";
-            query.Reset(sqlstr);
+            query = new Query(inConnMgr, sqlstr, "empaliases");
             query.AddInputParameter("@FK_Employees", empKey);
             DataTable tab2 = query.Run();
             query.Close();

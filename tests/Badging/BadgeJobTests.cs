@@ -169,5 +169,147 @@ namespace HQ.Tests.Badging
             results = (System.Collections.IList)processor.GetMethod("ValidateName").Invoke(proc, new object[] { "Zed Quorum" });
             Assert.Empty(results);
         }
+
+        [Fact]
+        public void NewBadgeGetsTheClientsNextNumberAndEditSavesComments()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            var (person, badge) = OpenBadge(connMgr, "Renamed", "QX260007");
+            PrimaryKey client = new PrimaryKey(Query.QuickQuery(connMgr, badge, "badges", "FK_Clients", 0L), PrimaryKey.EOwner.eUnknown);
+            NonQuery nq = new NonQuery(connMgr, "UPDATE clients SET Prefix='QX', Classification=0, FK_Divisions=1 WHERE " + PrimaryKey.WhereClause);
+            client.AddWhereParms(nq);
+            nq.Run();
+            nq.Close();
+            Insert(connMgr, "contracts", "FK_Clients=@C, FK_Divisions=1, ContractType=@T, Status=0", "@C", client, "@T", (int)Contract.EContractType.eBadging);
+            int year = DateTime.Today.Year % 100;
+            nq = new NonQuery(connMgr, "UPDATE badges SET BadgeNum=@N WHERE " + PrimaryKey.WhereClause);
+            badge.AddWhereParms(nq);
+            nq.AddInputParameter("@N", string.Format("QX{0:00}0007", year));
+            nq.Run();
+            nq.Close();
+
+            // New: the person as the Person button hands it back, the client picked; Save numbers it.
+            using (EditBadge dlg = new EditBadge(connMgr, null))
+            {
+                dlg.Show();
+                typeof(EditBadge).GetField("mEmployeeKey", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(dlg, person);
+                ComboBox clients = Get<ComboBox>(dlg, "cb_Client");
+                clients.SelectedValue = client.Index;
+                Get<TextBox>(dlg, "t_Comments").Text = "walk-in";
+                // (Save would stop on a message box without them)
+                Assert.NotNull(Get<PrimaryKey>(dlg, "mClientKey"));
+                Assert.NotNull(Get<PrimaryKey>(dlg, "mBadgeTypeKey"));
+                Get<Button>(dlg, "b_Save").PerformClick();
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+                Assert.Equal(string.Format("QX{0:00}0008", year), Query.QuickQuery(connMgr, dlg.BadgeKey, "badges", "BadgeNum", ""));
+            }
+
+            // Edit: a changed comment is written to the badge.
+            using (EditBadge dlg = new EditBadge(connMgr, badge))
+            {
+                dlg.Show();
+                Get<TextBox>(dlg, "t_Comments").Text = "lost, replaced";
+                Get<Button>(dlg, "b_Save").PerformClick();
+            }
+            Assert.Equal("lost, replaced", Query.QuickQuery(connMgr, badge, "badges", "Comments", ""));
+        }
+
+        [Fact]
+        public void BadgeReportNeedsAPhotoAndListsTheAliases()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            var (person, badge) = OpenBadge(connMgr, "Reported", "REP0001");
+            PrimaryKey type = BadgingDb.TestType(connMgr, "Report Polygraph");
+            NonQuery nq = new NonQuery(connMgr, "UPDATE testresults SET FK_TestTypes=@T WHERE FK_TestSeries=@S");
+            nq.AddInputParameter("@T", type);
+            nq.AddInputParameter("@S", Query.QuickQuery(connMgr, badge, "badges", "FK_Tests", 0L));
+            nq.Run();
+            nq.Close();
+            Assert.Null(Badges.GetBadgeReport(connMgr, badge));
+
+            Insert(connMgr, "empphotos", "FK_Employees=@E, Date=@D, Photo=@P", "@E", person, "@D", DateTime.Now, "@P", new byte[] { 1, 2, 3 });
+            Insert(connMgr, "empaliases", "FK_Employees=@E, Name='Annie Rep'", "@E", person);
+            Insert(connMgr, "empaliases", "FK_Employees=@E, Name='A. Reported'", "@E", person);
+            var proxy = Badges.GetBadgeReport(connMgr, badge);
+            DataRow row = Get<DataTable>(proxy, "mDT").Rows.Cast<DataRow>().Single();
+            Assert.Equal(new object[] { "REP0001", "Reported", "Passed", "Report Polygraph" }, new[] { row["BadgeNum"], row["LastName"], row["Result"], row["TestName"] });
+            Assert.Equal(new[] { "A. Reported", "Annie Rep" }, ((string)row["Aliases"]).Split(new[] { "; " }, StringSplitOptions.None).OrderBy(a => a).ToArray());
+        }
+
+        [Fact]
+        public void ImportedListSkipsShortRowsAndRepeatedCodes()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey cat = Insert(connMgr, "badge_extcat", "Name='Watch list'");
+            string file = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllLines(file, new[] { "Code,Last,First,Company,Note", "W1,smith,john,Acme,gate 4", "W2,doe", "W1,smith,john,Acme,again", ",brown,amy,Bolt,no code" });
+            using (HQ.Badging.ExternalData form = new HQ.Badging.ExternalData(connMgr, null))
+            {
+                MethodInfo import = typeof(HQ.Badging.ExternalData).GetMethod("DoGeneralImport", BindingFlags.Instance | BindingFlags.NonPublic);
+                import.Invoke(form, new object[] { file, cat, true });
+                import.Invoke(form, new object[] { file, cat, true });
+            }
+            System.IO.File.Delete(file);
+            Query q = new Query(connMgr, "SELECT RefCode, LastName FROM badge_external WHERE FK_BadgeExtCat=@C ORDER BY LastName", "badge_external");
+            q.AddInputParameter("@C", cat);
+            string[] rows = q.Run().Rows.Cast<DataRow>().Select(r => r["RefCode"] + " " + r["LastName"]).ToArray();
+            q.Close();
+            // the row without a code has nothing to match a repeat by: both imports keep it
+            Assert.Equal(new[] { " " + NameFilter.Format("brown", false), " " + NameFilter.Format("brown", false), "W1 " + NameFilter.Format("smith", false) }, rows);
+        }
+
+        [Fact]
+        public void BackgroundCheckAnswerIsSavedToTheTestResult()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            var (person, badge) = OpenBadge(connMgr, "Checked", "BGC0001");
+            PrimaryKey type = BadgingDb.TestType(connMgr, "Court Records");
+            PrimaryKey series = new PrimaryKey(Query.QuickQuery(connMgr, badge, "badges", "FK_Tests", 0L), PrimaryKey.EOwner.eUnknown);
+            PrimaryKey result = Insert(connMgr, "testresults", "FK_TestSeries=@S, FK_TestTypes=@T", "@S", series, "@T", type);
+            Insert(connMgr, "testanswers", "FK_TestTypes=@T, Descr='Clear', Failure=0", "@T", type);
+            Insert(connMgr, "testanswers", "FK_TestTypes=@T, Descr='Record found', Failure=1", "@T", type);
+            // a site on this machine (nothing listens there), left inactive for the other runs
+            PrimaryKey site = Insert(connMgr, "bc_sites", "SiteName='Local court', Active=0, Site_Search='http://127.0.0.1:9/search', FK_TestTypes=@T", "@T", type);
+            // as DoBackgroundChecks reads its sites
+            Query q = new Query(connMgr, "SELECT bc_sites.*, bc_siteusers.Username, bc_siteusers.Password FROM bc_sites LEFT JOIN bc_siteusers ON bc_siteusers.FK_BCSites=bc_sites.PK_Index WHERE bc_sites.PK_Index=@Site", "bc_sites");
+            q.AddInputParameter("@Site", site);
+            HQ.BackgroundChecks.BCSite bcSite = new HQ.BackgroundChecks.BCSite(q.Run().Rows[0]);
+            q.Close();
+
+            using (Form host = new Form())
+            using (HQ.BackgroundChecks.BCViewer viewer = new HQ.BackgroundChecks.BCViewer(connMgr, bcSite))
+            {
+                host.Controls.Add(viewer);
+                host.Show();
+                viewer.DoCheck(new HQ.BackgroundChecks.BCSearchParms { Owner = PrimaryKey.EOwner.eTestSeries, OwnerKey = series, TestSeriesKey = series, Search_LName = "Checked" });
+                ComboBox answers = Get<ComboBox>(viewer, "cb_Result");
+                answers.SelectedItem = answers.Items.Cast<PKListItem>().Single(i => i.Text == "Record found");
+                Get<TextBox>(viewer, "t_Comments").Text = "county 2019";
+                viewer.Save();
+                host.Close();
+            }
+            q = new Query(connMgr, "SELECT testanswers.Descr, testresults.Failed, testresults.Comments FROM testresults INNER JOIN testanswers ON testanswers.PK_Index=testresults.FK_TestAnswers WHERE testresults." + PrimaryKey.WhereClause, "testresults");
+            result.AddWhereParms(q);
+            DataRow row = q.Run().Rows[0];
+            q.Close();
+            Assert.Equal(new object[] { "Record found", true, "county 2019" }, new object[] { row["Descr"], Convert.ToBoolean(row["Failed"]), row["Comments"] });
+        }
+
+        [Fact]
+        public void VideoRecorderOpensOneWindowPerArea()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            IVideoForm video = CameraForm.CreateVideo(connMgr, "General");
+            try
+            {
+                Assert.True(video.Form.Visible);
+                Assert.Equal("General", video.AreaName);
+                Assert.Same(video, CameraForm.CreateVideo(connMgr, "General"));
+            }
+            finally
+            {
+                video.Form.Close();
+            }
+        }
     }
 }
