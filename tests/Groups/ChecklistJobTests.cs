@@ -194,5 +194,51 @@ namespace HQ.Tests.Groups
             Assert.Equal("Complete: Collect ID", whileOpen);
             Assert.Equal("Failed", HQ.Groups.GetFieldValue(connMgr, field, member, (string)null));
         }
+
+        /// <summary>
+        /// Hold, Assign and Change Due Date ask a dialog first; after OK they call these.
+        /// Assigning names the user from the users table and queues the user's event for the
+        /// event server, linked to the item.
+        /// </summary>
+        [Fact]
+        public void HoldAssignAndDueDate_AreStoredOnTheMembersItems()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey field = ChecklistField(connMgr, out PrimaryKey group);
+            DefineItem(connMgr, field, "Collect ID");
+            DefineItem(connMgr, field, "Badge photo");
+            PrimaryKey member = HQ.Groups.AddGroupMem(connMgr, group, GroupsData.NewEmployee(connMgr, "Hal", "Hold", Employee.EStatus.eActive));
+            PrimaryKey memberField = HQ.Groups.SetCustomField(connMgr, field, member, "");
+            DateTime due = DateTime.Today.AddDays(9);
+
+            DynamicChecklist badge = InUI(async () =>
+            {
+                ChecklistForm form = await ChecklistForm.GetChecklist(connMgr, null, PrimaryKey.EOwner.eGroupMemField, memberField, true, new Point(0, 0));
+                await WatcherDone(form);
+                ListView list = GroupsData.Find<ListView>(form, "lv_Checklist");
+                DynamicChecklist Item(string inName) => list.Items.OfType<DynamicChecklistItem>().Single(i => i.Checklist.Name == inName).Checklist;
+
+                await Item("Collect ID").SetStatus(connMgr, DynamicChecklist.EStatus.eOnHold, "no ID card yet");
+                await Item("Badge photo").AssignUser(connMgr, connMgr.UserKey, null, "take it Monday", "Hal Hold");
+                await Item("Badge photo").SetDueDate(connMgr, due, "camera away");
+                form.Close();
+                return Item("Badge photo");
+            });
+
+            DataRow[] rows = GroupsData.Rows(connMgr, "SELECT * FROM checklist WHERE FO_Item=@O AND FK_Item=@K ORDER BY PK_Index",
+                "@O", (int)PrimaryKey.EOwner.eGroupMemField, "@K", memberField);
+            Assert.Equal((int)DynamicChecklist.EStatus.eOnHold, Convert.ToInt32(rows[0]["Status"]));
+            Assert.Equal("no ID card yet", rows[0]["Comments"]);
+            Assert.Equal(connMgr.UserKey, new PrimaryKey(rows[1], "FK_Assigned", PrimaryKey.EOwner.eUnknown));
+            Assert.Equal(TestDatabase.kAdminName, badge.AssignedUserName);
+            Assert.Equal(due, Convert.ToDateTime(rows[1]["DueDate"]));
+            Assert.Equal("camera away", rows[1]["Comments"]);
+            DataRow[] events = GroupsData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND ForeignOwner=@O AND ForeignKey=@K",
+                "@E", (long)HQ.Users.User.EUserEvents.eAssignedToChecklistItem, "@O", (int)PrimaryKey.EOwner.eChecklistItem, "@K", badge.ChecklistKey);
+            Assert.Single(events);
+            Assert.Equal("Hal Hold", events[0]["Comments"]);
+            // On hold is still open: the member's field tells no completion yet.
+            Assert.NotEqual("Complete", HQ.Groups.GetFieldValue(connMgr, field, member, (string)null));
+        }
     }
 }

@@ -74,7 +74,7 @@ namespace HQ.Tests.Groups
             }
         }
 
-        private static PrimaryKey DefineTriggerWithMail(ConnMgr inConnMgr, string inName)
+        internal static PrimaryKey DefineTriggerWithMail(ConnMgr inConnMgr, string inName)
         {
             return DefineTriggerWithMail(inConnMgr, inName, ActionSys.ActionSys.ECategories.eGeneral,
                 (uint)ActionSys.ActionSys.EGeneralEvents.ePhantomAddedToGroup, PrimaryKey.EOwner.eGroupMember, null);

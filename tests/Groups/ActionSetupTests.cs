@@ -1,0 +1,109 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using HQ.ActionSys;
+using Xunit;
+
+namespace HQ.Tests.Groups
+{
+    /// <summary>
+    /// J185-J186: Edit > Definitions > Event Actions (ManageActions): an event's triggers listed,
+    /// an ACL that denies List hides one, an inactive one shows only with Show Inactive, and what
+    /// a confirmed delete does to the actions. The questions before delete/activate and the ACL
+    /// dialogs are modal, so the test does what follows their Yes/Save.
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class ActionSetupTests
+    {
+        private readonly TestDatabase mDb;
+
+        public ActionSetupTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        private sealed class Window : ManageActions
+        {
+            public Window(ConnMgr inConnMgr) : base(inConnMgr)
+            {
+            }
+
+            public void RemoveAction(ConnMgr inConnMgr, PrimaryKey inAction)
+            {
+                NonQuery nq = new NonQuery(inConnMgr, "SELECT 1");
+                DeleteAction(nq, inAction);
+                nq.Close();
+            }
+        }
+
+        private static T Field<T>(Form inForm, string inName)
+        {
+            return (T)typeof(ManageActions).GetField(inName, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(inForm);
+        }
+
+        private static string[] Triggers(Window inWindow)
+        {
+            return Field<ListView>(inWindow, "lv_Triggers").Items.Cast<ListViewItem>()
+                .SelectMany(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>()).Select(s => s.Text).ToArray();
+        }
+
+        /// <summary>
+        /// The user picks General, then the event Phantom Added To Group.
+        /// </summary>
+        private static void PickPhantomEvent(Window inWindow)
+        {
+            ComboBox cats = Field<ComboBox>(inWindow, "cb_EventTypes");
+            cats.SelectedItem = cats.Items.OfType<PKListItem<ActionSys.ActionSys.ECategories>>().First(c => c.Data == ActionSys.ActionSys.ECategories.eGeneral);
+            string name = ActionSys.ActionSys.Event(ActionSys.ActionSys.EGeneralEvents.ePhantomAddedToGroup);
+            Field<ListView>(inWindow, "lv_Events").Items.Cast<ListViewItem>().First(i => i.Text == name).Selected = true;
+        }
+
+        [Fact]
+        public void Triggers_ListedByEvent_HiddenByTheirACLOrWhenInactive_AndDeleteTakesTheActions()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            AccessControl.Init(connMgr);   // as the program's start does after login
+            string listed = "Listed " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string denied = "Denied " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string inactive = "Inactive " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            EventServerTests.DefineTriggerWithMail(connMgr, listed);
+            PrimaryKey deniedKey = EventServerTests.DefineTriggerWithMail(connMgr, denied);
+            PrimaryKey inactiveKey = EventServerTests.DefineTriggerWithMail(connMgr, inactive);
+            // What the trigger ACL dialog saves for this user: every right but List.
+            AccessControl.SetPerms(connMgr.UserKey, deniedKey, PrimaryKey.EOwner.eEventTrigger, AccessControl.EACLPerms.eAllPermsMask & ~AccessControl.EACLPerms.eList);
+            // Edit the trigger, clear Active, Save.
+            using (DefineTrigger edit = new DefineTrigger(connMgr, inactiveKey))
+            {
+                edit.Show();
+                GroupsData.Find<CheckBox>(edit, "c_Active").Checked = false;
+                GroupsData.Find<Button>(edit, "b_Save").PerformClick();
+            }
+
+            PrimaryKey action;
+            using (Window window = new Window(connMgr))
+            {
+                window.Show();
+                PickPhantomEvent(window);
+                string[] shown = Triggers(window);
+                Assert.Contains(listed, shown);
+                Assert.DoesNotContain(denied, shown);
+                Assert.DoesNotContain(inactive, shown);
+
+                Field<ToolStripButton>(window, "b_ShowInactive").PerformClick();
+                shown = Triggers(window);
+                Assert.Contains(inactive, shown);
+                Assert.Contains(ActionSys.ActionSys.TriggerStatus(ActionSys.ActionSys.ETriggerStatus.eInactive), shown);
+
+                // Delete, Yes: the trigger's actions go with their user and division maps.
+                action = new PrimaryKey(GroupsData.Rows(connMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@T", "@T", inactiveKey)[0]);
+                Assert.NotEmpty(GroupsData.Rows(connMgr, "SELECT * FROM actions_usermap WHERE FK_Actions=@A", "@A", action));
+                window.RemoveAction(connMgr, action);
+                window.Close();
+            }
+            Assert.Empty(GroupsData.Rows(connMgr, "SELECT * FROM actions WHERE FK_Triggers=@T", "@T", inactiveKey));
+            Assert.Empty(GroupsData.Rows(connMgr, "SELECT * FROM actions_usermap WHERE FK_Actions=@A", "@A", action));
+        }
+    }
+}
