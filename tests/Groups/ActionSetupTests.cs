@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -71,8 +72,21 @@ namespace HQ.Tests.Groups
             EventServerTests.DefineTriggerWithMail(connMgr, listed);
             PrimaryKey deniedKey = EventServerTests.DefineTriggerWithMail(connMgr, denied);
             PrimaryKey inactiveKey = EventServerTests.DefineTriggerWithMail(connMgr, inactive);
-            // What the trigger ACL dialog saves for this user: every right but List.
-            AccessControl.SetPerms(connMgr.UserKey, deniedKey, PrimaryKey.EOwner.eEventTrigger, AccessControl.EACLPerms.eAllPermsMask & ~AccessControl.EACLPerms.eList);
+            // Trigger ACLs (the map TriggerACLs gives EditACLs) > Add: the first entry is this user
+            // with every right; clear List (the rights that hold it go too), Save.
+            List<AccessControl.ACLMap> map = AccessControl.CreateMap(AccessControl.EACLPerms.eAllPermsMask, ActionSysLocalization.s_EventTrigger);
+            AccessControl.AddCustomMap(map, (AccessControl.EACLPerms)ActionSys.ActionSys.ETriggerACLPerms.eActivate, ActionSysLocalization.s_AllowActTrigger);
+            AccessControl.AddCustomMap(map, AccessControl.EACLPerms.eFirstUserPerm, ActionSysLocalization.s_AllowDelTrigger);
+            using (HQ.ACL.EditACL acl = new HQ.ACL.EditACL(connMgr, deniedKey, PrimaryKey.EOwner.eEventTrigger, map))
+            {
+                acl.Show();
+                ListView perms = (ListView)typeof(HQ.ACL.EditACL).GetField("lv_Perms", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(acl);
+                perms.Items.OfType<PKListItem<AccessControl.ACLMap>>().First(i => i.Data.mPerm == AccessControl.EACLPerms.eList).Checked = false;
+                GroupsData.Find<Button>(acl, "b_Save").PerformClick();
+            }
+            AccessControl.EACLPerms saved = AccessControl.GetPerms(connMgr.UserKey, deniedKey, PrimaryKey.EOwner.eEventTrigger, AccessControl.EACLPerms.eNone);
+            Assert.Equal(AccessControl.EACLPerms.eNone, saved & AccessControl.EACLPerms.eView);
+            Assert.Equal(AccessControl.EACLPerms.eFirstUserPerm, saved & AccessControl.EACLPerms.eFirstUserPerm);
             // Edit the trigger, clear Active, Save.
             using (DefineTrigger edit = new DefineTrigger(connMgr, inactiveKey))
             {
