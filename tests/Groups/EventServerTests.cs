@@ -250,7 +250,7 @@ namespace HQ.Tests.Groups
                 {
                     Assert.Equal("Not Supported", Command(cliPort, "STATUS"));
                     Assert.Equal("Done", Command(cliPort, "WAKE"));
-                    Assert.True(MailArrives(smtp, m => m.Contains("Subject: AEMonitor - Phantom Added To Group")), "no phantom notice");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Subject: AEMonitor - " + ActionSysLocalization.s_PhantomAdded)), "no phantom notice");
                 });
                 lock (smtp.Messages)
                 {
@@ -370,6 +370,54 @@ namespace HQ.Tests.Groups
                     Command(cliPort, "WAKE");
                     Assert.True(MailArrives(smtp, m => m.Contains("Quinn" + tag)), "the report's rows were not mailed");
                 });
+            }
+        }
+
+        /// <summary>
+        /// J191: the indefinite leave report, run now, mails the user the division's employees
+        /// whose leave has no end; a leave that ended is left out.
+        /// </summary>
+        [Fact]
+        public void IndefiniteLeaveReport_RunNow_MailsOpenLeavesOnly()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            PrimaryKey away = GroupsData.NewEmployee(connMgr, "Lena", "Away", Employee.EStatus.eActive);
+            PrimaryKey back = GroupsData.NewEmployee(connMgr, "Ben", "Back", Employee.EStatus.eActive);
+            GroupsData.Insert(connMgr, "leaves", "FK_Employees", away, "StartDate", DateTime.Today.AddDays(-10), "Status", 1,
+                "Type", (int)Leave.EType.eMilitaryLeave, "Comments", "Open " + tag);
+            GroupsData.Insert(connMgr, "leaves", "FK_Employees", back, "StartDate", DateTime.Today.AddDays(-10), "EndDate", DateTime.Today.AddDays(-1),
+                "Status", 1, "Type", (int)Leave.EType.eMilitaryLeave, "Comments", "Ended " + tag);
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eIndefinteLeaveReport;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Leaves " + tag, ActionSys.ActionSys.ECategories.eInternalReports,
+                report, PrimaryKey.EOwner.eEventReport, null);
+            // the report is made per division: edit the action, tick the user's division, Save
+            PrimaryKey action = new PrimaryKey(GroupsData.Rows(connMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@T", "@T", trigger)[0]);
+            using (DefineAction edit = new DefineAction(connMgr, trigger, action))
+            {
+                edit.Show();
+                CheckedListBox divisions = GroupsData.Find<CheckedListBox>(edit, "clb_Divisions");
+                divisions.SetItemChecked(divisions.Items.Cast<PKListItem>().ToList().FindIndex(d => d.Key == connMgr.GetDivision()), true);
+                GroupsData.Find<Button>(edit, "b_Save").PerformClick();
+            }
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Open " + tag)), "the open leave was not mailed");
+                });
+                lock (smtp.Messages)
+                {
+                    string mail = smtp.Messages.First(m => m.Contains("Open " + tag));
+                    Assert.Contains("10 days", mail);
+                    Assert.DoesNotContain("Ended " + tag, mail);
+                }
             }
         }
 
@@ -553,6 +601,15 @@ namespace HQ.Tests.Groups
             uint report = (uint)ActionSys.ActionSys.EInternalReports.eUpdateSDNDatabase;
             PrimaryKey trigger = DefineTriggerWithMail(connMgr, "SDN update " + ent, ActionSys.ActionSys.ECategories.eInternalReports,
                 report, PrimaryKey.EOwner.eEventReport, null);
+            // the report is made per division: edit the action, tick the user's division, Save
+            PrimaryKey action = new PrimaryKey(GroupsData.Rows(connMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@T", "@T", trigger)[0]);
+            using (DefineAction edit = new DefineAction(connMgr, trigger, action))
+            {
+                edit.Show();
+                CheckedListBox divisions = GroupsData.Find<CheckedListBox>(edit, "clb_Divisions");
+                divisions.SetItemChecked(divisions.Items.Cast<PKListItem>().ToList().FindIndex(d => d.Key == connMgr.GetDivision()), true);
+                GroupsData.Find<Button>(edit, "b_Save").PerformClick();
+            }
             Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
             run.TriggerKey = trigger;
             run.Save(connMgr);
