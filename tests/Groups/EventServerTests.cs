@@ -374,6 +374,37 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J189 users: a password reset asked at login (the event ConnectDialog's Reset Password
+        /// saves) -> the server stores a reset code for the user and mails it to the user's address.
+        /// </summary>
+        [Fact]
+        public void PasswordResetRequest_MailsTheUserTheStoredCode()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            Event evt = new Event(ActionSys.ActionSys.EGeneralEvents.ePasswordResetRequest, null, PrimaryKey.EOwner.eUnknown);
+            evt.SetForeignKey(connMgr.UserKey, PrimaryKey.EOwner.eUser);
+            evt.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("admin@hq.test") && m.Contains("Access Code")), "no reset mail");
+                });
+                DataRow[] codes = GroupsData.Rows(connMgr, "SELECT ResetCode, Exp FROM pwd_reset WHERE Owner=@O AND OwnerKey=@K ORDER BY PK_Index DESC",
+                    "@O", (int)PrimaryKey.EOwner.eUser, "@K", connMgr.UserKey);
+                Assert.NotEmpty(codes);
+                Assert.True(Convert.ToDateTime(codes[0]["Exp"]) > DateTime.Now);
+                lock (smtp.Messages)
+                {
+                    Assert.Contains(smtp.Messages, m => m.Contains("Access Code") && m.Replace("=\r\n", "").Contains((string)codes[0]["ResetCode"]));
+                }
+            }
+        }
+
+        /// <summary>
         /// J191: the indefinite leave report, run now, mails the user the division's employees
         /// whose leave has no end; a leave that ended is left out.
         /// </summary>
