@@ -374,6 +374,22 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// A report made per division reaches an action's users for its divisions: edit the
+        /// trigger's action, tick the user's division, Save.
+        /// </summary>
+        private static void ForTheUsersDivision(ConnMgr inConnMgr, PrimaryKey inTrigger)
+        {
+            PrimaryKey action = new PrimaryKey(GroupsData.Rows(inConnMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@T", "@T", inTrigger)[0]);
+            using (DefineAction edit = new DefineAction(inConnMgr, inTrigger, action))
+            {
+                edit.Show();
+                CheckedListBox divisions = GroupsData.Find<CheckedListBox>(edit, "clb_Divisions");
+                divisions.SetItemChecked(divisions.Items.Cast<PKListItem>().ToList().FindIndex(d => d.Key == inConnMgr.GetDivision()), true);
+                GroupsData.Find<Button>(edit, "b_Save").PerformClick();
+            }
+        }
+
+        /// <summary>
         /// J189 users: a password reset asked at login (the event ConnectDialog's Reset Password
         /// saves) -> the server stores a reset code for the user and mails it to the user's address.
         /// </summary>
@@ -423,15 +439,7 @@ namespace HQ.Tests.Groups
             uint report = (uint)ActionSys.ActionSys.EInternalReports.eIndefinteLeaveReport;
             PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Leaves " + tag, ActionSys.ActionSys.ECategories.eInternalReports,
                 report, PrimaryKey.EOwner.eEventReport, null);
-            // the report is made per division: edit the action, tick the user's division, Save
-            PrimaryKey action = new PrimaryKey(GroupsData.Rows(connMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@T", "@T", trigger)[0]);
-            using (DefineAction edit = new DefineAction(connMgr, trigger, action))
-            {
-                edit.Show();
-                CheckedListBox divisions = GroupsData.Find<CheckedListBox>(edit, "clb_Divisions");
-                divisions.SetItemChecked(divisions.Items.Cast<PKListItem>().ToList().FindIndex(d => d.Key == connMgr.GetDivision()), true);
-                GroupsData.Find<Button>(edit, "b_Save").PerformClick();
-            }
+            ForTheUsersDivision(connMgr, trigger);
             Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
             run.TriggerKey = trigger;
             run.Save(connMgr);
@@ -450,6 +458,54 @@ namespace HQ.Tests.Groups
                     Assert.DoesNotContain("Ended " + tag, mail);
                 }
             }
+        }
+
+        /// <summary>
+        /// J191: the applicant expiration report, run now: an application older than the cut-off
+        /// (90 days) and untouched since is set to expired (260), its event noted and mailed; a
+        /// recent one stays.
+        /// </summary>
+        [Fact]
+        public void ApplicantExpiration_RunNow_ExpiresOldApplicationsOnly()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            PrimaryKey old = GroupsData.NewEmployee(connMgr, "Olga" + tag, "Oldapp", Employee.EStatus.eActive);
+            PrimaryKey recent = GroupsData.NewEmployee(connMgr, "Rita" + tag, "Recent", Employee.EStatus.eActive);
+            foreach (PrimaryKey app in new[] { old, recent })
+            {
+                DateTime when = DateTime.Today.AddDays(app == old ? -120 : -10);
+                NonQuery nq = new NonQuery(connMgr, "UPDATE employees SET Classification=100, Status=100, AppDate=@D, PK_Modified=@D WHERE " + PrimaryKey.WhereClause);
+                nq.AddInputParameter("@D", when);
+                app.AddWhereParms(nq);
+                nq.Run();
+                nq.Close();
+            }
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eApplicantExpiration;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Expire " + tag, ActionSys.ActionSys.ECategories.eInternalReports,
+                report, PrimaryKey.EOwner.eEventReport, null);
+            ForTheUsersDivision(connMgr, trigger);
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Olga" + tag)), "the expired application was not mailed");
+                });
+                lock (smtp.Messages)
+                {
+                    Assert.DoesNotContain(smtp.Messages, m => m.Contains("Rita" + tag));
+                }
+            }
+            Assert.Equal(260L, Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", old)[0]["Status"]));
+            Assert.Equal(100L, Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", recent)[0]["Status"]));
+            Assert.NotEmpty(GroupsData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@K",
+                "@E", (long)Employee.EEvents.eAppExpired, "@K", old));
         }
 
         /// <summary>
@@ -632,15 +688,7 @@ namespace HQ.Tests.Groups
             uint report = (uint)ActionSys.ActionSys.EInternalReports.eUpdateSDNDatabase;
             PrimaryKey trigger = DefineTriggerWithMail(connMgr, "SDN update " + ent, ActionSys.ActionSys.ECategories.eInternalReports,
                 report, PrimaryKey.EOwner.eEventReport, null);
-            // the report is made per division: edit the action, tick the user's division, Save
-            PrimaryKey action = new PrimaryKey(GroupsData.Rows(connMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@T", "@T", trigger)[0]);
-            using (DefineAction edit = new DefineAction(connMgr, trigger, action))
-            {
-                edit.Show();
-                CheckedListBox divisions = GroupsData.Find<CheckedListBox>(edit, "clb_Divisions");
-                divisions.SetItemChecked(divisions.Items.Cast<PKListItem>().ToList().FindIndex(d => d.Key == connMgr.GetDivision()), true);
-                GroupsData.Find<Button>(edit, "b_Save").PerformClick();
-            }
+            ForTheUsersDivision(connMgr, trigger);
             Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
             run.TriggerKey = trigger;
             run.Save(connMgr);
