@@ -74,7 +74,7 @@ namespace HQ.Tests.Groups
             }
         }
 
-        private static PrimaryKey DefineTriggerWithMail(ConnMgr inConnMgr, string inName)
+        internal static PrimaryKey DefineTriggerWithMail(ConnMgr inConnMgr, string inName)
         {
             return DefineTriggerWithMail(inConnMgr, inName, ActionSys.ActionSys.ECategories.eGeneral,
                 (uint)ActionSys.ActionSys.EGeneralEvents.ePhantomAddedToGroup, PrimaryKey.EOwner.eGroupMember, null);
@@ -250,7 +250,7 @@ namespace HQ.Tests.Groups
                 {
                     Assert.Equal("Not Supported", Command(cliPort, "STATUS"));
                     Assert.Equal("Done", Command(cliPort, "WAKE"));
-                    Assert.True(MailArrives(smtp, m => m.Contains("Subject: AEMonitor - Phantom Added To Group")), "no phantom notice");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Subject: AEMonitor - " + ActionSysLocalization.s_PhantomAdded)), "no phantom notice");
                 });
                 lock (smtp.Messages)
                 {
@@ -371,6 +371,141 @@ namespace HQ.Tests.Groups
                     Assert.True(MailArrives(smtp, m => m.Contains("Quinn" + tag)), "the report's rows were not mailed");
                 });
             }
+        }
+
+        /// <summary>
+        /// A report made per division reaches an action's users for its divisions: edit the
+        /// trigger's action, tick the user's division, Save.
+        /// </summary>
+        private static void ForTheUsersDivision(ConnMgr inConnMgr, PrimaryKey inTrigger)
+        {
+            PrimaryKey action = new PrimaryKey(GroupsData.Rows(inConnMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@T", "@T", inTrigger)[0]);
+            using (DefineAction edit = new DefineAction(inConnMgr, inTrigger, action))
+            {
+                edit.Show();
+                CheckedListBox divisions = GroupsData.Find<CheckedListBox>(edit, "clb_Divisions");
+                divisions.SetItemChecked(divisions.Items.Cast<PKListItem>().ToList().FindIndex(d => d.Key == inConnMgr.GetDivision()), true);
+                GroupsData.Find<Button>(edit, "b_Save").PerformClick();
+            }
+        }
+
+        /// <summary>
+        /// J189 users: a password reset asked at login (the event ConnectDialog's Reset Password
+        /// saves) -> the server stores a reset code for the user and mails it to the user's address.
+        /// </summary>
+        [Fact]
+        public void PasswordResetRequest_MailsTheUserTheStoredCode()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            Event evt = new Event(ActionSys.ActionSys.EGeneralEvents.ePasswordResetRequest, null, PrimaryKey.EOwner.eUnknown);
+            evt.SetForeignKey(connMgr.UserKey, PrimaryKey.EOwner.eUser);
+            evt.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("admin@hq.test") && m.Contains("Access Code")), "no reset mail");
+                });
+                DataRow[] codes = GroupsData.Rows(connMgr, "SELECT ResetCode, Exp FROM pwd_reset WHERE Owner=@O AND OwnerKey=@K ORDER BY PK_Index DESC",
+                    "@O", (int)PrimaryKey.EOwner.eUser, "@K", connMgr.UserKey);
+                Assert.NotEmpty(codes);
+                Assert.True(Convert.ToDateTime(codes[0]["Exp"]) > DateTime.Now);
+                lock (smtp.Messages)
+                {
+                    Assert.Contains(smtp.Messages, m => m.Contains("Access Code") && m.Replace("=\r\n", "").Contains((string)codes[0]["ResetCode"]));
+                }
+            }
+        }
+
+        /// <summary>
+        /// J191: the indefinite leave report, run now, mails the user the division's employees
+        /// whose leave has no end; a leave that ended is left out.
+        /// </summary>
+        [Fact]
+        public void IndefiniteLeaveReport_RunNow_MailsOpenLeavesOnly()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            PrimaryKey away = GroupsData.NewEmployee(connMgr, "Lena", "Away", Employee.EStatus.eActive);
+            PrimaryKey back = GroupsData.NewEmployee(connMgr, "Ben", "Back", Employee.EStatus.eActive);
+            GroupsData.Insert(connMgr, "leaves", "FK_Employees", away, "StartDate", DateTime.Today.AddDays(-10), "Status", 1,
+                "Type", (int)Leave.EType.eMilitaryLeave, "Comments", "Open " + tag);
+            GroupsData.Insert(connMgr, "leaves", "FK_Employees", back, "StartDate", DateTime.Today.AddDays(-10), "EndDate", DateTime.Today.AddDays(-1),
+                "Status", 1, "Type", (int)Leave.EType.eMilitaryLeave, "Comments", "Ended " + tag);
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eIndefinteLeaveReport;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Leaves " + tag, ActionSys.ActionSys.ECategories.eInternalReports,
+                report, PrimaryKey.EOwner.eEventReport, null);
+            ForTheUsersDivision(connMgr, trigger);
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Open " + tag)), "the open leave was not mailed");
+                });
+                lock (smtp.Messages)
+                {
+                    string mail = smtp.Messages.First(m => m.Contains("Open " + tag));
+                    Assert.Contains("10 days", mail);
+                    Assert.DoesNotContain("Ended " + tag, mail);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J191: the applicant expiration report, run now: an application older than the cut-off
+        /// (90 days) and untouched since is set to expired (260), its event noted and mailed; a
+        /// recent one stays.
+        /// </summary>
+        [Fact]
+        public void ApplicantExpiration_RunNow_ExpiresOldApplicationsOnly()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            PrimaryKey old = GroupsData.NewEmployee(connMgr, "Olga" + tag, "Oldapp", Employee.EStatus.eActive);
+            PrimaryKey recent = GroupsData.NewEmployee(connMgr, "Rita" + tag, "Recent", Employee.EStatus.eActive);
+            foreach (PrimaryKey app in new[] { old, recent })
+            {
+                DateTime when = DateTime.Today.AddDays(app == old ? -120 : -10);
+                NonQuery nq = new NonQuery(connMgr, "UPDATE employees SET Classification=100, Status=100, AppDate=@D, PK_Modified=@D WHERE " + PrimaryKey.WhereClause);
+                nq.AddInputParameter("@D", when);
+                app.AddWhereParms(nq);
+                nq.Run();
+                nq.Close();
+            }
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eApplicantExpiration;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Expire " + tag, ActionSys.ActionSys.ECategories.eInternalReports,
+                report, PrimaryKey.EOwner.eEventReport, null);
+            ForTheUsersDivision(connMgr, trigger);
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Olga" + tag)), "the expired application was not mailed");
+                });
+                lock (smtp.Messages)
+                {
+                    Assert.DoesNotContain(smtp.Messages, m => m.Contains("Rita" + tag));
+                }
+            }
+            Assert.Equal(260L, Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", old)[0]["Status"]));
+            Assert.Equal(100L, Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", recent)[0]["Status"]));
+            Assert.NotEmpty(GroupsData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@K",
+                "@E", (long)Employee.EEvents.eAppExpired, "@K", old));
         }
 
         /// <summary>
@@ -553,6 +688,7 @@ namespace HQ.Tests.Groups
             uint report = (uint)ActionSys.ActionSys.EInternalReports.eUpdateSDNDatabase;
             PrimaryKey trigger = DefineTriggerWithMail(connMgr, "SDN update " + ent, ActionSys.ActionSys.ECategories.eInternalReports,
                 report, PrimaryKey.EOwner.eEventReport, null);
+            ForTheUsersDivision(connMgr, trigger);
             Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
             run.TriggerKey = trigger;
             run.Save(connMgr);
