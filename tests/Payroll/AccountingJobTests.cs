@@ -120,5 +120,58 @@ namespace HQ.Tests.Payroll
             Assert.Equal((int)NACHAManager.EStatus.eCancelled, (int)PayrollData.Row(connMgr, "nacha", recA)["Status"]);
             Assert.Equal((int)NACHAManager.EStatus.eOpen, (int)PayrollData.Row(connMgr, "nacha", recB)["Status"]);
         }
+
+        [Fact]
+        public void J119_TWCFile_TotalsLastQuartersHoursAndWagesOfKnownEmployees()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string id = Guid.NewGuid().ToString("N").Substring(0, 9).ToUpper();
+            PayrollData.Insert(connMgr, "employees", "FirstName", "Tess", "LastName", "Wager", "EmployeeID", id, "SSN", "123-45-6789",
+                "FK_Divisions", connMgr.GetDivision());
+            int quarter = (DateTime.Today.Month - 1) / 3;
+            int other = quarter == 1 ? 2 : 1;
+            string input = System.IO.Path.GetTempFileName(), output = input + ".twc.csv";
+            System.IO.File.WriteAllLines(input, new[]
+            {
+                "ID,Quarter,H1,H2,H3,H4,H5,W1,W2,W3,W4,W5,W6,W7",
+                id + "," + (quarter == 0 ? 4 : quarter) + ",100,20,0,0,0.5,1000,200,0,0,0,0,5.25",
+                id + "," + other + ",1,1,1,1,1,1,1,1,1,1,1,1",
+            });
+
+            PayrollData.AnsweringMessageBox(DialogResult.OK, () =>
+                PayrollData.AnsweringFileDialog<OpenFileDialog>(input, () =>
+                    PayrollData.AnsweringFileDialog<SaveFileDialog>(output, () => HQ.Payroll.PrepareTWCSubmission(connMgr))));
+
+            string[] lines = System.IO.File.ReadAllLines(output);
+            System.IO.File.Delete(input);
+            System.IO.File.Delete(output);
+            Assert.Equal("123-45-6789,Wager,Tess,120.50,1205.25", Assert.Single(lines));
+        }
+
+        [Fact]
+        public void J121_OTVerifier_EnterSavesWhatIsOwedForOvertimePaidBelowTimeAndAHalf()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string id = Guid.NewGuid().ToString("N").Substring(0, 9).ToUpper();
+            PrimaryKey emp = PayrollData.Insert(connMgr, "employees", "FirstName", "Otto", "LastName", "Hours", "EmployeeID", id,
+                "FK_Divisions", connMgr.GetDivision());
+
+            using (HQ.App.OvertimeVerifier window = new HQ.App.OvertimeVerifier(connMgr))
+            {
+                window.Show();
+                PayrollData.Find<TextBox>(window, "t_EmpID").Text = id;
+                PayrollData.Find<TextBox>(window, "t_Date").Text = DateTime.Today.ToShortDateString();
+                PayrollData.Find<TextBox>(window, "t_RHours").Text = "40";
+                PayrollData.Find<TextBox>(window, "t_RPay").Text = "800";
+                PayrollData.Find<TextBox>(window, "t_OT1Hours").Text = "10";
+                PayrollData.Find<TextBox>(window, "t_OT1Pay").Text = "250";
+                PayrollData.Find<Button>(window, "b_Enter").PerformClick();
+            }
+
+            DataRow row = Assert.Single(PayrollData.Rows(connMgr, "SELECT * FROM acct_otverifier WHERE FK_Employees=@E", "@E", emp));
+            Assert.Equal(50.0, Convert.ToDouble(row["Owed"]), 2);
+            Assert.Equal(30.0, Convert.ToDouble(row["EOTRate"]), 2);
+            Assert.Equal(1, Convert.ToInt32(row["HasError"]));
+        }
     }
 }

@@ -185,5 +185,70 @@ namespace HQ.Tests.Payroll
                 Assert.DoesNotContain(lv.Items.Cast<PKListItem>(), i => i.Key == charge);
             }
         }
+
+        /// <summary>
+        /// Opens the Invoice Mgr as its toolbar button does (ShowWindow), on inClient (the client
+        /// it last showed), lets inBody act on it and closes it.
+        /// </summary>
+        private static void WithManager(ConnMgr inConnMgr, PrimaryKey inClient, Action<InvoiceMgr> inBody)
+        {
+            // The manager lists clients with a contract that is not completed.
+            PayrollData.Insert(inConnMgr, "contracts", "FK_Clients", inClient, "Name", "Billing", "Status", 0);
+            inConnMgr.SaveLocalSetting("INVMGR_LASTCLIENT", inClient.Index.ToString());
+            Polygraph.PolygraphData.InLoop(() =>
+            {
+                System.Threading.Tasks.Task<InvoiceMgr> open = InvoiceMgr.ShowWindow(inConnMgr);
+                Assert.True(Polygraph.PolygraphData.PumpUntil(() => open.IsCompleted, 60));
+                InvoiceMgr window = open.Result;
+                try
+                {
+                    inBody(window);
+                }
+                finally
+                {
+                    window.Close();
+                }
+            });
+        }
+
+        [Fact]
+        public void J112_InvoiceMgr_ListsTheClientWithOpenChargesAndItsCharges()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey client = PayrollData.NewClient(connMgr, PayrollData.Unique("Managed"), "MG");
+            PrimaryKey charge = NewCharge(connMgr, client, "Fingerprints", 30.00m);
+
+            WithManager(connMgr, client, window =>
+            {
+                ToolStripComboBox clients = PayrollData.Field<ToolStripComboBox>(window, "cb_Clients");
+                Assert.Equal(client, ((PKListItem)clients.SelectedItem).Key);
+                Assert.Contains(PayrollData.Field<ListView>(window, "lv_Charges").Items.Cast<Charge>(), c => c.Key == charge);
+            });
+        }
+
+        [Fact]
+        public void J116_ExportInvoice_WritesItsBillableCharges()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string prefix = Guid.NewGuid().ToString("N").Substring(0, 4).ToUpper();
+            PrimaryKey client = PayrollData.NewClient(connMgr, PayrollData.Unique("Exported"), prefix);
+            PrimaryKey exam = NewCharge(connMgr, client, "Exam", 150.00m);
+            Invoice invoice = CreateInvoiceOf(connMgr, client, new List<PrimaryKey> { exam }, "Exam");
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), PayrollData.Unique("invoice").Replace(' ', '_') + ".csv");
+
+            WithManager(connMgr, client, window =>
+            {
+                typeof(InvoiceMgr).GetMethod("SelectInvoice", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                    .Invoke(window, new object[] { invoice });
+                ToolStripItem export = PayrollData.Field<ToolStripButton>(window, "b_ExportInvoice");
+                PayrollData.AnsweringFileDialog<SaveFileDialog>(file, () => export.PerformClick());
+            });
+
+            string[] lines = System.IO.File.ReadAllLines(file);
+            System.IO.File.Delete(file);
+            string line = Assert.Single(lines);
+            Assert.Contains("Exam", line);
+            Assert.Contains(Badges.Charge(Badges.EChargeType.eMisc), line);
+        }
     }
 }

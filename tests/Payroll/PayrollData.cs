@@ -118,6 +118,7 @@ namespace HQ.Tests.Payroll
         {
             Timer timer = new Timer { Interval = 50 };
             bool answered = false;
+            DateTime giveUp = DateTime.Now.AddSeconds(20);
             timer.Tick += (s, e) =>
             {
                 Form dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && inMatch(f));
@@ -126,6 +127,14 @@ namespace HQ.Tests.Payroll
                     answered = true;
                     timer.Stop();
                     inAnswer(dlg);
+                }
+                else if (DateTime.Now > giveUp)
+                {
+                    // Not the awaited dialog: close whatever modal window holds the action, so
+                    // the test fails instead of waiting for ever.
+                    timer.Stop();
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                        f.Close();
                 }
             };
             timer.Start();
@@ -147,6 +156,20 @@ namespace HQ.Tests.Payroll
         public static void Answering<T>(Action<T> inAnswer, Action inAction) where T : Form
         {
             Answering(f => f is T, f => inAnswer((T)f), inAction);
+        }
+
+        /// <summary>
+        /// Answers the file dialog that inAction shows (Mono's own dialog form) with inPath, as a
+        /// person types the name and presses Save or Open.
+        /// </summary>
+        public static void AnsweringFileDialog<T>(string inPath, Action inAction) where T : FileDialog
+        {
+            Answering(f => f.GetType().Name == "DialogForm" && f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f) is T, f =>
+            {
+                FileDialog fd = (FileDialog)f.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).Text = inPath;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).PerformClick();
+            }, inAction);
         }
 
         /// <summary>

@@ -121,5 +121,38 @@ namespace HQ.Tests.Payroll
             Assert.Equal((int)PREmployee.EStatus.Closed, (int)person["Status"]);
             Assert.Equal(10.00m, (decimal)person["TotalPay"]);
         }
+
+        [Fact]
+        public void J110_ExportOne_WritesThePersonsLinesButNotTheVoidedOnes()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey user = PayrollData.NewPayrollUser(connMgr, PayrollData.Unique("Export"));
+            NewPayroll payroll = NewPeriodFor(connMgr, user);
+            PayrollData.Insert(connMgr, "payroll_lineitems", "FK_Payrolls", payroll.Key, "FK_Users", user,
+                "RecordType", (int)PRLineItem.ERecordType.Manual, "Status", 0, "EntryDate", payroll.PeriodStart, "Pay", 45.00m, "Detail", "Court appearance");
+            PayrollData.Insert(connMgr, "payroll_lineitems", "FK_Payrolls", payroll.Key, "FK_Users", user,
+                "RecordType", (int)PRLineItem.ERecordType.Manual, "Status", (int)PRLineItem.EStatus.Voided, "EntryDate", payroll.PeriodStart, "Pay", 9.00m, "Detail", "Mileage");
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), PayrollData.Unique("export").Replace(' ', '_') + ".csv");
+
+            PayrollMgr window = PayrollMgr.Show(connMgr);
+            try
+            {
+                ToolStripComboBox periods = PayrollData.Field<ToolStripComboBox>(window, "cb_Payrolls");
+                periods.SelectedItem = periods.Items.Cast<PKListItem<NewPayroll>>().Single(i => i.Data.Key == payroll.Key);
+                ListView people = PayrollData.Find<ListView>(window, "lv_Employees");
+                people.Items.Cast<PREmployee>().Single(p => p.UserKey == user).Selected = true;
+                PayrollData.AnsweringFileDialog<SaveFileDialog>(file, () => PayrollData.Find<Button>(window, "b_ExportOne").PerformClick());
+            }
+            finally
+            {
+                window.Close();
+            }
+
+            string[] lines = System.IO.File.ReadAllLines(file);
+            System.IO.File.Delete(file);
+            Assert.Equal(2, lines.Length);
+            Assert.Contains("Court appearance", lines[1]);
+            Assert.Contains("45", lines[1]);
+        }
     }
 }
