@@ -186,6 +186,49 @@ namespace HQ.Tests.Polygraph
             }
         }
 
+        /// <summary>
+        /// Answers the modal dialog of type T that the code under test shows: when the dialog's
+        /// own loop goes idle, inAnswer acts on it once (fills it, clicks its button). Any other
+        /// modal window, or T still open after its answer, is closed with Cancel, so no test waits
+        /// on a dialog. Dispose ends the answering.
+        /// </summary>
+        public static IDisposable Answer<T>(Action<T> inAnswer) where T : Form
+        {
+            System.Collections.Generic.List<Form> answered = new System.Collections.Generic.List<Form>();
+            EventHandler idle = (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                {
+                    if (f is T t && !answered.Contains(f))
+                    {
+                        answered.Add(f);
+                        inAnswer(t);
+                    }
+                    else
+                    {
+                        f.DialogResult = DialogResult.Cancel;
+                    }
+                }
+            };
+            Application.Idle += idle;
+            return new Unhook(() => Application.Idle -= idle);
+        }
+
+        private sealed class Unhook : IDisposable
+        {
+            private readonly Action mUndo;
+
+            public Unhook(Action inUndo)
+            {
+                mUndo = inUndo;
+            }
+
+            public void Dispose()
+            {
+                mUndo();
+            }
+        }
+
         public static T Find<T>(Control inForm, string inName) where T : Control
         {
             return (T)inForm.Controls.Find(inName, true)[0];

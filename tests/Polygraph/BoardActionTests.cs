@@ -1,0 +1,75 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Xunit;
+
+namespace HQ.Tests.Polygraph
+{
+    /// <summary>
+    /// The board's actions on a selected exam whose question is a dialog the code lets a caller
+    /// answer (J130 cancel).
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class BoardActionTests
+    {
+        private readonly TestDatabase mDb;
+
+        public BoardActionTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        private static void OnTheBoard(ConnMgr inConnMgr, PrimaryKey inSeries, Action<PolygraphWindow, PolygraphDetail.TestItem> inAct)
+        {
+            PolygraphWindow board = new PolygraphWindow(inConnMgr, null);
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<PolygraphDetail.TestItem> item = () => tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == inSeries);
+                Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, board));
+                item().Selected = true;
+                inAct(board, item());
+            }
+            finally
+            {
+                Application.DoEvents();
+                board.Close();
+            }
+        }
+
+        /// <summary>
+        /// J130: Cancel on an open exam, answered Yes with a comment, marks the exam cancelled and
+        /// reviewed, keeps the comment and takes the exam off the board.
+        /// </summary>
+        [Fact]
+        public void CancellingAnExamMarksItCancelledWithTheComment()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Cancel");
+            PrimaryKey series = d.NewExam(connMgr);
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                using (PolygraphData.Answer<GetComment>(dlg =>
+                {
+                    PolygraphData.Find<TextBox>(dlg, "tb_Comments").Text = "Examinee called in sick";
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                }))
+                {
+                    ((Task)PolygraphData.Call(board, "DoCancelTest")).Wait(30000);
+                }
+                Assert.DoesNotContain(item, PolygraphData.Find<ListView>(board, "lv_Tests").Items.Cast<ListViewItem>());
+            });
+
+            DataRow row = PolygraphData.Row(connMgr, "testseries", series);
+            Assert.NotEqual(0L, Convert.ToInt64(row["Locked"]) & PolygraphData.TestsEnum("ELockStatus", "eCancelled"));
+            Assert.Equal("Examinee called in sick", row["Comments"]);
+            Assert.True(Convert.ToBoolean(row["ReviewComplete"]));
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphCancelled"), "@S", series));
+        }
+    }
+}
