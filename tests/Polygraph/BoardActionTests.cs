@@ -71,5 +71,40 @@ namespace HQ.Tests.Polygraph
             Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
                 "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphCancelled"), "@S", series));
         }
+            /// <summary>
+        /// J133: Payment on an exam, the payment dialog filled (cash, the amount) and saved, stores
+        /// the payment, links it to the exam and records the paid event.
+        /// </summary>
+        [Fact]
+        public void APaymentIsStoredAndLinkedToTheExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Payment");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            string amount = null;
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                using (PolygraphData.Answer<HQ.Accounting.PaymentDetails>(dlg =>
+                {
+                    TextBox t = PolygraphData.Find<TextBox>(dlg, "t_Amount");
+                    if (t.Text.Trim().Length == 0)
+                        t.Text = "75.00";
+                    amount = t.Text;
+                    PolygraphData.Find<RadioButton>(dlg, "rb_Cash").Checked = true;
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "Payment");
+                }
+            });
+
+            DataRow row = PolygraphData.Row(connMgr, "testseries", series);
+            Assert.False(row.IsNull("FK_Payments"), "the exam has no payment");
+            DataRow payment = PolygraphData.Row(connMgr, "payments", new PrimaryKey(row, "FK_Payments"));
+            Assert.Equal(decimal.Parse(amount), Convert.ToDecimal(payment["Amount"]));
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphPaid"), "@S", series));
+        }
     }
 }
