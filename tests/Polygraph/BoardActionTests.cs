@@ -106,5 +106,40 @@ namespace HQ.Tests.Polygraph
             Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
                 "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphPaid"), "@S", series));
         }
+            /// <summary>
+        /// J138: Exam Dates on a booking, its approval expiry edited and the dates saved, stores
+        /// the date under the booking.
+        /// </summary>
+        [Fact]
+        public void AnExamsApprovalExpiryIsStored()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Dates");
+            ScheduledPolygraph p = new ScheduledPolygraph(connMgr, DateTime.Today.AddDays(2).AddHours(9), d.TestType, d.Client, d.PolyAuth, d.Examinee);
+            p.ExaminerKey = d.Examiner;
+            ScheduleOnePolygraph.DoSave(connMgr, p);
+            DateTime expires = DateTime.Today.AddMonths(6);
+
+            using (PolygraphData.Answer<EditContractDate>(edit =>
+            {
+                ((MonthCalendar)PolygraphData.Field(edit, "dt_Date")).SetDate(expires);
+                ((DateTimePicker)PolygraphData.Field(edit, "dt_Time")).Value = expires;
+                PolygraphData.Find<Button>(edit, "b_Save").PerformClick();
+            }))
+            using (PolygraphData.Answer<ContractDates>(dates =>
+            {
+                PolygraphData.Find<ListView>(dates, "lv_Dates").Items[0].Selected = true;
+                PolygraphData.Call(dates, "b_EditDate_Click", null, EventArgs.Empty);
+                PolygraphData.Find<Button>(dates, "b_Save").PerformClick();
+            }))
+            {
+                PolygraphWindow.ExamDates(connMgr, p.Key, null);
+            }
+
+            DataRow date = PolygraphData.Rows(connMgr, "SELECT * FROM dates WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eSchPolygraph, "@K", p.Key).Single();
+            Assert.Equal("APPROVAL_EXP", date["UsageCode"]);
+            Assert.Equal(expires, (DateTime)date["CurrentDate"]);
+        }
     }
 }

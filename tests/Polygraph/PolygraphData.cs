@@ -187,32 +187,40 @@ namespace HQ.Tests.Polygraph
         }
 
         /// <summary>
-        /// Answers the modal dialog of type T that the code under test shows: when the dialog's
-        /// own loop goes idle, inAnswer acts on it once (fills it, clicks its button). Any other
-        /// modal window, or T still open after its answer, is closed with Cancel, so no test waits
-        /// on a dialog. Dispose ends the answering.
+        /// Answers the modal dialog of type T that the code under test shows: when the innermost
+        /// modal window's loop goes idle and it is a T, inAnswer acts on it once (fills it, clicks
+        /// its button; a dialog it opens is answered the same way). Any other innermost modal
+        /// window, or a T still open after its answer, is closed with Cancel, so no test waits on
+        /// a dialog. Dispose ends the answering.
         /// </summary>
         public static IDisposable Answer<T>(Action<T> inAnswer) where T : Form
         {
             System.Collections.Generic.List<Form> answered = new System.Collections.Generic.List<Form>();
             EventHandler idle = (s, e) =>
             {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToArray())
+                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Modal);
+                if (f == null)
+                    return;
+                if (f is T t && !answered.Contains(f))
                 {
-                    if (f is T t && !answered.Contains(f))
-                    {
-                        answered.Add(f);
-                        inAnswer(t);
-                    }
-                    else
-                    {
-                        f.DialogResult = DialogResult.Cancel;
-                    }
+                    answered.Add(f);
+                    inAnswer(t);
+                }
+                else if (!mAnswering.Any(type => type.IsInstanceOfType(f)) || answered.Contains(f))
+                {
+                    f.DialogResult = DialogResult.Cancel;
                 }
             };
+            mAnswering.Add(typeof(T));
             Application.Idle += idle;
-            return new Unhook(() => Application.Idle -= idle);
+            return new Unhook(() =>
+            {
+                Application.Idle -= idle;
+                mAnswering.Remove(typeof(T));
+            });
         }
+
+        private static readonly System.Collections.Generic.List<Type> mAnswering = new System.Collections.Generic.List<Type>();
 
         private sealed class Unhook : IDisposable
         {
