@@ -141,5 +141,23 @@ namespace HQ.Tests.Polygraph
             Assert.Equal("APPROVAL_EXP", date["UsageCode"]);
             Assert.Equal(expires, (DateTime)date["CurrentDate"]);
         }
+            /// <summary>
+        /// J129: the detail report of an exam (what Detail Report builds before it hands the
+        /// report to the Report Server) carries the examinee and the exam's questions.
+        /// </summary>
+        [Fact]
+        public void TheDetailReportCarriesTheExamineeAndTheQuestions()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Detail");
+            PrimaryKey series = d.NewExam(connMgr, true);
+
+            HQ.Reports.ReportProxy report = PolygraphDetail.GetDetailReport(connMgr, series, CLang.Default).Result;
+
+            Assert.Contains("Dana", report.ReportTitle);
+            string sent = Newtonsoft.Json.JsonConvert.SerializeObject(report);
+            Assert.Contains("Detail", sent);
+            Assert.Contains("steal from a past employer", sent);
+        }
     }
 }
