@@ -626,7 +626,6 @@ CREATE TABLE IF NOT EXISTS testseries (
     `FK_Payments` BIGINT NULL,
     `FK_PolyAuths` BIGINT NULL,
     `FK_TestRandTypes` BIGINT NULL,
-    `FK_TestTypes` BIGINT NULL,
     `ALFlags` BIGINT NOT NULL DEFAULT 0,
     `CheckCode` INT NOT NULL DEFAULT 0,
     `CheckInTime` DATETIME NULL,
@@ -646,7 +645,6 @@ CREATE TABLE IF NOT EXISTS testseries (
     KEY (`FK_Payments`),
     KEY (`FK_PolyAuths`),
     KEY (`FK_TestRandTypes`),
-    KEY (`FK_TestTypes`),
     KEY (`Location`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

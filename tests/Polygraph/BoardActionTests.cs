@@ -159,5 +159,31 @@ namespace HQ.Tests.Polygraph
             Assert.Contains("Detail", sent);
             Assert.Contains("steal from a past employer", sent);
         }
+            /// <summary>
+        /// J128: a question rewritten for one exam (the wording the assistant suggests, as the
+        /// modify dialog stores it) is kept for that exam beside the template question, with a
+        /// response row; a second rewrite updates the same row.
+        /// </summary>
+        [Fact]
+        public void ARewrittenQuestionIsKeptForTheExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Rewrite");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            object relevant = Enum.Parse(typeof(ScheduledPolygraph).Assembly.GetType("HQ.Tests+EQuestionTypes"), "eExamRelevant");
+            Func<string, PrimaryKey> modify = text => (PrimaryKey)typeof(PolygraphDetail).GetMethod("ModifyQuestion")
+                .Invoke(null, new object[] { connMgr, series, d.TestType, "R1", relevant, text, null });
+
+            PrimaryKey first = modify("Did you take money from a past employer?");
+            Assert.NotEmpty(PolygraphData.Rows(connMgr, "SELECT * FROM testresponses WHERE FK_TestQuestions=@Q AND FK_TestSeries=@S", "@Q", first, "@S", series));
+            PrimaryKey second = modify("Did you ever take money from an employer?");
+
+            Assert.Equal(first, second);
+            DataRow row = PolygraphData.Row(connMgr, "testquestions", first);
+            Assert.Equal("Did you ever take money from an employer?", row["Question"]);
+            DataRow original = PolygraphData.Rows(connMgr, "SELECT * FROM testquestions WHERE FK_TestTypes=@T AND ID='R1'", "@T", d.TestType).Single();
+            Assert.Equal((long)original["PK_Index"], (long)row["FK_Replaces"]);
+            Assert.Contains("steal", (string)original["Question"]);
+        }
     }
 }

@@ -104,7 +104,7 @@ namespace HQ.Tests.Polygraph
         public PrimaryKey NewExam(ConnMgr inConnMgr, bool inCheckedIn = false)
         {
             PrimaryKey series = Insert(inConnMgr, "testseries", "FK_Clients", Client, "FK_Employees", Examinee, "FK_Examiner", Examiner,
-                "FK_PolyAuths", PolyAuth, "FK_TestTypes", TestType, "PaymentBy", 0,
+                "FK_PolyAuths", PolyAuth, "PaymentBy", 0,
                 "Locked", inCheckedIn ? TestsEnum("ELockStatus", "eCheckedIn") : 0L,
                 "CheckInTime", inCheckedIn ? (object)DateTime.Now : null);
             Insert(inConnMgr, "testresults", "FK_TestSeries", series, "FK_TestTypes", TestType, "TestDate", DateTime.Now);
