@@ -185,5 +185,61 @@ namespace HQ.Tests.Polygraph
             Assert.Equal((long)original["PK_Index"], (long)row["FK_Replaces"]);
             Assert.Contains("steal", (string)original["Question"]);
         }
+            /// <summary>
+        /// J132: Send Message on a booking sends the text to the booking's number through the SMS
+        /// provider (its address is the server setting SMS_URL: here a listener on this machine)
+        /// and notes the message on the booking.
+        /// </summary>
+        [Fact]
+        public void AMessageGoesToTheBookingsNumberAndIsNoted()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Message");
+            ScheduledPolygraph p = new ScheduledPolygraph(connMgr, DateTime.Today.AddDays(1).AddHours(9), d.TestType, d.Client, d.PolyAuth, d.Examinee);
+            p.PhoneNum = "5125550142";
+            p.ExaminerKey = d.Examiner;
+            ScheduleOnePolygraph.DoSave(connMgr, p);
+
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            System.Net.HttpListener provider = new System.Net.HttpListener();
+            provider.Prefixes.Add("http://127.0.0.1:" + port + "/sms/");
+            provider.Start();
+            string posted = null;
+            Task serve = Task.Run(() =>
+            {
+                System.Net.HttpListenerContext c = provider.GetContext();
+                posted = new System.IO.StreamReader(c.Request.InputStream).ReadToEnd();
+                c.Response.StatusCode = 201;
+                c.Response.Close();
+            });
+            string url = connMgr.GetServerValue("SMS_URL", null, true);
+            connMgr.SetServerValue("SMS_URL", "http://127.0.0.1:" + port + "/sms/messages");
+            SendMessage dlg = new SendMessage(connMgr, PrimaryKey.EOwner.eSchPolygraph, p.Key, CLang.Default);
+            try
+            {
+                // (a failure box would be closed at once)
+                using (PolygraphData.Answer<SendMessage>(f => { }))
+                {
+                    dlg.Show();
+                    PolygraphData.Find<TextBox>(dlg, "t_Message").Text = "Please bring your ID tomorrow.";
+                    PolygraphData.Find<Button>(dlg, "b_Send").PerformClick();
+                }
+                Assert.True(serve.Wait(10000), "the provider got no message");
+            }
+            finally
+            {
+                dlg.Dispose();
+                connMgr.SetServerValue("SMS_URL", url);
+                provider.Close();
+            }
+
+            Assert.Contains("15125550142", posted);
+            Assert.Contains("Please bring your ID tomorrow.", posted);
+            Assert.Contains(PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eSchPolygraph, "@K", p.Key), r => ((string)r["Note"]).Contains("Please bring your ID tomorrow."));
+        }
     }
 }
