@@ -241,5 +241,44 @@ namespace HQ.Tests.Polygraph
             Assert.Contains(PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
                 "@O", (int)PrimaryKey.EOwner.eSchPolygraph, "@K", p.Key), r => ((string)r["Note"]).Contains("Please bring your ID tomorrow."));
         }
+            /// <summary>
+        /// J134: Add Document on an exam files the chosen file as a document of the examinee with
+        /// the exam as its second owner.
+        /// </summary>
+        [Fact]
+        public void ADocumentAddedToAnExamIsFiledWithThePersonAndTheExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Docs");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "poly-release-" + Guid.NewGuid().ToString("N") + ".txt");
+            System.IO.File.WriteAllText(path, "Release signed by the examinee.");
+
+            try
+            {
+                PolygraphData.InLoop(() => OnTheBoard(connMgr, series, (board, item) =>
+                {
+                    using (PolygraphData.Answer<EditDocument>(dlg =>
+                    {
+                        PolygraphData.Call(dlg, "LoadFileIntoBrowser", path);
+                        PolygraphData.Call(dlg, "SetupFileInfo", path);
+                        PolygraphData.Find<TextBox>(dlg, "t_Descr").Text = "Exam release";
+                        PolygraphData.Call(dlg, "b_Save_Click", null, EventArgs.Empty);
+                    }))
+                    {
+                        PolygraphData.Call(board, "mi_AddDocument_Click", null, EventArgs.Empty);
+                    }
+                }));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+
+            DataRow doc = PolygraphData.Rows(connMgr, "SELECT * FROM documents WHERE Descr='Exam release' AND OwnerKey=@E", "@E", d.Examinee).Single();
+            Assert.Equal((int)PrimaryKey.EOwner.eEmployee, Convert.ToInt32(doc["Owner"]));
+            Assert.Equal((int)PrimaryKey.EOwner.eTestSeries, Convert.ToInt32(doc["Owner2"]));
+            Assert.Equal(series.Index, Convert.ToInt64(doc["Owner2Key"]));
+        }
     }
 }

@@ -189,32 +189,39 @@ namespace HQ.Tests.Polygraph
         /// <summary>
         /// Answers the modal dialog of type T that the code under test shows: when the innermost
         /// modal window's loop goes idle and it is a T, inAnswer acts on it once (fills it, clicks
-        /// its button; a dialog it opens is answered the same way). Any other innermost modal
-        /// window, or a T still open after its answer, is closed with Cancel, so no test waits on
-        /// a dialog. Dispose ends the answering.
+        /// its button; a dialog it opens is answered the same way); work posted to InLoop's
+        /// context runs there too. Any other innermost modal window is closed with Cancel at once,
+        /// a T still open 30 s after its answer too (a timer keeps the loop waking), so no test
+        /// waits on a dialog. Dispose ends the answering.
         /// </summary>
         public static IDisposable Answer<T>(Action<T> inAnswer) where T : Form
         {
-            System.Collections.Generic.List<Form> answered = new System.Collections.Generic.List<Form>();
+            System.Collections.Generic.Dictionary<Form, DateTime> answered = new System.Collections.Generic.Dictionary<Form, DateTime>();
+            System.Windows.Forms.Timer wake = new System.Windows.Forms.Timer { Interval = 100 };
+            wake.Tick += (s, e) => { };
             EventHandler idle = (s, e) =>
             {
+                (SynchronizationContext.Current as LoopContext)?.RunPosted();
                 Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Modal);
                 if (f == null)
                     return;
-                if (f is T t && !answered.Contains(f))
+                if (f is T t && !answered.ContainsKey(f))
                 {
-                    answered.Add(f);
+                    answered[f] = DateTime.Now;
                     inAnswer(t);
                 }
-                else if (!mAnswering.Any(type => type.IsInstanceOfType(f)) || answered.Contains(f))
+                else if (!mAnswering.Any(type => type.IsInstanceOfType(f))
+                    || (answered.TryGetValue(f, out DateTime when) && DateTime.Now > when.AddSeconds(30)))
                 {
                     f.DialogResult = DialogResult.Cancel;
                 }
             };
             mAnswering.Add(typeof(T));
             Application.Idle += idle;
+            wake.Start();
             return new Unhook(() =>
             {
+                wake.Dispose();
                 Application.Idle -= idle;
                 mAnswering.Remove(typeof(T));
             });
