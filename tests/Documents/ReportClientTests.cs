@@ -32,7 +32,7 @@ namespace HQ.Tests.Documents
         /// writer; meanwhile runs inRun. A server fault fails the test (the socket is closed, so
         /// the client stops waiting).
         /// </summary>
-        private static void WithServer(ConnMgr inConnMgr, Action<string, JObject, TCPWriter> inHandle, int inCommands, Action inRun)
+        internal static void WithServer(ConnMgr inConnMgr, Action<string, JObject, TCPWriter> inHandle, int inCommands, Action inRun)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
