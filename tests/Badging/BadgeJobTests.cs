@@ -125,6 +125,29 @@ namespace HQ.Tests.Badging
         }
 
         [Fact]
+        public void PreIssueNeedsTheClientsConsentAndADenialIsFinal()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            var (person, badge) = OpenBadge(connMgr, "Denied", "DEN0001");
+            Insert(connMgr, "empphotos", "FK_Employees=@E, Date=@D, Photo=@P", "@E", person, "@D", DateTime.Now, "@P", new byte[] { 1, 2, 3 });
+
+            // the authorization does not allow pre-issue
+            Assert.False(Badges.PreIssue(connMgr, badge, true));
+            Assert.True(Badges.Deny(connMgr, badge, true));
+            Assert.Equal((long)Badges.EStatus.eDenied, Query.QuickQuery(connMgr, badge, "badges", "Status", 0L));
+            Assert.True(Query.QuickQuery(connMgr, badge, "badges", "Expiration").IsNull("Expiration"));
+            // once denied, neither issue nor another denial goes through
+            Assert.False(Badges.Issue(connMgr, badge, true));
+            Assert.False(Badges.Deny(connMgr, badge, true));
+
+            Query q = new Query(connMgr, "SELECT ChargeType FROM charges WHERE Reference=@R AND RefOwner=@O", "charges");
+            q.AddInputParameter("@R", badge);
+            q.AddInputParameter("@O", (int)PrimaryKey.EOwner.eBadge);
+            Assert.Equal(new[] { (int)Badges.EChargeType.eBadgeDenial }, q.Run().Rows.Cast<DataRow>().Select(r => Convert.ToInt32(r["ChargeType"])).ToArray());
+            q.Close();
+        }
+
+        [Fact]
         public void ScheduleShowsEachAppointmentOnItsDay()
         {
             ConnMgr connMgr = mDb.AdminSession();
