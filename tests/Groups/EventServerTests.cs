@@ -390,6 +390,48 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J189 employees: a termination recorded ahead of its date (pending) is carried out by
+        /// the server once the date has come (status inactive, PIN cleared, then the Terminated
+        /// event it raises suspends the granted authorizations); one dated later waits, its event
+        /// set to fire on that date.
+        /// </summary>
+        [Fact]
+        public void PendingTermination_IsCarriedOutOnItsDateOnly()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey due = GroupsData.NewEmployee(connMgr, "Dan", "Due", Employee.EStatus.eActive);
+            PrimaryKey later = GroupsData.NewEmployee(connMgr, "Lou", "Later", Employee.EStatus.eActive);
+            PrimaryKey authType = GroupsData.Insert(connMgr, "authtypes", "Descr", "Gate access");
+            PrimaryKey auth = GroupsData.Insert(connMgr, "authorizations", "FK_AuthTypes", authType, "FK_Employees", due,
+                "Permission", (int)HQ.Authorizations.EPermission.eGranted, "Date", DateTime.Today.AddYears(-1));
+            DateTime laterDate = DateTime.Today.AddDays(5);
+            Employee.RecordEvent(due, connMgr, Employee.EEvents.ePendingTermination, "moving away", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1));
+            Employee.RecordEvent(later, connMgr, Employee.EEvents.ePendingTermination, "contract ends", laterDate, laterDate);
+            Func<PrimaryKey, long> status = k => Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", k)[0]["Status"]);
+            Func<int> permission = () => Convert.ToInt32(GroupsData.Rows(connMgr, "SELECT Permission FROM authorizations WHERE PK_Index=@K", "@K", auth)[0]["Permission"]);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    DateTime end = DateTime.Now.AddSeconds(60);
+                    while (permission() != (int)HQ.Authorizations.EPermission.eSuspended && DateTime.Now < end)
+                    {
+                        Thread.Sleep(200);
+                    }
+                });
+            }
+            Assert.Equal((long)Employee.EStatus.eInactive, status(due));
+            Assert.True(GroupsData.Rows(connMgr, "SELECT PIN FROM employees WHERE PK_Index=@K", "@K", due)[0].IsNull("PIN"));
+            Assert.Equal((int)HQ.Authorizations.EPermission.eSuspended, permission());
+            Assert.Equal((long)Employee.EStatus.eActive, status(later));
+            DataRow[] waiting = GroupsData.Rows(connMgr, "SELECT FireTime FROM actions_events WHERE Event=@E AND OwnerKey=@K",
+                "@E", (long)Employee.EEvents.ePendingTermination, "@K", later);
+            Assert.Equal(laterDate, Convert.ToDateTime(waiting[0]["FireTime"]));
+        }
+
+        /// <summary>
         /// J189 users: a password reset asked at login (the event ConnectDialog's Reset Password
         /// saves) -> the server stores a reset code for the user and mails it to the user's address.
         /// </summary>
