@@ -503,6 +503,40 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J191: the simple report of the Employee category, run now, mails the division's
+        /// employees; terminated ones are left out.
+        /// </summary>
+        [Fact]
+        public void SimpleEmployeeReport_RunNow_ListsTheDivisionsCurrentEmployees()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            GroupsData.NewEmployee(connMgr, "Cora" + tag, "Current", Employee.EStatus.eActive);
+            GroupsData.NewEmployee(connMgr, "Gus" + tag, "Gone", Employee.EStatus.eTerminated);
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eSimpleReport;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Roster " + tag, ActionSys.ActionSys.ECategories.eEmployee,
+                report, PrimaryKey.EOwner.eEventReport, null);
+            ForTheUsersDivision(connMgr, trigger);
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Cora" + tag)), "the report was not mailed");
+                });
+                lock (smtp.Messages)
+                {
+                    Assert.DoesNotContain(smtp.Messages, m => m.Contains("Gus" + tag));
+                }
+            }
+        }
+
+        /// <summary>
         /// J191: the applicant expiration report, run now: an application older than the cut-off
         /// (90 days) and untouched since is set to expired (260), its event noted and mailed; a
         /// recent one stays.
