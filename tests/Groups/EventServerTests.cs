@@ -390,6 +390,48 @@ namespace HQ.Tests.Groups
         }
 
         /// <summary>
+        /// J189 employees: a termination recorded ahead of its date (pending) is carried out by
+        /// the server once the date has come (status inactive, PIN cleared, then the Terminated
+        /// event it raises suspends the granted authorizations); one dated later waits, its event
+        /// set to fire on that date.
+        /// </summary>
+        [Fact]
+        public void PendingTermination_IsCarriedOutOnItsDateOnly()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey due = GroupsData.NewEmployee(connMgr, "Dan", "Due", Employee.EStatus.eActive);
+            PrimaryKey later = GroupsData.NewEmployee(connMgr, "Lou", "Later", Employee.EStatus.eActive);
+            PrimaryKey authType = GroupsData.Insert(connMgr, "authtypes", "Descr", "Gate access");
+            PrimaryKey auth = GroupsData.Insert(connMgr, "authorizations", "FK_AuthTypes", authType, "FK_Employees", due,
+                "Permission", (int)HQ.Authorizations.EPermission.eGranted, "Date", DateTime.Today.AddYears(-1));
+            DateTime laterDate = DateTime.Today.AddDays(5);
+            Employee.RecordEvent(due, connMgr, Employee.EEvents.ePendingTermination, "moving away", DateTime.Today.AddDays(-1), DateTime.Today.AddDays(-1));
+            Employee.RecordEvent(later, connMgr, Employee.EEvents.ePendingTermination, "contract ends", laterDate, laterDate);
+            Func<PrimaryKey, long> status = k => Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", k)[0]["Status"]);
+            Func<int> permission = () => Convert.ToInt32(GroupsData.Rows(connMgr, "SELECT Permission FROM authorizations WHERE PK_Index=@K", "@K", auth)[0]["Permission"]);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    DateTime end = DateTime.Now.AddSeconds(60);
+                    while (permission() != (int)HQ.Authorizations.EPermission.eSuspended && DateTime.Now < end)
+                    {
+                        Thread.Sleep(200);
+                    }
+                });
+            }
+            Assert.Equal((long)Employee.EStatus.eInactive, status(due));
+            Assert.True(GroupsData.Rows(connMgr, "SELECT PIN FROM employees WHERE PK_Index=@K", "@K", due)[0].IsNull("PIN"));
+            Assert.Equal((int)HQ.Authorizations.EPermission.eSuspended, permission());
+            Assert.Equal((long)Employee.EStatus.eActive, status(later));
+            DataRow[] waiting = GroupsData.Rows(connMgr, "SELECT FireTime FROM actions_events WHERE Event=@E AND OwnerKey=@K",
+                "@E", (long)Employee.EEvents.ePendingTermination, "@K", later);
+            Assert.Equal(laterDate, Convert.ToDateTime(waiting[0]["FireTime"]));
+        }
+
+        /// <summary>
         /// J189 users: a password reset asked at login (the event ConnectDialog's Reset Password
         /// saves) -> the server stores a reset code for the user and mails it to the user's address.
         /// </summary>
@@ -456,6 +498,40 @@ namespace HQ.Tests.Groups
                     string mail = smtp.Messages.First(m => m.Contains("Open " + tag));
                     Assert.Contains("10 days", mail);
                     Assert.DoesNotContain("Ended " + tag, mail);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J191: the simple report of the Employee category, run now, mails the division's
+        /// employees; terminated ones are left out.
+        /// </summary>
+        [Fact]
+        public void SimpleEmployeeReport_RunNow_ListsTheDivisionsCurrentEmployees()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            ReceivesMail(connMgr);
+            string tag = Guid.NewGuid().ToString("N").Substring(0, 8);
+            GroupsData.NewEmployee(connMgr, "Cora" + tag, "Current", Employee.EStatus.eActive);
+            GroupsData.NewEmployee(connMgr, "Gus" + tag, "Gone", Employee.EStatus.eTerminated);
+            uint report = (uint)ActionSys.ActionSys.EInternalReports.eSimpleReport;
+            PrimaryKey trigger = DefineTriggerWithMail(connMgr, "Roster " + tag, ActionSys.ActionSys.ECategories.eEmployee,
+                report, PrimaryKey.EOwner.eEventReport, null);
+            ForTheUsersDivision(connMgr, trigger);
+            Event run = new Event(report, PrimaryKey.EOwner.eEventReport, null);
+            run.TriggerKey = trigger;
+            run.Save(connMgr);
+
+            using (SmtpListener smtp = new SmtpListener())
+            {
+                WithServer(connMgr, smtp, (cliPort, smsPort) =>
+                {
+                    Command(cliPort, "WAKE");
+                    Assert.True(MailArrives(smtp, m => m.Contains("Cora" + tag)), "the report was not mailed");
+                });
+                lock (smtp.Messages)
+                {
+                    Assert.DoesNotContain(smtp.Messages, m => m.Contains("Gus" + tag));
                 }
             }
         }
