@@ -1178,7 +1178,7 @@ namespace HQ {
 				", Lang=@Lang, Location=@Location" +
 				", Status=@Status, SchOptions=@SchOptions" +
 				", Fee_Override=@Fee_Override" +
-				", FK_CountryCode=@FK_CountryCode, OverrideExternalTestID=@OverrideExternalTestID";
+				", FK_CountryCode=@FK_CountryCode, OverrideExternalTestID=@OverrideExternalTestID, Station=@Station";
 			if (inPoly.TestSeriesKey != null)
 				SQL += ", FK_TestSeries=@FK_TestSeries";
 			if (!inPoly.New)
@@ -1223,6 +1223,7 @@ namespace HQ {
 			q.AddInputParameter("@Status", (int)inPoly.CurStatus);
 			q.AddInputParameter("@SchOptions", (int)inPoly.SchOptions);
 			q.AddInputParameter("@OverrideExternalTestID", inPoly.OverrideExternalTestID);
+			q.AddInputParameter("@Station", inPoly.Station);
 			// Fee_Override is stored only when a fee exists and the eOverrideFee option is set.
 			// Otherwise it is written as null, so clearing the option also clears a previously
 			// stored override.

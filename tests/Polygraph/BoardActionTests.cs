@@ -280,5 +280,53 @@ namespace HQ.Tests.Polygraph
             Assert.Equal((int)PrimaryKey.EOwner.eTestSeries, Convert.ToInt32(doc["Owner2"]));
             Assert.Equal(series.Index, Convert.ToInt64(doc["Owner2Key"]));
         }
+            /// <summary>
+        /// J124: Assign on a booking offers the stations no other open booking holds; the picked
+        /// station is saved on the booking.
+        /// </summary>
+        [Fact]
+        public void AssigningAStationSavesItAndSkipsTakenOnes()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Station");
+            Func<int, ScheduledPolygraph> booking = hour =>
+            {
+                ScheduledPolygraph b = new ScheduledPolygraph(connMgr, DateTime.Today.AddHours(hour), d.TestType, d.Client, d.PolyAuth, d.Examinee);
+                b.ExaminerKey = d.Examiner;
+                ScheduleOnePolygraph.DoSave(connMgr, b);
+                return b;
+            };
+            ScheduledPolygraph taken = booking(8);
+            taken.Station = "2";
+            ScheduleOnePolygraph.DoSave(connMgr, taken);
+            ScheduledPolygraph p = booking(9);
+            bool station2Offered = true;
+
+            PolygraphWindow board = new PolygraphWindow(connMgr, null);
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<ScheduledPolygraph> shown = () => tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == p.Key);
+                Assert.True(PolygraphData.PumpUntil(() => shown() != null && tests.Items.OfType<ScheduledPolygraph>().Any(i => i.Key == taken.Key), 30, board));
+                shown().Selected = true;
+                using (PolygraphData.Answer<AssignStation>(dlg =>
+                {
+                    station2Offered = PolygraphData.Find<Button>(dlg, "b_Station2").Enabled;
+                    PolygraphData.Find<Button>(dlg, "b_Station3").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "b_Assign_Click", null, EventArgs.Empty);
+                }
+            }
+            finally
+            {
+                Application.DoEvents();
+                board.Close();
+            }
+
+            Assert.False(station2Offered, "a station another open booking holds is offered");
+            Assert.Equal("3", PolygraphData.Row(connMgr, "sch_polygraph", p.Key)["Station"].ToString());
+        }
     }
 }
