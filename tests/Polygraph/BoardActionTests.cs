@@ -328,5 +328,44 @@ namespace HQ.Tests.Polygraph
             Assert.False(station2Offered, "a station another open booking holds is offered");
             Assert.Equal("3", PolygraphData.Row(connMgr, "sch_polygraph", p.Key)["Station"].ToString());
         }
+            /// <summary>
+        /// J131: Send Report on an exam, one of its test contacts picked, records the report
+        /// request event and notes the request for that contact.
+        /// </summary>
+        [Fact]
+        public void AReportRequestIsRecordedForThePickedContact()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Report");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            PrimaryKey ann = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Ann", "LName", "Ames", "Title", "HR", "Active", 1);
+            PrimaryKey bob = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Bob", "LName", "Byrd", "Title", "Security", "Active", 1);
+            foreach (PrimaryKey contact in new[] { ann, bob })
+            {
+                PolygraphData.Insert(connMgr, "testcontacts", "Owner", (int)PrimaryKey.EOwner.eTestSeries, "OwnerKey", series, "FK_Contacts", contact);
+            }
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                using (PolygraphData.Answer<PKListDialog>(dlg =>
+                {
+                    foreach (PKListItem row in PolygraphData.Find<ListView>(dlg, "lv_Items").Items)
+                    {
+                        row.Checked = row.Key == bob;
+                    }
+                    PolygraphData.Find<Button>(dlg, "b_OK").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "mi_SendReport_Click", null, EventArgs.Empty);
+                }
+            });
+
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphSendReport"), "@S", series));
+            string note = (string)PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eTestSeries, "@K", series).Single()["Note"];
+            Assert.Contains("Byrd, Bob", note);
+            Assert.DoesNotContain("Ames", note);
+        }
     }
 }
