@@ -75,5 +75,53 @@ namespace HQ.Tests.Polygraph
                 tracker.Close();
             }
         }
+            /// <summary>
+        /// J142: Exam Complete on a tracked test whose booking has its exam, answered Yes with a
+        /// comment, marks the exam complete and notes it on the tracked test.
+        /// </summary>
+        [Fact]
+        public void CompletingATrackedExamMarksTheExamComplete()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Finish");
+            PolygraphData.InLoop(() => NewTrackedTest(connMgr, d));
+            PrimaryKey tracked = new PrimaryKey(PolygraphData.Rows(connMgr, "SELECT PK_Index FROM tracker_tests WHERE FK_Employees=@E", "@E", d.Examinee).Single());
+            PrimaryKey series = d.NewExam(connMgr, true);
+            PrimaryKey booking = PolygraphData.Insert(connMgr, "sch_polygraph", "FK_TestSeries", series, "FK_Employees", d.Examinee, "FK_PolyAuths", d.PolyAuth,
+                "FK_TestTypes", d.TestType, "FK_Clients", d.Client, "DateTime", DateTime.Today.AddHours(9), "FirstName", "Dana", "LastName", "Finish");
+            NonQuery nq = new NonQuery(connMgr, "UPDATE tracker_tests SET FK_Schedule=@S WHERE PK_Index=@K");
+            nq.AddInputParameter("@S", booking);
+            nq.AddInputParameter("@K", tracked);
+            nq.Run();
+            nq.Close();
+
+            TestTracker tracker = new TestTracker(connMgr);
+            try
+            {
+                tracker.Show();
+                ListView tests = PolygraphData.Find<ListView>(tracker, "lv_Tests");
+                Func<TrackedTest> item = () => tests.Items.OfType<TrackedTest>().FirstOrDefault(i => i.Key == tracked && i.TestSeriesKey != null);
+                Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, tracker), "tracker rows: " + tests.Items.Count);
+                item().Selected = true;
+                using (PolygraphData.Answer<GetComment>(dlg =>
+                {
+                    PolygraphData.Find<TextBox>(dlg, "tb_Comments").Text = "no issues";
+                    // (Yes is the second button of this No/Yes question)
+                    PolygraphData.Find<Button>(dlg, "b_Cancel").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(tracker, "mi_ExamComplete_Click", null, EventArgs.Empty);
+                }
+                Application.DoEvents();
+            }
+            finally
+            {
+                tracker.Close();
+            }
+
+            Assert.NotEqual(0L, Convert.ToInt64(PolygraphData.Row(connMgr, "testseries", series)["Locked"]) & PolygraphData.TestsEnum("ELockStatus", "eComplete"));
+            Assert.Contains(PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eTrackedTest, "@K", tracked), n => ((string)n["Note"]).Contains("no issues"));
+        }
     }
 }
