@@ -772,6 +772,16 @@ namespace HQ
 
         private void b_AddPosition_Click(object sender, EventArgs e)
         {
+            // A position is stored under the contract's key: a new contract is saved first, as
+            // for the links, and its codes (none yet) are loaded as SetContractNAICSCodes does.
+            if (!ConfirmSave())
+            {
+                return;
+            }
+            if (mNAICS == null)
+            {
+                mNAICS = NAICS.Load(mConnMgr, PrimaryKey.EOwner.eContract, mContractKey);
+            }
             // Without contract codes the user is offered to set them first. No continues without
             // codes, and Cancel in either step stops the add.
             if(mNAICS.Count == 0)

@@ -32,6 +32,16 @@ namespace HQ.Contracts
 			this.mTPSKey = inTPSKey;
 			this.LoadData();
 		}
+		/// <summary>
+		/// The service's name as typed; the contract window lists the service under it.
+		/// </summary>
+		public new string Name
+		{
+			get
+			{
+				return this.t_Name.Text;
+			}
+		}
 		public PrimaryKey Key
 		{
 			get
@@ -62,10 +72,11 @@ namespace HQ.Contracts
 			this.t_Instructions.Text = (row["Instructions"] as string);
 			Tests.ETestTypes typeCode = (Tests.ETestTypes)(int)row["TestTypeCode"];
 			// TestTypeCode is read as flags in this order, so with several bits set the first
-			// match wins. A code with none of these bits shows index 4.
+			// match wins. The indexes are those b_Save_Click writes (4 Questionnaire, 3 Top-level):
+			// a code with none of these bits shows index 3.
 			if ((typeCode & Tests.ETestTypes.eQuestionnaire) != 0)
 			{
-				this.cb_Type.SelectedIndex = 3;
+				this.cb_Type.SelectedIndex = 4;
 				return;
 			}
 			else if ((typeCode & Tests.ETestTypes.ePolygraphQs) != 0)
@@ -85,7 +96,7 @@ namespace HQ.Contracts
 			}
 			else
 			{
-				this.cb_Type.SelectedIndex = 4;
+				this.cb_Type.SelectedIndex = 3;
 				return;
 			}
 		}
@@ -112,13 +123,15 @@ namespace HQ.Contracts
 				break;
 			}
 			// A null key uses MySQL's INSERT ... SET form. Otherwise the same SET list is used
-			// with UPDATE.
+			// with UPDATE of this service's row.
 			string sqlStr = (this.mTPSKey == null) ? "INSERT " : "UPDATE";
 			sqlStr +=  @" ca_thirdpartysvcs SET
 				 Name=@Name,
                 Instructions=@Instructions,
 				TestTypeCode=@TestTypeCode";
+			if (this.mTPSKey != null) { sqlStr += " WHERE " + PrimaryKey.WhereClause; }
 			NonQuery sqlCmd = new NonQuery(this.mConnMgr, sqlStr);
+			if (this.mTPSKey != null) { this.mTPSKey.AddWhereParms(sqlCmd); }
 			sqlCmd.AddInputParameter("@Name", this.t_Name.Text);
 			sqlCmd.AddInputParameter("@Instructions", this.t_Instructions.Text);
 			sqlCmd.AddInputParameter("@TestTypeCode", this.TestType);

@@ -341,5 +341,79 @@ namespace HQ.Tests.Clients
             Assert.Equal("Screener " + tag, pos["Name"]);
             Assert.Equal("Checkpoint screening", pos["Description"]);
         }
+
+        [Fact]
+        public void J84_ThirdPartyService_AddedThenEdited_KeepsItsTypeAndChangesOnlyItsOwnRow()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            PrimaryKey[] keys = new PrimaryKey[2];
+            // Add TPS (CAContract) opens CAEditTPS with no key; Questionnaire is the list's 5th entry
+            for (int i = 0; i < 2; i++)
+            {
+                using (HQ.Contracts.CAEditTPS add = new HQ.Contracts.CAEditTPS(connMgr, null))
+                {
+                    add.Show();
+                    ClientsData.Find<TextBox>(add, "t_Name").Text = "Service " + i + " " + tag;
+                    ClientsData.Find<ComboBox>(add, "cb_Type").SelectedIndex = 4;
+                    ClientsData.Click(add, "b_Save");
+                    Assert.Equal("Service " + i + " " + tag, add.Name);
+                    keys[i] = add.Key;
+                }
+            }
+
+            // Edit (the contract's item list) opens it by key: the saved type is shown again
+            using (HQ.Contracts.CAEditTPS edit = new HQ.Contracts.CAEditTPS(connMgr, keys[0]))
+            {
+                edit.Show();
+                Assert.Equal(4, ClientsData.Find<ComboBox>(edit, "cb_Type").SelectedIndex);
+                ClientsData.Find<TextBox>(edit, "t_Name").Text = "Renamed " + tag;
+                ClientsData.Click(edit, "b_Save");
+                Assert.Equal(4 /* Tests.ETestTypes.eQuestionnaire */, (int)edit.TestType);
+            }
+
+            DataRow[] rows = ClientsData.Rows(connMgr, "SELECT Name, TestTypeCode FROM ca_thirdpartysvcs WHERE PK_Index IN (@A, @B) ORDER BY PK_Index",
+                "@A", keys[0], "@B", keys[1]);
+            Assert.Equal(new[] { "Renamed " + tag, "Service 1 " + tag }, rows.Select(r => (string)r["Name"]).ToArray());
+            Assert.All(rows, r => Assert.Equal(4, Convert.ToInt32(r["TestTypeCode"])));
+        }
+
+        [Fact]
+        public void J87_SignInSheets_OfASupervisor_ListTheDatedSiteAndASheetForItsPost()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            string tag = Tag();
+            // A supervisor of all divisions: an employee of classification 200 and status 200, its user, its supervisors row
+            PrimaryKey employee = ClientsData.Insert(connMgr, "employees", "FirstName", "Sue", "LastName", "Visor " + tag, "Classification", 200, "Status", 200);
+            connMgr.UserKey = ClientsData.Insert(connMgr, "users", "LoginName", "sup" + tag, "FullName", "Sue Visor", "FK_Employees", employee);
+            ClientsData.Insert(connMgr, "supervisors", "FK_Employees", employee, "AllDivisions", 1);
+
+            // The lists go division -> client -> contract -> site -> post: the client is in a division
+            PrimaryKey client = ClientsData.NewClient(connMgr, "Sign In Client " + tag);
+            NonQuery nq = new NonQuery(connMgr, "UPDATE clients SET FK_Divisions=(SELECT MIN(PK_Index) FROM divisions WHERE Active=1) WHERE PK_Index=@K");
+            nq.AddInputParameter("@K", client);
+            nq.Run();
+            nq.Close();
+            PrimaryKey contract = ClientsData.NewContract(connMgr, client, "Guarding " + tag);
+            // The sheet lists take a site with a start date (EditSite's Start Date box checked) only
+            PrimaryKey site = ClientsData.Insert(connMgr, "sites", "FK_Contracts", contract, "Name", "Gate " + tag, "Status", 1, "PIN", "7" + tag.Substring(0, 2),
+                "StartDate_", DateTime.Today.AddMonths(-1));
+            ClientsData.NewSite(connMgr, contract, "Undated " + tag);
+            PrimaryKey post = ClientsData.Insert(connMgr, "posts", "FK_Sites", site, "Name", "Front Desk " + tag, "StartDate", DateTime.Today.AddMonths(-1));
+
+            using (PrintSignInSheets sheets = new PrintSignInSheets(connMgr))
+            {
+                sheets.Show();
+                ComboBox clients = ClientsData.Find<ComboBox>(sheets, "cb_Client");
+                clients.SelectedItem = clients.Items.Cast<PKListItem<PrimaryKey>>().Single(i => i.Key == client);
+
+                ComboBox sites = ClientsData.Find<ComboBox>(sheets, "cb_Site");
+                Assert.Equal(new[] { "<All Sites>", "Gate " + tag + " (7" + tag.Substring(0, 2) + ")" },
+                    sites.Items.Cast<PKListItem<PrimaryKey>>().Select(i => i.Text).ToArray());
+                SignInSheetOptions sheet = Assert.Single(ClientsData.Find<Panel>(sheets, "p_Sheets").Controls.OfType<SignInSheetOptions>(), o => o.PostKey != null);
+                Assert.Equal(post, sheet.PostKey);
+                Assert.Equal(contract, sheet.ContractKey);
+            }
+        }
     }
 }
