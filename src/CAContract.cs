@@ -807,6 +807,9 @@ namespace HQ
             {
                 return;
             }
+            // The dialog fills the position object only; its row text is set here, as
+            // DoEditPosition does after an edit.
+            newPosition.Position.UpdateItems();
             lv_Positions.Items.Add(newPosition.Position);
         }
 
