@@ -635,5 +635,24 @@ namespace HQ.Tests.Employees
             Assert.Equal("Underused", found.Text);
             Assert.Contains("Warehouse", found.SubItems[4].Text);
         }
+
+        /// <summary>J54: Schedules' Scheduling > Add Vacancy with a shift picked: Add stores the shift's assignment for its day.</summary>
+        [Fact]
+        public void AddVacancy_StoresTheAssignmentForTheShiftsDay()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            HQ.Tests.Scheduling.ScheduleData data = new HQ.Tests.Scheduling.ScheduleData(connMgr, "Vacancy Co",
+                new TimeSpan(8, 0, 0), new TimeSpan(16, 0, 0), HQ.Shift.EDOW.eEveryday, new DateTime(2020, 1, 1));
+            DateTime monday = HQ.Tests.Scheduling.ScheduleData.Sunday(DateTime.Today).AddDays(8);
+
+            HR.AddVacancy add = new HR.AddVacancy(connMgr, data.SiteKey, data.PostKey, data.ShiftKey, data.AssignmentKey, monday);
+            Run(add, () => typeof(HR.AddVacancy).GetMethod("b_Add_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(add, new object[] { null, EventArgs.Empty }));
+
+            DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM sch_vacancies WHERE FK_Assignments=@Key", data.AssignmentKey).Rows.Cast<DataRow>());
+            Assert.Equal((int)HQ.Shift.EDOW.eMonday, Convert.ToInt32(row["DOW"]));
+            Assert.Equal(monday, (DateTime)row["StartDate"]);
+            Assert.True(row.IsNull("EndDate"));
+        }
     }
 }
