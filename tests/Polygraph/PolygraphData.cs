@@ -198,6 +198,7 @@ namespace HQ.Tests.Polygraph
         {
             System.Collections.Generic.Dictionary<Form, DateTime> answered = new System.Collections.Generic.Dictionary<Form, DateTime>();
             System.Windows.Forms.Timer wake = new System.Windows.Forms.Timer { Interval = 100 };
+            Exception error = null;
             wake.Tick += (s, e) => { };
             EventHandler idle = (s, e) =>
             {
@@ -208,7 +209,16 @@ namespace HQ.Tests.Polygraph
                 if (f is T t && !answered.ContainsKey(f))
                 {
                     answered[f] = DateTime.Now;
-                    inAnswer(t);
+                    try
+                    {
+                        inAnswer(t);
+                    }
+                    catch (Exception ex)
+                    {
+                        // a failing answer closes its dialog; Dispose rethrows it
+                        error = error ?? ex;
+                        f.DialogResult = DialogResult.Cancel;
+                    }
                 }
                 else if (!mAnswering.Any(type => type.IsInstanceOfType(f))
                     || (answered.TryGetValue(f, out DateTime when) && DateTime.Now > when.AddSeconds(30)))
@@ -224,6 +234,8 @@ namespace HQ.Tests.Polygraph
                 wake.Dispose();
                 Application.Idle -= idle;
                 mAnswering.Remove(typeof(T));
+                if (error != null)
+                    throw error;
             });
         }
 
