@@ -113,8 +113,6 @@ CREATE TABLE IF NOT EXISTS mytests (
     PK_User BIGINT NULL,
     `FK_MyTestTypes` BIGINT NULL,
     `FK_Payment` BIGINT NULL,
-    `FK_PolyAuths0` BIGINT NULL,
-    `FK_PolyAuths1` BIGINT NULL,
     `FK_SchPolygraph` BIGINT NULL,
     `FK_TestSeries` BIGINT NULL,
     `Add_FName` VARCHAR(255) NULL,
@@ -137,8 +135,6 @@ CREATE TABLE IF NOT EXISTS mytests (
     `TimeBar` BIGINT NULL,
     KEY (`FK_MyTestTypes`),
     KEY (`FK_Payment`),
-    KEY (`FK_PolyAuths0`),
-    KEY (`FK_PolyAuths1`),
     KEY (`FK_SchPolygraph`),
     KEY (`FK_TestSeries`),
     KEY (`Examinee`)

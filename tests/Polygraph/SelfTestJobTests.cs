@@ -1,3 +1,4 @@
+using System.Data;
 using System;
 using System.Linq;
 using System.Windows.Forms;
@@ -41,6 +42,46 @@ namespace HQ.Tests.Polygraph
                 Assert.Equal(new[] { "Ready", "MyTest, Dana (Spouse)", "Requestor, Rita", "Relationships (Fidelity - Past year)", "MyTest Exam" },
                     row.Skip(1).Take(5).ToArray());
             }
+        }
+            /// <summary>
+        /// J139: View Details on a listed self-test, the details and a relevant question typed
+        /// and saved, stores them on the self-test.
+        /// </summary>
+        [Fact]
+        public void ASelfTestsDetailsAreSaved()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "MyDetail");
+            PrimaryKey requestor = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Rex", "LName", "Asker", "Active", 1);
+            PrimaryKey type = PolygraphData.Insert(connMgr, "mytest_types", "FK_PolyAuths0", d.PolyAuth, "Scope", 10 /* relationships */, "Active", 1);
+            // a self-test is paid by the examinee: its authorization has a self-pay fee
+            NonQuery fee = new NonQuery(connMgr, "UPDATE poly_auths SET Fee_SelfPay=150 WHERE PK_Index=@K");
+            fee.AddInputParameter("@K", d.PolyAuth);
+            fee.Run();
+            fee.Close();
+            PrimaryKey element = PolygraphData.Insert(connMgr, "mytest_elements", "Name", "Friend", "Active", 1);
+            PrimaryKey mytest = PolygraphData.Insert(connMgr, "mytests", "FK_MyTestTypes", type, "Examinee", d.Examinee, "Requestor", requestor,
+                "Relationship", element, "Reason", element, "TimeBar", element, "Status", (byte)20, "CreatedDate", DateTime.Now);
+
+            using (AllaNor window = new AllaNor(connMgr))
+            {
+                window.Show();
+                PolygraphData.Find<ListView>(window, "lv_Tests").Items.Cast<PKListItem>().Single(i => i.Key == mytest).Selected = true;
+                using (PolygraphData.Answer<AllaNor_Detail>(detail =>
+                {
+                    PolygraphData.Find<TextBox>(detail, "t_Details").Text = "Asked about the last trip";
+                    PolygraphData.Find<TextBox>(detail, "t_R1").Text = "Did you meet anyone on the trip?";
+                    PolygraphData.Find<Button>(detail, "b_Save").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(window, "b_ViewDetails_Click", null, EventArgs.Empty);
+                }
+                Application.DoEvents();
+            }
+
+            DataRow row = PolygraphData.Row(connMgr, "mytests", mytest);
+            Assert.Equal("Asked about the last trip", row["Detail"]);
+            Assert.Equal("Did you meet anyone on the trip?", row["R1"]);
         }
     }
 }
