@@ -113,8 +113,6 @@ CREATE TABLE IF NOT EXISTS mytests (
     PK_User BIGINT NULL,
     `FK_MyTestTypes` BIGINT NULL,
     `FK_Payment` BIGINT NULL,
-    `FK_PolyAuths0` BIGINT NULL,
-    `FK_PolyAuths1` BIGINT NULL,
     `FK_SchPolygraph` BIGINT NULL,
     `FK_TestSeries` BIGINT NULL,
     `Add_FName` VARCHAR(255) NULL,
@@ -137,8 +135,6 @@ CREATE TABLE IF NOT EXISTS mytests (
     `TimeBar` BIGINT NULL,
     KEY (`FK_MyTestTypes`),
     KEY (`FK_Payment`),
-    KEY (`FK_PolyAuths0`),
-    KEY (`FK_PolyAuths1`),
     KEY (`FK_SchPolygraph`),
     KEY (`FK_TestSeries`),
     KEY (`Examinee`)
@@ -626,7 +622,6 @@ CREATE TABLE IF NOT EXISTS testseries (
     `FK_Payments` BIGINT NULL,
     `FK_PolyAuths` BIGINT NULL,
     `FK_TestRandTypes` BIGINT NULL,
-    `FK_TestTypes` BIGINT NULL,
     `ALFlags` BIGINT NOT NULL DEFAULT 0,
     `CheckCode` INT NOT NULL DEFAULT 0,
     `CheckInTime` DATETIME NULL,
@@ -646,7 +641,6 @@ CREATE TABLE IF NOT EXISTS testseries (
     KEY (`FK_Payments`),
     KEY (`FK_PolyAuths`),
     KEY (`FK_TestRandTypes`),
-    KEY (`FK_TestTypes`),
     KEY (`Location`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

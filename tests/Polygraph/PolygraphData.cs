@@ -104,7 +104,7 @@ namespace HQ.Tests.Polygraph
         public PrimaryKey NewExam(ConnMgr inConnMgr, bool inCheckedIn = false)
         {
             PrimaryKey series = Insert(inConnMgr, "testseries", "FK_Clients", Client, "FK_Employees", Examinee, "FK_Examiner", Examiner,
-                "FK_PolyAuths", PolyAuth, "FK_TestTypes", TestType, "PaymentBy", 0,
+                "FK_PolyAuths", PolyAuth, "PaymentBy", 0,
                 "Locked", inCheckedIn ? TestsEnum("ELockStatus", "eCheckedIn") : 0L,
                 "CheckInTime", inCheckedIn ? (object)DateTime.Now : null);
             Insert(inConnMgr, "testresults", "FK_TestSeries", series, "FK_TestTypes", TestType, "TestDate", DateTime.Now);
@@ -183,6 +183,76 @@ namespace HQ.Tests.Polygraph
                 if (f.FieldType.Name == "VALMEMEXThread" && f.GetValue(inWindow) is object t
                     && t.GetType().GetProperty("Thread").GetValue(t) is Thread thread && thread.IsAlive)
                     thread.IsBackground = true;
+            }
+        }
+
+        /// <summary>
+        /// Answers the modal dialog of type T that the code under test shows: when the innermost
+        /// modal window's loop goes idle and it is a T, inAnswer acts on it once (fills it, clicks
+        /// its button; a dialog it opens is answered the same way); work posted to InLoop's
+        /// context runs there too. Any other innermost modal window is closed with Cancel at once,
+        /// a T still open 30 s after its answer too (a timer keeps the loop waking), so no test
+        /// waits on a dialog. Dispose ends the answering.
+        /// </summary>
+        public static IDisposable Answer<T>(Action<T> inAnswer) where T : Form
+        {
+            System.Collections.Generic.Dictionary<Form, DateTime> answered = new System.Collections.Generic.Dictionary<Form, DateTime>();
+            System.Windows.Forms.Timer wake = new System.Windows.Forms.Timer { Interval = 100 };
+            Exception error = null;
+            wake.Tick += (s, e) => { };
+            EventHandler idle = (s, e) =>
+            {
+                (SynchronizationContext.Current as LoopContext)?.RunPosted();
+                Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Modal);
+                if (f == null)
+                    return;
+                if (f is T t && !answered.ContainsKey(f))
+                {
+                    answered[f] = DateTime.Now;
+                    try
+                    {
+                        inAnswer(t);
+                    }
+                    catch (Exception ex)
+                    {
+                        // a failing answer closes its dialog; Dispose rethrows it
+                        error = error ?? ex;
+                        f.DialogResult = DialogResult.Cancel;
+                    }
+                }
+                else if (!mAnswering.Any(type => type.IsInstanceOfType(f))
+                    || (answered.TryGetValue(f, out DateTime when) && DateTime.Now > when.AddSeconds(30)))
+                {
+                    f.DialogResult = DialogResult.Cancel;
+                }
+            };
+            mAnswering.Add(typeof(T));
+            Application.Idle += idle;
+            wake.Start();
+            return new Unhook(() =>
+            {
+                wake.Dispose();
+                Application.Idle -= idle;
+                mAnswering.Remove(typeof(T));
+                if (error != null)
+                    throw error;
+            });
+        }
+
+        private static readonly System.Collections.Generic.List<Type> mAnswering = new System.Collections.Generic.List<Type>();
+
+        private sealed class Unhook : IDisposable
+        {
+            private readonly Action mUndo;
+
+            public Unhook(Action inUndo)
+            {
+                mUndo = inUndo;
+            }
+
+            public void Dispose()
+            {
+                mUndo();
             }
         }
 

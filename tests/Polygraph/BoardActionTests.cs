@@ -1,0 +1,371 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using Xunit;
+
+namespace HQ.Tests.Polygraph
+{
+    /// <summary>
+    /// The board's actions on a selected exam whose question is a dialog the code lets a caller
+    /// answer (J130 cancel).
+    /// </summary>
+    [Collection(TestDatabase.kCollection)]
+    public class BoardActionTests
+    {
+        private readonly TestDatabase mDb;
+
+        public BoardActionTests(TestDatabase inDb)
+        {
+            mDb = inDb;
+        }
+
+        private static void OnTheBoard(ConnMgr inConnMgr, PrimaryKey inSeries, Action<PolygraphWindow, PolygraphDetail.TestItem> inAct)
+        {
+            PolygraphWindow board = new PolygraphWindow(inConnMgr, null);
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<PolygraphDetail.TestItem> item = () => tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == inSeries);
+                Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, board));
+                item().Selected = true;
+                inAct(board, item());
+            }
+            finally
+            {
+                Application.DoEvents();
+                board.Close();
+            }
+        }
+
+        /// <summary>
+        /// J130: Cancel on an open exam, answered Yes with a comment, marks the exam cancelled and
+        /// reviewed, keeps the comment and takes the exam off the board.
+        /// </summary>
+        [Fact]
+        public void CancellingAnExamMarksItCancelledWithTheComment()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Cancel");
+            PrimaryKey series = d.NewExam(connMgr);
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                using (PolygraphData.Answer<GetComment>(dlg =>
+                {
+                    PolygraphData.Find<TextBox>(dlg, "tb_Comments").Text = "Examinee called in sick";
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                }))
+                {
+                    ((Task)PolygraphData.Call(board, "DoCancelTest")).Wait(30000);
+                }
+                Assert.DoesNotContain(item, PolygraphData.Find<ListView>(board, "lv_Tests").Items.Cast<ListViewItem>());
+            });
+
+            DataRow row = PolygraphData.Row(connMgr, "testseries", series);
+            Assert.NotEqual(0L, Convert.ToInt64(row["Locked"]) & PolygraphData.TestsEnum("ELockStatus", "eCancelled"));
+            Assert.Equal("Examinee called in sick", row["Comments"]);
+            Assert.True(Convert.ToBoolean(row["ReviewComplete"]));
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphCancelled"), "@S", series));
+        }
+            /// <summary>
+        /// J133: Payment on an exam, the payment dialog filled (cash, the amount) and saved, stores
+        /// the payment, links it to the exam and records the paid event.
+        /// </summary>
+        [Fact]
+        public void APaymentIsStoredAndLinkedToTheExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Payment");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            string amount = null;
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                using (PolygraphData.Answer<HQ.Accounting.PaymentDetails>(dlg =>
+                {
+                    TextBox t = PolygraphData.Find<TextBox>(dlg, "t_Amount");
+                    if (t.Text.Trim().Length == 0)
+                        t.Text = "75.00";
+                    amount = t.Text;
+                    PolygraphData.Find<RadioButton>(dlg, "rb_Cash").Checked = true;
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "Payment");
+                }
+            });
+
+            DataRow row = PolygraphData.Row(connMgr, "testseries", series);
+            Assert.False(row.IsNull("FK_Payments"), "the exam has no payment");
+            DataRow payment = PolygraphData.Row(connMgr, "payments", new PrimaryKey(row, "FK_Payments"));
+            Assert.Equal(decimal.Parse(amount), Convert.ToDecimal(payment["Amount"]));
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphPaid"), "@S", series));
+        }
+            /// <summary>
+        /// J138: Exam Dates on a booking, its approval expiry edited and the dates saved, stores
+        /// the date under the booking.
+        /// </summary>
+        [Fact]
+        public void AnExamsApprovalExpiryIsStored()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Dates");
+            ScheduledPolygraph p = new ScheduledPolygraph(connMgr, DateTime.Today.AddDays(2).AddHours(9), d.TestType, d.Client, d.PolyAuth, d.Examinee);
+            p.ExaminerKey = d.Examiner;
+            ScheduleOnePolygraph.DoSave(connMgr, p);
+            DateTime expires = DateTime.Today.AddMonths(6);
+
+            using (PolygraphData.Answer<EditContractDate>(edit =>
+            {
+                ((MonthCalendar)PolygraphData.Field(edit, "dt_Date")).SetDate(expires);
+                ((DateTimePicker)PolygraphData.Field(edit, "dt_Time")).Value = expires;
+                PolygraphData.Find<Button>(edit, "b_Save").PerformClick();
+            }))
+            using (PolygraphData.Answer<ContractDates>(dates =>
+            {
+                PolygraphData.Find<ListView>(dates, "lv_Dates").Items[0].Selected = true;
+                PolygraphData.Call(dates, "b_EditDate_Click", null, EventArgs.Empty);
+                PolygraphData.Find<Button>(dates, "b_Save").PerformClick();
+            }))
+            {
+                PolygraphWindow.ExamDates(connMgr, p.Key, null);
+            }
+
+            DataRow date = PolygraphData.Rows(connMgr, "SELECT * FROM dates WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eSchPolygraph, "@K", p.Key).Single();
+            Assert.Equal("APPROVAL_EXP", date["UsageCode"]);
+            Assert.Equal(expires, (DateTime)date["CurrentDate"]);
+        }
+            /// <summary>
+        /// J129: the detail report of an exam (what Detail Report builds before it hands the
+        /// report to the Report Server) carries the examinee and the exam's questions.
+        /// </summary>
+        [Fact]
+        public void TheDetailReportCarriesTheExamineeAndTheQuestions()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Detail");
+            PrimaryKey series = d.NewExam(connMgr, true);
+
+            HQ.Reports.ReportProxy report = PolygraphDetail.GetDetailReport(connMgr, series, CLang.Default).Result;
+
+            Assert.Contains("Dana", report.ReportTitle);
+            string sent = Newtonsoft.Json.JsonConvert.SerializeObject(report);
+            Assert.Contains("Detail", sent);
+            Assert.Contains("steal from a past employer", sent);
+        }
+            /// <summary>
+        /// J128: a question rewritten for one exam (the wording the assistant suggests, as the
+        /// modify dialog stores it) is kept for that exam beside the template question, with a
+        /// response row; a second rewrite updates the same row.
+        /// </summary>
+        [Fact]
+        public void ARewrittenQuestionIsKeptForTheExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Rewrite");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            object relevant = Enum.Parse(typeof(ScheduledPolygraph).Assembly.GetType("HQ.Tests+EQuestionTypes"), "eExamRelevant");
+            Func<string, PrimaryKey> modify = text => (PrimaryKey)typeof(PolygraphDetail).GetMethod("ModifyQuestion")
+                .Invoke(null, new object[] { connMgr, series, d.TestType, "R1", relevant, text, null });
+
+            PrimaryKey first = modify("Did you take money from a past employer?");
+            Assert.NotEmpty(PolygraphData.Rows(connMgr, "SELECT * FROM testresponses WHERE FK_TestQuestions=@Q AND FK_TestSeries=@S", "@Q", first, "@S", series));
+            PrimaryKey second = modify("Did you ever take money from an employer?");
+
+            Assert.Equal(first, second);
+            DataRow row = PolygraphData.Row(connMgr, "testquestions", first);
+            Assert.Equal("Did you ever take money from an employer?", row["Question"]);
+            DataRow original = PolygraphData.Rows(connMgr, "SELECT * FROM testquestions WHERE FK_TestTypes=@T AND ID='R1'", "@T", d.TestType).Single();
+            Assert.Equal((long)original["PK_Index"], (long)row["FK_Replaces"]);
+            Assert.Contains("steal", (string)original["Question"]);
+        }
+            /// <summary>
+        /// J132: Send Message on a booking sends the text to the booking's number through the SMS
+        /// provider (its address is the server setting SMS_URL: here a listener on this machine)
+        /// and notes the message on the booking.
+        /// </summary>
+        [Fact]
+        public void AMessageGoesToTheBookingsNumberAndIsNoted()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Message");
+            ScheduledPolygraph p = new ScheduledPolygraph(connMgr, DateTime.Today.AddDays(1).AddHours(9), d.TestType, d.Client, d.PolyAuth, d.Examinee);
+            p.PhoneNum = "5125550142";
+            p.ExaminerKey = d.Examiner;
+            ScheduleOnePolygraph.DoSave(connMgr, p);
+
+            System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            System.Net.HttpListener provider = new System.Net.HttpListener();
+            provider.Prefixes.Add("http://127.0.0.1:" + port + "/sms/");
+            provider.Start();
+            string posted = null;
+            Task serve = Task.Run(() =>
+            {
+                System.Net.HttpListenerContext c = provider.GetContext();
+                posted = new System.IO.StreamReader(c.Request.InputStream).ReadToEnd();
+                c.Response.StatusCode = 201;
+                c.Response.Close();
+            });
+            string url = connMgr.GetServerValue("SMS_URL", null, true);
+            connMgr.SetServerValue("SMS_URL", "http://127.0.0.1:" + port + "/sms/messages");
+            SendMessage dlg = new SendMessage(connMgr, PrimaryKey.EOwner.eSchPolygraph, p.Key, CLang.Default);
+            try
+            {
+                // (a failure box would be closed at once)
+                using (PolygraphData.Answer<SendMessage>(f => { }))
+                {
+                    dlg.Show();
+                    PolygraphData.Find<TextBox>(dlg, "t_Message").Text = "Please bring your ID tomorrow.";
+                    PolygraphData.Find<Button>(dlg, "b_Send").PerformClick();
+                }
+                Assert.True(serve.Wait(10000), "the provider got no message");
+            }
+            finally
+            {
+                dlg.Dispose();
+                connMgr.SetServerValue("SMS_URL", url);
+                provider.Close();
+            }
+
+            Assert.Contains("15125550142", posted);
+            Assert.Contains("Please bring your ID tomorrow.", posted);
+            Assert.Contains(PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eSchPolygraph, "@K", p.Key), r => ((string)r["Note"]).Contains("Please bring your ID tomorrow."));
+        }
+            /// <summary>
+        /// J134: Add Document on an exam files the chosen file as a document of the examinee with
+        /// the exam as its second owner.
+        /// </summary>
+        [Fact]
+        public void ADocumentAddedToAnExamIsFiledWithThePersonAndTheExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Docs");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "poly-release-" + Guid.NewGuid().ToString("N") + ".txt");
+            System.IO.File.WriteAllText(path, "Release signed by the examinee.");
+
+            try
+            {
+                PolygraphData.InLoop(() => OnTheBoard(connMgr, series, (board, item) =>
+                {
+                    using (PolygraphData.Answer<EditDocument>(dlg =>
+                    {
+                        PolygraphData.Call(dlg, "LoadFileIntoBrowser", path);
+                        PolygraphData.Call(dlg, "SetupFileInfo", path);
+                        PolygraphData.Find<TextBox>(dlg, "t_Descr").Text = "Exam release";
+                        PolygraphData.Call(dlg, "b_Save_Click", null, EventArgs.Empty);
+                    }))
+                    {
+                        PolygraphData.Call(board, "mi_AddDocument_Click", null, EventArgs.Empty);
+                    }
+                }));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+
+            DataRow doc = PolygraphData.Rows(connMgr, "SELECT * FROM documents WHERE Descr='Exam release' AND OwnerKey=@E", "@E", d.Examinee).Single();
+            Assert.Equal((int)PrimaryKey.EOwner.eEmployee, Convert.ToInt32(doc["Owner"]));
+            Assert.Equal((int)PrimaryKey.EOwner.eTestSeries, Convert.ToInt32(doc["Owner2"]));
+            Assert.Equal(series.Index, Convert.ToInt64(doc["Owner2Key"]));
+        }
+            /// <summary>
+        /// J124: Assign on a booking offers the stations no other open booking holds; the picked
+        /// station is saved on the booking.
+        /// </summary>
+        [Fact]
+        public void AssigningAStationSavesItAndSkipsTakenOnes()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Station");
+            Func<int, ScheduledPolygraph> booking = hour =>
+            {
+                ScheduledPolygraph b = new ScheduledPolygraph(connMgr, DateTime.Today.AddHours(hour), d.TestType, d.Client, d.PolyAuth, d.Examinee);
+                b.ExaminerKey = d.Examiner;
+                ScheduleOnePolygraph.DoSave(connMgr, b);
+                return b;
+            };
+            ScheduledPolygraph taken = booking(8);
+            taken.Station = "2";
+            ScheduleOnePolygraph.DoSave(connMgr, taken);
+            ScheduledPolygraph p = booking(9);
+            bool station2Offered = true;
+
+            PolygraphWindow board = new PolygraphWindow(connMgr, null);
+            try
+            {
+                board.Show();
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<ScheduledPolygraph> shown = () => tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == p.Key);
+                Assert.True(PolygraphData.PumpUntil(() => shown() != null && tests.Items.OfType<ScheduledPolygraph>().Any(i => i.Key == taken.Key), 30, board));
+                shown().Selected = true;
+                using (PolygraphData.Answer<AssignStation>(dlg =>
+                {
+                    station2Offered = PolygraphData.Find<Button>(dlg, "b_Station2").Enabled;
+                    PolygraphData.Find<Button>(dlg, "b_Station3").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "b_Assign_Click", null, EventArgs.Empty);
+                }
+            }
+            finally
+            {
+                Application.DoEvents();
+                board.Close();
+            }
+
+            Assert.False(station2Offered, "a station another open booking holds is offered");
+            Assert.Equal("3", PolygraphData.Row(connMgr, "sch_polygraph", p.Key)["Station"].ToString());
+        }
+            /// <summary>
+        /// J131: Send Report on an exam, one of its test contacts picked, records the report
+        /// request event and notes the request for that contact.
+        /// </summary>
+        [Fact]
+        public void AReportRequestIsRecordedForThePickedContact()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Report");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            PrimaryKey ann = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Ann", "LName", "Ames", "Title", "HR", "Active", 1);
+            PrimaryKey bob = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Bob", "LName", "Byrd", "Title", "Security", "Active", 1);
+            foreach (PrimaryKey contact in new[] { ann, bob })
+            {
+                PolygraphData.Insert(connMgr, "testcontacts", "Owner", (int)PrimaryKey.EOwner.eTestSeries, "OwnerKey", series, "FK_Contacts", contact);
+            }
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                using (PolygraphData.Answer<PKListDialog>(dlg =>
+                {
+                    foreach (PKListItem row in PolygraphData.Find<ListView>(dlg, "lv_Items").Items)
+                    {
+                        row.Checked = row.Key == bob;
+                    }
+                    PolygraphData.Find<Button>(dlg, "b_OK").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "mi_SendReport_Click", null, EventArgs.Empty);
+                }
+            });
+
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphSendReport"), "@S", series));
+            string note = (string)PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eTestSeries, "@K", series).Single()["Note"];
+            Assert.Contains("Byrd, Bob", note);
+            Assert.DoesNotContain("Ames", note);
+        }
+    }
+}
