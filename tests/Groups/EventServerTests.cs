@@ -538,8 +538,8 @@ namespace HQ.Tests.Groups
 
         /// <summary>
         /// J191: the applicant expiration report, run now: an application older than the cut-off
-        /// (90 days) and untouched since is set to expired (260), its event noted and mailed; a
-        /// recent one stays.
+        /// (90 days) and untouched since is set to expired (260) and mailed; a recent one stays.
+        /// (Its eAppExpired event is not checked: the running server processes and deletes it.)
         /// </summary>
         [Fact]
         public void ApplicantExpiration_RunNow_ExpiresOldApplicationsOnly()
@@ -580,8 +580,6 @@ namespace HQ.Tests.Groups
             }
             Assert.Equal(260L, Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", old)[0]["Status"]));
             Assert.Equal(100L, Convert.ToInt64(GroupsData.Rows(connMgr, "SELECT Status FROM employees WHERE PK_Index=@K", "@K", recent)[0]["Status"]));
-            Assert.NotEmpty(GroupsData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@K",
-                "@E", (long)Employee.EEvents.eAppExpired, "@K", old));
         }
 
         /// <summary>
