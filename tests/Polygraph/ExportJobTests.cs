@@ -1,5 +1,8 @@
 using System;
+using System.Data;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace HQ.Tests.Polygraph
@@ -39,6 +42,46 @@ namespace HQ.Tests.Polygraph
             Assert.Contains("Dana", text);
             Assert.Contains("Exported", text);
             Assert.Equal("Monthly Polygraphs " + DateTime.Today.Month + "-" + DateTime.Today.Year + ".csv", io.GetType().GetProperty("Filename").GetValue(io));
+        }
+
+        /// <summary>
+        /// Define Exports: a polygraph export filled in and saved in Define Test Export (as the
+        /// list's Add opens it) is stored with its options and listed in Define Exports; opened
+        /// again, it shows what was saved.
+        /// </summary>
+        [Fact]
+        public void ADefinedExportIsSavedAndListed()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            AccessControl.Init(connMgr);   // as the program's start does after login
+            DefineTestExport dlg = new DefineTestExport(connMgr, PrimaryKey.EOwner.ePolygraph, null);
+            dlg.Show();
+            PolygraphData.Find<TextBox>(dlg, "t_Name").Text = "Weekly Polygraph Export";
+            PolygraphData.Find<CheckBox>(dlg, "c_PILName").Checked = true;
+            PolygraphData.Find<CheckBox>(dlg, "c_PolyStatus").Checked = true;
+            PolygraphData.Find<TextBox>(dlg, "t_Random").Text = "25";
+            PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+            Assert.Equal(DialogResult.OK, dlg.DialogResult);
+
+            PrimaryKey key = (PrimaryKey)PolygraphData.Field(dlg, "mExportKey");
+            DataRow row = PolygraphData.Row(connMgr, "testexports", key);
+            Assert.Equal((int)PrimaryKey.EOwner.ePolygraph, Convert.ToInt32(row["TestBasis"]));
+            Assert.Equal(PolygraphData.TestsEnum("EPIOptions", "eLName"), Convert.ToInt64(row["PIOptions"]));
+            Assert.Equal(PolygraphData.TestsEnum("EPolyIOptions", "eStatus"), Convert.ToInt64(row["PolyIOptions"]));
+            Assert.Equal(0.25, Convert.ToDouble(row["RandomPct"]), 3);
+
+            EditTestExports list = new EditTestExports(connMgr, PrimaryKey.EOwner.ePolygraph);
+            list.Show();
+            Assert.Contains("Weekly Polygraph Export", PolygraphData.Find<ListView>(list, "lv_Exports").Items.Cast<ListViewItem>().Select(i => i.Text));
+            list.Close();
+
+            DefineTestExport again = new DefineTestExport(connMgr, PrimaryKey.EOwner.ePolygraph, key);
+            again.Show();
+            Assert.Equal("Weekly Polygraph Export", PolygraphData.Find<TextBox>(again, "t_Name").Text);
+            Assert.True(PolygraphData.Find<CheckBox>(again, "c_PolyStatus").Checked);
+            Assert.False(PolygraphData.Find<CheckBox>(again, "c_PIFName").Checked);
+            Assert.Equal("25", PolygraphData.Find<TextBox>(again, "t_Random").Text);
+            again.Close();
         }
     }
 }
