@@ -101,6 +101,49 @@ namespace HQ.Tests
             connMgr.LoggedIn();
             return connMgr;
         }
+
+        /// <summary>
+        /// Inserts a row (column, value, column, value ...; names quoted, e.g. From) and gives back its key.
+        /// </summary>
+        public static PrimaryKey Insert(ConnMgr inConnMgr, string inTable, params object[] inColumnsAndValues)
+        {
+            string sql = "INSERT " + inTable + " SET ";
+            for (int i = 0; i < inColumnsAndValues.Length; i += 2)
+            {
+                sql += (i > 0 ? ", " : "") + "`" + inColumnsAndValues[i] + "`=@" + inColumnsAndValues[i];
+            }
+            NonQuery nq = new NonQuery(inConnMgr, sql);
+            for (int i = 0; i < inColumnsAndValues.Length; i += 2)
+            {
+                AddParm(nq, "@" + inColumnsAndValues[i], inColumnsAndValues[i + 1]);
+            }
+            PrimaryKey key = nq.Run((PrimaryKey)null);
+            nq.Close();
+            return key;
+        }
+
+        private static void AddParm(QueryBase inQuery, string inName, object inValue)
+        {
+            if (inValue is PrimaryKey)
+                inQuery.AddInputParameter(inName, (PrimaryKey)inValue);
+            else
+                inQuery.AddInputParameter(inName, inValue);
+        }
+
+        /// <summary>
+        /// The rows of a query (parameter name, value, name, value ...).
+        /// </summary>
+        public static System.Data.DataRow[] Rows(ConnMgr inConnMgr, string inSQL, params object[] inNamesAndValues)
+        {
+            Query q = new Query(inConnMgr, inSQL, "rows", false);
+            for (int i = 0; i < inNamesAndValues.Length; i += 2)
+            {
+                AddParm(q, (string)inNamesAndValues[i], inNamesAndValues[i + 1]);
+            }
+            System.Data.DataTable dt = q.Run();
+            q.Close();
+            return dt.Rows.Cast<System.Data.DataRow>().ToArray();
+        }
     }
 
     [CollectionDefinition(TestDatabase.kCollection)]

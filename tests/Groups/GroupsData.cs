@@ -15,41 +15,10 @@ namespace HQ.Tests.Groups
     internal static class GroupsData
     {
         public static PrimaryKey Insert(ConnMgr inConnMgr, string inTable, params object[] inColumnsAndValues)
-        {
-            string sql = "INSERT " + inTable + " SET ";
-            for (int i = 0; i < inColumnsAndValues.Length; i += 2)
-            {
-                sql += (i > 0 ? ", " : "") + "`" + inColumnsAndValues[i] + "`=@" + inColumnsAndValues[i];
-            }
-            NonQuery nq = new NonQuery(inConnMgr, sql);
-            for (int i = 0; i < inColumnsAndValues.Length; i += 2)
-            {
-                AddParm(nq, "@" + inColumnsAndValues[i], inColumnsAndValues[i + 1]);
-            }
-            PrimaryKey key = nq.Run((PrimaryKey)null);
-            nq.Close();
-            return key;
-        }
-
-        private static void AddParm(QueryBase inQuery, string inName, object inValue)
-        {
-            if (inValue is PrimaryKey)
-                inQuery.AddInputParameter(inName, (PrimaryKey)inValue);
-            else
-                inQuery.AddInputParameter(inName, inValue);
-        }
+            => TestDatabase.Insert(inConnMgr, inTable, inColumnsAndValues);
 
         public static DataRow[] Rows(ConnMgr inConnMgr, string inSQL, params object[] inNamesAndValues)
-        {
-            Query q = new Query(inConnMgr, inSQL, "rows", false);
-            for (int i = 0; i < inNamesAndValues.Length; i += 2)
-            {
-                AddParm(q, (string)inNamesAndValues[i], inNamesAndValues[i + 1]);
-            }
-            DataTable dt = q.Run();
-            q.Close();
-            return dt.Rows.Cast<DataRow>().ToArray();
-        }
+            => TestDatabase.Rows(inConnMgr, inSQL, inNamesAndValues);
 
         /// <summary>
         /// An employee row with the columns the group and criteria code read.
