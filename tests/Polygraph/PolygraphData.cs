@@ -164,6 +164,16 @@ namespace HQ.Tests.Polygraph
         /// waits on a dialog. Dispose ends the answering.
         /// </summary>
         public static IDisposable Answer<T>(Action<T> inAnswer) where T : Form
+            => Answer(typeof(T), f => inAnswer((T)f));
+
+        /// <summary>
+        /// Answers the message boxes the code under test asks with inResult (Yes to a confirmation),
+        /// as Answer does a dialog.
+        /// </summary>
+        public static IDisposable Confirm(DialogResult inResult = DialogResult.Yes)
+            => Answer(typeof(MessageBox).GetNestedType("MessageBoxForm", System.Reflection.BindingFlags.NonPublic), f => f.DialogResult = inResult);
+
+        private static IDisposable Answer(Type inType, Action<Form> inAnswer)
         {
             System.Collections.Generic.Dictionary<Form, DateTime> answered = new System.Collections.Generic.Dictionary<Form, DateTime>();
             System.Windows.Forms.Timer wake = new System.Windows.Forms.Timer { Interval = 100 };
@@ -175,12 +185,12 @@ namespace HQ.Tests.Polygraph
                 Form f = Application.OpenForms.Cast<Form>().LastOrDefault(o => o.Modal);
                 if (f == null)
                     return;
-                if (f is T t && !answered.ContainsKey(f))
+                if (inType.IsInstanceOfType(f) && !answered.ContainsKey(f))
                 {
                     answered[f] = DateTime.Now;
                     try
                     {
-                        inAnswer(t);
+                        inAnswer(f);
                     }
                     catch (Exception ex)
                     {
@@ -195,14 +205,14 @@ namespace HQ.Tests.Polygraph
                     f.DialogResult = DialogResult.Cancel;
                 }
             };
-            mAnswering.Add(typeof(T));
+            mAnswering.Add(inType);
             Application.Idle += idle;
             wake.Start();
             return new Unhook(() =>
             {
                 wake.Dispose();
                 Application.Idle -= idle;
-                mAnswering.Remove(typeof(T));
+                mAnswering.Remove(inType);
                 if (error != null)
                     throw error;
             });
