@@ -294,6 +294,7 @@ namespace HQ.Polygraphs
             pkHQ.SubItems[1] = pkVE.SubItems[0];
             pkHQ.SubItems[2] = pkVE.SubItems[1];
             pkHQ.BackColor = Color.LightGreen;
+            pkHQ.Template = ((PKListItem<VEExamTemplate>)pkVE).Data;
 
             NonQuery nq;
 
