@@ -417,7 +417,7 @@ namespace HQ.Polygraphs
             // Subject details are requested only when the current queued test has none, so they
             // are not fetched again on every poll.
             VerifEyeSupport.VEQueuedTest qt = await VerifEyeSupport.VEQueuedTest.Get(mConnMgr, mTestSeriesKey, QueuedTest?.Subject == null);
-            Boolean needSetup = QueuedTest != null && QueuedTest.Subject == null;
+            Boolean needSetup = QueuedTest?.Subject == null;
             if (QueuedTest != null && qt != null)
               {
                 // Details fetched earlier are carried over to the fresh queue entry when it has
