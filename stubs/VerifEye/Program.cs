@@ -129,7 +129,7 @@ namespace VerifEye
             {
                 JObject subject = Body(request);
                 subject["subjectId"] = Guid.NewGuid().ToString();
-                subject["subjectCreated"] = subject["subjectCreated"] ?? DateTime.Now;
+                subject["subjectCreated"] = (DateTime?)subject["subjectCreated"] ?? DateTime.Now;
                 subject["subjectModified"] = DateTime.Now;
                 items.Add(subject);
                 Save(store);
