@@ -53,7 +53,7 @@ namespace HQ
             #region Startup Tasks
             
             mStartupTasks.Add(LoadData(inSkipWarning));
-            mStartupTasks.Add(LoadFringe());
+            mStartupTasks.Add(LoadFringe(mStartupTasks[0]));
             mStartupTasks.Add(CheckDates());
             mStartupTasks.Add(VerifyQuestionnaire());
             mStartupTasks.Add(SetupRFButton());
@@ -1053,8 +1053,10 @@ namespace HQ
         }
 
         //Solo Exam, Must specifically set up a task here if you want it waited on before completing the form setup.
-        private async Task LoadFringe()
+        private async Task LoadFringe(Task inLoadData)
         {
+            // The exam's result, test type and client keys come from LoadData.
+            await inLoadData;
             mFringe = new List<Tests.TestFringeValue>();
 
             if (mTestResultKey != null)
