@@ -53,7 +53,6 @@ namespace HQ
             #region Startup Tasks
             
             mStartupTasks.Add(LoadData(inSkipWarning));
-            mStartupTasks.Add(LoadFringe(mStartupTasks[0]));
             mStartupTasks.Add(CheckDates());
             mStartupTasks.Add(VerifyQuestionnaire());
             mStartupTasks.Add(SetupRFButton());
@@ -414,6 +413,8 @@ namespace HQ
             // SetupRFButton also sets this colour, so whichever finishes last decides it.
             tb_AddDoc.ForeColor = ReleaseForm.NeedsReleaseForm(mConnMgr, mTestSeriesKey, CompanyInfo, true) ? Color.Red : Color.Black;
 
+            // The fringe values need the result, test type and client keys read above.
+            await LoadFringe();
             mLoading = false;
             CheckStartupTasks();
         }
@@ -1053,10 +1054,8 @@ namespace HQ
         }
 
         //Solo Exam, Must specifically set up a task here if you want it waited on before completing the form setup.
-        private async Task LoadFringe(Task inLoadData)
+        private async Task LoadFringe()
         {
-            // The exam's result, test type and client keys come from LoadData.
-            await inLoadData;
             mFringe = new List<Tests.TestFringeValue>();
 
             if (mTestResultKey != null)
