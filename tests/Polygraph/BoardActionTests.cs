@@ -9,7 +9,7 @@ namespace HQ.Tests.Polygraph
 {
     /// <summary>
     /// The board's actions on a selected exam whose question is a dialog the code lets a caller
-    /// answer (J130 cancel).
+    /// answer (J130 cancel, no-show, reopen, logout, permission; J127 review; ...).
     /// </summary>
     [Collection(TestDatabase.kCollection)]
     public class BoardActionTests
@@ -70,6 +70,166 @@ namespace HQ.Tests.Polygraph
             Assert.True(Convert.ToBoolean(row["ReviewComplete"]));
             Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
                 "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphCancelled"), "@S", series));
+        }
+            /// <summary>
+        /// J130: No Show on an open exam, answered Yes with a comment, marks it a no-show and
+        /// reviewed, keeps the comment and takes it off the board; Reopen on a checked-in exam
+        /// that was cancelled clears only the cancelled bit and the review mark.
+        /// </summary>
+        [Fact]
+        public void ANoShowIsRecordedAndReopeningClearsOnlyTheCancel()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "NoShow");
+            PrimaryKey noShow = d.NewExam(connMgr);
+            PrimaryKey cancelled = d.NewExam(connMgr, true);
+            long checkedIn = PolygraphData.TestsEnum("ELockStatus", "eCheckedIn");
+            Update(connMgr, "UPDATE testseries SET Locked=@L WHERE PK_Index=@K", "@L", checkedIn | PolygraphData.TestsEnum("ELockStatus", "eCancelled"), "@K", cancelled);
+
+            OnTheBoard(connMgr, noShow, (board, item) =>
+            {
+                using (PolygraphData.Answer<GetComment>(dlg =>
+                {
+                    PolygraphData.Find<TextBox>(dlg, "tb_Comments").Text = "Did not arrive";
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                }))
+                {
+                    ((Task)PolygraphData.Call(board, "DoNoShowTest")).Wait(30000);
+                }
+                Assert.DoesNotContain(item, PolygraphData.Find<ListView>(board, "lv_Tests").Items.Cast<ListViewItem>());
+            });
+            OnTheBoard(connMgr, cancelled, (board, item) =>
+            {
+                using (PolygraphData.Confirm())
+                {
+                    PolygraphData.Call(board, "mi_ReopenTest_Click", null, EventArgs.Empty);
+                }
+            });
+
+            DataRow row = PolygraphData.Row(connMgr, "testseries", noShow);
+            Assert.Equal(PolygraphData.TestsEnum("ELockStatus", "eNoShow"), Convert.ToInt64(row["Locked"]));
+            Assert.True(Convert.ToBoolean(row["ReviewComplete"]));
+            Assert.Equal("Did not arrive", row["Comments"]);
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphNoShow"), "@S", noShow));
+            row = PolygraphData.Row(connMgr, "testseries", cancelled);
+            Assert.Equal(checkedIn, Convert.ToInt64(row["Locked"]));
+            Assert.False(Convert.ToBoolean(row["ReviewComplete"]));
+            Assert.True(row.IsNull("CheckInTime"));
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphOpenedTest"), "@S", cancelled));
+        }
+
+        /// <summary>
+        /// J130: Log Out User on a logged-in exam clears only the login and logs the logout; Enter
+        /// Permission notes who allowed the reschedule and opens the booking to self-scheduling.
+        /// </summary>
+        [Fact]
+        public void LogoutKeepsTheCheckInAndAPermissionReopensSelfScheduling()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Logout");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            long checkedIn = PolygraphData.TestsEnum("ELockStatus", "eCheckedIn");
+            Update(connMgr, "UPDATE testseries SET Locked=@L WHERE PK_Index=@K", "@L", checkedIn | PolygraphData.TestsEnum("ELockStatus", "eLoggedIn"), "@K", series);
+            int noSelf = (int)HQ.Polygraphs.PolyScheduler.EOptions.eNoSelfScheduling;
+            PrimaryKey booking = PolygraphData.Insert(connMgr, "sch_polygraph", "FK_Clients", d.Client, "FK_Employees", d.Examinee,
+                "FK_PolyAuths", d.PolyAuth, "FK_TestTypes", d.TestType, "FK_TestSeries", series, "DateTime", DateTime.Now,
+                "FirstName", "Dana", "LastName", "Logout", "SchOptions", noSelf | 1, "Status", 1 /* eInUse */);
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                using (PolygraphData.Confirm())
+                {
+                    PolygraphData.Call(board, "mi_LogoutUser_Click", null, EventArgs.Empty);
+                }
+                using (PolygraphData.Answer<ReschedulePerm>(dlg =>
+                {
+                    ((TextBox)PolygraphData.Field(dlg, "t_GivenBy")).Text = "Ann Ames (HR)";
+                    ((TextBox)PolygraphData.Field(dlg, "t_Comments")).Text = "Family emergency";
+                    ((Button)PolygraphData.Field(dlg, "b_OK")).PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "mi_EnterPermission_Click", null, EventArgs.Empty);
+                }
+            });
+
+            Assert.Equal(checkedIn, Convert.ToInt64(PolygraphData.Row(connMgr, "testseries", series)["Locked"]));
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM testlog WHERE FK_TestSeries=@S AND Type=@T",
+                "@S", series, "@T", PolygraphData.TestsEnum("ETestLogging", "eLogout")));
+            Assert.Equal(1, Convert.ToInt32(PolygraphData.Row(connMgr, "sch_polygraph", booking)["SchOptions"]));
+            string note = (string)PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eTestSeries, "@K", series).Single()["Note"];
+            Assert.Contains("Ann Ames (HR)", note);
+            Assert.Contains("Family emergency", note);
+        }
+
+        /// <summary>
+        /// J127: Review refuses an exam carrying an error flag without asking; on a completed exam,
+        /// answered Yes with a comment, it marks the exam reviewed, takes it off the board, bills
+        /// the client the exam charge with the comment and records the reviewed event.
+        /// </summary>
+        [Fact]
+        public void ReviewRefusesAnErrorFlagAndBillsACompletedExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Review");
+            PrimaryKey nsr = PolygraphData.Insert(connMgr, "testanswers", "FK_TestTypes", d.TestType, "Descr", "No Significant Response",
+                "InstCode", PolygraphData.TestsEnum("EInstCode", "eNoInstCode"));
+            long complete = PolygraphData.TestsEnum("ELockStatus", "eComplete") | PolygraphData.TestsEnum("ELockStatus", "eCheckedIn");
+            PrimaryKey flagged = d.NewExam(connMgr, true);
+            PrimaryKey done = d.NewExam(connMgr, true);
+            // flag 17 (Checklist Incomplete) is an error flag (db/11)
+            Update(connMgr, "UPDATE testseries SET Locked=@L, ALFlags=@F WHERE PK_Index=@K", "@L", complete, "@F", 1L << 17, "@K", flagged);
+            Update(connMgr, "UPDATE testseries SET Locked=@L WHERE PK_Index=@K", "@L", complete, "@K", done);
+            Update(connMgr, "UPDATE testresults SET FK_TestAnswers=@A WHERE FK_TestSeries=@K", "@A", nsr, "@K", done);
+            bool asked = false;
+
+            OnTheBoard(connMgr, flagged, (board, item) =>
+            {
+                using (PolygraphData.Answer<GetComment>(dlg => asked = true))
+                using (PolygraphData.Confirm(DialogResult.OK))
+                {
+                    ((Task)PolygraphData.Call(board, "CompleteReview")).Wait(30000);
+                }
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                item.Selected = false;
+                Assert.True(PolygraphData.PumpUntil(() => tests.Items.OfType<PolygraphDetail.TestItem>().Any(i => i.Key == done), 30, board));
+                tests.Items.OfType<PolygraphDetail.TestItem>().Single(i => i.Key == done).Selected = true;
+                using (PolygraphData.Answer<GetComment>(dlg =>
+                {
+                    PolygraphData.Find<TextBox>(dlg, "tb_Comments").Text = "Reviewed, no issues";
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                }))
+                {
+                    ((Task)PolygraphData.Call(board, "CompleteReview")).Wait(30000);
+                }
+                Assert.DoesNotContain(tests.Items.OfType<PolygraphDetail.TestItem>(), i => i.Key == done);
+            });
+
+            Assert.False(asked, "an exam with an error flag was offered for review");
+            Assert.False(Convert.ToBoolean(PolygraphData.Row(connMgr, "testseries", flagged)["ReviewComplete"]));
+            Assert.True(Convert.ToBoolean(PolygraphData.Row(connMgr, "testseries", done)["ReviewComplete"]));
+            DataRow charge = PolygraphData.Rows(connMgr, "SELECT * FROM charges WHERE Reference=@S AND RefOwner=@O",
+                "@S", done, "@O", (int)PrimaryKey.EOwner.eTestSeries).Single();
+            Assert.Equal((int)Badges.EChargeType.eTest_Min, Convert.ToInt32(charge["ChargeType"]));
+            Assert.Equal("Reviewed, no issues", charge["Comments2"]);
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
+                "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphReviewed"), "@S", done));
+        }
+
+        private static void Update(ConnMgr inConnMgr, string inSQL, params object[] inNamesAndValues)
+        {
+            NonQuery q = new NonQuery(inConnMgr, inSQL);
+            for (int i = 0; i < inNamesAndValues.Length; i += 2)
+            {
+                if (inNamesAndValues[i + 1] is PrimaryKey key)
+                    q.AddInputParameter((string)inNamesAndValues[i], key);
+                else
+                    q.AddInputParameter((string)inNamesAndValues[i], inNamesAndValues[i + 1]);
+            }
+            q.Run();
+            q.Close();
         }
             /// <summary>
         /// J133: Payment on an exam, the payment dialog filled (cash, the amount) and saved, stores
