@@ -9,7 +9,7 @@ namespace HQ.Tests.Polygraph
 {
     /// <summary>
     /// The board's actions on a selected exam whose question is a dialog the code lets a caller
-    /// answer (J130 cancel, no-show, reopen, logout, permission; J127 review; ...).
+    /// answer (J130 cancel, no-show, reopen, logout, permission; J127 review; J129 answers; ...).
     /// </summary>
     [Collection(TestDatabase.kCollection)]
     public class BoardActionTests
@@ -318,6 +318,38 @@ namespace HQ.Tests.Polygraph
             string sent = Newtonsoft.Json.JsonConvert.SerializeObject(report);
             Assert.Contains("Detail", sent);
             Assert.Contains("steal from a past employer", sent);
+        }
+            /// <summary>
+        /// J129: Print Answers on an exam hands the report server the questionnaire's answers
+        /// (questions below the exam's own, with the response and the picked answer) and the
+        /// examinee's details.
+        /// </summary>
+        [Fact]
+        public void PrintAnswersSendsTheQuestionnairesAnswers()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Answers");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            PrimaryKey q1 = PolygraphData.Insert(connMgr, "testquestions", "FK_TestTypes", d.TestType, "ID", "Q1", "Question", "Where did you last work?",
+                "Type", 2, "Ordinal", 0);
+            PrimaryKey acme = PolygraphData.Insert(connMgr, "testanswers", "FK_TestQuestions", q1, "Descr", "Acme Stores");
+            PolygraphData.Insert(connMgr, "testresponses", "FK_TestSeries", series, "FK_TestQuestions", q1, "FK_TestAnswers", acme, "Response", "Acme, 2019-2024");
+            PrimaryKey r1 = new PrimaryKey(PolygraphData.Rows(connMgr, "SELECT PK_Index FROM testquestions WHERE FK_TestTypes=@T AND ID='R1'", "@T", d.TestType).Single());
+            PolygraphData.Insert(connMgr, "testresponses", "FK_TestSeries", series, "FK_TestQuestions", r1, "Response", "No");
+            Newtonsoft.Json.Linq.JObject report = null;
+
+            OnTheBoard(connMgr, series, (board, item) =>
+            {
+                report = HQ.Tests.Equipment.ReportJobTests.CaptureReport(connMgr,
+                    () => PolygraphData.Call(board, "b_PrintAnswers_Click", null, EventArgs.Empty));
+            });
+
+            Assert.EndsWith(".Responses", (string)report["mReportName"]);
+            Newtonsoft.Json.Linq.JToken answer = Assert.Single((Newtonsoft.Json.Linq.JArray)report["mDT"]);
+            Assert.Equal("Q1", (string)answer["QuestionID"]);
+            Assert.Equal("Acme, 2019-2024", (string)answer["Response"]);
+            Assert.Equal("Acme Stores", (string)answer["Answer"]);
+            Assert.Equal("Answers", (string)report["mSubReports"]["EmployeeInfo"]["mDT"][0]["LastName"]);
         }
             /// <summary>
         /// J128: a question rewritten for one exam (the wording the assistant suggests, as the
