@@ -100,11 +100,11 @@ namespace HQ
 
         public int Compare(object x, object y)
         {
-            // A negative column turns sorting off. Every compare returns -1, so the order is left
-            // to the control.
+            // A negative column turns sorting off. Every compare returns 0 (equal), so the order is
+            // left to the control (-1 for every pair made Mono's sort throw past 16 items).
             if (mColumn < 0)
             {
-                return -1;
+                return 0;
             }
             ListViewItem xitem = x as ListViewItem;
             ListViewItem yitem = y as ListViewItem;
