@@ -296,5 +296,361 @@ namespace HQ.Tests.Polygraph
                 System.IO.File.Delete(package);
             }
         }
+
+        #region J126 Manage Exam, J128 AI help, J145 Speech
+
+        /// <summary>
+        /// Runs inBody with MainForm.sMainForm set as the program's start leaves it (ManageExam
+        /// pauses and resumes its update checks); only the two update timers are made.
+        /// </summary>
+        private static void WithMainForm(Action inBody)
+        {
+            MainForm form = (MainForm)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MainForm));
+            // never constructed, so never finalized
+            GC.SuppressFinalize(form);
+            foreach (string timer in new[] { "mUpdateTimer", "mRSUpdateTimer" })
+            {
+                typeof(MainForm).GetField(timer, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(form, new Timer());
+            }
+            MainForm.sMainForm = form;
+            try
+            {
+                inBody();
+            }
+            finally
+            {
+                MainForm.sMainForm = null;
+            }
+        }
+
+        /// <summary>
+        /// Opens the board and Manage Exam on the board's exam as the board's Manage Exam does;
+        /// the recording question is answered No. inBody gets the board, the exam window and the
+        /// exam; both windows are closed after it.
+        /// </summary>
+        private static void OnManageExam(ConnMgr inConnMgr, PrimaryKey inSeries, Action<PolygraphWindow, Form, PolygraphDetail.TestItem> inBody)
+        {
+            WithMainForm(() => PolygraphData.InLoop(() =>
+            {
+                PolygraphWindow board = new PolygraphWindow(inConnMgr, null);
+                PolygraphDetail.TestItem item = null;
+                try
+                {
+                    board.Show();
+                    ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                    Func<PolygraphDetail.TestItem> exam = () => tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == inSeries);
+                    Assert.True(PolygraphData.PumpUntil(() => exam() != null, 30, board));
+                    item = exam();
+                    item.Selected = true;
+                    using (PolygraphData.Confirm(DialogResult.No))
+                    {
+                        PolygraphData.Call(board, "ManageExam");
+                        PolygraphData.PumpUntil(() => false, 1, board);
+                    }
+                    inBody(board, item.ManageExamWindow, item);
+                }
+                finally
+                {
+                    Application.DoEvents();
+                    item?.ManageExamWindow?.Close();
+                    board.Close();
+                }
+            }));
+        }
+
+        /// <summary>
+        /// The text of each message box the code under test shows, answered with OK.
+        /// </summary>
+        private static IDisposable Messages(System.Collections.Generic.List<string> inSeen)
+        {
+            Type box = typeof(MessageBox).GetNestedType("MessageBoxForm", System.Reflection.BindingFlags.NonPublic);
+            Action<Form> answer = f =>
+            {
+                inSeen.Add((string)box.GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(f));
+                f.DialogResult = DialogResult.OK;
+            };
+            return (IDisposable)typeof(PolygraphData).GetMethod("Answer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic,
+                null, new[] { typeof(Type), typeof(Action<Form>) }, null).Invoke(null, new object[] { box, answer });
+        }
+
+        private static void Wait(object inTask, Form inWindow)
+        {
+            Assert.True(PolygraphData.PumpUntil(() => ((System.Threading.Tasks.Task)inTask).IsCompleted, 30, inWindow));
+            ((System.Threading.Tasks.Task)inTask).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// J126: Prepare writes the exam's chart questions for the recorder picked in its dialog,
+        /// one file a chart, into the questions folder named by the recorder's local settings:
+        /// Axciton question files (.axq) and Stoelting templates (.TPL, with each question's type).
+        /// </summary>
+        [Fact]
+        public void PrepareWritesTheChartQuestionsForThePickedRecorder()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Prepare");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "poly-prepare-" + Guid.NewGuid().ToString("N"));
+            string[] settings = { "POLYTEMPLATE", "POLYTEMPLATE_CHARTS_AxcitonX", "POLYTEMPLATE_TEMPLATES_AxcitonX", "POLYTEMPLATE_CHARTS_Stoelting", "POLYTEMPLATE_TEMPLATES_Stoelting" };
+            try
+            {
+                OnManageExam(connMgr, series, (board, manage, item) =>
+                {
+                    foreach (string recorder in new[] { "Axciton", "Stoelting" })
+                    {
+                        using (PolygraphData.Answer<HQ.Polygraphs.PreparePolygraph>(p =>
+                        {
+                            ComboBox product = (ComboBox)PolygraphData.Field(p, "cb_Product");
+                            product.SelectedIndex = product.Items.IndexOf(recorder);
+                            ((TextBox)PolygraphData.Field(p, "t_ChartsPath")).Text = System.IO.Path.Combine(root, recorder, "charts");
+                            ((TextBox)PolygraphData.Field(p, "t_TemplatePath")).Text = System.IO.Path.Combine(root, recorder, "questions");
+                            ((Button)PolygraphData.Field(p, "b_OK")).PerformClick();
+                        }))
+                        {
+                            Wait(PolygraphData.Call(manage, "DoPrepare"), manage);
+                        }
+                    }
+                });
+
+                string[] Chart(string inRecorder, int inChart, string inExt)
+                {
+                    string dir = System.IO.Path.Combine(root, inRecorder, "questions");
+                    string name = "Prepare, Dana " + series.Index + " - Chart " + inChart + "." + inExt;
+                    // the code joins folder and name with '\' (mapped to '/' when HQ runs with MONO_IOMAP=all)
+                    string file = System.IO.File.Exists(System.IO.Path.Combine(dir, name)) ? System.IO.Path.Combine(dir, name) : dir + "\\" + name;
+                    return System.IO.File.ReadAllLines(file);
+                }
+                for (int chart = 1; chart <= 3; chart++)
+                {
+                    string axq = string.Join("\n", Chart("Axciton", chart, "axq"));
+                    Assert.Contains("<d2p1:Label>R1</d2p1:Label>", axq);
+                    Assert.Contains("<d2p1:Text>Did you steal from a past employer?</d2p1:Text>", axq);
+                    Assert.Contains("<d2p1:Label>C1</d2p1:Label>", axq);
+                    string[] tpl = Chart("Stoelting", chart, "TPL");
+                    Assert.Contains(tpl, l => l.Contains("Template : HQ Chart " + chart));
+                    Assert.Contains(tpl, l => l.Contains("Label  : R1") && l.Contains("Did you steal from a past employer?"));
+                    Assert.Contains(tpl, l => l.Trim() == "Type   : R");
+                    Assert.Contains(tpl, l => l.Trim() == "Type   : C");
+                }
+                Assert.Equal("Stoelting", connMgr.ReadLocalSetting("POLYTEMPLATE", null));
+            }
+            finally
+            {
+                foreach (string setting in settings)
+                {
+                    connMgr.SaveLocalSetting(setting, null);
+                }
+                foreach (string dir in System.IO.Directory.GetDirectories(System.IO.Path.GetTempPath(), "poly-prepare-*"))
+                {
+                    System.IO.Directory.Delete(dir, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// J126: Pre Test opens the interview on the pretest question; the examinee's answer and
+        /// the examiner's notes are saved and Complete marks the pretest done (confirmed). Post
+        /// Test then keeps its notes on the same response and marks the post-test done.
+        /// </summary>
+        [Fact]
+        public void PretestAndPosttestAreSavedAndMarkedComplete()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Interview");
+            PrimaryKey question = PolygraphData.Insert(connMgr, "testquestions", "FK_TestTypes", d.TestType, "ID", "P1",
+                "Question", "Have you used illegal drugs in the last year?", "Type", 0, "Ordinal", 0);
+            PolygraphData.Insert(connMgr, "testanswers", "FK_TestTypes", d.TestType, "FK_TestQuestions", question, "Descr", "No");
+            PrimaryKey yes = PolygraphData.Insert(connMgr, "testanswers", "FK_TestTypes", d.TestType, "FK_TestQuestions", question, "Descr", "Yes");
+            PrimaryKey series = d.NewExam(connMgr, true);
+
+            OnManageExam(connMgr, series, (board, manage, item) =>
+            {
+                PolygraphData.Call(manage, "DoPretest");
+                Form pretest = item.PretestInterview;
+                Application.DoEvents();
+                Assert.Contains("illegal drugs", ((Control)PolygraphData.Field(pretest, "l_Question")).Text);
+                PolygraphData.Find<ListView>(pretest, "lv_Answer").Items.Cast<ListViewItem>().Single(i => i.Text == "Yes").Selected = true;
+                PolygraphData.Find<TextBox>(pretest, "t_Comments").Text = "Once, at a party";
+                using (PolygraphData.Confirm())
+                {
+                    Wait(PolygraphData.Call(pretest, "DoComplete"), pretest);
+                }
+                Assert.Null(item.PretestInterview);
+
+                PolygraphData.Call(manage, "DoPosttest");
+                Form posttest = item.PosttestInterview;
+                Application.DoEvents();
+                PolygraphData.Find<TextBox>(posttest, "t_Comments").Text = "Nothing further";
+                using (PolygraphData.Confirm())
+                {
+                    PolygraphData.Call(posttest, "DoComplete");
+                }
+            });
+
+            DataRow response = PolygraphData.Rows(connMgr, "SELECT * FROM testresponses WHERE FK_TestSeries=@S AND FK_TestQuestions=@Q",
+                "@S", series, "@Q", question).Single();
+            Assert.Equal(yes.Index, (long)response["FK_TestAnswers"]);
+            Assert.Equal("Once, at a party", response["Pretest"]);
+            Assert.Equal("Nothing further", response["Posttest"]);
+            long locked = Convert.ToInt64(PolygraphData.Row(connMgr, "testseries", series)["Locked"]);
+            Assert.NotEqual(0L, locked & PolygraphData.TestsEnum("ELockStatus", "ePretestComplete"));
+            Assert.NotEqual(0L, locked & PolygraphData.TestsEnum("ELockStatus", "ePostTestComplete"));
+        }
+
+        /// <summary>
+        /// J126: Vars stores the value picked for the exam's variable and writes the exam's own
+        /// copy of the question that names it; picking again (confirming the warning about the
+        /// modified question) rewrites that copy.
+        /// </summary>
+        [Fact]
+        public void AnExamVariableRewritesTheExamsCopyOfItsQuestion()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Vars");
+            PrimaryKey template = PolygraphData.Insert(connMgr, "testquestions", "FK_TestTypes", d.TestType, "ID", "V1",
+                "Question", "Did you take anything from {EMPLOYER}?", "Type", 53, "Ordinal", 4);
+            PrimaryKey variable = PolygraphData.Insert(connMgr, "testfringetypes", "Name", "EMPLOYER", "Descr", "Last employer",
+                "DefTextValue", "your last employer", "Type", 10, "FK_TestTypes", d.TestType);
+            PolygraphData.Insert(connMgr, "testfringeopts", "FK_TestFringeTypes", variable, "Descr", "Acme Stores");
+            PolygraphData.Insert(connMgr, "testfringeopts", "FK_TestFringeTypes", variable, "Descr", "Bolt Freight");
+            PrimaryKey series = d.NewExam(connMgr, true);
+
+            Func<DataRow> copy = () => PolygraphData.Rows(connMgr, "SELECT * FROM testquestions WHERE FK_TestSeries=@S AND FK_Replaces=@T",
+                "@S", series, "@T", template).Single();
+            OnManageExam(connMgr, series, (board, manage, item) =>
+            {
+                foreach (string value in new[] { "Bolt Freight", "Acme Stores" })
+                {
+                    using (PolygraphData.Confirm())
+                    using (PolygraphData.Answer<HQ.Polygraphs.ExamVars>(v =>
+                    {
+                        PolygraphData.Find<ListView>(v, "lv_Values").Items.Cast<ListViewItem>().Single(i => i.Text == value).Selected = true;
+                        PolygraphData.Find<Button>(v, "b_Save").PerformClick();
+                    }))
+                    {
+                        Assert.True((bool)PolygraphData.Call(manage, "DoEditVars"));
+                    }
+                    Assert.Equal("Did you take anything from " + value + "?", copy()["Question"]);
+                }
+            });
+
+            DataRow saved = PolygraphData.Rows(connMgr, "SELECT * FROM testfringe WHERE FK_TestFringeTypes=@V", "@V", variable).Single();
+            Assert.Equal("Acme Stores", saved["TextValue"]);
+        }
+
+        /// <summary>
+        /// J128: with no answer from the AI service, each caller shows its failure and keeps
+        /// nothing: the review's assistant (Generate) leaves the results empty and can be asked
+        /// again, Compare Exams' Summarize keeps no summary, and the board's questionnaire summary
+        /// opens no editor.
+        /// </summary>
+        [Fact]
+        public void AiHelpWithoutAnAnswerShowsTheFailureAndKeepsNothing()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Assist");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            System.Collections.Generic.List<string> seen = new System.Collections.Generic.List<string>();
+
+            OnManageExam(connMgr, series, (board, manage, item) =>
+            {
+                Wait(HQ.ActionSys.ActionProcessor.SetupOpenAI(connMgr), board);
+                PolygraphReview review = new PolygraphReview(connMgr, item);
+                try
+                {
+                    review.Show();
+                    Application.DoEvents();
+                    string results = null;
+                    bool again = false;
+                    using (Messages(seen))
+                    using (PolygraphData.Answer<HQ.Polygraphs.ExaminerAssistant>(a =>
+                    {
+                        ((Button)PolygraphData.Field(a, "b_Generate")).PerformClick();
+                        PolygraphData.PumpUntil(() => ((Button)PolygraphData.Field(a, "b_Generate")).Enabled, 10);
+                        results = a.Results;
+                        again = ((Button)PolygraphData.Field(a, "b_Generate")).Enabled;
+                        a.DialogResult = DialogResult.Cancel;
+                    }))
+                    {
+                        PolygraphData.Call(review, "b_Assistant_Click", null, EventArgs.Empty);
+                    }
+                    Assert.Equal("", results);
+                    Assert.True(again);
+                    Assert.True(string.IsNullOrEmpty(PolygraphData.Find<TextBox>(review, "t_Comments").Text));
+                    Assert.StartsWith("OpenAI request failed:", seen.Single());
+                }
+                finally
+                {
+                    Application.DoEvents();
+                    review.Dispose();
+                }
+
+                seen.Clear();
+                using (Messages(seen))
+                {
+                    PolygraphData.Call(manage, "b_CompExams_Click", null, EventArgs.Empty);
+                    Form compare = (Form)PolygraphData.Field(manage, "mCompareExams");
+                    Application.DoEvents();
+                    PolygraphData.Call(compare, "b_Summarize_Click", null, EventArgs.Empty);
+                    Assert.True(PolygraphData.PumpUntil(() => seen.Count > 0, 10, compare));
+                    Assert.Empty((System.Collections.ICollection)PolygraphData.Field(compare, "mSummaries"));
+                    compare.Close();
+                }
+                Assert.Equal("Failed to summarize document.", seen.Single());
+
+                seen.Clear();
+                using (Messages(seen))
+                {
+                    Wait(PolygraphData.Call(board, "SummarizeTestQuestions"), board);
+                }
+                Assert.Equal("Failed to summarize document.", seen.Single());
+                Assert.Empty(Application.OpenForms.OfType<RTFEditor>());
+            });
+        }
+
+        /// <summary>
+        /// J145: Utilities > Speech with no answer from the services: Translate shows its failure
+        /// and leaves the text and languages as they were (and can be asked again); Synth is
+        /// cancelled, so Play stays off with no audio to play.
+        /// </summary>
+        [Fact]
+        public void SpeechWithoutAnAnswerKeepsTheTextAndPlaysNothing()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            System.Collections.Generic.List<string> seen = new System.Collections.Generic.List<string>();
+            PolygraphData.InLoop(() =>
+            {
+                HQ.Polygraphs.SpeechSynth speech = new HQ.Polygraphs.SpeechSynth(connMgr);
+                try
+                {
+                    speech.Show();
+                    PolygraphData.PumpUntil(() => false, 1, speech);
+                    ComboBox from = PolygraphData.Find<ComboBox>(speech, "cb_Lang1");
+                    TextBox text = PolygraphData.Find<TextBox>(speech, "t_Text");
+                    text.Text = "Please sit still during the exam";
+                    PolygraphData.Find<Button>(speech, "b_Synth").PerformClick();
+                    Assert.True(PolygraphData.PumpUntil(() => PolygraphData.Find<Label>(speech, "l_Status").Text == "Synthesis canceled", 10, speech));
+                    Assert.False(PolygraphData.Find<Button>(speech, "b_Play").Enabled);
+
+                    int before = from.SelectedIndex;
+                    using (Messages(seen))
+                    {
+                        PolygraphData.Find<Button>(speech, "b_Translate").PerformClick();
+                        Assert.True(PolygraphData.PumpUntil(() => PolygraphData.Find<Button>(speech, "b_Translate").Enabled && seen.Count > 0, 10, speech));
+                    }
+                    Assert.StartsWith("OpenAI request failed:", seen.Single());
+                    Assert.Equal(before, from.SelectedIndex);
+                    Assert.Equal("Please sit still during the exam", text.Text);
+                    Assert.False(PolygraphData.Find<Button>(speech, "b_Play").Enabled);
+                }
+                finally
+                {
+                    Application.DoEvents();
+                    speech.Close();
+                }
+            });
+        }
+
+        #endregion
     }
 }
