@@ -383,12 +383,15 @@ namespace HQ.Tests.Polygraph
         /// J126: Prepare writes the exam's chart questions for the recorder picked in its dialog,
         /// one file a chart, into the questions folder named by the recorder's local settings:
         /// Axciton question files (.axq) and Stoelting templates (.TPL, with each question's type).
+        /// The charts the recorder then saves are filed with the exam when it is finalized.
         /// </summary>
         [Fact]
-        public void PrepareWritesTheChartQuestionsForThePickedRecorder()
+        public void PrepareWritesTheChartQuestionsAndFinalizeFilesTheCharts()
         {
             ConnMgr connMgr = mDb.AdminSession();
             PolygraphData d = PolygraphData.Make(connMgr, "Prepare");
+            PrimaryKey nsr = PolygraphData.Insert(connMgr, "testanswers", "FK_TestTypes", d.TestType, "Descr", "No Significant Response",
+                "InstCode", PolygraphData.TestsEnum("EInstCode", "eNoInstCode"));
             PrimaryKey series = d.NewExam(connMgr, true);
             string root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "poly-prepare-" + Guid.NewGuid().ToString("N"));
             string[] settings = { "POLYTEMPLATE", "POLYTEMPLATE_CHARTS_AxcitonX", "POLYTEMPLATE_TEMPLATES_AxcitonX", "POLYTEMPLATE_CHARTS_Stoelting", "POLYTEMPLATE_TEMPLATES_Stoelting" };
@@ -410,7 +413,27 @@ namespace HQ.Tests.Polygraph
                             Wait(PolygraphData.Call(manage, "DoPrepare"), manage);
                         }
                     }
+
+                    // the recorder saves a chart where the last prepared recorder keeps them;
+                    // Finalize (review saved) files the exam's charts with the examinee and exam
+                    System.IO.File.WriteAllText(System.IO.Path.Combine(root, "Stoelting", "charts", "Chart1.dat"), "chart one");
+                    Assert.True(PolygraphData.PumpUntil(() => PolygraphData.Field(manage, "mChartFilePaths") is System.Collections.Generic.List<string> files
+                        && files.Any(f => f.EndsWith("Chart1.dat")), 10, manage));
+                    using (PolygraphData.Confirm())
+                    using (PolygraphData.Answer<PolygraphReview>(r =>
+                    {
+                        PolygraphData.Find<ListView>(r, "lv_Results").Items.Cast<PKListItem>().Single(i => i.Key == nsr).Selected = true;
+                        PolygraphData.Find<Button>(r, "b_Save").PerformClick();
+                    }))
+                    {
+                        Wait(PolygraphData.Call(manage, "CompleteTest"), manage);
+                    }
                 });
+                DataRow charts = PolygraphData.Rows(connMgr, "SELECT * FROM documents WHERE FK_TestSeries=@S", "@S", series).Single();
+                Assert.Equal("Polygraph Charts.zip", charts["FileName"]);
+                Assert.Equal(d.Examinee.Index, (long)charts["OwnerKey"]);
+                Assert.Equal((long)PrimaryKey.EOwner.eTestSeries, Convert.ToInt64(charts["Owner2"]));
+                Assert.Contains("Chart1.dat", System.Text.Encoding.ASCII.GetString((byte[])charts["FileData"]));
 
                 string[] Chart(string inRecorder, int inChart, string inExt)
                 {
