@@ -333,6 +333,9 @@ namespace HQ.School
 
 			nonQuery.Close();
 
+			// Reloaded so the rows just written are no longer New (Options saves before Save does)
+			LoadInstructors();
+
 			return true;
 		}
 
