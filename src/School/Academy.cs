@@ -546,6 +546,8 @@ public partial class Academy : Form
             mListfont = new Font("Microsoft Sans Serif", 10, FontStyle.Regular, GraphicsUnit.Point, 0);
         }
 
+        // Mono's Clear keeps the selected index, and painting an emptied tab control with it throws
+        tc_MainControl.SelectedIndex = -1;
         tc_MainControl.TabPages.Clear();
 
         foreach (SClassInfo xInfo in mClassInfo)
