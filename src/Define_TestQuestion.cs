@@ -96,6 +96,9 @@ namespace HQ
 			if (null == inDefLang)
 				inDefLang = CLang.Default;
 
+			// Mono raises SelectedIndexChanged while LoadLanguages picks the language, before
+			// LoadData has the translations: the handler must see the form as loading
+			mLoading = true;
 			LoadLanguages(inDefLang);
 			LoadData();
         }
