@@ -86,5 +86,164 @@ namespace HQ.Tests.Polygraph
             Assert.Equal(DayOfWeek.Friday, next.DayOfWeek);
             Assert.InRange(next, DateTime.Today.AddDays(7), DateTime.Today.AddDays(13));
         }
+
+        /// <summary>
+        /// Brings the suite's Questions tab to the front (its buttons act only while shown).
+        /// </summary>
+        private static void QuestionsTab(EditTestSuite inSuite)
+        {
+            TabPage page = (TabPage)PolygraphData.Find<ListView>(inSuite, "lv_Questions").Parent;
+            ((TabControl)page.Parent).SelectedTab = page;
+            Application.DoEvents();
+        }
+
+        /// <summary>
+        /// J143: a new suite (durations left empty, stored as "use the default") is saved with the
+        /// question and answer added through Define_TestQuestion and Define_TestResult; reopened,
+        /// Q Edit opens the saved question with its answer and a rewrite is stored (under Mono the
+        /// question's editor threw while it chose the language).
+        /// </summary>
+        [Fact]
+        public void ANewSuiteKeepsItsQuestionAndTheQuestionOpensAgain()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            object topLevel = Enum.ToObject(typeof(ScheduledPolygraph).Assembly.GetType("HQ.Tests+ETestTypes"), PolygraphData.TestsEnum("ETestTypes", "eTopLevel"));
+            using (EditTestSuite dlg = (EditTestSuite)Activator.CreateInstance(typeof(EditTestSuite), connMgr, topLevel))
+            {
+                dlg.Show();
+                PolygraphData.Find<TextBox>(dlg, "t_Name").Text = "Hiring Suite";
+                QuestionsTab(dlg);
+                using (PolygraphData.Answer<Define_TestResult>(answer =>
+                {
+                    PolygraphData.Find<TextBox>(answer, "t_Name").Text = "Yes";
+                    PolygraphData.Find<RadioButton>(answer, "rb_Fail").Checked = true;
+                    PolygraphData.Find<Button>(answer, "b_Save").PerformClick();
+                }))
+                using (PolygraphData.Answer<Define_TestQuestion>(question =>
+                {
+                    PolygraphData.Find<TextBox>(question, "t_Question").Text = "Have you used drugs at work?";
+                    PolygraphData.Find<TextBox>(question, "t_ID").Text = "D1";
+                    PolygraphData.Find<TextBox>(question, "t_Ordinal").Text = "1";
+                    PolygraphData.Find<Button>(question, "b_AnsAdd").PerformClick();
+                    PolygraphData.Find<Button>(question, "b_Save").PerformClick();
+                }))
+                {
+                    PolygraphData.Find<Button>(dlg, "b_QAdd").PerformClick();
+                }
+                PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+                Application.DoEvents();
+            }
+
+            DataRow suite = PolygraphData.Rows(connMgr, "SELECT * FROM testtypes WHERE Name='Hiring Suite'").Single();
+            Assert.True(suite.IsNull("Dur_Computer"));
+            PrimaryKey suiteKey = new PrimaryKey(suite);
+            DataRow saved = PolygraphData.Rows(connMgr, "SELECT * FROM testquestions WHERE FK_TestTypes=@T", "@T", suiteKey).Single();
+            Assert.Equal("D1", saved["ID"]);
+            DataRow yes = PolygraphData.Rows(connMgr, "SELECT * FROM testanswers WHERE FK_TestQuestions=@Q", "@Q", new PrimaryKey(saved)).Single();
+            Assert.Equal("Yes", yes["Descr"]);
+            Assert.Equal(PolygraphData.TestsEnum("EFailureCode", "eFail"), Convert.ToInt64(yes["Failure"]));
+
+            using (EditTestSuite dlg = new EditTestSuite(connMgr, suiteKey))
+            {
+                dlg.Show();
+                QuestionsTab(dlg);
+                PolygraphData.Find<ListView>(dlg, "lv_Questions").Items[0].Selected = true;
+                string[] answers = null;
+                using (PolygraphData.Answer<Define_TestQuestion>(question =>
+                {
+                    answers = PolygraphData.Find<ListView>(question, "lv_Answers").Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                    PolygraphData.Find<TextBox>(question, "t_Question").Text = "Have you ever used drugs at work?";
+                    PolygraphData.Find<Button>(question, "b_Save").PerformClick();
+                }))
+                {
+                    PolygraphData.Find<Button>(dlg, "b_QEdit").PerformClick();
+                }
+                Assert.Equal(new[] { "Yes" }, answers);
+                PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                Application.DoEvents();
+            }
+            Assert.Equal("Have you ever used drugs at work?", PolygraphData.Row(connMgr, "testquestions", new PrimaryKey(saved))["Question"]);
+        }
+
+        /// <summary>
+        /// J144: Define Random Test's Save stores the pool and, for a group pool, makes its managed
+        /// group (named for the pool and test, a Requested column the pool points at, full rights
+        /// for the user); the pool's Report counts its exams by reason and result (a cancelled one
+        /// left out) and writes them to the report file.
+        /// </summary>
+        [Fact]
+        public void ASavedPoolGetsItsGroupAndItsReportCountsTheExams()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Pool");
+            PrimaryKey div = connMgr.GetDivision();
+
+            using (DefineRandomTest dlg = new DefineRandomTest(null, connMgr, null))
+            {
+                dlg.Show();
+                ComboBox divisions = PolygraphData.Find<ComboBox>(dlg, "cb_Division");
+                divisions.SelectedItem = divisions.Items.Cast<PKListItem>().Single(i => i.Key == div);
+                PolygraphData.Find<TextBox>(dlg, "t_Pct").Text = "25";
+                using (PolygraphData.Answer<PKListDialog>(pick =>
+                {
+                    PolygraphData.Find<ListView>(pick, "lv_Items").Items.Cast<PKListItem>().Single(i => i.Key == d.TestType).Selected = true;
+                    PolygraphData.Find<Button>(pick, "b_OK").PerformClick();
+                }))
+                {
+                    PolygraphData.Find<Button>(dlg, "b_TestType").PerformClick();
+                }
+                PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                Assert.Equal(DialogResult.OK, dlg.DialogResult);
+                Application.DoEvents();
+            }
+
+            DataRow pool = PolygraphData.Rows(connMgr, "SELECT * FROM testrandtypes WHERE FK_TestTypes=@T", "@T", d.TestType).Single();
+            Assert.Equal(0.25, Convert.ToDouble(pool["AnnualPct"]), 3);
+            DataRow group = PolygraphData.Row(connMgr, "empgroups", new PrimaryKey(pool, "FK_Groups"));
+            Assert.EndsWith("| Pool Exam", (string)group["Name"]);
+            Assert.Equal("Requested", PolygraphData.Row(connMgr, "empgroupfields", new PrimaryKey(pool, "Field_Requested"))["Name"]);
+            Assert.Equal(-1, Convert.ToInt32(PolygraphData.Rows(connMgr, "SELECT PermFlags FROM empgroupperms WHERE FK_Groups=@G AND FK_Users=@U",
+                "@G", new PrimaryKey(group), "@U", connMgr.UserKey).Single()["PermFlags"]));
+
+            // a passed and a failed random exam, and a cancelled one, all today
+            PrimaryKey poolKey = new PrimaryKey(pool);
+            string[] names = { "Pass", "Fail", "Cancel" };
+            foreach (string name in names)
+            {
+                PrimaryKey who = PolygraphData.NewEmployee(connMgr, "Ray", name);
+                long locked = name == "Cancel" ? PolygraphData.TestsEnum("ELockStatus", "eCancelled") : PolygraphData.TestsEnum("ELockStatus", "eComplete");
+                PrimaryKey series = PolygraphData.Insert(connMgr, "testseries", "FK_Employees", who, "FK_TestRandTypes", poolKey,
+                    "Reason", (byte)2 /* random */, "Locked", locked);
+                PolygraphData.Insert(connMgr, "testresults", "FK_TestSeries", series, "FK_TestTypes", d.TestType, "TestDate", DateTime.Now,
+                    "Failed", name == "Fail" ? 1 : 0);
+            }
+
+            using (RandomTestTypes window = new RandomTestTypes(null, connMgr))
+            {
+                window.Show();
+                ListViewItem row = PolygraphData.Find<ListView>(window, "lv_Tests").Items.Cast<PKListItem>().Single(i => i.Key == poolKey);
+                row.Selected = true;
+                string file = "Random Test Report - " + row.Text + ".csv";
+                try
+                {
+                    using (PolygraphData.Answer<GetTwoDates>(dates => PolygraphData.Find<Button>(dates, "b_Select").PerformClick()))
+                    using (PolygraphData.Confirm())
+                    {
+                        PolygraphData.Find<Button>(window, "b_Report").PerformClick();
+                    }
+                    string[] lines = System.IO.File.ReadAllLines(file);
+                    Assert.Equal(3, lines.Length);
+                    Assert.Contains(lines, l => l.Contains(",Pass,Ray,") && l.Contains(",Random,P,"));
+                    Assert.Contains(lines, l => l.Contains(",Fail,Ray,") && l.Contains(",Random,F"));
+                    Assert.DoesNotContain(lines, l => l.Contains(",Cancel,Ray,"));
+                }
+                finally
+                {
+                    System.IO.File.Delete(file);
+                }
+                Application.DoEvents();
+            }
+        }
     }
 }
