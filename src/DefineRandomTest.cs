@@ -82,7 +82,7 @@ namespace HQ
 		// default: this division
 			LoadDivisions(null);
 			// A new record starts with the current user's division selected, if it is in the list.
-			SelectItem(mConnMgr.UserKey.Index,cb_Division);
+			SelectItem(mConnMgr.GetDivision().Index,cb_Division);
 			LoadAuths(null);
 			LoadLicenses(null);
 			LoadSkills(null);

@@ -166,8 +166,18 @@ namespace HQ.Tests.Polygraph
             Assert.Equal("Have you ever used drugs at work?", PolygraphData.Row(connMgr, "testquestions", new PrimaryKey(saved))["Question"]);
         }
 
+        private static void SetUsersDivision(ConnMgr inConnMgr, PrimaryKey inDivision)
+        {
+            NonQuery nq = new NonQuery(inConnMgr, "UPDATE users SET FK_Divisions=@D WHERE PK_Index=@U");
+            nq.AddInputParameter("@D", inDivision);
+            nq.AddInputParameter("@U", inConnMgr.UserKey);
+            nq.Run();
+            nq.Close();
+        }
+
         /// <summary>
-        /// J144: Define Random Test's Save stores the pool and, for a group pool, makes its managed
+        /// J144: a new pool starts on the user's division; Define Random Test's Save stores the pool
+        /// and, for a group pool, makes its managed
         /// group (named for the pool and test, a Requested column the pool points at, full rights
         /// for the user); the pool's Report counts its exams by reason and result (a cancelled one
         /// left out) and writes them to the report file.
@@ -177,28 +187,38 @@ namespace HQ.Tests.Polygraph
         {
             ConnMgr connMgr = mDb.AdminSession();
             PolygraphData d = PolygraphData.Make(connMgr, "Pool");
-            PrimaryKey div = connMgr.GetDivision();
-
-            using (DefineRandomTest dlg = new DefineRandomTest(null, connMgr, null))
+            PrimaryKey home = connMgr.GetDivision();
+            // the user works in a division whose key is not the user's own
+            PrimaryKey div = PolygraphData.Insert(connMgr, "divisions", "Name", "Pool North", "Active", 1);
+            SetUsersDivision(connMgr, div);
+            try
             {
-                dlg.Show();
-                ComboBox divisions = PolygraphData.Find<ComboBox>(dlg, "cb_Division");
-                divisions.SelectedItem = divisions.Items.Cast<PKListItem>().Single(i => i.Key == div);
-                PolygraphData.Find<TextBox>(dlg, "t_Pct").Text = "25";
-                using (PolygraphData.Answer<PKListDialog>(pick =>
+                connMgr = mDb.AdminSession();
+                using (DefineRandomTest dlg = new DefineRandomTest(null, connMgr, null))
                 {
-                    PolygraphData.Find<ListView>(pick, "lv_Items").Items.Cast<PKListItem>().Single(i => i.Key == d.TestType).Selected = true;
-                    PolygraphData.Find<Button>(pick, "b_OK").PerformClick();
-                }))
-                {
-                    PolygraphData.Find<Button>(dlg, "b_TestType").PerformClick();
+                    dlg.Show();
+                    Assert.Equal(div, ((PKListItem)PolygraphData.Find<ComboBox>(dlg, "cb_Division").SelectedItem)?.Key);
+                    PolygraphData.Find<TextBox>(dlg, "t_Pct").Text = "25";
+                    using (PolygraphData.Answer<PKListDialog>(pick =>
+                    {
+                        PolygraphData.Find<ListView>(pick, "lv_Items").Items.Cast<PKListItem>().Single(i => i.Key == d.TestType).Selected = true;
+                        PolygraphData.Find<Button>(pick, "b_OK").PerformClick();
+                    }))
+                    {
+                        PolygraphData.Find<Button>(dlg, "b_TestType").PerformClick();
+                    }
+                    PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
+                    Assert.Equal(DialogResult.OK, dlg.DialogResult);
+                    Application.DoEvents();
                 }
-                PolygraphData.Find<Button>(dlg, "b_Save").PerformClick();
-                Assert.Equal(DialogResult.OK, dlg.DialogResult);
-                Application.DoEvents();
+            }
+            finally
+            {
+                SetUsersDivision(connMgr, home);
             }
 
             DataRow pool = PolygraphData.Rows(connMgr, "SELECT * FROM testrandtypes WHERE FK_TestTypes=@T", "@T", d.TestType).Single();
+            Assert.Equal(div.Index, (long)pool["FK_Divisions"]);
             Assert.Equal(0.25, Convert.ToDouble(pool["AnnualPct"]), 3);
             DataRow group = PolygraphData.Row(connMgr, "empgroups", new PrimaryKey(pool, "FK_Groups"));
             Assert.EndsWith("| Pool Exam", (string)group["Name"]);
