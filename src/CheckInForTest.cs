@@ -71,9 +71,11 @@ namespace HQ
         private void CheckStartupTasks()
         {
             // The lock and the completion scan run on a separate task so that no UI-thread caller
-            // waits on the lock.
-            Task aTask = new Task(DoCheckStartupTasks);
-            aTask.Start();
+            // waits on the lock. It waits for the startup tasks, the caller's own too (it ends
+            // just after this call), so the last one to end still finds them all complete.
+            Task[] aTasks;
+            lock (mStartupTasks) aTasks = mStartupTasks.ToArray();
+            Task.WhenAll(aTasks).ContinueWith(t => DoCheckStartupTasks());
         }
 
         private void DoCheckStartupTasks()
@@ -88,8 +90,7 @@ namespace HQ
                 //Check that all tasks are done.
                 foreach (Task aTask in mStartupTasks)
                 {
-                    // Each startup task calls this as it finishes. If any task is still running,
-                    // the call gives up, and a later task's call does the enabling.
+                    // Each startup task calls this as it finishes; the calls wait for all of them.
                     if (!aTask.IsCompleted) return;
                 }
 
