@@ -907,7 +907,7 @@ namespace HQ
 			GetComment gc = new GetComment(GetComment.EButtonStyle.eNoYes,
 				"Cancel Schedule?", reason,
 				null, null);
-			if (gc.ShowDialog(this) == DialogResult.Cancel)
+			if (gc.ShowDialog(this) == DialogResult.No)
 				return;
 			
 			PrimaryKey.EOwner authOwner = lvi.AuthOwner;
@@ -2231,7 +2231,7 @@ namespace HQ
 			GetComment gc = new GetComment(GetComment.EButtonStyle.eYesNo,
 				"Void Test?", "Are you sure that you want to void this test? Please provide an explanation for the void.",
 				null, null);
-			if (gc.ShowDialog(this) == DialogResult.Cancel)
+			if (gc.ShowDialog(this) == DialogResult.No)
 				return;
 
 			NonQuery nq = null;
