@@ -212,6 +212,7 @@ CREATE TABLE IF NOT EXISTS sch_polygraph (
     `DateTime` DATETIME NULL,
     `EmailAddr` VARCHAR(255) NULL,
     `Examiner` BIGINT NULL,
+    `ExaminerTravelTime` INT NOT NULL DEFAULT 0,
     `Fee_Override` FLOAT NULL,
     `FirstName` VARCHAR(255) NULL,
     `Lang` TINYINT UNSIGNED NOT NULL DEFAULT 0,

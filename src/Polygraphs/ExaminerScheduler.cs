@@ -234,12 +234,13 @@ namespace HQ.Polygraphs
         PrimaryKey primaryKey1 = ((PKListItem) this.cb_Examiner.SelectedItem)?.Key;
         PrimaryKey primaryKey2 = ((PKListItem) this.cb_Location.SelectedItem)?.Key;
         // One query per day for the 7 days of the week. Each query is waited on synchronously, so
-        // the form does not respond until all seven return.
+        // the form does not respond until all seven return (run on a pool thread: the query's
+        // awaits must not come back to this blocked thread).
         for (int index = 0; index < 7; ++index)
         {
           // The examiner is not passed to the query, so every examiner's slots come back and are
           // filtered below. Used slots are included so that bookings show as Busy.
-          foreach (PolySlot polySlot in polyScheduler.AvailableSlots(mStartDate, this.mTest.TestTypeKey, (PrimaryKey) null, false, this.mTest.Lang, PolyScheduler.EOptions.eIncludeUsedSlots, primaryKey2, null, null).GetAwaiter().GetResult())
+          foreach (PolySlot polySlot in System.Threading.Tasks.Task.Run(() => polyScheduler.AvailableSlots(mStartDate, this.mTest.TestTypeKey, (PrimaryKey) null, false, this.mTest.Lang, PolyScheduler.EOptions.eIncludeUsedSlots, primaryKey2, null, null)).GetAwaiter().GetResult())
           {
             TimeSpan startTime = polySlot.StartTime;
             TimeSpan endTime = polySlot.EndTime;

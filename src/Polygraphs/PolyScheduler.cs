@@ -131,6 +131,10 @@ namespace HQ.Polygraphs
 
 		private async Task<(PrimaryKey ContractKey, Contract.EContractOptions ContractOptions, int? LimitDailyExams)> GetContractLimits(PrimaryKey inPolyAuthKey)
 		{
+			// The examiners' week view (ExaminerScheduler) asks for slots without an authorization:
+			// no contract, so no limit, as when the authorization has no row.
+			if (inPolyAuthKey == null)
+				return (null, Contract.EContractOptions.eNone, null);
 			string cmdText = "SELECT contracts.PK_Index, contracts.ContractOptions, LimitDailyExams FROM poly_auths INNER JOIN contracts ON poly_auths.FK_Contracts=contracts.PK_Index WHERE " + PrimaryKey.WhereClauseForTable("poly_auths");
 			Query qry = new Query(mConnMgr, cmdText, "poly_auths", false);
 			inPolyAuthKey.AddWhereParms(qry);
