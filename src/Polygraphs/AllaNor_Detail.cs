@@ -288,6 +288,8 @@ namespace HQ.Polygraphs
       if (s.ShowDialog(this) == System.Windows.Forms.DialogResult.Cancel)
         return;
 
+      // The dialog saves only a booking it made itself; this one is the caller's to save.
+      ScheduleOnePolygraph.DoSave(mConnMgr, s.Poly);
       // The key is kept in memory before the row is updated, so a later click in this session sees
       // the exam as already scheduled.
       mSchKey = s.Poly.Key;

@@ -537,6 +537,8 @@ namespace HQ.Polygraphs
       // The schedule is reloaded only when the dialog is confirmed.
       if (scheduleOnePolygraph.ShowDialog((IWin32Window) this) != DialogResult.OK)
         return;
+      // The dialog saves only a booking it made itself; this one is the caller's to save.
+      ScheduleOnePolygraph.DoSave(this.mConnMgr, scheduleOnePolygraph.Poly);
       this.LoadCurrentSchedule();
     }
 

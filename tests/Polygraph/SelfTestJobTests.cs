@@ -83,5 +83,61 @@ namespace HQ.Tests.Polygraph
             Assert.Equal("Asked about the last trip", row["Detail"]);
             Assert.Equal("Did you meet anyone on the trip?", row["R1"]);
         }
+            /// <summary>
+        /// J139 + J123: Schedule Exam on a self-test opens Schedule One Polygraph; its Save with
+        /// a site of the contract and a typed time books the exam, records the scheduled event
+        /// and links the booking to the self-test.
+        /// </summary>
+        [Fact]
+        public void SchedulingASelfTestBooksTheExamAndLinksIt()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "MyBook");
+            PrimaryKey site = PolygraphData.Insert(connMgr, "sites", "FK_Contracts", d.Contract, "Name", "Exam Room MyBook", "Status", 1);
+            PrimaryKey requestor = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Ray", "LName", "Booker", "Active", 1);
+            PrimaryKey type = PolygraphData.Insert(connMgr, "mytest_types", "FK_PolyAuths0", d.PolyAuth, "Scope", 10, "Active", 1);
+            NonQuery fee = new NonQuery(connMgr, "UPDATE poly_auths SET Fee_SelfPay=150 WHERE PK_Index=@K");
+            fee.AddInputParameter("@K", d.PolyAuth);
+            fee.Run();
+            fee.Close();
+            PrimaryKey element = PolygraphData.Insert(connMgr, "mytest_elements", "Name", "Friend", "Active", 1);
+            PrimaryKey mytest = PolygraphData.Insert(connMgr, "mytests", "FK_MyTestTypes", type, "Examinee", d.Examinee, "Requestor", requestor,
+                "Relationship", element, "Reason", element, "TimeBar", element, "Status", (byte)20, "CreatedDate", DateTime.Now);
+
+            PolygraphData.InLoop(() =>
+            {
+                using (AllaNor window = new AllaNor(connMgr))
+                {
+                    window.Show();
+                    PolygraphData.Find<ListView>(window, "lv_Tests").Items.Cast<PKListItem>().Single(i => i.Key == mytest).Selected = true;
+                    using (PolygraphData.Answer<ScheduleOnePolygraph>(sop =>
+                    {
+                        ComboBox locations = PolygraphData.Find<ComboBox>(sop, "cb_Location");
+                        Assert.True(PolygraphData.PumpUntil(() => locations.Items.Cast<PKListItem>().Any(i => i.Key == site), 20), "sites: " + locations.Items.Count);
+                        locations.SelectedItem = locations.Items.Cast<PKListItem>().Single(i => i.Key == site);
+                        DateTimePicker time = (DateTimePicker)PolygraphData.Field(sop, "dt_Time");
+                        time.Checked = true;
+                        time.Value = DateTime.Today.AddHours(10);
+                        PolygraphData.Find<Button>(sop, "b_Save").PerformClick();
+                    }))
+                    using (PolygraphData.Answer<AllaNor_Detail>(detail =>
+                    {
+                        PolygraphData.Call(detail, "b_ScheduleExam_Click", null, EventArgs.Empty);
+                        PolygraphData.Find<Button>(detail, "b_Cancel").PerformClick();
+                    }))
+                    {
+                        PolygraphData.Call(window, "b_ViewDetails_Click", null, EventArgs.Empty);
+                    }
+                    Application.DoEvents();
+                }
+            });
+
+            DataRow booking = PolygraphData.Rows(connMgr, "SELECT * FROM sch_polygraph WHERE FK_Employees=@E", "@E", d.Examinee).Single();
+            Assert.Equal(site.Index, Convert.ToInt64(booking["Location"]));
+            Assert.Equal(10, ((DateTime)booking["DateTime"]).Hour);
+            Assert.Equal(booking["PK_Index"], PolygraphData.Row(connMgr, "mytests", mytest)["FK_SchPolygraph"]);
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@V AND OwnerKey=@K",
+                "@V", (int)PolygraphData.TestsEnum("ETestEvents", "ePolygraphScheduled"), "@K", new PrimaryKey(booking)));
+        }
     }
 }
