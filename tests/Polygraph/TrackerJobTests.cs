@@ -123,5 +123,78 @@ namespace HQ.Tests.Polygraph
             Assert.Contains(PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
                 "@O", (int)PrimaryKey.EOwner.eTrackedTest, "@K", tracked), n => ((string)n["Note"]).Contains("no issues"));
         }
+            /// <summary>
+        /// J142: Void Test asks Yes/No with a comment; No leaves the tracked test and its booking
+        /// as they are, Yes voids both and notes why.
+        /// </summary>
+        [Fact]
+        public void VoidTestVoidsOnYesOnly()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Voided");
+            PrimaryKey booking = PolygraphData.Insert(connMgr, "sch_polygraph", "FK_Employees", d.Examinee, "FK_PolyAuths", d.PolyAuth,
+                "FK_TestTypes", d.TestType, "FK_Clients", d.Client, "DateTime", DateTime.Today.AddDays(3).AddHours(9), "FirstName", "Dana", "LastName", "Voided");
+            PrimaryKey tracked = PolygraphData.Insert(connMgr, "tracker_tests", "FK_Clients", d.Client, "FK_Divisions", connMgr.GetDivision(),
+                "FK_Employees", d.Examinee, "TestTypeOwner", (int)PrimaryKey.EOwner.ePolyAuth, "TestTypeOwnerKey", d.PolyAuth, "FK_Schedule", booking);
+
+            PolygraphData.InLoop(() =>
+            {
+                TestTracker tracker = new TestTracker(connMgr);
+                try
+                {
+                    tracker.Show();
+                    ListView tests = PolygraphData.Find<ListView>(tracker, "lv_Tests");
+                    Func<TrackedTest> item = () => tests.Items.OfType<TrackedTest>().FirstOrDefault(i => i.Key == tracked && i.ScheduleKey != null);
+                    Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, tracker), "tracker rows: " + tests.Items.Count);
+                    item().Selected = true;
+                    foreach (string button in new[] { "b_Cancel" /* No */, "b_Save" /* Yes */ })
+                    {
+                        using (PolygraphData.Answer<GetComment>(dlg =>
+                        {
+                            PolygraphData.Find<TextBox>(dlg, "tb_Comments").Text = "booked twice";
+                            PolygraphData.Find<Button>(dlg, button).PerformClick();
+                        }))
+                        {
+                            PolygraphData.Call(tracker, "mi_VoidTest_Click", null, EventArgs.Empty);
+                            PolygraphData.PumpUntil(() => false, 1);
+                        }
+                        if (button == "b_Cancel")
+                        {
+                            Assert.Equal(0L, Convert.ToInt64(PolygraphData.Row(connMgr, "tracker_tests", tracked)["Status"]));
+                            Assert.Equal(0L, Convert.ToInt64(PolygraphData.Row(connMgr, "sch_polygraph", booking)["Status"]));
+                        }
+                    }
+                    Application.DoEvents();
+                }
+                finally
+                {
+                    tracker.Close();
+                }
+            });
+
+            Assert.Equal(PolygraphData.TestsEnum("ETrackedTestStatus", "eVoided"), Convert.ToInt64(PolygraphData.Row(connMgr, "tracker_tests", tracked)["Status"]));
+            Assert.Equal(PolygraphData.TestsEnum("ESchPolyStatus", "eVoided"), Convert.ToInt64(PolygraphData.Row(connMgr, "sch_polygraph", booking)["Status"]));
+            Assert.Contains(PolygraphData.Rows(connMgr, "SELECT Note FROM notes WHERE Owner=@O AND OwnerKey=@K",
+                "@O", (int)PrimaryKey.EOwner.eTrackedTest, "@K", tracked), n => (string)n["Note"] == "Voided exam: booked twice");
+        }
+
+        /// <summary>
+        /// J142: Examiner Schedules (the examiners' week for a tracked test) asks for each day's
+        /// slots without an authorization: the day's bookings are read (their query names
+        /// sch_polygraph.ExaminerTravelTime) and no contract limit applies, so a list comes back.
+        /// </summary>
+        [Fact]
+        public void TheExaminersWeekListsTheDaysSlotsWithoutAnAuthorization()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Week");
+            PolygraphData.Insert(connMgr, "sch_polygraph", "FK_Employees", d.Examinee, "FK_PolyAuths", d.PolyAuth, "Examiner", d.Examiner,
+                "FK_TestTypes", d.TestType, "FK_Clients", d.Client, "DateTime", DateTime.Today.AddDays(1).AddHours(9), "FirstName", "Dana", "LastName", "Week");
+
+            System.Collections.Generic.List<HQ.Polygraphs.PolySlot> slots = System.Threading.Tasks.Task.Run(() => new HQ.Polygraphs.PolyScheduler(connMgr)
+                .AvailableSlots(DateTime.Today.AddDays(1), d.TestType, null, false, CLang.Default, HQ.Polygraphs.PolyScheduler.EOptions.eIncludeUsedSlots, null, null, null)).Result;
+
+            Assert.NotNull(slots);
+        }
     }
 }
