@@ -469,7 +469,7 @@ namespace HQ.ExaminerLocation
 		}
 
 		/// <summary>
-		/// Builds one examiner's busy or unavailable spans for each day from inStartDate up to, but
+		/// Builds one examiner's available spans for each day from inStartDate up to, but
 		/// not including, inEndDate. The result replaces inExaminer.Availability.
 		/// </summary>
 		static void GetAvailability(ConnMgr inConnMgr,Examiner inExaminer,DateTime inStartDate,DateTime inEndDate,bool inHomeOnly,IEnumerable<LocationInfo> homeLocs,IEnumerable<LocationInfo> otherLocs,List<HolidayInfo> holidays,List<LeaveInfo> leaves,DataRow [] ava)
@@ -709,7 +709,7 @@ namespace HQ.ExaminerLocation
 		}
 
 		/// <summary>
-		/// Adds busy spans for the gaps around the working hours of the matching weekday. It uses
+		/// Adds the working hours of the matching weekday as available spans. It uses
 		/// the first row in ava whose Date is on or before curdate and falls on the same weekday.
 		/// ava comes sorted newest first, so that row is the latest one in force.
 		/// </summary>
@@ -717,9 +717,6 @@ namespace HQ.ExaminerLocation
 		{
 			if (ava==null)
 				return;
-
-			TimeSpan zeroTime= new TimeSpan(0,0,0);
-			TimeSpan endTime= new TimeSpan(24,0,0);
 
 			foreach (DataRow row in ava)
 			{
@@ -736,79 +733,37 @@ namespace HQ.ExaminerLocation
 
 				// No availability
 				if (startOne==null && startTwo==null)
-				{
-					AvailabilityInfo ai = new AvailabilityInfo();
-
-					res.Add(ai);
-
-					ai.Location=homeLoc;
-					ai.Date=curdate;
-					ai.StartTime=zeroTime;
-					ai.EndTime=endTime;
-					return;
-				}
-
-				// A single range of 00:00 to 24:00 means fully available, so no busy span is
-				// added.
-				if (startOne==zeroTime && endOne==endTime)
 					return;
 
 				// There has to be 1 entry in the Start1/End1 so add that
 
-				if (startOne!=null && startOne > zeroTime)
 				{
 					AvailabilityInfo ai = new AvailabilityInfo();
 					
 					res.Add(ai);
 					
 					ai.Location=homeLoc;
-					// Emits the busy span before the first working range, e.g. Start1 9.5 gives
-					// 00:00 to 09:30.
 					ai.Date=curdate;
-					ai.StartTime=zeroTime;
-					ai.EndTime=(TimeSpan)startOne;
+					ai.StartTime=(TimeSpan)startOne;
+					ai.EndTime=(TimeSpan)endOne;
 				}
 
 				// Check for only one pair of times
 				if (startTwo==null)
-				{
-					AvailabilityInfo ai = new AvailabilityInfo();
-
-					res.Add(ai);
-					
-					ai.Location=homeLoc;
-					ai.Date=curdate;
-					ai.StartTime=(TimeSpan)endOne;
-					ai.EndTime=endTime;
 					return;
-				}
 
 
 				// There are two sets of times
 
 				{
-					// The gap between the two ranges is busy. For 8-12 and 13-17 this is
-					// 12:00-13:00.
 					AvailabilityInfo ai = new AvailabilityInfo();
 
 					res.Add(ai);
 					
 					ai.Location=homeLoc;
 					ai.Date=curdate;
-					ai.StartTime=(TimeSpan)endOne;
-					ai.EndTime=(TimeSpan)startTwo;
-				}
-
-				if (endTwo!=null && endTwo < endTime)
-				{
-					AvailabilityInfo ai = new AvailabilityInfo();
-
-					res.Add(ai);
-					
-					ai.Location=homeLoc;
-					ai.Date=curdate;
-					ai.StartTime=(TimeSpan)endTwo;
-					ai.EndTime=endTime;
+					ai.StartTime=(TimeSpan)startTwo;
+					ai.EndTime=(TimeSpan)endTwo;
 				}
 
 				return;

@@ -196,5 +196,34 @@ namespace HQ.Tests.Polygraph
 
             Assert.NotNull(slots);
         }
+
+        /// <summary>
+        /// The week's slots come from the examiner's weekly hours: an examiner available 8-17 (home
+        /// entry, examiner and English permissions) gets slots inside 8-17 only.
+        /// </summary>
+        [Fact]
+        public void AnExaminerAvailableEightToFiveGetsSlotsInsideThoseHours()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Hours");
+            DateTime day = DateTime.Today.AddDays(400);
+            PrimaryKey person = PolygraphData.NewEmployee(connMgr, "Hal", "Hours");
+            PrimaryKey user = PolygraphData.Insert(connMgr, "users", "FullName", "Hal Hours", "FK_Employees", person, "Active", 1);
+            PolygraphData.Insert(connMgr, "permissions", "FK_Users", user, "Name", Permissions.kPolygraphEnglish, "Type", (int)Permissions.EPermType.eAllow);
+            PolygraphData.Insert(connMgr, "permissions", "FK_Users", user, "Name", Permissions.kPolygraphExaminer, "Type", (int)Permissions.EPermType.eAllow);
+            PrimaryKey examiner = PolygraphData.Insert(connMgr, "testexaminers", "FK_Users", user, "Active", 1,
+                "ExamType", PolygraphData.TestsEnum("ETestTypes", "ePolygraph"));
+            PrimaryKey site = PolygraphData.Insert(connMgr, "sites", "FK_Contracts", d.Contract, "Name", "Hours Room", "Status", 1);
+            PolygraphData.Insert(connMgr, "loc_scheduled", "FK_Examiner", examiner, "FK_Location", site, "FO_Location", (int)PrimaryKey.EOwner.eSite,
+                "Options", (int)HQ.ExaminerLocation.LocationInfo.EOptions.eHome, "Start", day);
+            PolygraphData.Insert(connMgr, "sch_availability", "FK_Employees", person, "Date", day, "Start1", 8f, "End1", 17f);
+
+            System.Collections.Generic.List<HQ.Polygraphs.PolySlot> slots = System.Threading.Tasks.Task.Run(() => new HQ.Polygraphs.PolyScheduler(connMgr)
+                .AvailableSlots(day, d.TestType, null, false, CLang.Default, HQ.Polygraphs.PolyScheduler.EOptions.eNone, null, null, null)).Result;
+
+            HQ.Polygraphs.PolySlot[] mine = slots.Where(s => s.Examiner != null && s.Examiner.ExaminerKey == examiner).ToArray();
+            Assert.NotEmpty(mine);
+            Assert.All(mine, s => Assert.True(s.StartTime >= TimeSpan.FromHours(8) && s.EndTime <= TimeSpan.FromHours(17), s.StartTime + "-" + s.EndTime));
+        }
     }
 }
