@@ -229,7 +229,6 @@ namespace HQ.Polygraphs
       }
       else
       {
-        PolyScheduler polyScheduler = new PolyScheduler(this.mConnMgr);
         DateTime mStartDate = this.mStartDate;
         PrimaryKey primaryKey1 = ((PKListItem) this.cb_Examiner.SelectedItem)?.Key;
         PrimaryKey primaryKey2 = ((PKListItem) this.cb_Location.SelectedItem)?.Key;
@@ -238,6 +237,8 @@ namespace HQ.Polygraphs
         // awaits must not come back to this blocked thread).
         for (int index = 0; index < 7; ++index)
         {
+          // A scheduler keeps the examiners (and their availability) of its first day, so each day gets its own.
+          PolyScheduler polyScheduler = new PolyScheduler(this.mConnMgr);
           // The examiner is not passed to the query, so every examiner's slots come back and are
           // filtered below. Used slots are included so that bookings show as Busy.
           foreach (PolySlot polySlot in System.Threading.Tasks.Task.Run(() => polyScheduler.AvailableSlots(mStartDate, this.mTest.TestTypeKey, (PrimaryKey) null, false, this.mTest.Lang, PolyScheduler.EOptions.eIncludeUsedSlots, primaryKey2, null, null)).GetAwaiter().GetResult())
