@@ -183,6 +183,7 @@ namespace HQ
 			LoadReceivables(false);
 
 			LoadData();
+			mOwnerKey = inOwner1; mOwner = mOwnerKey.Owner; mOwner2Key = inOwner2; mOwner2 = mOwner2Key.Owner; // the assigned owners, not the unassigned row's
 			b_Save.Text = "Assign";
 
 			if (mOwnerKey != null) {
