@@ -135,7 +135,6 @@ namespace HQ
             // With no unassigned documents there is nothing to offer, so the dialog is not shown.
             if (dt.Rows.Count == 0) return;
 
-            PrimaryKey empGroupMems = new PrimaryKey(dt.Rows[0]["FK_EmpGroupMems"], PrimaryKey.EOwner.eUnknown);
             PKListDialog dlg = new PKListDialog("Assign Document", "Select the document to assign to the selected exam:", false);
             dlg.AddColumn("Last Name", 125);
             dlg.AddColumn("First Name", 125);
@@ -191,6 +190,7 @@ namespace HQ
             if (dlg2.ShowDialog(this) == DialogResult.Cancel) return;
 
             // delete the unassigned document
+            PrimaryKey empGroupMems = new PrimaryKey(dt.Select("DocKey=" + item2.Key.Index)[0]["FK_EmpGroupMems"], PrimaryKey.EOwner.eUnknown);
             query = "DELETE FROM empgroupmems WHERE PK_Index=@PK_Index";
             NonQuery delete = new NonQuery(mConnMgr, query);
             delete.AddInputParameter("@PK_Index", empGroupMems);
