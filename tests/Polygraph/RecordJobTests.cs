@@ -115,6 +115,111 @@ namespace HQ.Tests.Polygraph
         }
 
         /// <summary>
+        /// J135: Take Back Online on an offline exam, its package picked in the file dialog after
+        /// the examiner recorded results in it, brings the results and lock state back, stamps a
+        /// new check code on the exam and the package and logs the import; a package of another
+        /// exam is refused and nothing is taken from it.
+        /// </summary>
+        [Fact]
+        public void AnOfflinePackageIsImportedBackIntoItsExam()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Online");
+            PrimaryKey series = d.NewExam(connMgr, true);
+            PrimaryKey otherSeries = d.NewExam(connMgr, true);
+            string dir = System.IO.Path.GetTempPath();
+            string package = System.IO.Path.Combine(dir, "poly-online-" + Guid.NewGuid().ToString("N") + ".hqpea");
+            string otherPackage = System.IO.Path.Combine(dir, "poly-online-" + Guid.NewGuid().ToString("N") + ".hqpea");
+            long offline = PolygraphData.TestsEnum("ELockStatus", "eOffline");
+            long checkedIn = PolygraphData.TestsEnum("ELockStatus", "eCheckedIn");
+            long complete = PolygraphData.TestsEnum("ELockStatus", "eComplete");
+            Type dialogForm = typeof(CommonDialog).GetNestedType("DialogForm", System.Reflection.BindingFlags.NonPublic);
+            // PolygraphData's answering of a modal window of a type this file cannot name (Mono's file dialog and message box)
+            Func<Type, Action<Form>, IDisposable> answer = (t, a) => (IDisposable)typeof(PolygraphData).GetMethod("Answer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static,
+                null, new[] { typeof(Type), typeof(Action<Form>) }, null).Invoke(null, new object[] { t, a });
+            // the file typed into Mono's file dialog and Open clicked, as a user does
+            Action<FileDialog, string> pick = (dlg, path) =>
+            {
+                System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                ((Control)typeof(FileDialog).GetField("fileNameComboBox", flags).GetValue(dlg)).Text = path;
+                typeof(FileDialog).GetMethod("OnClickOpenSaveButton", flags).Invoke(dlg, new object[] { null, EventArgs.Empty });
+            };
+            try
+            {
+                // the export's own work (the worker Take Offline runs), then the exam marked offline as it does
+                foreach (var (key, path) in new[] { (series, package), (otherSeries, otherPackage) })
+                {
+                    OnTheBoard(connMgr, key, false, board =>
+                    {
+                        PolygraphDetail.TestItem item = PolygraphData.Find<ListView>(board, "lv_Tests").Items.OfType<PolygraphDetail.TestItem>().Single(i => i.Key == key);
+                        PolygraphData.Call(board, "LoadQuestions", item, false);
+                        ((SaveFileDialog)PolygraphData.Field(board, "sfd_Offline")).FileName = path;
+                        Type settingsType = typeof(PolygraphWindow).GetNestedType("OfflineExportSettings", System.Reflection.BindingFlags.NonPublic);
+                        object settings = Activator.CreateInstance(settingsType, true);
+                        settingsType.GetField("lvi").SetValue(settings, item);
+                        typeof(PolygraphWindow).GetMethod("DoExport", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic,
+                            null, new[] { typeof(object) }, null).Invoke(board, new[] { settings });
+                    });
+                    NonQuery lockQ = new NonQuery(connMgr, "UPDATE testseries SET Locked=@L WHERE PK_Index=@K");
+                    lockQ.AddInputParameter("@L", checkedIn | offline);
+                    lockQ.AddInputParameter("@K", key);
+                    lockQ.Run();
+                    lockQ.Close();
+                }
+                // the examiner's work in the package: a comment on the result, the exam completed
+                ConnMgr file = new HQ.Data_Access.DBPackager(connMgr, package, false).FileConnMgr;
+                NonQuery work = new NonQuery(file, "UPDATE testresults SET Comments=@C, PK_Modified=@M");
+                work.AddInputParameter("@C", "Recorded offline");
+                work.AddInputParameter("@M", DateTime.Now.AddMinutes(5));
+                work.Run();
+                work.Reset("UPDATE testseries SET Locked=@L, PK_Modified=@M");
+                work.AddInputParameter("@L", checkedIn | complete);
+                work.AddInputParameter("@M", DateTime.Now.AddMinutes(5));
+                work.Run();
+                work.Close();
+
+                OnTheBoard(connMgr, series, false, board =>
+                {
+                    OpenFileDialog ofd = (OpenFileDialog)PolygraphData.Field(board, "ofd_Offline");
+                    string refused = null;
+                    Type box = typeof(MessageBox).GetNestedType("MessageBoxForm", System.Reflection.BindingFlags.NonPublic);
+                    using (answer(dialogForm, f => pick(ofd, otherPackage)))
+                    using (answer(box, f =>
+                    {
+                        refused = (string)box.GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+                        f.DialogResult = DialogResult.OK;
+                    }))
+                    {
+                        PolygraphData.Call(board, "mi_OfflineImport_Click", null, EventArgs.Empty);
+                    }
+                    Assert.Equal("This file is for a different exam than the one selected.  Please select the correct exam and try again.", refused);
+                    Assert.Equal(checkedIn | offline, Convert.ToInt64(PolygraphData.Row(connMgr, "testseries", series)["Locked"]));
+                    using (PolygraphData.Confirm(DialogResult.OK))
+                    using (answer(dialogForm, f => pick(ofd, package)))
+                    {
+                        PolygraphData.Call(board, "mi_OfflineImport_Click", null, EventArgs.Empty);
+                    }
+                });
+
+                DataRow row = PolygraphData.Row(connMgr, "testseries", series);
+                Assert.Equal(checkedIn | complete, Convert.ToInt64(row["Locked"]));
+                Assert.Equal("Recorded offline", PolygraphData.Rows(connMgr, "SELECT Comments FROM testresults WHERE FK_TestSeries=@S", "@S", series).Single()["Comments"]);
+                Query control = new Query(file, "SELECT CheckCode FROM hqcontrol", "hqcontrol");
+                long stamped = Convert.ToInt64(control.Run().Rows[0]["CheckCode"]);
+                control.Close();
+                Assert.Equal(stamped, Convert.ToInt64(row["CheckCode"]));
+                Assert.Single(PolygraphData.Rows(connMgr, "SELECT PK_Index FROM testlog WHERE FK_TestSeries=@S AND Type=@T",
+                    "@S", series, "@T", PolygraphData.TestsEnum("ETestLogging", "eImported")));
+                Assert.Equal(checkedIn | offline, Convert.ToInt64(PolygraphData.Row(connMgr, "testseries", otherSeries)["Locked"]));
+            }
+            finally
+            {
+                System.IO.File.Delete(package);
+                System.IO.File.Delete(otherPackage);
+            }
+        }
+
+        /// <summary>
         /// J138: Office Notes on a booking stored without phone or e-mail (as the tracker's
         /// scheduler inserts one) saves the notes on the booking and files them as a note.
         /// </summary>
