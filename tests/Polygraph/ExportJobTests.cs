@@ -83,5 +83,56 @@ namespace HQ.Tests.Polygraph
             Assert.Equal("25", PolygraphData.Find<TextBox>(again, "t_Random").Text);
             again.Close();
         }
+
+        /// <summary>
+        /// Define Exports' Dup, confirmed, copies an export with its individual test section and
+        /// its aggregate section and members under the copy (the original keeps its own) and
+        /// lists the copy.
+        /// </summary>
+        [Fact]
+        public void ADuplicatedExportCopiesItsTestSections()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            AccessControl.Init(connMgr);
+            PolygraphData d = PolygraphData.Make(connMgr, "Duplicated");
+            string name = "Dup Export " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            PrimaryKey export = PolygraphData.Insert(connMgr, "testexports", "Name", name, "FK_Clients", d.Client,
+                "TestBasis", (int)PrimaryKey.EOwner.ePolygraph, "PIOptions", 0x4, "Active", 1);
+            PolygraphData.Insert(connMgr, "testexports_ind", "FK_TestExports", export, "FK_TestTypes", d.TestType, "Options", 20);
+            PrimaryKey agg = PolygraphData.Insert(connMgr, "testexports_agg", "FK_TestExports", export, "Name", "All polys", "Pass", "P", "Fail", "F", "Options", 16);
+            PolygraphData.Insert(connMgr, "testexports_aggmem", "FK_TestExportsAgg", agg, "FK_TestTypes", d.TestType);
+
+            EditTestExports list = new EditTestExports(connMgr, PrimaryKey.EOwner.ePolygraph);
+            try
+            {
+                list.Show();
+                ListView exports = PolygraphData.Find<ListView>(list, "lv_Exports");
+                exports.Items.Cast<ListViewItem>().Single(i => i.Text == name).Selected = true;
+                using (PolygraphData.Confirm())
+                {
+                    PolygraphData.Call(list, "b_Dup_Click", null, EventArgs.Empty);
+                }
+                Assert.Contains("Copy of " + name, exports.Items.Cast<ListViewItem>().Select(i => i.Text));
+                Application.DoEvents();
+            }
+            finally
+            {
+                list.Close();
+            }
+
+            DataRow copy = PolygraphData.Rows(connMgr, "SELECT * FROM testexports WHERE Name=@N", "@N", "Copy of " + name).Single();
+            PrimaryKey copyKey = new PrimaryKey(copy);
+            Assert.True(d.Client == new PrimaryKey(copy, "FK_Clients"), "the copy is not the client's");
+            Assert.Equal(0x4, Convert.ToInt32(copy["PIOptions"]));
+            DataRow ind = PolygraphData.Rows(connMgr, "SELECT * FROM testexports_ind WHERE FK_TestExports=@E", "@E", copyKey).Single();
+            Assert.True(d.TestType == new PrimaryKey(ind, "FK_TestTypes"), "the individual section names another test type");
+            Assert.Equal(20, Convert.ToInt32(ind["Options"]));
+            DataRow copyAgg = PolygraphData.Rows(connMgr, "SELECT * FROM testexports_agg WHERE FK_TestExports=@E", "@E", copyKey).Single();
+            Assert.Equal("All polys", copyAgg["Name"]);
+            Assert.Equal("P", copyAgg["Pass"]);
+            DataRow member = PolygraphData.Rows(connMgr, "SELECT * FROM testexports_aggmem WHERE FK_TestExportsAgg=@A", "@A", new PrimaryKey(copyAgg)).Single();
+            Assert.True(d.TestType == new PrimaryKey(member, "FK_TestTypes"), "the aggregate member names another test type");
+            Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM testexports_aggmem WHERE FK_TestExportsAgg=@A", "@A", agg));
+        }
     }
 }
