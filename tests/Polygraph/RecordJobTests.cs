@@ -21,27 +21,68 @@ namespace HQ.Tests.Polygraph
         }
 
         /// <summary>
-        /// Opens the board, selects the row of inKey (an exam or a booking) and runs inAct on it.
+        /// The day these tests' exams and bookings are on. The board is shown on that day, so its
+        /// list holds only them: in a full run today's list holds every open exam of the run, and
+        /// Mono paints a long list while the board loads it and throws in ListView.GetItemLocation,
+        /// which leaves the list half loaded and ends the loop (see the notes).
+        /// </summary>
+        private static readonly DateTime kDay = DateTime.Today.AddYears(3);
+
+        private static void OnDay(ConnMgr inConnMgr, params PrimaryKey[] inSeries)
+        {
+            foreach (PrimaryKey series in inSeries)
+            {
+                NonQuery nq = new NonQuery(inConnMgr, "UPDATE testresults SET TestDate=@D WHERE FK_TestSeries=@S");
+                nq.AddInputParameter("@D", kDay.AddHours(9));
+                nq.AddInputParameter("@S", series);
+                nq.Run();
+                nq.Close();
+            }
+        }
+
+        /// <summary>
+        /// Opens the board on kDay (its list unpainted until it shows that day), selects the row
+        /// of inKey (an exam or a booking) and runs inAct on it.
         /// </summary>
         private static void OnTheBoard(ConnMgr inConnMgr, PrimaryKey inKey, bool inBooking, Action<PolygraphWindow> inAct)
         {
-            PolygraphWindow board = new PolygraphWindow(inConnMgr, null);
-            try
+            PolygraphData.InLoop(() =>
             {
-                board.Show();
-                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
-                Func<ListViewItem> item = () => inBooking
-                    ? (ListViewItem)tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == inKey)
-                    : tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == inKey);
-                Assert.True(PolygraphData.PumpUntil(() => item() != null, 30, board));
-                item().Selected = true;
-                inAct(board);
-            }
-            finally
-            {
-                Application.DoEvents();
-                board.Close();
-            }
+                PolygraphWindow board = new PolygraphWindow(inConnMgr, null);
+                try
+                {
+                    ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                    tests.Visible = false;
+                    board.Show();
+                    Func<ListViewItem> item = () => inBooking
+                        ? (ListViewItem)tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == inKey)
+                        : tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == inKey);
+                    // Set Date to kDay, again each second until the row is there (the board's own
+                    // first load of today may land after it)
+                    DateTime next = DateTime.MinValue;
+                    Assert.True(PolygraphData.PumpUntil(() =>
+                    {
+                        if (item() != null && tests.Items.Cast<ListViewItem>().All(i => (i as ScheduledPolygraph)?.Date == kDay
+                            || (i as PolygraphDetail.TestItem)?.TestDate.Date == kDay))
+                            return true;
+                        if (DateTime.Now > next)
+                        {
+                            PolygraphData.Call(board, "ShowTests", kDay, true);
+                            next = DateTime.Now.AddSeconds(1);
+                        }
+                        return false;
+                    }, 30, board));
+                    tests.Visible = true;
+                    Application.DoEvents();
+                    item().Selected = true;
+                    inAct(board);
+                }
+                finally
+                {
+                    Application.DoEvents();
+                    board.Close();
+                }
+            });
         }
 
         /// <summary>
@@ -77,6 +118,7 @@ namespace HQ.Tests.Polygraph
             ConnMgr connMgr = mDb.AdminSession();
             PolygraphData d = PolygraphData.Make(connMgr, "Assign");
             PrimaryKey series = d.NewExam(connMgr, true);
+            OnDay(connMgr, series);
             PrimaryKey other = Unassigned(connMgr, "Aaron", "Aable");   // listed first
             PrimaryKey mine = Unassigned(connMgr, "Dana", "Assign");
             PrimaryKey doc = new PrimaryKey(PolygraphData.Rows(connMgr, "SELECT KeyValue FROM empgroupmemfields WHERE FK_EmpGroupMems=@M AND KeyValue IS NOT NULL",
@@ -84,25 +126,22 @@ namespace HQ.Tests.Polygraph
 
             OnTheBoard(connMgr, series, false, board =>
             {
-                PolygraphData.InLoop(() =>
+                using (PolygraphData.Answer<EditDocument>(edit =>
                 {
-                    using (PolygraphData.Answer<EditDocument>(edit =>
-                    {
-                        ComboBox receivable = PolygraphData.Find<ComboBox>(edit, "cb_Receivable");
-                        if (receivable.Items.Count > 0)
-                            receivable.SelectedIndex = 0;
-                        PolygraphData.Find<Button>(edit, "b_Save").PerformClick();
-                    }))
-                    using (PolygraphData.Answer<PKListDialog>(pick =>
-                    {
-                        PolygraphData.Find<ListView>(pick, "lv_Items").Items.OfType<PKListItem>().Single(i => i.Key == doc).Selected = true;
-                        PolygraphData.Find<Button>(pick, "b_OK").PerformClick();
-                    }))
-                    {
-                        PolygraphData.Call(board, "mi_AssignDocument_Click", null, EventArgs.Empty);
-                        PolygraphData.PumpUntil(() => Convert.ToInt32(PolygraphData.Row(connMgr, "documents", doc)["Owner"]) != 0, 10);
-                    }
-                });
+                    ComboBox receivable = PolygraphData.Find<ComboBox>(edit, "cb_Receivable");
+                    if (receivable.Items.Count > 0)
+                        receivable.SelectedIndex = 0;
+                    PolygraphData.Find<Button>(edit, "b_Save").PerformClick();
+                }))
+                using (PolygraphData.Answer<PKListDialog>(pick =>
+                {
+                    PolygraphData.Find<ListView>(pick, "lv_Items").Items.OfType<PKListItem>().Single(i => i.Key == doc).Selected = true;
+                    PolygraphData.Find<Button>(pick, "b_OK").PerformClick();
+                }))
+                {
+                    PolygraphData.Call(board, "mi_AssignDocument_Click", null, EventArgs.Empty);
+                    PolygraphData.PumpUntil(() => Convert.ToInt32(PolygraphData.Row(connMgr, "documents", doc)["Owner"]) != 0, 10);
+                }
             });
 
             DataRow row = PolygraphData.Row(connMgr, "documents", doc);
@@ -127,6 +166,7 @@ namespace HQ.Tests.Polygraph
             PolygraphData d = PolygraphData.Make(connMgr, "Online");
             PrimaryKey series = d.NewExam(connMgr, true);
             PrimaryKey otherSeries = d.NewExam(connMgr, true);
+            OnDay(connMgr, series, otherSeries);
             string dir = System.IO.Path.GetTempPath();
             string package = System.IO.Path.Combine(dir, "poly-online-" + Guid.NewGuid().ToString("N") + ".hqpea");
             string otherPackage = System.IO.Path.Combine(dir, "poly-online-" + Guid.NewGuid().ToString("N") + ".hqpea");
@@ -220,6 +260,67 @@ namespace HQ.Tests.Polygraph
         }
 
         /// <summary>
+        /// J138: Merge Items on a booking and an exam of the same person, confirmed, links the
+        /// booking to the exam, gives the exam the booking's location and moves the booking's
+        /// contacts and documents to the exam; a booking of another client is refused.
+        /// </summary>
+        [Fact]
+        public void MergingABookingIntoAnExamMovesItsRecords()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData d = PolygraphData.Make(connMgr, "Merge");
+            PolygraphData other = PolygraphData.Make(connMgr, "MergeOther");
+            PrimaryKey series = d.NewExam(connMgr);
+            OnDay(connMgr, series);
+            PrimaryKey site = PolygraphData.Insert(connMgr, "sites", "FK_Contracts", d.Contract, "Name", "Merge Site", "Status", 1);
+            Func<PolygraphData, PrimaryKey> book = p => PolygraphData.Insert(connMgr, "sch_polygraph", "DateTime", kDay.AddHours(11),
+                "Examiner", d.Examiner, "FirstName", "Dana", "LastName", "Merge", "FK_Clients", p.Client, "FK_PolyAuths", p.PolyAuth,
+                "FK_Employees", d.Examinee, "FK_TestTypes", d.TestType, "Location", site, "PhoneNum", "", "EmailAddr", "");
+            PrimaryKey foreign = book(other);
+            PrimaryKey booking = book(d);
+            PrimaryKey contact = PolygraphData.Insert(connMgr, "contacts", "FK_Clients", d.Client, "FName", "Bob", "LName", "Merge", "Active", 1);
+            PrimaryKey tc = PolygraphData.Insert(connMgr, "testcontacts", "Owner", (int)PrimaryKey.EOwner.eSchPolygraph, "OwnerKey", booking, "FK_Contacts", contact);
+            PrimaryKey doc = PolygraphData.Insert(connMgr, "documents", "FileName", "merge.pdf", "Descr", "Booking form",
+                "Owner", (int)PrimaryKey.EOwner.eSchPolygraph, "OwnerKey", booking);
+            string refused = null;
+            Type box = typeof(MessageBox).GetNestedType("MessageBoxForm", System.Reflection.BindingFlags.NonPublic);
+
+            OnTheBoard(connMgr, series, false, board =>
+            {
+                ListView tests = PolygraphData.Find<ListView>(board, "lv_Tests");
+                Func<PrimaryKey, ScheduledPolygraph> shown = k => tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == k);
+                Assert.True(PolygraphData.PumpUntil(() => shown(booking) != null && shown(foreign) != null, 30, board));
+                shown(foreign).Selected = true;
+                using ((IDisposable)typeof(PolygraphData).GetMethod("Answer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static,
+                    null, new[] { typeof(Type), typeof(Action<Form>) }, null).Invoke(null, new object[] { box, (Action<Form>)(f =>
+                    {
+                        refused = (string)box.GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
+                        f.DialogResult = DialogResult.OK;
+                    }) }))
+                {
+                    PolygraphData.Call(board, "mi_MergeItems_Click", null, EventArgs.Empty);
+                }
+                shown(foreign).Selected = false;
+                shown(booking).Selected = true;
+                using (PolygraphData.Confirm())
+                {
+                    PolygraphData.Call(board, "mi_MergeItems_Click", null, EventArgs.Empty);
+                }
+            });
+
+            Assert.Equal(HQ.Polygraphs.PolygraphsLocalization.s_MergeDiffClients, refused);
+            Assert.True(PolygraphData.Row(connMgr, "sch_polygraph", foreign).IsNull("FK_TestSeries"), "the other client's booking was merged");
+            Assert.True(series == new PrimaryKey(PolygraphData.Row(connMgr, "sch_polygraph", booking), "FK_TestSeries"), "the booking is not linked to the exam");
+            Assert.True(site == new PrimaryKey(PolygraphData.Row(connMgr, "testseries", series), "Location"), "the exam has not the booking's location");
+            DataRow moved = PolygraphData.Row(connMgr, "testcontacts", tc);
+            Assert.Equal((int)PrimaryKey.EOwner.eTestSeries, Convert.ToInt32(moved["Owner"]));
+            Assert.True(series == new PrimaryKey(moved, "OwnerKey"), "the contact is not the exam's");
+            DataRow filed = PolygraphData.Row(connMgr, "documents", doc);
+            Assert.Equal((int)PrimaryKey.EOwner.eEmployee, Convert.ToInt32(filed["Owner"]));
+            Assert.True(series == new PrimaryKey(filed, "Owner2Key"), "the document is not filed with the exam");
+        }
+
+        /// <summary>
         /// J138: Office Notes on a booking stored without phone or e-mail (as the tracker's
         /// scheduler inserts one) saves the notes on the booking and files them as a note.
         /// </summary>
@@ -228,7 +329,7 @@ namespace HQ.Tests.Polygraph
         {
             ConnMgr connMgr = mDb.AdminSession();
             PolygraphData d = PolygraphData.Make(connMgr, "Notes");
-            PrimaryKey booking = PolygraphData.Insert(connMgr, "sch_polygraph", "DateTime", DateTime.Today.AddHours(10), "Examiner", d.Examiner,
+            PrimaryKey booking = PolygraphData.Insert(connMgr, "sch_polygraph", "DateTime", kDay.AddHours(10), "Examiner", d.Examiner,
                 "FirstName", "Dana", "LastName", "Notes", "Status", 0, "FK_Clients", d.Client, "FK_PolyAuths", d.PolyAuth,
                 "FK_Employees", d.Examinee, "Lang", 0, "FK_TestTypes", d.TestType);
 
