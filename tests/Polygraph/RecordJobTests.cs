@@ -7,8 +7,8 @@ using Xunit;
 namespace HQ.Tests.Polygraph
 {
     /// <summary>
-    /// The board's record-keeping actions on a selected exam or booking whose answers are dialogs
-    /// the code lets a caller answer (J134 assign document, J138 office notes).
+    /// The board's record-keeping actions on a selected exam or booking, their dialogs answered
+    /// (J134 assign document, J135 take back online, J138 merge and office notes).
     /// </summary>
     [Collection(TestDatabase.kCollection)]
     public class RecordJobTests
