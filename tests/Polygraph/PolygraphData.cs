@@ -173,7 +173,10 @@ namespace HQ.Tests.Polygraph
         public static IDisposable Confirm(DialogResult inResult = DialogResult.Yes)
             => Answer(typeof(MessageBox).GetNestedType("MessageBoxForm", System.Reflection.BindingFlags.NonPublic), f => f.DialogResult = inResult);
 
-        private static IDisposable Answer(Type inType, Action<Form> inAnswer)
+        /// <summary>
+        /// Answer for a modal window of a type a test cannot name (Mono's file dialog, message box).
+        /// </summary>
+        public static IDisposable Answer(Type inType, Action<Form> inAnswer)
         {
             System.Collections.Generic.Dictionary<Form, DateTime> answered = new System.Collections.Generic.Dictionary<Form, DateTime>();
             System.Windows.Forms.Timer wake = new System.Windows.Forms.Timer { Interval = 100 };

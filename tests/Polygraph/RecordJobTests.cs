@@ -175,8 +175,7 @@ namespace HQ.Tests.Polygraph
             long complete = PolygraphData.TestsEnum("ELockStatus", "eComplete");
             Type dialogForm = typeof(CommonDialog).GetNestedType("DialogForm", System.Reflection.BindingFlags.NonPublic);
             // PolygraphData's answering of a modal window of a type this file cannot name (Mono's file dialog and message box)
-            Func<Type, Action<Form>, IDisposable> answer = (t, a) => (IDisposable)typeof(PolygraphData).GetMethod("Answer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static,
-                null, new[] { typeof(Type), typeof(Action<Form>) }, null).Invoke(null, new object[] { t, a });
+            Func<Type, Action<Form>, IDisposable> answer = PolygraphData.Answer;
             // the file typed into Mono's file dialog and Open clicked, as a user does
             Action<FileDialog, string> pick = (dlg, path) =>
             {
@@ -291,12 +290,11 @@ namespace HQ.Tests.Polygraph
                 Func<PrimaryKey, ScheduledPolygraph> shown = k => tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == k);
                 Assert.True(PolygraphData.PumpUntil(() => shown(booking) != null && shown(foreign) != null, 30, board));
                 shown(foreign).Selected = true;
-                using ((IDisposable)typeof(PolygraphData).GetMethod("Answer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static,
-                    null, new[] { typeof(Type), typeof(Action<Form>) }, null).Invoke(null, new object[] { box, (Action<Form>)(f =>
+                using (PolygraphData.Answer(box, f =>
                     {
                         refused = (string)box.GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(f);
                         f.DialogResult = DialogResult.OK;
-                    }) }))
+                    }))
                 {
                     PolygraphData.Call(board, "mi_MergeItems_Click", null, EventArgs.Empty);
                 }
