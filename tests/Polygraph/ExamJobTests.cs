@@ -380,8 +380,7 @@ namespace HQ.Tests.Polygraph
                 inSeen.Add((string)box.GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(f));
                 f.DialogResult = DialogResult.OK;
             };
-            return (IDisposable)typeof(PolygraphData).GetMethod("Answer", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic,
-                null, new[] { typeof(Type), typeof(Action<Form>) }, null).Invoke(null, new object[] { box, answer });
+            return PolygraphData.Answer(box, answer);
         }
 
         private static void Wait(object inTask, Form inWindow)
