@@ -981,6 +981,55 @@ namespace HQ.ActionSys
             }
 
             PKListItem lvTrigger = (PKListItem)lv_Triggers.SelectedItems[0];
+
+            // The copy is a new actions_triggers row of the same event with the trigger's options
+            // and actions (each with its user and division maps), then opened like EditTrigger.
+            string s = "INSERT actions_triggers (TriggerName, Category, Event, Owner, Cond1Owner, Cond1Key, Cond2Owner, Cond2Key, FK_Criteria, Ordinal, Status, Options) " +
+                       "SELECT TriggerName, Category, Event, Owner, Cond1Owner, Cond1Key, Cond2Owner, Cond2Key, FK_Criteria, Ordinal, Status, Options " +
+                       "FROM actions_triggers WHERE " + PrimaryKey.WhereClause;
+            NonQuery nq = new NonQuery(mConnMgr, s);
+            lvTrigger.Key.AddWhereParms(nq);
+            PrimaryKey newKey = nq.Run((PrimaryKey)null);
+
+            nq.Reset("INSERT actions_trigopts (FK_Triggers, OptionID, Value_Enum, Value_Numeric, Value_String, Value_Date) " +
+                     "SELECT @NewTrigger, OptionID, Value_Enum, Value_Numeric, Value_String, Value_Date FROM actions_trigopts WHERE FK_Triggers=@FK_Triggers");
+            nq.AddInputParameter("@NewTrigger", newKey);
+            nq.AddInputParameter("@FK_Triggers", lvTrigger.Key);
+            nq.Run();
+
+            Query q = new Query(mConnMgr, "SELECT PK_Index FROM actions WHERE FK_Triggers=@FK_Triggers", "actions", false);
+            q.AddInputParameter("@FK_Triggers", lvTrigger.Key);
+            DataTable dtActions = q.Run();
+            q.Close();
+
+            foreach (DataRow dr in dtActions.Rows)
+            {
+                PrimaryKey key = new PrimaryKey(dr, PrimaryKey.EOwner.eUnknown);
+                nq.Reset("INSERT actions (FK_Triggers, Name, Action, Active, Ordinal, FK_ItemKey, ItemType, FK_FieldKey, FieldType, ValueBool, ValueText, ValueEnum, " +
+                         "ValueDateOp, ValueDateQty, ValueDateUnit, ValueDateRef) " +
+                         "SELECT @NewTrigger, Name, Action, Active, Ordinal, FK_ItemKey, ItemType, FK_FieldKey, FieldType, ValueBool, ValueText, ValueEnum, " +
+                         "ValueDateOp, ValueDateQty, ValueDateUnit, ValueDateRef FROM actions WHERE " + PrimaryKey.WhereClause);
+                nq.AddInputParameter("@NewTrigger", newKey);
+                key.AddWhereParms(nq);
+                PrimaryKey newAction = nq.Run((PrimaryKey)null);
+
+                nq.Reset("INSERT actions_usermap (FK_Actions, FK_Users) SELECT @NewAction, FK_Users FROM actions_usermap WHERE FK_Actions=@FK_Actions");
+                nq.AddInputParameter("@NewAction", newAction);
+                nq.AddInputParameter("@FK_Actions", key);
+                nq.Run();
+
+                nq.Reset("INSERT actions_divmap (FK_Actions, FK_Divisions) SELECT @NewAction, FK_Divisions FROM actions_divmap WHERE FK_Actions=@FK_Actions");
+                nq.AddInputParameter("@NewAction", newAction);
+                nq.AddInputParameter("@FK_Actions", key);
+                nq.Run();
+            }
+            nq.Close();
+
+            // The copy stays whether its window is saved or cancelled, so the list is reloaded
+            // either way.
+            DefineTrigger dlg = new DefineTrigger(mConnMgr, newKey);
+            dlg.ShowDialog(this);
+            LoadTriggers();
         }
 
         protected void EditTrigger()
