@@ -119,5 +119,48 @@ namespace HQ.Tests.Groups
             Assert.Empty(GroupsData.Rows(connMgr, "SELECT * FROM actions WHERE FK_Triggers=@T", "@T", inactiveKey));
             Assert.Empty(GroupsData.Rows(connMgr, "SELECT * FROM actions_usermap WHERE FK_Actions=@A", "@A", action));
         }
+
+        /// <summary>
+        /// Dup Trigger on a trigger with an action: a new trigger of the same event with a copy of
+        /// the action (and the user it mails) opens in DefineTrigger; renamed and saved there, it
+        /// is listed beside the original, which keeps its own action.
+        /// </summary>
+        [Fact]
+        public void DupTrigger_CopiesTheTriggerWithItsActions_AndOpensTheCopy()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            AccessControl.Init(connMgr);
+            string original = "Original " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            string copy = "Copy " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            PrimaryKey originalKey = EventServerTests.DefineTriggerWithMail(connMgr, original);
+
+            using (Window window = new Window(connMgr))
+            {
+                window.Show();
+                PickPhantomEvent(window);
+                Field<ListView>(window, "lv_Triggers").Items.Cast<ListViewItem>()
+                    .First(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Any(t => t.Text == original)).Selected = true;
+                using (HQ.Tests.Polygraph.PolygraphData.Answer<DefineTrigger>(d =>
+                {
+                    GroupsData.Find<TextBox>(d, "t_Name").Text = copy;
+                    GroupsData.Find<Button>(d, "b_Save").PerformClick();
+                }))
+                {
+                    Field<ToolStripButton>(window, "b_DupTrigger").PerformClick();
+                }
+                string[] shown = Triggers(window);
+                Assert.Contains(original, shown);
+                Assert.Contains(copy, shown);
+                window.Close();
+            }
+            DataRow trigger = GroupsData.Rows(connMgr, "SELECT * FROM actions_triggers WHERE TriggerName=@N", "@N", copy).Single();
+            Assert.Equal((long)(uint)ActionSys.ActionSys.EGeneralEvents.ePhantomAddedToGroup, (long)trigger["Event"]);
+            PrimaryKey copyKey = new PrimaryKey(trigger);
+            DataRow action = GroupsData.Rows(connMgr, "SELECT * FROM actions WHERE FK_Triggers=@T", "@T", copyKey).Single();
+            Assert.Equal("Mail admin", action["Name"]);
+            Assert.Equal((int)ActionSys.ActionSys.eActions.eNotification, (int)action["Action"]);
+            Assert.Equal((long)connMgr.UserKey.Index, (long)GroupsData.Rows(connMgr, "SELECT FK_Users FROM actions_usermap WHERE FK_Actions=@A", "@A", new PrimaryKey(action)).Single()["FK_Users"]);
+            Assert.Single(GroupsData.Rows(connMgr, "SELECT * FROM actions WHERE FK_Triggers=@T", "@T", originalKey));
+        }
     }
 }
