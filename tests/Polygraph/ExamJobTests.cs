@@ -129,7 +129,8 @@ namespace HQ.Tests.Polygraph
 
         /// <summary>
         /// J140: Chart Runner on the board's exam opens with a chart per chart of the exam's
-        /// definition and the exam's questions.
+        /// definition and the exam's questions; Start (on once the demo source is ready) runs the
+        /// source and turns on the response buttons.
         /// </summary>
         [Fact]
         public void ChartRunnerOpensWithTheExamsChartsAndQuestions()
@@ -155,6 +156,15 @@ namespace HQ.Tests.Polygraph
                 string[] questions = PolygraphData.Find<ListView>(runner, "lv_Questions").Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text).ToArray();
                 Assert.Contains(questions, q => q.Contains("steal from a past employer"));
                 Assert.Contains(questions, q => q.Contains("lied to a friend"));
+
+                ToolStripButton start = (ToolStripButton)PolygraphData.Field(runner, "b_Start");
+                Assert.True(start.Enabled);
+                start.PerformClick();
+                Assert.True(((Button)PolygraphData.Field(runner, "b_Mark")).Enabled);
+                HQ.PolyChartRunner.IChartSource source = (HQ.PolyChartRunner.IChartSource)PolygraphData.Field(runner, "mChartSource");
+                Assert.True(PolygraphData.PumpUntil(() => source.TraceSources[0].Data(0, 5).Points.Count() == 5, 10, runner));
+                ((ToolStripButton)PolygraphData.Field(runner, "b_Stop")).PerformClick();
+                Assert.True(start.Enabled);
             }
             finally
             {

@@ -53,7 +53,7 @@ namespace HQ.PolyChartRunner
             b_DisableQuestion.Enabled = false;
 
             // The response and stop buttons only come on in b_Start_Click, once the source is
-            // running. Start itself stays off here.
+            // running. Start comes on in SetupSource when the source is ready.
             b_Start.Enabled = false;
             b_Stop.Enabled = false;
             b_Next.Enabled = false;
@@ -173,6 +173,7 @@ namespace HQ.PolyChartRunner
             mChartSource = inSource;
 
             mChartView.SetSource(mChartSource);
+            b_Start.Enabled = (mChartSource.State == IChartSource.EState.Ready);
         }
 
         private void SetMark()
