@@ -35,14 +35,16 @@ namespace HQ
         private ToolStripButton b_Save;
 
         /// <summary>
-        /// Stays null when the form is opened with an existing suite key, because only
-        /// PrepareForNew creates it. LoadNewTestType places unmatched questions here, so it must be
-        /// set before any test type is added.
+        /// Made by PrepareForNew, which LoadData also calls (sections are not stored, so a saved
+        /// suite's questions are shown here). LoadNewTestType places unmatched questions here.
         /// </summary>
         MSection mDefaultSection = null;
         MSection mCurrentSection;
         List<MSection> mSectionList;
         List<MExam> mExamList;
+        // the master testtypes row, and the exams and questions already stored under it
+        PrimaryKey mMasterSuiteKey = null;
+        HashSet<object> mSaved = new HashSet<object>();
 
         /// <summary>
         /// checks if the file needs saving or not.
@@ -84,12 +86,126 @@ namespace HQ
             mDefaultSection = CreateSection("Default", "");
         }
 
+        /// <summary>
+        /// Loads a saved master suite: its own questions (testquestions of the master row) with
+        /// their answers, and the exam types it joins (testdeps MainTest/SubTest). Each joined
+        /// type's questions are linked to the master question of the same text, as
+        /// LoadNewTestType matches them.
+        /// </summary>
         private void LoadData(PrimaryKey inMasterSuiteKey)
         {
+            mMasterSuiteKey = inMasterSuiteKey;
+            PrepareForNew();
+
+            Query q = new Query(mConnMgr, false);
+            foreach (LocalQuestionItem l in LoadQuestions(inMasterSuiteKey))
+            {
+                MQuestion mq = new MQuestion(l);
+                mq.Answers = LoadAnswers(l.Key, q);
+                mDefaultSection.QuestionList.Add(mq);
+                mSaved.Add(mq);
+            }
+
+            string sql = "SELECT testtypes.PK_Index, testtypes.Name, testtypes.Version, testtypes.Descr, testtypesdef.Name AS DefName FROM testdeps "
+                        + "INNER JOIN testtypes ON testdeps.SubTest=testtypes.PK_Index LEFT JOIN testtypesdef ON testtypes.FK_TestTypeDef=testtypesdef.PK_Index "
+                        + "WHERE testdeps.MainTest=@MainTest";
+            q.Reset(sql);
+            q.AddInputParameter("@MainTest", inMasterSuiteKey);
+            DataTable dt = q.Run();
+            q.Close();
+
+            foreach (DataRow dr in dt.Rows)
+            {
+                string desc = (dr["Name"] as string) + " (" + dr["Version"] + ")";
+                MExam me = new MExam(new PrimaryKey(dr["PK_Index"], PrimaryKey.EOwner.eUnknown), desc, dr["Version"] as string, dr["DefName"] as string, dr["Descr"] as string);
+                foreach (LocalQuestionItem l in LoadQuestions(me.Key))
+                    mDefaultSection.QuestionList.Find(m => m.Question == l.Question)?.LinkedQuestions.Add(l);
+
+                mExamList.Add(me);
+                mSaved.Add(me);
+                PKListItem<MExam> si = new PKListItem<MExam>(me.Key, new string[] { me.Name, me.DefName });
+                si.Data = me;
+                lv_TestTypes.Items.Add(si);
+            }
+
+            foreach (MQuestion mq in mDefaultSection.QuestionList)
+                mDefaultSection.SectionPanel.AddQuestion(mq);
         }
 
+        /// <summary>
+        /// Stores what is not stored yet: the master testtypes row (a polygraph suite flagged
+        /// eMasterExam), a testdeps row per joined exam type, and per new question a testquestions
+        /// row of the master (FK_RefQuestion: the source question it was copied from) with that
+        /// source question's answers.
+        /// </summary>
         private async Task Save() 
         {
+            NonQuery upd = new NonQuery(mConnMgr);
+            if (mMasterSuiteKey == null)
+            {
+                upd.Reset("INSERT INTO testtypes SET Type=@Type");
+                upd.AddInputParameter("@Type", (long)(ETestTypes.ePolygraphQs | ETestTypes.eMasterExam));
+                mMasterSuiteKey = await upd.RunAsync("testtypes");
+            }
+
+            foreach (MExam me in mExamList)
+            {
+                if (!mSaved.Add(me))
+                    continue;
+                upd.Reset("INSERT INTO testdeps SET MainTest=@MainTest, SubTest=@SubTest");
+                upd.AddInputParameter("@MainTest", mMasterSuiteKey);
+                upd.AddInputParameter("@SubTest", me.Key);
+                await upd.RunAsync();
+            }
+
+            foreach (MSection section in mSectionList)
+            {
+                foreach (MQuestion mq in section.QuestionList)
+                {
+                    if (!mSaved.Add(mq))
+                        continue;
+                    upd.Reset("INSERT INTO testquestions SET FK_TestTypes=@FK_TestTypes, Question=@Question, Type=@Type, ID=@ID, "
+                            + "Ordinal=@Ordinal, AltOrds=@AltOrds, FK_RefQuestion=@FK_RefQuestion, DepType=@DepType, AudioDoc=@AudioDoc, "
+                            + "Charts=@Charts, Unit=@Unit, Units=@Units, UnitType=@UnitType");
+                    upd.AddInputParameter("@FK_TestTypes", mMasterSuiteKey);
+                    upd.AddInputParameter("@Question", mq.Question);
+                    upd.AddInputParameter("@Type", (int)mq.QuestionType);
+                    upd.AddInputParameter("@ID", mq.ID);
+                    upd.AddInputParameter("@Ordinal", mq.Ordinal);
+                    upd.AddInputParameter("@AltOrds", mq.Ordinals == null ? null : string.Join(",", mq.Ordinals));
+                    upd.AddInputParameter("@FK_RefQuestion", mq.Key);
+                    upd.AddInputParameter("@DepType", (int)mq.DepType);
+                    upd.AddInputParameter("@AudioDoc", mq.AudioDoc);
+                    upd.AddInputParameter("@Charts", mq.Charts);
+                    upd.AddInputParameter("@Unit", mq.Unit);
+                    upd.AddInputParameter("@Units", mq.Units);
+                    upd.AddInputParameter("@UnitType", (int)mq.UnitType);
+                    PrimaryKey questionKey = await upd.RunAsync("testquestions");
+
+                    // the answers of the source question this one was copied from
+                    mq.Answers = mq.LinkedQuestions[0].Answers;
+                    foreach (LocalAnswerItem a in mq.Answers)
+                    {
+                        upd.Reset("INSERT INTO testanswers SET Descr=@Descr, FK_TestQuestions=@FK_TestQuestions, Failure=@Failure, InstCode=@InstCode, "
+                                + "`Default`=@Default, Internal=@Internal, AudioDoc=@AudioDoc, MinScore=@MinScore, MaxScore=@MaxScore");
+                        upd.AddInputParameter("@Descr", a.Descr);
+                        upd.AddInputParameter("@FK_TestQuestions", questionKey);
+                        upd.AddInputParameter("@Failure", (int)a.Failure);
+                        upd.AddInputParameter("@InstCode", (int)a.InstCode);
+                        upd.AddInputParameter("@Default", a.Default);
+                        upd.AddInputParameter("@Internal", a.Internal);
+                        upd.AddInputParameter("@AudioDoc", a.AudioDoc);
+                        upd.AddInputParameter("@MinScore", a.MinScore);
+                        upd.AddInputParameter("@MaxScore", a.MaxScore);
+                        await upd.RunAsync();
+                    }
+                    mq.Key = questionKey;
+                }
+            }
+            upd.Close();
+
+            Dirty = false;
+            DialogResult = DialogResult.OK;
         }
 
         private async void b_Save_Click(object sender, EventArgs e)

@@ -166,6 +166,63 @@ namespace HQ.Tests.Polygraph
             Assert.Equal("Have you ever used drugs at work?", PolygraphData.Row(connMgr, "testquestions", new PrimaryKey(saved))["Question"]);
         }
 
+        /// <summary>
+        /// J143 Add Master: two exam types joined and saved give a master suite (a polygraph
+        /// testtypes row flagged master) with the types as its testdeps and each question text once
+        /// under it, pointing at the question it was copied from and with that question's answers;
+        /// opened again it loads both types with each question linked to both.
+        /// </summary>
+        [Fact]
+        public void AMasterSuiteKeepsItsJoinedTypesAndLoadsAsSaved()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PolygraphData a = PolygraphData.Make(connMgr, "MasterA");
+            PolygraphData b = PolygraphData.Make(connMgr, "MasterB");
+            PrimaryKey r1 = new PrimaryKey(PolygraphData.Rows(connMgr, "SELECT PK_Index FROM testquestions WHERE FK_TestTypes=@T AND ID='R1'", "@T", a.TestType).Single());
+            PolygraphData.Insert(connMgr, "testanswers", "FK_TestQuestions", r1, "Descr", "Yes", "Failure", 1);
+
+            PolygraphData.InLoop(() =>
+            {
+                using (EditMasterSuite dlg = new EditMasterSuite(connMgr))
+                {
+                    dlg.Show();
+                    using (PolygraphData.Answer<PKListDialog>(pick =>
+                    {
+                        foreach (PKListItem i in PolygraphData.Find<ListView>(pick, "lv_Items").Items)
+                            i.Selected = i.Key == a.TestType || i.Key == b.TestType;
+                        PolygraphData.Find<Button>(pick, "b_OK").PerformClick();
+                    }))
+                    {
+                        ((ToolStripButton)PolygraphData.Field(dlg, "b_AddTestType")).PerformClick();
+                    }
+                    ((ToolStripButton)PolygraphData.Field(dlg, "b_Save")).PerformClick();
+                    Assert.True(PolygraphData.PumpUntil(() => dlg.DialogResult == DialogResult.OK));
+                    Application.DoEvents();
+                }
+            });
+
+            PrimaryKey master = new PrimaryKey(PolygraphData.Rows(connMgr, "SELECT MainTest FROM testdeps WHERE SubTest=@A", "@A", a.TestType).Single(), "MainTest");
+            Assert.Equal(PolygraphData.TestsEnum("ETestTypes", "ePolygraph") | PolygraphData.TestsEnum("ETestTypes", "eMasterExam"),
+                Convert.ToInt64(PolygraphData.Row(connMgr, "testtypes", master)["Type"]));
+            Assert.Equal(new[] { a.TestType.Index, b.TestType.Index }, PolygraphData.Rows(connMgr, "SELECT SubTest FROM testdeps WHERE MainTest=@M ORDER BY SubTest", "@M", master)
+                .Select(r => (long)r["SubTest"]).ToArray());
+            DataRow[] questions = PolygraphData.Rows(connMgr, "SELECT * FROM testquestions WHERE FK_TestTypes=@M ORDER BY ID", "@M", master);
+            Assert.Equal(new[] { "C1", "R1" }, questions.Select(r => (string)r["ID"]).ToArray());
+            Assert.Equal(r1.Index, (long)questions[1]["FK_RefQuestion"]);
+            Assert.Equal("Yes", PolygraphData.Rows(connMgr, "SELECT Descr FROM testanswers WHERE FK_TestQuestions=@Q", "@Q", new PrimaryKey(questions[1])).Single()["Descr"]);
+
+            using (EditMasterSuite dlg = new EditMasterSuite(connMgr, master))
+            {
+                dlg.Show();
+                Application.DoEvents();
+                Assert.Equal(2, PolygraphData.Find<ListView>(dlg, "lv_TestTypes").Items.Count);
+                ListView[] linked = dlg.Controls.Find("lv_LinkedQuestions", true).Cast<ListView>().ToArray();
+                Assert.Equal(2, linked.Length);
+                Assert.All(linked, l => Assert.Equal(2, l.Items.Count));
+                Assert.False(((ToolStripButton)PolygraphData.Field(dlg, "b_Save")).Enabled);
+            }
+        }
+
         private static void SetUsersDivision(ConnMgr inConnMgr, PrimaryKey inDivision)
         {
             NonQuery nq = new NonQuery(inConnMgr, "UPDATE users SET FK_Divisions=@D WHERE PK_Index=@U");
