@@ -435,7 +435,9 @@ namespace HQ {
             }
             PKListItem tSuite = (PKListItem)lv_Suites.SelectedItems[0];
 
-            EditTestSuite tTestSuiteDlg = new EditTestSuite(mConnMgr, tSuite.Key);
+            // A master suite opens in its own editor.
+            Form tTestSuiteDlg = (tSuite is TestSuiteItem tItem && (tItem.TestType & Tests.ETestTypes.eMasterExam) != 0)
+                ? new EditMasterSuite(mConnMgr, tSuite.Key) : (Form)new EditTestSuite(mConnMgr, tSuite.Key);
             if (tTestSuiteDlg.ShowDialog(this) == DialogResult.OK) {
                 BuildList(true);
             }

@@ -211,16 +211,36 @@ namespace HQ.Tests.Polygraph
             Assert.Equal(r1.Index, (long)questions[1]["FK_RefQuestion"]);
             Assert.Equal("Yes", PolygraphData.Rows(connMgr, "SELECT Descr FROM testanswers WHERE FK_TestQuestions=@Q", "@Q", new PrimaryKey(questions[1])).Single()["Descr"]);
 
-            using (EditMasterSuite dlg = new EditMasterSuite(connMgr, master))
+            // Edit Suite on the master row opens it in the master editor, loaded as saved
+            int types = 0;
+            ListView[] linked = null;
+            bool saveOn = true;
+            PolygraphData.InLoop(() =>
             {
-                dlg.Show();
-                Application.DoEvents();
-                Assert.Equal(2, PolygraphData.Find<ListView>(dlg, "lv_TestTypes").Items.Count);
-                ListView[] linked = dlg.Controls.Find("lv_LinkedQuestions", true).Cast<ListView>().ToArray();
-                Assert.Equal(2, linked.Length);
-                Assert.All(linked, l => Assert.Equal(2, l.Items.Count));
-                Assert.False(((ToolStripButton)PolygraphData.Field(dlg, "b_Save")).Enabled);
-            }
+                using (Define_TestSuites suites = new Define_TestSuites(connMgr))
+                {
+                    suites.Show();
+                    ListView list = PolygraphData.Find<ListView>(suites, "lv_Suites");
+                    Func<PKListItem> row = () => list.Items.OfType<PKListItem>().FirstOrDefault(i => i.Key == master);
+                    Assert.True(PolygraphData.PumpUntil(() => row() != null, 10));
+                    row().Selected = true;
+                    using (PolygraphData.Answer<EditMasterSuite>(dlg =>
+                    {
+                        types = PolygraphData.Find<ListView>(dlg, "lv_TestTypes").Items.Count;
+                        linked = dlg.Controls.Find("lv_LinkedQuestions", true).Cast<ListView>().ToArray();
+                        saveOn = ((ToolStripButton)PolygraphData.Field(dlg, "b_Save")).Enabled;
+                        dlg.DialogResult = DialogResult.Cancel;
+                    }))
+                    {
+                        PolygraphData.Call(suites, "DoEdit");
+                    }
+                    Application.DoEvents();
+                }
+            });
+            Assert.Equal(2, types);
+            Assert.Equal(2, linked.Length);
+            Assert.All(linked, l => Assert.Equal(2, l.Items.Count));
+            Assert.False(saveOn);
         }
 
         private static void SetUsersDivision(ConnMgr inConnMgr, PrimaryKey inDivision)
