@@ -57,21 +57,23 @@ namespace HQ.Tests.Polygraph
                     Func<ListViewItem> item = () => inBooking
                         ? (ListViewItem)tests.Items.OfType<ScheduledPolygraph>().FirstOrDefault(i => i.Key == inKey)
                         : tests.Items.OfType<PolygraphDetail.TestItem>().FirstOrDefault(i => i.Key == inKey);
-                    // Set Date to kDay, again each second until the row is there (the board's own
-                    // first load of today may land after it)
+                    // Set Date to kDay, again when another day's rows show (the board's own first
+                    // load of today may land after it) or after 5 s without the row (a reload each
+                    // second could keep a slow load from ever ending)
                     DateTime next = DateTime.MinValue;
                     Assert.True(PolygraphData.PumpUntil(() =>
                     {
-                        if (item() != null && tests.Items.Cast<ListViewItem>().All(i => (i as ScheduledPolygraph)?.Date == kDay
-                            || (i as PolygraphDetail.TestItem)?.TestDate.Date == kDay))
+                        bool otherDay = tests.Items.Cast<ListViewItem>().Any(i => (i as ScheduledPolygraph)?.Date != kDay
+                            && (i as PolygraphDetail.TestItem)?.TestDate.Date != kDay);
+                        if (item() != null && !otherDay)
                             return true;
-                        if (DateTime.Now > next)
+                        if (DateTime.Now > next || (otherDay && DateTime.Now > next.AddSeconds(-4)))
                         {
                             PolygraphData.Call(board, "ShowTests", kDay, true);
-                            next = DateTime.Now.AddSeconds(1);
+                            next = DateTime.Now.AddSeconds(5);
                         }
                         return false;
-                    }, 30, board));
+                    }, 45, board));
                     tests.Visible = true;
                     Application.DoEvents();
                     item().Selected = true;
