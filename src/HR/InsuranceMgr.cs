@@ -252,12 +252,51 @@ public partial class InsuranceMgr : Form {
 
     #region M1NT
     private void b_Enroll_Click(object sender, EventArgs e) {
+        SetEnrollment(EEnrollmentStatus.eEnrolled);
     }
 
     private void b_Waive_Click(object sender, EventArgs e) {
+        SetEnrollment(EEnrollmentStatus.eWaived);
     }
 
     private void b_Drop_Click(object sender, EventArgs e) {
+        SetEnrollment(EEnrollmentStatus.eDropped);
+    }
+
+    /// <summary>
+    /// Sets the selected employee's insurance_enrollments row (one a person, as the conversion
+    /// writes them) in its own plan (the Plan box only filters the list). Enroll and Waive start it
+    /// today; Enroll needs a plan, and a Waive with no row adds one (a New Hire) with no plan. Drop
+    /// ends the row today, stored as the conversion stores drops: Dropped with a Termination reason.
+    /// </summary>
+    private void SetEnrollment(EEnrollmentStatus inStatus) {
+        if (this.lv_Enrollments.SelectedItems.Count == 0) {
+            return;
+        }
+        PKListItem<PrimaryKey> item = (PKListItem<PrimaryKey>)(object)this.lv_Enrollments.SelectedItems[0];
+        PrimaryKey planKey = item.Data;
+        bool drop = inStatus == EEnrollmentStatus.eDropped;
+        if (planKey == (PrimaryKey)null && inStatus == EEnrollmentStatus.eEnrolled) {
+            return;
+        }
+        EReasonCode rCode = drop ? EReasonCode.eTermination : (item.Data == (PrimaryKey)null ? EReasonCode.eNewHire : EReasonCode.eOpenEnrollment);
+        string[] sqlStrs = { drop ? "UPDATE insurance_enrollments SET Status=@Status, EndDate=@Today, ReasonCode=@ReasonCode WHERE FK_Employees=@FK_Employees"
+            : "UPDATE insurance_enrollments SET FK_InsurancePlan=@FK_InsurancePlan, Status=@Status, StartDate=@Today, EndDate=NULL, ReasonCode=@ReasonCode WHERE FK_Employees=@FK_Employees",
+            "INSERT insurance_enrollments SET FK_Employees=@FK_Employees, FK_InsurancePlan=@FK_InsurancePlan, Status=@Status, StartDate=@Today, ReasonCode=@ReasonCode" };
+        NonQuery nQuery = new NonQuery(mConnMgr);
+        foreach (string sqlStr in sqlStrs) {
+            nQuery.Reset(sqlStr);
+            nQuery.AddInputParameter("@FK_Employees", item.Key);
+            nQuery.AddInputParameter("@FK_InsurancePlan", planKey);
+            nQuery.AddInputParameter("@Status", (int)inStatus);
+            nQuery.AddInputParameter("@Today", DateTime.Today);
+            nQuery.AddInputParameter("@ReasonCode", (int)rCode);
+            if (nQuery.Run() > 0 || drop) {
+                break;
+            }
+        }
+        nQuery.Close();
+        this.LoadData();
     }
     #endregion
 

@@ -599,7 +599,7 @@ namespace HQ.Tests.Employees
             DataRow emp = Select(connMgr, "SELECT FK_Divisions FROM employees WHERE PK_Index=@Key", key).Rows[0];
             long division = Convert.ToInt64(emp["FK_Divisions"]);
             PrimaryKey licence = Insert(connMgr, "INSERT licensetypes SET Descr='Personal protection', Deprecated=0", null);
-            NonQuery nq = new NonQuery(connMgr, "UPDATE employees SET Classification=200, Status=200, FK_Titles=(SELECT PK_Index FROM titles WHERE CanSchedule=1 LIMIT 1) WHERE PK_Index=@Key;"
+            NonQuery nq = new NonQuery(connMgr, "UPDATE employees SET Classification=200, Status=200, HireDate='2020-01-01', FK_Titles=(SELECT PK_Index FROM titles WHERE CanSchedule=1 LIMIT 1) WHERE PK_Index=@Key;"
                 + "INSERT licenses SET FK_Employees=@Key, FK_LicenseTypes=@Licence, Valid=1, Exp=DATE_ADD(CURDATE(), INTERVAL 1 YEAR);"
                 + "INSERT clients SET FK_Divisions=@Div, Name='Underused client', Status=200;"
                 + "INSERT contracts SET FK_Clients=LAST_INSERT_ID(), FK_Divisions=@Div, Name='Underused contract', StartDate='2020-01-01';"
@@ -653,6 +653,41 @@ namespace HQ.Tests.Employees
             Assert.Equal((int)HQ.Shift.EDOW.eMonday, Convert.ToInt32(row["DOW"]));
             Assert.Equal(monday, (DateTime)row["StartDate"]);
             Assert.True(row.IsNull("EndDate"));
+        }
+
+        [Fact]
+        public void InsuranceMgr_EnrollAndDropSetTheSelectedPersonsEnrollment()
+        {
+            ConnMgr connMgr = mDb.AdminSession();
+            PrimaryKey plan = Insert(connMgr, "INSERT insurance_plans SET Available=1, Name='Insured Plan', Descr=CONCAT('Plan ', @Key), ProbationPeriod=30", connMgr.GetDivision());
+            PrimaryKey key = Insert(connMgr, "INSERT employees SET FK_Divisions=@Key, Classification=200, Status=200, FirstName='Ina', LastName='Insured', HireDate='2020-01-01'", connMgr.GetDivision());
+            NonQuery nq = new NonQuery(connMgr, "INSERT insurance_enrollments SET FK_Employees=@Key, FK_InsurancePlan=@Plan, Status=200, StartDate='2020-01-01', ReasonCode=20");
+            nq.AddInputParameter("@Key", key);
+            nq.AddInputParameter("@Plan", plan);
+            nq.Run();
+            nq.Close();
+
+            HR.InsuranceMgr mgr = new HR.InsuranceMgr(connMgr);
+            ListView list = Find<ListView>(mgr, "lv_Enrollments");
+            Action<string> click = (inName) =>
+            {
+                list.Items.Cast<PKListItem>().First(i => i.Key == key).Selected = true;
+                typeof(HR.InsuranceMgr).GetMethod(inName, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(mgr, new object[] { null, EventArgs.Empty });
+            };
+            Run(mgr, () =>
+            {
+                click("b_Enroll_Click");
+                DataRow row = Assert.Single(Select(connMgr, "SELECT * FROM insurance_enrollments WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+                Assert.Equal((int)HR.InsuranceMgr.EEnrollmentStatus.eEnrolled, Convert.ToInt32(row["Status"]));
+                Assert.Equal(plan.Index, Convert.ToInt64(row["FK_InsurancePlan"]));
+                Assert.Equal(DateTime.Today, (DateTime)row["StartDate"]);
+
+                click("b_Drop_Click");
+                row = Assert.Single(Select(connMgr, "SELECT * FROM insurance_enrollments WHERE FK_Employees=@Key", key).Rows.Cast<DataRow>());
+                Assert.Equal((int)HR.InsuranceMgr.EEnrollmentStatus.eDropped, Convert.ToInt32(row["Status"]));
+                Assert.Equal(DateTime.Today, (DateTime)row["EndDate"]);
+                Assert.Equal((int)HR.InsuranceMgr.EReasonCode.eTermination, Convert.ToInt32(row["ReasonCode"]));
+            });
         }
     }
 }
