@@ -384,7 +384,8 @@ namespace HQ.Tests.Clients
             ConnMgr connMgr = mDb.AdminSession();
             string tag = Tag();
             // A supervisor of all divisions: an employee of classification 200 and status 200, its user, its supervisors row
-            PrimaryKey employee = ClientsData.Insert(connMgr, "employees", "FirstName", "Sue", "LastName", "Visor " + tag, "Classification", 200, "Status", 200);
+            PrimaryKey employee = ClientsData.Insert(connMgr, "employees", "FirstName", "Sue", "LastName", "Visor " + tag, "Classification", 200, "Status", 200,
+                "HireDate", DateTime.Today.AddYears(-1));
             connMgr.UserKey = ClientsData.Insert(connMgr, "users", "LoginName", "sup" + tag, "FullName", "Sue Visor", "FK_Employees", employee);
             ClientsData.Insert(connMgr, "supervisors", "FK_Employees", employee, "AllDivisions", 1);
 
