@@ -279,7 +279,7 @@ public partial class InsuranceMgr : Form {
         if (planKey == (PrimaryKey)null && inStatus == EEnrollmentStatus.eEnrolled) {
             return;
         }
-        EReasonCode rCode = drop ? EReasonCode.eTermination : (item.Data == (PrimaryKey)null ? EReasonCode.eNewHire : EReasonCode.eOpenEnrollment);
+        EReasonCode rCode = drop ? EReasonCode.eTermination : (planKey == (PrimaryKey)null ? EReasonCode.eNewHire : EReasonCode.eOpenEnrollment);
         string[] sqlStrs = { drop ? "UPDATE insurance_enrollments SET Status=@Status, EndDate=@Today, ReasonCode=@ReasonCode WHERE FK_Employees=@FK_Employees"
             : "UPDATE insurance_enrollments SET FK_InsurancePlan=@FK_InsurancePlan, Status=@Status, StartDate=@Today, EndDate=NULL, ReasonCode=@ReasonCode WHERE FK_Employees=@FK_Employees",
             "INSERT insurance_enrollments SET FK_Employees=@FK_Employees, FK_InsurancePlan=@FK_InsurancePlan, Status=@Status, StartDate=@Today, ReasonCode=@ReasonCode" };

@@ -183,7 +183,11 @@ namespace HQ
 			LoadReceivables(false);
 
 			LoadData();
-			mOwnerKey = inOwner1; mOwner = mOwnerKey.Owner; mOwner2Key = inOwner2; mOwner2 = mOwner2Key.Owner; // the assigned owners, not the unassigned row's
+			// the assigned owners, not the unassigned row's that LoadData read
+			mOwnerKey = inOwner1;
+			mOwner = mOwnerKey.Owner;
+			mOwner2Key = inOwner2;
+			mOwner2 = mOwner2Key.Owner;
 			b_Save.Text = "Assign";
 
 			if (mOwnerKey != null) {

@@ -91,7 +91,7 @@ namespace VerifEye
             string idField = kLists.First(l => l[0] == list)[1];
             JObject store = Load();
             JArray items = (JArray)(store[list] ?? (store[list] = new JArray()));
-            JObject item = id == null ? null : items.OfType<JObject>().FirstOrDefault(i => (string)i[idField] == id);
+            JObject item = Find(store, list, idField, id);
             string method = request.HttpMethod;
 
             if (method == "GET" && list == "eyedetect")
