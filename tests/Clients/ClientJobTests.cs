@@ -31,16 +31,11 @@ namespace HQ.Tests.Clients
             mBoxes.Dispose();
         }
 
-        private static string Tag()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 6);
-        }
-
         [Fact]
         public void J75_NewClient_ThenItsContact_SavesTheClientItsContactAndTheLink()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string name = "Acme Storage " + Tag();
+            string name = "Acme Storage " + ClientsData.Tag();
 
             using (EditClient edit = new EditClient(connMgr, null, Client.EClassification.eClient))
             {
@@ -90,7 +85,7 @@ namespace HQ.Tests.Clients
         public void J76_J77_SecurityContract_FromTheClient_WithASiteAndAPost()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             PrimaryKey client = ClientsData.NewClient(connMgr, "Contract Client " + tag);
 
             // Add Contract: the type of contract (NewContractType), then the contract window of
@@ -177,7 +172,7 @@ namespace HQ.Tests.Clients
         public void J83_NewContractBasedOnAnOld_ClonesItWithItsSitesAndPosts()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             PrimaryKey client = ClientsData.NewClient(connMgr, "Clone Client " + tag);
             PrimaryKey oldContract = ClientsData.Insert(connMgr, "contracts", "FK_Clients", client, "Name", "Year One " + tag,
                 "Status", 0, "ContractType", 0, "StartDate", DateTime.Today.AddYears(-1), "EndDate", DateTime.Today.AddDays(10),
@@ -235,8 +230,8 @@ namespace HQ.Tests.Clients
         public void J78_ContractShift_FromDefineShifts_IsSavedForWeekdaysAndListed()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string name = "Day " + Tag();
-            PrimaryKey contract = ClientsData.NewContract(connMgr, ClientsData.NewClient(connMgr, "Shift Client " + Tag()), "Shifts 2026");
+            string name = "Day " + ClientsData.Tag();
+            PrimaryKey contract = ClientsData.NewContract(connMgr, ClientsData.NewClient(connMgr, "Shift Client " + ClientsData.Tag()), "Shifts 2026");
 
             // Define Shifts (SecurityContract) opens EditShifts for the contract; its Add opens
             // EditShift for a new shift of that owner
@@ -265,7 +260,7 @@ namespace HQ.Tests.Clients
         public void J85_BadgeAuthorization_OfAClient_IsSavedAndListed()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             PrimaryKey client = ClientsData.NewClient(connMgr, "Badge Client " + tag);
             PrimaryKey badgeType = ClientsData.Insert(connMgr, "badgetypes", "Descr", "Port access " + tag, "Active", true);
 
@@ -296,7 +291,7 @@ namespace HQ.Tests.Clients
         public void J81_PolygraphContract_AddSite_AddsAnOfficeSiteWithTheNextPIN()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             PrimaryKey client = ClientsData.NewClient(connMgr, "Poly Client " + tag);
             PrimaryKey contractKey = ClientsData.Insert(connMgr, "contracts", "FK_Clients", client, "Name", "Exams " + tag,
                 "Status", 0, "ContractType", 1 /* ePolygraph */, "StartDate", DateTime.Today, "FK_Divisions", connMgr.GetDivision());
@@ -324,7 +319,7 @@ namespace HQ.Tests.Clients
         public void J84_ClearedApplicantsPosition_IsSavedUnderTheContract()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             PrimaryKey contract = ClientsData.Insert(connMgr, "contracts", "FK_Clients", ClientsData.NewClient(connMgr, "CA Client " + tag),
                 "Name", "Cleared " + tag, "Status", 0, "ContractType", 200 /* eClearedApplicants */, "StartDate", DateTime.Today);
 
@@ -346,7 +341,7 @@ namespace HQ.Tests.Clients
         public void J84_ThirdPartyService_AddedThenEdited_KeepsItsTypeAndChangesOnlyItsOwnRow()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             PrimaryKey[] keys = new PrimaryKey[2];
             // Add TPS (CAContract) opens CAEditTPS with no key; Questionnaire is the list's 5th entry
             for (int i = 0; i < 2; i++)
@@ -382,7 +377,7 @@ namespace HQ.Tests.Clients
         public void J87_SignInSheets_OfASupervisor_ListTheDatedSiteAndASheetForItsPost()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             // A supervisor of all divisions: an employee of classification 200 and status 200, its user, its supervisors row
             PrimaryKey employee = ClientsData.Insert(connMgr, "employees", "FirstName", "Sue", "LastName", "Visor " + tag, "Classification", 200, "Status", 200,
                 "HireDate", DateTime.Today.AddYears(-1));

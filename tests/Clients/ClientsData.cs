@@ -14,6 +14,14 @@ namespace HQ.Tests.Clients
     /// </summary>
     internal static class ClientsData
     {
+        /// <summary>
+        /// A short random tag that keeps a test's names apart from other runs' in one database.
+        /// </summary>
+        public static string Tag()
+        {
+            return Guid.NewGuid().ToString("N").Substring(0, 6);
+        }
+
         public static PrimaryKey Insert(ConnMgr inConnMgr, string inTable, params object[] inColumnsAndValues)
             => TestDatabase.Insert(inConnMgr, inTable, inColumnsAndValues);
 

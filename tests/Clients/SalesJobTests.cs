@@ -30,17 +30,12 @@ namespace HQ.Tests.Clients
             mBoxes.Dispose();
         }
 
-        private static string Tag()
-        {
-            return Guid.NewGuid().ToString("N").Substring(0, 6);
-        }
-
         [Fact]
         public void J90_SalesManager_OfATeamMember_ListsTheTaskMadeWithNewTask()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string title = "Call the harbour " + Tag();
-            PrimaryKey team = ClientsData.Insert(connMgr, "sales_team", "TeamName", "East " + Tag());
+            string title = "Call the harbour " + ClientsData.Tag();
+            PrimaryKey team = ClientsData.Insert(connMgr, "sales_team", "TeamName", "East " + ClientsData.Tag());
             ClientsData.Insert(connMgr, "sales_teammems", "FK_SalesTeam", team, "FK_Users", connMgr.UserKey);
 
             using (SalesManager sales = new SalesManager(connMgr, null))
@@ -70,7 +65,7 @@ namespace HQ.Tests.Clients
         public void J93_J91_ProposalSet_ThenANewProposalOfIt_IsSavedForTheClient()
         {
             ConnMgr connMgr = mDb.AdminSession();
-            string tag = Tag();
+            string tag = ClientsData.Tag();
             PrimaryKey client = ClientsData.NewClient(connMgr, "Proposal Client " + tag);
 
             // Edit Proposal Sets › Add: EditDefPropSet for a new set

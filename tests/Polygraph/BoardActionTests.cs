@@ -108,7 +108,6 @@ namespace HQ.Tests.Polygraph
 
             DataRow row = PolygraphData.Row(connMgr, "testseries", noShow);
             DataRow reopened = PolygraphData.Row(connMgr, "testseries", cancelled);
-            OffTheBoard(connMgr, cancelled);
             Assert.Equal(PolygraphData.TestsEnum("ELockStatus", "eNoShow"), Convert.ToInt64(row["Locked"]));
             Assert.True(Convert.ToBoolean(row["ReviewComplete"]));
             Assert.Equal("Did not arrive", row["Comments"]);
@@ -156,7 +155,6 @@ namespace HQ.Tests.Polygraph
             });
 
             DataRow exam = PolygraphData.Row(connMgr, "testseries", series);
-            OffTheBoard(connMgr, series);
             Assert.Equal(checkedIn, Convert.ToInt64(exam["Locked"]));
             Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM testlog WHERE FK_TestSeries=@S AND Type=@T",
                 "@S", series, "@T", PolygraphData.TestsEnum("ETestLogging", "eLogout")));
@@ -211,7 +209,6 @@ namespace HQ.Tests.Polygraph
             });
 
             bool flaggedReviewed = Convert.ToBoolean(PolygraphData.Row(connMgr, "testseries", flagged)["ReviewComplete"]);
-            OffTheBoard(connMgr, flagged);
             Assert.False(asked, "an exam with an error flag was offered for review");
             Assert.False(flaggedReviewed);
             Assert.True(Convert.ToBoolean(PolygraphData.Row(connMgr, "testseries", done)["ReviewComplete"]));
@@ -221,16 +218,6 @@ namespace HQ.Tests.Polygraph
             Assert.Equal("Reviewed, no issues", charge["Comments2"]);
             Assert.Single(PolygraphData.Rows(connMgr, "SELECT * FROM actions_events WHERE Event=@E AND OwnerKey=@S",
                 "@E", PolygraphData.TestsEnum("ETestEvents", "ePolygraphReviewed"), "@S", done));
-        }
-
-        /// <summary>
-        /// Marks an exam reviewed, so later tests' boards don't list it: once today's exams fill
-        /// more rows than the board shows, Mono's ListView threw while painting them
-        /// (GetItemLocation, IndexOutOfRange) and the board closed.
-        /// </summary>
-        internal static void OffTheBoard(ConnMgr inConnMgr, PrimaryKey inSeries)
-        {
-            Update(inConnMgr, "UPDATE testseries SET ReviewComplete=1 WHERE PK_Index=@K", "@K", inSeries);
         }
 
         private static void Update(ConnMgr inConnMgr, string inSQL, params object[] inNamesAndValues)
@@ -358,7 +345,6 @@ namespace HQ.Tests.Polygraph
                 report = HQ.Tests.Equipment.ReportJobTests.CaptureReport(connMgr,
                     () => PolygraphData.Call(board, "b_PrintAnswers_Click", null, EventArgs.Empty));
             });
-            OffTheBoard(connMgr, series);
 
             Assert.EndsWith(".Responses", (string)report["mReportName"]);
             Newtonsoft.Json.Linq.JToken answer = Assert.Single((Newtonsoft.Json.Linq.JArray)report["mDT"]);

@@ -131,7 +131,6 @@ namespace HQ.Tests.Polygraph
             });
 
             DataRow row = PolygraphData.Row(connMgr, "testseries", series);
-            BoardActionTests.OffTheBoard(connMgr, series);
             Assert.NotEqual(0L, Convert.ToInt64(row["Locked"]) & PolygraphData.TestsEnum("ELockStatus", "eCheckedIn"));
             Assert.False(row.IsNull("FK_Payments"), "the check-in's payment is not linked to the exam");
             Assert.Equal(50m, Convert.ToDecimal(PolygraphData.Row(connMgr, "payments", new PrimaryKey(row, "FK_Payments"))["Amount"]));

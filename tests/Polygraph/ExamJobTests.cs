@@ -364,17 +364,6 @@ namespace HQ.Tests.Polygraph
                     Application.DoEvents();
                     item?.ManageExamWindow?.Close();
                     board.Close();
-                    // the exam leaves later tests' boards (a day back, reviewed): past 16 rows the
-                    // board's list fails to sort under Mono (Sorters.Compare gives -1 for an unsorted
-                    // column; see /work/notes/poly-exam.md)
-                    foreach (string sql in new[] { "UPDATE testresults SET TestDate=DATE_SUB(TestDate, INTERVAL 1 DAY) WHERE FK_TestSeries=@S",
-                        "UPDATE testseries SET ReviewComplete=1 WHERE PK_Index=@S" })
-                    {
-                        NonQuery q = new NonQuery(inConnMgr, sql);
-                        q.AddInputParameter("@S", inSeries);
-                        q.Run();
-                        q.Close();
-                    }
                 }
             }));
         }
